@@ -1,0 +1,809 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using VideoOS.Platform;
+using VideoOS.Platform.Client;
+using VideoOS.Platform.Data;
+using VideoOS.Platform.Messaging;
+using VideoOS.Platform.Proxy.Alarm;
+using VideoOS.Platform.Proxy.AlarmClient;
+using VideoOS.Platform.UI;
+
+namespace EvroVel.Module
+{
+    public partial class AlarmListDisplayViewItemControl : ViewItemUserControl
+    {
+        // 启动的时候，初始化DataGrid
+        private void InitDataGrid()
+        {
+            //清空列
+            m_DataGridAlarm.Rows.Clear();
+            m_DataGridAlarm.Columns.Clear();
+
+            //设置不自动换行
+            this.m_DataGridAlarm.ColumnHeadersDefaultCellStyle.WrapMode = DataGridViewTriState.False;
+
+            DataGridViewImageColumn img1 = new DataGridViewImageColumn();
+            img1.Width = 60;
+            img1.HeaderText = "Image";
+            //开启对用户点击事件的响应：  
+            img1.SortMode = DataGridViewColumnSortMode.Automatic;
+            img1.AutoSizeMode = DataGridViewAutoSizeColumnMode.None;
+            m_DataGridAlarm.Columns.Add(img1);
+            // Every column except Remark has a fixed width. The value order in CreateCells depends
+            // on this column order.
+            DataGridViewTextBoxColumn[] column = new DataGridViewTextBoxColumn[] { 
+            new DataGridViewTextBoxColumn(){ HeaderText = "Time",Width=150,SortMode = DataGridViewColumnSortMode.Automatic,AutoSizeMode = DataGridViewAutoSizeColumnMode.None},                                                                            
+            new DataGridViewTextBoxColumn(){HeaderText = "Matched List",Width=120,SortMode = DataGridViewColumnSortMode.Automatic,AutoSizeMode = DataGridViewAutoSizeColumnMode.None},
+            new DataGridViewTextBoxColumn(){HeaderText = "Plate Number",Width=120,SortMode = DataGridViewColumnSortMode.Automatic,AutoSizeMode = DataGridViewAutoSizeColumnMode.None},
+            new DataGridViewTextBoxColumn(){HeaderText = "Source",Width=350,SortMode = DataGridViewColumnSortMode.Automatic,AutoSizeMode = DataGridViewAutoSizeColumnMode.None},
+            new DataGridViewTextBoxColumn(){HeaderText = "Vehicle Color",Width=120,SortMode = DataGridViewColumnSortMode.Automatic,AutoSizeMode = DataGridViewAutoSizeColumnMode.None},
+            new DataGridViewTextBoxColumn(){HeaderText = "Vehicle Type",Width=120,SortMode = DataGridViewColumnSortMode.Automatic,AutoSizeMode = DataGridViewAutoSizeColumnMode.None},
+            new DataGridViewTextBoxColumn(){ HeaderText = "Country",Width=120,SortMode = DataGridViewColumnSortMode.Automatic,AutoSizeMode = DataGridViewAutoSizeColumnMode.None},
+            new DataGridViewTextBoxColumn(){ HeaderText = "Plate Color",Width=120,SortMode = DataGridViewColumnSortMode.Automatic,AutoSizeMode = DataGridViewAutoSizeColumnMode.None},
+            new DataGridViewTextBoxColumn(){ HeaderText = "Speed",Width=120,SortMode = DataGridViewColumnSortMode.Automatic,AutoSizeMode = DataGridViewAutoSizeColumnMode.None},
+            new DataGridViewTextBoxColumn(){HeaderText = "Remark",Width=230,SortMode = DataGridViewColumnSortMode.Automatic}};
+            m_DataGridAlarm.Columns.AddRange(column);
+
+        }
+
+
+        // Load事件回调函数
+        private void OnLoad(object sender, EventArgs e)
+        {
+            // The columns must exist before the history load adds rows, because CreateCells builds
+            // cells from the grid's columns.
+            InitDataGrid();
+
+            // 从服务器获取已有报警数据
+            fnGetANPRHistroyAlarmFromService();
+
+            // 添加报警订阅
+            fnSubscribeAlarms();
+
+            // 初始化自适应
+            if (autosize == null)
+            {
+                // autosize is created once, but setTag runs on every load to record the current
+                // sizes.
+                autosize = new CtrlAutoSize(this);
+            }
+            autosize.setTag(this);
+            // Runs one resize by hand so the layout is applied before any real Resize event
+            // arrives.
+            Control_Resize_Event(sender, e);
+            //添加控件大小变化响应
+            this.Resize += Control_Resize_Event;
+
+            m_panelReaded.BackColor = m_panelQuickFilter.BackColor;
+            m_panelUnread.BackColor = m_panelQuickFilter.BackColor;
+            // Gray marks the All filter as the one selected at start-up.
+            m_panelAll.BackColor = Color.Gray;
+
+            pictureBox1.BackColor = Color.Transparent;
+            m_labelAll.BackColor = Color.Transparent;
+
+            HideSelectCameraArea();
+        }
+
+        // 从服务器获取已有报警数据
+        private void fnGetANPRHistroyAlarmFromService()
+        {
+            try
+            {
+                // Offset 0 and Int32.MaxValue ask for every alarm whose source name is exactly
+                // "ANPR_List". They come newest first, so GetRange(0, n) below always keeps the
+                // newest n.
+                AlarmLine[] alarms = alarmClient.GetAlarmLines(0, Int32.MaxValue,
+                new AlarmFilter()
+                {
+                    Conditions = new Condition[]
+                    {
+                        new Condition()
+                        {
+                            Operator = Operator.Equals,
+                            Target = Target.SourceName,
+                            Value = "ANPR_List"
+                        }
+                    },
+                    Orders = new OrderBy[]
+                    {
+                        new OrderBy()
+                        {
+                            Order = Order.Descending,
+                            Target = Target.Timestamp
+                        }
+                    }
+                });
+
+                foreach (AlarmLine a in alarms)
+                {
+                    alarmsListForAnprTypeAll.Add(a);
+                }
+
+                // 先取得所有的报警
+                m_iAllAlarm = 0;          // 所有的报警
+                m_iAlarmUnread = 0;         // 未读报警
+                m_iAlarmReaded = 0;    // 已读报警
+
+                int iNoMatchedAlarm = eventsListAllNoMatch.Count;
+                int iMatchedAlarm = eventsListAllAnpr.Count;
+
+                // 最多取2000条报警，列表中显示最近的100条记录
+                int iTempAlarmNums = alarmsListForAnprTypeAll.Count;
+
+                // Only the newest 2000 alarms are counted. This cap sets the All, Readed and
+                // Unread numbers.
+                if (iTempAlarmNums <= 2000)
+                {
+                    alarmsListForAnprType = alarmsListForAnprTypeAll.GetRange(0, iTempAlarmNums);
+                }
+                else
+                {
+                    try
+                    {
+                        alarmsListForAnprType = alarmsListForAnprTypeAll.GetRange(0, 2000);
+                    }
+                    catch
+                    {
+                        alarmsListForAnprType = null;
+                        m_labelAll.Text = "All(" + m_iAllAlarm + ")";
+                        m_labelReaded.Text = "Readed(" + m_iAlarmReaded + ")";
+                        m_labelUnread.Text = "Unread(" + m_iAlarmUnread + ")";
+
+                        return;
+                    }
+                }
+                foreach (AlarmLine a in alarmsListForAnprType)
+                {
+                    // States 4 and 100 both count as read. Every other state counts as unread, so
+                    // All is always Readed plus Unread.
+                    if (a.State == 4 || a.State == 100)
+                    {
+                        m_iAlarmReaded++;
+                    }
+                    else
+                    {
+                        m_iAlarmUnread++;
+                    }
+                }
+                m_iAllAlarm = m_iAlarmReaded + m_iAlarmUnread;
+
+                //先把要显示的先填充在DataGridView里面
+                {
+                    string szTime, szAlarmSouceName, szMatchedList, szVehicleColor, szVehicleType, szPlateNumbe, szTmp, szSnapshotNum, szCountry, szPlateColor, szSpeed, szRemark = "";
+                    int store = 0;
+                    int desplayNum = 0;
+                    // At most 100 rows are built. desplayNum never exceeds the size of
+                    // alarmsListForAnprType, because m_iAllAlarm is its Count.
+                    if (m_iAllAlarm >= 100)
+                        desplayNum = 100;
+                    else
+                        desplayNum = m_iAllAlarm;
+
+                    for (int i = store; i < desplayNum; i++)
+                    {
+                        AlarmLine al = alarmsListForAnprType[i];
+                        DataGridViewRow row = new DataGridViewRow();
+
+                        if (al != null)
+                        {
+                            szTime = al.Timestamp.ToLocalTime().ToString();
+                            szAlarmSouceName = al.SourceName;
+                            
+                            Dictionary<string, object> dic = new Dictionary<string, object>();
+                            try
+                            {
+                                string customTag = al.Description.TrimEnd(';');
+                                string[] str = customTag.Split(';');
+                                // Description is "Key:Value;Key:Value;". For example,
+                                // "PlateNumber:AB123;Speed:40;" gives two entries. ToDictionary
+                                // throws on a repeated key or on an entry with no ':', and the
+                                // catch then drops the row. A value that holds a ':' is cut at
+                                // that colon.
+                                dic = str.ToDictionary(s => s.Split(':')[0], s => (object)s.Split(':')[1]);
+                            }
+                            catch
+                            {
+                                // A row with an unreadable description is skipped, but it is still
+                                // counted in the read and unread totals above.
+                                continue;
+                            }
+
+                            if (dic.ContainsKey("Name"))
+                            {
+                                string[] name = dic["Name"].ToString().Split(',');
+                                szMatchedList = "";
+                                foreach (string s in name)
+                                {
+                                    // Name holds comma-separated Base64 of UTF-8 list names. Each
+                                    // one is decoded and joined with commas, so "QQ==,Qg=="
+                                    // becomes "A,B".
+                                    szMatchedList += Encoding.UTF8.GetString(Convert.FromBase64String(s));
+                                    szMatchedList += ",";
+                                }
+
+                                // Drops the trailing comma added by the loop. Name is never empty
+                                // here, because Split always yields at least one item.
+                                szMatchedList = szMatchedList.Substring(0, szMatchedList.Length - 1);
+                            }
+                            else
+                            {
+                                szMatchedList = "None";
+                                // Alarms without a Name entry get no row, so the grid can show
+                                // fewer than desplayNum rows.
+                                continue;
+                            }
+
+                            if (dic.ContainsKey("Color"))
+                            {
+                                szTmp = dic["Color"].ToString();
+                                szVehicleColor = this.fnParseVehicleColor(szTmp);
+                            }
+                            else
+                            {
+                                szVehicleColor = "";
+                            }
+
+                            if (dic.ContainsKey("VehicleType"))
+                            {
+                                szTmp = dic["VehicleType"].ToString();
+                                szVehicleType = this.fnParseVehicleType(szTmp);
+                            }
+                            else
+                            {
+                                szVehicleType = "";
+                            }
+
+
+                            if (dic.ContainsKey("SnapshotNum"))
+                            {
+                                szSnapshotNum = dic["SnapshotNum"].ToString();
+                            }
+                            else
+                            {
+                                szSnapshotNum = "0";
+                            }
+
+                            if (dic.ContainsKey("PlateNumber"))
+                            {
+                                szPlateNumbe = dic["PlateNumber"].ToString();
+                            }
+                            else
+                            {
+                                szPlateNumbe = "";
+                            }
+
+
+                            if (dic.ContainsKey("Country"))
+                            {
+                                szTmp = dic["Country"].ToString();
+                                // countryIndex is read with the indexer, so a code that is not in
+                                // it throws. The outer catch then stops the whole load, and no
+                                // labels are updated.
+                                szCountry = this.countryIndex[szTmp].ToString();
+                            }
+                            else
+                            {
+                                szCountry = "";
+                            }
+
+                            if (dic.ContainsKey("PlateColor"))
+                            {
+                                szTmp = dic["PlateColor"].ToString();
+                                szPlateColor = this.fnParsePlateColor(szTmp);
+                            }
+                            else
+                            {
+                                szPlateColor = "";
+                            }
+
+                            if (dic.ContainsKey("Speed"))
+                            {
+                                szSpeed = dic["Speed"].ToString();
+                            }
+                            else
+                            {
+                                szSpeed = "";
+                            }
+                            
+                            szRemark = "";
+                            // Only state 100 asks the server for history. The first history
+                            // entry's text, if it is not empty, becomes the remark.
+                            if (al.State == 100)
+                            {
+                                // 获取备注
+                                AlarmHistory[] alarmHistories = alarmClient.GetAlarmHistory(al.Id);
+                                if (alarmHistories.Count() > 0 && alarmHistories[0].Text != "")
+                                {
+                                    // 已有的alarm对象中添加备注标签
+                                    szRemark = alarmHistories[0].Text;
+
+                                    // 改变内存中的标签
+
+                                    String s = al.Description;
+                                    if (s.Contains("Remark"))
+                                    {
+                                        // Keeps the text before the first "Remark", so re-adding
+                                        // it below leaves a single Remark entry. For example,
+                                        // "Speed:40;Remark:QQ==;" becomes "Speed:40;".
+                                        String[] sSplit = s.Split(new string[] { "Remark" }, StringSplitOptions.None);
+                                        if (sSplit.Length > 0)
+                                        {
+                                            s = sSplit[0];
+                                        }
+                                    }
+
+                                    // The remark is stored as Base64 so that any ';' or ':' in the
+                                    // user's text cannot break the Key:Value parsing. The detail
+                                    // views decode it.
+                                    string sAfterEncode = Convert.ToBase64String(Encoding.UTF8.GetBytes(szRemark));
+
+                                    // This only changes the AlarmLine in memory. The row's Tag
+                                    // refers to this same object, so fnGetDetailData later sees
+                                    // the remark.
+                                    al.Description = s + "Remark:" + sAfterEncode + ";";
+                                }
+                            }
+
+                            // 获得图片
+                            row.Tag = al;
+                            // A SnapshotNum that is not numeric throws here and ends the load
+                            // through the outer catch.
+                            int iSnapshotNums = Convert.ToInt32(szSnapshotNum);
+                            if (iSnapshotNums > 0)
+                            {
+                                MemoryStream ms = new MemoryStream();
+                                // The image column takes bytes, so the icon that marks "has
+                                // snapshots" is serialized in its own format for each row.
+                                m_pictureBoxImageIcon.Image.Save(ms, m_pictureBoxImageIcon.Image.RawFormat); //图片保存到流ms中；
+                                byte[] bytestream = ms.ToArray();
+                                // The order of the values must match the column order built in
+                                // InitDataGrid: image, time, list, plate, source, color, type,
+                                // country, plate color, speed, remark.
+                                row.CreateCells(m_DataGridAlarm, bytestream, szTime, szMatchedList, szPlateNumbe, szAlarmSouceName, szVehicleColor, szVehicleType, szCountry, szPlateColor, szSpeed, szRemark);
+                            }
+                            else
+                            {
+                                MemoryStream ms = new MemoryStream();
+                                m_pictureBoxNull.Image.Save(ms, m_pictureBoxNull.Image.RawFormat); //图片保存到流ms中；
+                                byte[] bytestream = ms.ToArray();
+                                row.CreateCells(m_DataGridAlarm, bytestream, szTime, szMatchedList, szPlateNumbe, szAlarmSouceName, szVehicleColor, szVehicleType, szCountry, szPlateColor, szSpeed, szRemark);
+                            }
+                            int count = m_DataGridAlarm.RowCount;
+                            // Appending at RowCount keeps the grid in the server's newest-first
+                            // order.
+                            m_DataGridAlarm.Rows.Insert(count, row);
+                            if (al.State == 4 || al.State == 100)
+                            {
+                                // Read alarms use the normal font and unread ones are bold, both
+                                // at 12 pixels.
+                                m_DataGridAlarm.Rows[count].DefaultCellStyle.Font = new Font("宋体", 12, GraphicsUnit.Pixel);
+                            }
+                            else
+                            {
+                                m_DataGridAlarm.Rows[count].DefaultCellStyle.Font = new Font("宋体", 12, FontStyle.Bold, GraphicsUnit.Pixel);
+                            }
+                        }
+                    }
+                    m_labelAll.Text = "All(" + m_iAllAlarm + ")";
+                    m_labelReaded.Text = "Readed(" + m_iAlarmReaded + ")";
+                    m_labelUnread.Text = "Unread(" + m_iAlarmUnread + ")";
+
+                    // 改变报警筛选里面的Label
+                    if (m_iAllAlarm == 0)
+                    {
+                        // With no alarms the position is 0 and the range labels are left as they
+                        // are.
+                        m_iCurrentNum = 0;
+                    }
+                    else if (m_iAllAlarm > 0 && m_iAllAlarm <= 100)
+                    {
+                        m_iCurrentNum = 1;
+
+                        m_filterpicleft.Visible = false;
+                        m_unFilterPicLeft.Visible = false;
+                        m_unFilterLabel.Visible = true;
+                        m_filterLabel.Visible = true;
+                        m_filterpicright.Visible = false;
+                        m_unFilterPicRight.Visible = false;
+                        // With 1 to 100 alarms the range is shown as "1-N", for example "1-57". No
+                        // paging arrows are shown.
+                        m_unFilterLabel.Text = m_iCurrentNum.ToString() + "-" + m_iAllAlarm.ToString();
+                        m_filterLabel.Text = m_iCurrentNum.ToString() + "-" + m_iAllAlarm.ToString();
+
+                    }
+                    else if (m_iAllAlarm > 100)
+                    {
+                        m_iCurrentNum = 1;
+                        m_unFilterLabel.Visible = true;
+                        m_filterLabel.Visible = true;
+                        m_filterpicleft.Visible = false;
+                        m_unFilterPicLeft.Visible = false;
+                        // Above 100 alarms only the right arrow is shown, because the first page
+                        // is current.
+                        m_filterpicright.Visible = true;
+                        m_unFilterPicRight.Visible = true;
+                        m_unFilterLabel.Text = "1-100";
+                        m_filterLabel.Text = "1-100";
+                    }
+                }
+
+            }
+            catch (Exception)
+            {
+                // Any failure leaves the rows and labels that were already filled in as they are.
+                return;
+            }
+
+        }
+
+        // 更新报警个数
+        private void fnUpdataAlarmNum()
+        {
+            m_labelAll.Text = "All(" + m_iAllAlarm + ")";
+            m_labelReaded.Text = "Readed(" + m_iAlarmReaded + ")";
+            m_labelUnread.Text = "Unread(" + m_iAlarmUnread + ")";
+        }
+
+        // 请求详细事件数据
+        private void fnGetDetailEventData()
+        {
+            // 获取详细报警内容数据
+            EventLine eL = _selectedRow.Tag as EventLine;
+            // Only analytics events carry the ANPR snapshots. Any other event type leaves the
+            // detail panel unchanged.
+            BaseEvent baseEvent = alarmClient.GetEvent(eL.Id);
+            AnalyticsEvent anprEvent = baseEvent as AnalyticsEvent;
+            if (anprEvent == null)
+            {
+                return;
+            }
+
+
+            m_szTime.Text = eL.Timestamp.ToLocalTime().ToString();
+            m_szSource.Text = eL.SourceName;
+
+            eL.CustomTag.TrimEnd(';');
+            Dictionary<string, object> dic = new Dictionary<string, object>();
+            try
+            {
+                string customTag = eL.CustomTag.TrimEnd(';');
+                string[] str = customTag.Split(';');
+                // Parsed the same way as the alarm description: an entry with no ':' or a repeated
+                // key stops the detail update.
+                dic = str.ToDictionary(s => s.Split(':')[0], s => (object)s.Split(':')[1]);
+            }
+            catch
+            {
+                return;
+            }
+
+            if (dic.ContainsKey("Name"))
+            {
+                string[] name = dic["Name"].ToString().Split(',');
+                string listname = "";
+                foreach (string s in name)
+                {
+                    listname += Encoding.UTF8.GetString(Convert.FromBase64String(s));
+                    listname += ",";
+                }
+                listname = listname.Substring(0, listname.Length - 1);
+                m_szBlackList.Text = listname;
+            }
+            else
+            {
+                // 如果里面没有Name这一项，显示为None
+                m_szBlackList.Text = "None";
+            }
+
+            if (dic.ContainsKey("Color"))
+            {
+                string color = dic["Color"].ToString();
+                m_szColor.Text = fnParseVehicleColor(color);
+            }
+            else
+            {
+                m_szColor.Text = "";
+            }
+
+            if (dic.ContainsKey("VehicleType"))
+            {
+                string type = dic["VehicleType"].ToString();
+                m_szVehicleType.Text = fnParseVehicleType(type);
+            }
+            else
+            {
+                m_szVehicleType.Text = "";
+            }
+
+            if (dic.ContainsKey("SnapshotNum"))
+            {
+                string img = dic["SnapshotNum"].ToString();
+            }
+
+            if (dic.ContainsKey("PlateNumber"))
+            {
+                m_szPlate.Text = dic["PlateNumber"].ToString();
+            }
+            else
+            {
+                m_szPlate.Text = "";
+            }
+
+            if(dic.ContainsKey("Remark"))
+            {
+                // The remark is Base64 of UTF-8, the same encoding written by the list loader.
+                m_szRemark.Text = Encoding.UTF8.GetString(Convert.FromBase64String(dic["Remark"].ToString()));
+            }
+            else{
+                m_szRemark.Text = "";
+            }
+
+            if (dic.ContainsKey("Country"))
+            {
+                string country = dic["Country"].ToString();
+                m_szCountry.Text = countryIndex[country].ToString();
+            }
+            else
+            {
+                m_szCountry.Text = "";
+            }
+
+            if (dic.ContainsKey("PlateColor"))
+            {
+                string platecolor = dic["PlateColor"].ToString();
+                m_szPlateColor.Text = fnParsePlateColor(platecolor);
+            }
+            else
+            {
+                m_szPlateColor.Text = "";
+            }
+
+            if (dic.ContainsKey("Speed"))
+            {
+                m_szSpeed.Text = dic["Speed"].ToString();
+            }
+            else
+            {
+                m_szSpeed.Text = "";
+            }
+            
+            m_BigPicture.Image = null;
+            m_SmallPicture.Image = null;
+            // With two snapshots the first goes to the small box and the second to the big box. A
+            // single snapshot goes to the big box. Any other count leaves both boxes empty.
+            if (anprEvent.SnapshotList.Count == 2)
+            {
+                MemoryStream msSmall = new MemoryStream();
+                msSmall.Write(anprEvent.SnapshotList[0].Image, 0, (int)anprEvent.SnapshotList[0].SizeInBytes);
+                m_SmallPicture.Image = Image.FromStream(msSmall);
+                // 第二张
+                MemoryStream msBig = new MemoryStream();
+                msBig.Write(anprEvent.SnapshotList[1].Image, 0, (int)anprEvent.SnapshotList[1].SizeInBytes);
+                m_BigPicture.Image = Image.FromStream(msBig);
+            }
+            else if (anprEvent.SnapshotList.Count == 1)
+            {
+                MemoryStream msBig = new MemoryStream();
+                msBig.Write(anprEvent.SnapshotList[0].Image, 0, (int)anprEvent.SnapshotList[0].SizeInBytes);
+                m_BigPicture.Image = Image.FromStream(msBig);
+            }
+
+            // Disconnects the viewer before the camera FQID changes, so the next selection starts
+            // from the new source.
+            imageViewerControl.Disconnect();
+
+            _SelectCameraFQID = anprEvent.EventHeader.Source.FQID;
+            // The timestamp lets the camera selection open footage at the moment of the event.
+            this.FillCameraSelection(anprEvent.EventHeader.Timestamp);
+            
+        }
+
+        // 请求详细数据
+        private void fnGetDetailData()
+        {
+            VideoOS.Platform.Data.Alarm alarm = null;
+            AlarmLine alarmLine = null;
+            try
+            {
+                alarmLine = _selectedRow.Tag as AlarmLine;
+                // The full alarm is fetched because the AlarmLine from the list has no snapshots.
+                alarm = alarmClient.Get(alarmLine.Id);
+                if(alarm == null)
+                {
+                    return;
+                }
+            }
+            catch
+            {
+                return;
+            }
+
+            // 改变详细数据和图片
+            m_displayAlarm = alarm;
+            m_szTime.Text = alarm.EventHeader.Timestamp.ToLocalTime().ToString();
+            m_szSource.Text = alarm.EventHeader.Source.Name;
+
+            alarm.Description.ToString().TrimEnd(';');
+            Dictionary<string, object> dic = new Dictionary<string, object>();
+            try
+            {
+                // The fields come from the AlarmLine description, which may hold a remark added by
+                // the list loader. They do not come from the fetched alarm.
+                string customTag = alarmLine.Description.ToString().TrimEnd(';');
+                string[] str = customTag.Split(';');
+                dic = str.ToDictionary(s => s.Split(':')[0], s => (object)s.Split(':')[1]);
+            }
+            catch
+            {
+                return;
+            }
+
+            if (dic.ContainsKey("Name"))
+            {
+                string[] name = dic["Name"].ToString().Split(',');
+                string listname = "";
+                foreach (string s in name)
+                {
+                   listname += Encoding.UTF8.GetString(Convert.FromBase64String(s));
+                   listname += ",";
+                }
+                listname = listname.Substring(0, listname.Length - 1);
+                m_szBlackList.Text = listname;
+            }
+            else
+            {
+                // 如果里面没有Name这一项，显示为None
+                m_szBlackList.Text = "None";
+            }
+
+            if (dic.ContainsKey("Color"))
+            {
+                string color = dic["Color"].ToString();
+                m_szColor.Text = fnParseVehicleColor(color);
+            }
+            else
+            {
+                m_szColor.Text = "";
+            }
+
+            if (dic.ContainsKey("VehicleType"))
+            {
+                string type = dic["VehicleType"].ToString();
+                m_szVehicleType.Text = fnParseVehicleType(type);
+            }
+            else
+            {
+                m_szVehicleType.Text = "";
+            }
+
+            if (dic.ContainsKey("SnapshotNum"))
+            {
+                string img = dic["SnapshotNum"].ToString();
+            }
+
+
+            if (dic.ContainsKey("PlateNumber"))
+            {
+                m_szPlate.Text = dic["PlateNumber"].ToString();
+            }
+            else
+            {
+                m_szPlate.Text = "";
+            }
+
+            if (dic.ContainsKey("Remark"))
+            {
+                m_szRemark.Text = Encoding.UTF8.GetString(Convert.FromBase64String(dic["Remark"].ToString()));
+            }
+            else
+            {
+                m_szRemark.Text = "";
+            }
+
+            if (dic.ContainsKey("Country"))
+            {
+                string country = dic["Country"].ToString();
+                m_szCountry.Text = countryIndex[country].ToString();
+            }
+            else
+            {
+                m_szCountry.Text = "";
+            }
+
+            if (dic.ContainsKey("PlateColor"))
+            {
+                string platecolor = dic["PlateColor"].ToString();
+                m_szPlateColor.Text = fnParsePlateColor(platecolor);
+            }
+            else
+            {
+                m_szPlateColor.Text = "";
+            }
+
+            if (dic.ContainsKey("Speed"))
+            {
+                m_szSpeed.Text = dic["Speed"].ToString();
+            }
+            else
+            {
+                m_szSpeed.Text = "";
+            }
+
+            m_BigPicture.Image = null;
+            m_SmallPicture.Image = null;
+
+            if (alarm.State == 100)
+            {
+                // 获取备注
+                AlarmHistory[] alarmHistories = alarmClient.GetAlarmHistory(alarmLine.Id);
+                // The history text overrides any Remark already decoded above, and is then written
+                // back to the line in the same Base64 form.
+                if (alarmHistories.Count() > 0  && alarmHistories[0].Text != "")
+                {
+                    // 已有的alarm对象中添加备注标签
+                    m_szRemark.Text = alarmHistories[0].Text;
+                    
+                    // 改变内存中的标签
+                    String s = alarmLine.Description;
+                    if (s.Contains("Remark"))
+                    {
+                        String[] sSplit = s.Split(new string[] { "Remark" }, StringSplitOptions.None);
+                        if (sSplit.Length > 0)
+                        {
+                            s = sSplit[0];
+                        }
+                    }
+
+                    string sAfterEncode = Convert.ToBase64String(Encoding.UTF8.GetBytes(m_szRemark.Text));
+
+                    // Updating the row's AlarmLine means later views of this row parse the same
+                    // remark.
+                    alarmLine.Description = s + "Remark:" + sAfterEncode + ";";
+                }
+            }
+
+            if (alarm.SnapshotList.Count == 2)
+            {
+                MemoryStream ms = new MemoryStream();
+                ms.Write(alarm.SnapshotList[0].Image, 0, (int)alarm.SnapshotList[0].SizeInBytes);
+                m_SmallPicture.Image = Image.FromStream(ms);
+                // 第二张
+                MemoryStream ms1 = new MemoryStream();
+                ms1.Write(alarm.SnapshotList[1].Image, 0, (int)alarm.SnapshotList[1].SizeInBytes);
+                m_BigPicture.Image = Image.FromStream(ms1);
+            }
+            else if (alarm.SnapshotList.Count == 1)
+            {
+                MemoryStream ms = new MemoryStream();
+                ms.Write(alarm.SnapshotList[0].Image, 0, (int)alarm.SnapshotList[0].SizeInBytes);
+                m_BigPicture.Image = Image.FromStream(ms);
+            }
+
+            imageViewerControl.Disconnect();
+            _SelectCameraFQID = alarm.EventHeader.Source.FQID;
+            this.FillCameraSelection(alarm.EventHeader.Timestamp);
+        }
+
+        // 订阅报警
+        private void fnSubscribeAlarms()
+        {
+            // The _obj1 check makes sure the filter is registered only once, so a second load does
+            // not deliver each new alarm twice.
+            if (_obj1 == null)
+                _obj1 = _messageCommunication.RegisterCommunicationFilter(
+                NewAlarmMessageHandler,
+                new CommunicationIdFilter("Server.NewAlarmIndication"),
+                null,
+                EndPointType.Server);
+        }
+    }
+
+}
