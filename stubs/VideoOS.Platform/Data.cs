@@ -16,7 +16,6 @@ namespace VideoOS.Platform.Data
     public class EventHeader
     {
         public Guid ID { get; set; }
-        public string Type { get; set; }
         public string Name { get; set; }
         public string Message { get; set; }
         public DateTime Timestamp { get; set; }
