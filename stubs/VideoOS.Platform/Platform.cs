@@ -10,6 +10,8 @@ using VideoOS.Platform.Client;
 using VideoOS.Platform.Messaging;
 using Message = VideoOS.Platform.Messaging.Message;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("SmartClient")]
+
 namespace VideoOS.Platform
 {
     public delegate object MessageReceiver(Message message, FQID dest, FQID source);
