@@ -14,7 +14,7 @@ namespace VideoOS.Platform
         private readonly List<Item> _top = new List<Item>();
         private readonly Dictionary<Guid, Item> _byId = new Dictionary<Guid, Item>();
 
-        /// <summary>The site read from VMS_SITE_FILE, else from site.json beside this assembly.</summary>
+        /// <summary>The site read from VMS_SITE_FILE, else from site.json beside this assembly (where it was built to, also when shadow-copied).</summary>
         public static Configuration Instance
         {
             get
@@ -31,7 +31,7 @@ namespace VideoOS.Platform
         {
             string path = System.Environment.GetEnvironmentVariable("VMS_SITE_FILE");
             if (string.IsNullOrEmpty(path))
-                path = Path.Combine(Path.GetDirectoryName(typeof(Configuration).Assembly.Location), "site.json");
+                path = Path.Combine(Path.GetDirectoryName(new Uri(typeof(Configuration).Assembly.CodeBase).LocalPath), "site.json");
             return path;
         }
 
