@@ -97,7 +97,7 @@ namespace SmartClient
             _closers.Add(workspace.Close);
             var page = new TabPage(workspace.Name) { Tag = workspace, BackColor = BackColor };
             var views = new Panel { Dock = DockStyle.Fill };
-            var side = new FlowLayoutPanel { Dock = DockStyle.Left, Width = 300, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true };
+            var side = new FlowLayoutPanel { Dock = DockStyle.Left, Width = 320, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true };
             var toolbar = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 34 };
             page.Controls.Add(views);
             page.Controls.Add(side);
