@@ -107,12 +107,12 @@ namespace FenvoRo.Conditions
     }
 
     /// <summary>
-    /// The VIEW tab hides the condition panel. Any other tab shows it. Both paths close the camera
+    /// The Face Alarm tab hides the condition panel. Any other tab shows it. Both paths close the camera
     /// picker, and the state flag avoids repeating a show or hide.
     /// </summary>
     public void fnHandleTabChangedEvent(SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
     {
-      if (enumCurTab == SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.VIEW)
+      if (enumCurTab == SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Realtime)
       {
         if (m_bConditionPanelState)
         {
@@ -151,6 +151,7 @@ namespace FenvoRo.Conditions
       {
         UpdateMilestoneServerCameraList();
         AddItemToSelectCameraTreeView();
+        ShowSelectCameraArea();
       }
     }
 
@@ -209,10 +210,11 @@ namespace FenvoRo.Conditions
         CameraImageList.Images.Add((Image) Resources.icontree_camera);
         TreeNode treeNode = new TreeNode();
         // Drops the text from the first space up to, but not including, the second space. For
-        // example, "A B C" gives num1 = 1 and num2 = 3, and Remove(1, 2) leaves "A C".
+        // example, "A B C" gives num1 = 1 and num2 = 3, and Remove(1, 2) leaves "A C". A name
+        // with fewer than two spaces stays whole.
         int num1 = item.Name.IndexOf(" ");
-        int num2 = item.Name.IndexOf(" ", num1 + 1);
-        string str = item.Name.Remove(num1, num2 - num1);
+        int num2 = num1 < 0 ? -1 : item.Name.IndexOf(" ", num1 + 1);
+        string str = num2 < 0 ? item.Name : item.Name.Remove(num1, num2 - num1);
         // The full camera name stays in the tooltip because the Delete handler finds the camera by
         // ToolTipText. Text and Name hold only the shortened form.
         treeNode.ToolTipText = item.Name;
@@ -900,7 +902,6 @@ namespace FenvoRo.Conditions
       CameraGroupBox.TabIndex = 3;
       CameraGroupBox.TabStop = false;
       CameraGroupBox.Text = "Camera";
-      CameraGroupBox.Visible = false;
 
       CameraTreeView.BorderStyle = BorderStyle.None;
       CameraTreeView.Location = new Point(6, 20);
