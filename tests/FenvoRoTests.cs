@@ -150,7 +150,7 @@ namespace Tests
             IAlarmClient client = new AlarmClientManager().GetAlarmClient(EnvironmentManager.Instance.MasterSite.FQID.ServerId);
             Func<string, string, Alarm> alarm = (message, description) => new Alarm
             {
-                EventHeader = new EventHeader { Message = message, Name = message, Source = new EventSource { Name = "Lobby camera" } },
+                EventHeader = new EventHeader { Message = message, Name = message, Source = new EventSource { Name = "Entrance camera" } },
                 Description = description
             };
             client.Add(alarm("ANPR_List1", "PlateNumber:ABC123;"));
@@ -234,11 +234,11 @@ namespace Tests
             Assert.True(Field<Panel>(Display, "SearchPanel").Visible);
 
             string face = Convert.ToBase64String(Jpeg(Color.Red));
-            Reply("FaceCaptureSearch_Response", "{\"errorCode\":0,\"targets\":[{\"captureTime\":\"2024-05-01T00:30:00Z\",\"cameraName\":\"Lobby camera\",\"ageGroup\":\"young\",\"gender\":\"female\",\"glass\":\"no\",\"faceImage\":\"" + face + "\"},"
+            Reply("FaceCaptureSearch_Response", "{\"errorCode\":0,\"targets\":[{\"captureTime\":\"2024-05-01T00:30:00Z\",\"cameraName\":\"Entrance camera\",\"ageGroup\":\"young\",\"gender\":\"female\",\"glass\":\"no\",\"faceImage\":\"" + face + "\"},"
                 + "{\"captureTime\":\"2024-05-01T00:40:00Z\",\"cameraName\":\"Gate camera\",\"ageGroup\":\"young\",\"gender\":\"female\",\"faceImage\":\"" + face + "\"}]}");
             Until(() => Field<FlowLayoutPanel>(Display, "ResultFlowPanel").Controls.Count == 2);
             string[] texts = TileTexts(ResultTile(0));
-            Assert.Equal(new[] { "-", "Lobby camera", "female", "young" }, new[] { texts[0], texts[1], texts[3], texts[4] });
+            Assert.Equal(new[] { "-", "Entrance camera", "female", "young" }, new[] { texts[0], texts[1], texts[3], texts[4] });
             Assert.NotNull(Field<PictureBox>(ResultTile(0), "snapPic").Image);
             Assert.Equal("2 matching captures", Field<Label>(Display, "SearchStatusLabel").Text);
         }
@@ -266,7 +266,7 @@ namespace Tests
             JObject request = Json(WaitSent("FaceCaptureSearchByPic_Request").szData);
             Assert.Equal("MODEL-1", (string)request["targetModelData"]);
             Assert.Equal("95", (string)request["similarity"]);
-            Reply("FaceCaptureSearchByPic_Response", "{\"errorCode\":0,\"targets\":[{\"captureTime\":\"2024-05-01T00:30:00Z\",\"cameraName\":\"Lobby camera\",\"similarity\":\"97\",\"faceImage\":\"" + Convert.ToBase64String(picture) + "\"}]}");
+            Reply("FaceCaptureSearchByPic_Response", "{\"errorCode\":0,\"targets\":[{\"captureTime\":\"2024-05-01T00:30:00Z\",\"cameraName\":\"Entrance camera\",\"similarity\":\"97\",\"faceImage\":\"" + Convert.ToBase64String(picture) + "\"}]}");
             Until(() => Field<FlowLayoutPanel>(Display, "ResultFlowPanel").Controls.Count == 1);
             Assert.Equal("97%", TileTexts(ResultTile(0))[0]);
             Call(Side, "pictureBox1_Click", null, EventArgs.Empty);
@@ -300,15 +300,15 @@ namespace Tests
             Call(Side, "SelectCameraBtn_Click", null, EventArgs.Empty);
             TreeView chooser = Field<TreeView>(Side, "SelectCameraTreeView");
             Assert.True(Field<Panel>(Side, "SelectCameraPanel").Visible);
-            chooser.Nodes["Lobby camera"].Checked = true;
+            chooser.Nodes["Entrance camera"].Checked = true;
             Call(Side, "SelectedBtn_Click", null, EventArgs.Empty);
-            Assert.Equal("Lobby camera", Field<TreeView>(Side, "CameraTreeView").Nodes[0].Text);
+            Assert.Equal("Entrance camera", Field<TreeView>(Side, "CameraTreeView").Nodes[0].Text);
             lock (Sent) Sent.Clear();
             try
             {
                 Call(Side, "search_btn_Click", null, EventArgs.Empty);
                 JObject request = Json(WaitSent("FaceCaptureSearch_Request").szData);
-                Assert.Equal(new[] { "Lobby camera" }, request["cameras"].ToObject<string[]>());
+                Assert.Equal(new[] { "Entrance camera" }, request["cameras"].ToObject<string[]>());
             }
             finally { Call(Side, "ClearListBtn_Click", null, EventArgs.Empty); }
         }
