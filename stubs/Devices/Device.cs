@@ -297,7 +297,10 @@ namespace Devices
             return Json(200, ok);
         }
 
-        /// <summary>Captures in the time span whose attributes match ("unknown" or absent = any); by picture also similar enough, best first.</summary>
+        /// <summary>
+        /// Captures in the time span, of the cameras named (none: all), whose attributes match
+        /// ("unknown" or absent: any); by picture also similar enough, best first.
+        /// </summary>
         HttpResponse Search(HttpRequest r, bool byPicture)
         {
             JObject con;
@@ -308,8 +311,10 @@ namespace Devices
             if (byPicture && model == null) return Status(r, 400, 6, "Invalid Content", "badParameters");
             double threshold = con.Value<double?>("similarity") ?? 0;
             if (threshold > 1) threshold /= 100;
+            JArray cameras = con["cameras"] as JArray;
             var found = m_captures
-                .Where(c => c.Info.time.ToUniversalTime() >= from && c.Info.time.ToUniversalTime() <= to
+                .Where(c => (cameras == null || cameras.Count == 0 || cameras.Any(n => (string)n == c.Info.camera))
+                    && c.Info.time.ToUniversalTime() >= from && c.Info.time.ToUniversalTime() <= to
                     && Like(con, "ageGroup", c.Info.ageGroup) && Like(con, "gender", c.Info.gender) && Like(con, "glass", c.Info.glass) && Like(con, "smile", c.Info.smile))
                 .Select(c => new { c, similarity = byPicture ? Face.Similarity(model, c.Model) : 0 })
                 .Where(x => !byPicture || x.similarity >= threshold)
@@ -320,7 +325,7 @@ namespace Devices
             {
                 JObject t = new JObject { ["captureTime"] = x.c.Info.time.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ"), ["cameraName"] = x.c.Info.camera,
                     ["ageGroup"] = x.c.Info.ageGroup, ["gender"] = x.c.Info.gender, ["glass"] = x.c.Info.glass, ["smile"] = x.c.Info.smile,
-                    ["picture"] = Convert.ToBase64String(x.c.Picture) };
+                    ["faceImage"] = Convert.ToBase64String(x.c.Picture) };
                 if (byPicture) t["similarity"] = Math.Round(x.similarity * 100, 1);
                 targets.Add(t);
             }
@@ -367,14 +372,14 @@ namespace Devices
 
         static JObject Ok(HttpRequest r)
         {
-            return new JObject { ["requestURL"] = r.Uri, ["statusCode"] = 1, ["statusString"] = "OK", ["subStatusCode"] = "ok", ["errorCode"] = 1, ["errorMsg"] = "ok" };
+            return new JObject { ["requestURL"] = r.Uri, ["statusCode"] = 1, ["statusString"] = "OK", ["subStatusCode"] = "ok", ["errorCode"] = 0, ["errorMsg"] = "ok" };
         }
 
         /// <summary>The ISAPI status reply: ResponseStatus XML, or its JSON form for JSON requests.</summary>
         static HttpResponse Status(HttpRequest r, int http, int code, string text, string sub)
         {
             if (IsJson(r))
-                return Json(http, new JObject { ["requestURL"] = r.Uri, ["statusCode"] = code, ["statusString"] = text, ["subStatusCode"] = sub, ["errorCode"] = code == 1 ? 1 : 0x60000000 + code, ["errorMsg"] = sub });
+                return Json(http, new JObject { ["requestURL"] = r.Uri, ["statusCode"] = code, ["statusString"] = text, ["subStatusCode"] = sub, ["errorCode"] = code == 1 ? 0 : 0x60000000 + code, ["errorMsg"] = sub });
             return Xml(http, "<ResponseStatus><requestURL>" + Esc(r.Uri) + "</requestURL><statusCode>" + code + "</statusCode><statusString>" + text
                 + "</statusString><subStatusCode>" + sub + "</subStatusCode></ResponseStatus>");
         }

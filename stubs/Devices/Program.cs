@@ -27,8 +27,16 @@ namespace Devices
         {
             Site site = new Site(settings);
             X509Certificate2 cert = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "standin.pfx"), "");
-            foreach (Device device in site.Devices)
-                device.Start(cert);
+            try
+            {
+                foreach (Device device in site.Devices)
+                    device.Start(cert);
+            }
+            catch (Exception)
+            {
+                site.Stop();
+                throw;
+            }
             return site;
         }
 
