@@ -22,9 +22,9 @@ namespace FenvoRo.Client
     /// face library list on the Face Alarm tab, the captures of a face search on the Search tab.
     /// A face alarm carries "key:value;" pairs in its Description (Similarity, FaceLibName, Name,
     /// Gender, BirthDate), the captured face as its first snapshot and the library face as its
-    /// second. A search reply is the face server's JSON: errorCode, errorMsg and targets, each
-    /// target with captureTime, cameraName, similarity, ageGroup, gender, glass, smile and
-    /// faceImage (Base64 JPEG).
+    /// second. A search reply is the face server's JSON with its targets, each with captureTime,
+    /// cameraName, similarity (by picture), ageGroup, gender and picture (Base64 JPEG); the captures
+    /// of cameras other than the chosen ones are left out.
     /// </summary>
     public class FenvoRoWorkSpaceViewItemUserControl : ViewItemUserControl
     {
@@ -43,6 +43,10 @@ namespace FenvoRo.Client
         /// Face model of the last picture chosen for a search by picture.
         /// </summary>
         private string m_szTargetModelData = "";
+        /// <summary>
+        /// Names of the cameras chosen for the last search; none: every camera.
+        /// </summary>
+        private List<string> m_lstSearchCamera = new List<string>();
 
         private Panel FaceAlarmPanel;
         private Panel SearchPanel;
@@ -102,11 +106,6 @@ namespace FenvoRo.Client
                 MessageBox.Show("No face recognition server is configured!");
                 return;
             }
-            List<string> lstCamera = new List<string>();
-            if (struParam.lstSelectedCamera != null)
-            {
-                lstCamera = struParam.lstSelectedCamera.Select(s => s.Name).ToList();
-            }
             if (struParam.bImage)
             {
                 if (m_szTargetModelData == "")
@@ -119,7 +118,6 @@ namespace FenvoRo.Client
                 objForm.endTime = struParam.struEndTime;
                 objForm.similarity = struParam.similarity;
                 objForm.targetModelData = m_szTargetModelData;
-                objForm.cameras = lstCamera;
                 MilestoneDataInteraction.GetInstance().SendChat("FaceCaptureSearchByPic_Request", JsonConvert.SerializeObject(objForm));
             }
             else
@@ -131,10 +129,10 @@ namespace FenvoRo.Client
                     ageGroup = struParam.ageGroup,
                     gender = struParam.gender,
                     glass = struParam.glass,
-                    smile = struParam.smile,
-                    cameras = lstCamera
+                    smile = struParam.smile
                 }));
             }
+            m_lstSearchCamera = struParam.lstSelectedCamera == null ? new List<string>() : struParam.lstSelectedCamera.Select(s => s.Name).ToList();
             ResultFlowPanel.Controls.Clear();
             SearchStatusLabel.Text = "Searching...";
             DisplaySearch();
@@ -227,16 +225,10 @@ namespace FenvoRo.Client
         private void fnShowSearchResult(string szResult)
         {
             ResultFlowPanel.Controls.Clear();
-            JObject objResult = JObject.Parse(szResult);
-            if ((int?)objResult["errorCode"] > 0)
+            JArray lstTarget = JObject.Parse(szResult)["targets"] as JArray ?? new JArray();
+            foreach (JToken objTarget in lstTarget.Where(t => m_lstSearchCamera.Count == 0 || m_lstSearchCamera.Contains((string)t["cameraName"])))
             {
-                SearchStatusLabel.Text = "Search failed: " + (string)objResult["errorMsg"];
-                return;
-            }
-            JArray lstTarget = objResult["targets"] as JArray ?? new JArray();
-            foreach (JToken objTarget in lstTarget)
-            {
-                string szImage = (string)objTarget["faceImage"];
+                string szImage = (string)objTarget["picture"];
                 JToken objTime = objTarget["captureTime"];
                 string szTime = objTime != null && objTime.Type == JTokenType.Date ? ((DateTime)objTime).ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss") : (string)objTime;
                 FaceMatchPanel objTile = fnCreateTile(string.IsNullOrEmpty(szImage) ? null : Convert.FromBase64String(szImage),
@@ -244,7 +236,7 @@ namespace FenvoRo.Client
                     (string)objTarget["gender"], (string)objTarget["ageGroup"]);
                 ResultFlowPanel.Controls.Add(objTile);
             }
-            SearchStatusLabel.Text = lstTarget.Count + " matching captures";
+            SearchStatusLabel.Text = ResultFlowPanel.Controls.Count + " matching captures";
         }
 
         private FaceMatchPanel fnCreateTile(byte[] bySnap, string szSimilarity, string szLibName, string szName, string szGender, string szAge)
@@ -268,7 +260,7 @@ namespace FenvoRo.Client
         private void fnAddFaceLib(string szIp, string szLibName)
         {
             m_lstFaceLib.Add(new FaceLibNameStatus() { ip = szIp, libName = szLibName, bFilter = true });
-            FaceLibListBox.Items.Add(szIp == "" ? szLibName : szLibName + " (" + szIp + ")", true);
+            FaceLibListBox.SetItemChecked(FaceLibListBox.Items.Add(szIp == "" ? szLibName : szLibName + " (" + szIp + ")"), true);
         }
 
         private void FaceLibListBox_ItemCheck(object sender, ItemCheckEventArgs e)
