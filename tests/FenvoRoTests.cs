@@ -234,8 +234,8 @@ namespace Tests
             Assert.True(Field<Panel>(Display, "SearchPanel").Visible);
 
             string face = Convert.ToBase64String(Jpeg(Color.Red));
-            Reply("FaceCaptureSearch_Response", "{\"errorCode\":0,\"targets\":[{\"captureTime\":\"2024-05-01T00:30:00Z\",\"cameraName\":\"Entrance camera\",\"ageGroup\":\"young\",\"gender\":\"female\",\"glass\":\"no\",\"picture\":\"" + face + "\"},"
-                + "{\"captureTime\":\"2024-05-01T00:40:00Z\",\"cameraName\":\"Gate camera\",\"ageGroup\":\"young\",\"gender\":\"female\",\"picture\":\"" + face + "\"}]}");
+            Reply("FaceCaptureSearch_Response", "{\"errorCode\":0,\"targets\":[{\"captureTime\":\"2024-05-01T00:30:00Z\",\"cameraName\":\"Entrance camera\",\"ageGroup\":\"young\",\"gender\":\"female\",\"glass\":\"no\",\"faceImage\":\"" + face + "\"},"
+                + "{\"captureTime\":\"2024-05-01T00:40:00Z\",\"cameraName\":\"Gate camera\",\"ageGroup\":\"young\",\"gender\":\"female\",\"faceImage\":\"" + face + "\"}]}");
             Until(() => Field<FlowLayoutPanel>(Display, "ResultFlowPanel").Controls.Count == 2);
             string[] texts = TileTexts(ResultTile(0));
             Assert.Equal(new[] { "-", "Entrance camera", "female", "young" }, new[] { texts[0], texts[1], texts[3], texts[4] });
@@ -266,7 +266,7 @@ namespace Tests
             JObject request = Json(WaitSent("FaceCaptureSearchByPic_Request").szData);
             Assert.Equal("MODEL-1", (string)request["targetModelData"]);
             Assert.Equal("95", (string)request["similarity"]);
-            Reply("FaceCaptureSearchByPic_Response", "{\"errorCode\":0,\"targets\":[{\"captureTime\":\"2024-05-01T00:30:00Z\",\"cameraName\":\"Entrance camera\",\"similarity\":\"97\",\"picture\":\"" + Convert.ToBase64String(picture) + "\"}]}");
+            Reply("FaceCaptureSearchByPic_Response", "{\"errorCode\":0,\"targets\":[{\"captureTime\":\"2024-05-01T00:30:00Z\",\"cameraName\":\"Entrance camera\",\"similarity\":\"97\",\"faceImage\":\"" + Convert.ToBase64String(picture) + "\"}]}");
             Until(() => Field<FlowLayoutPanel>(Display, "ResultFlowPanel").Controls.Count == 1);
             Assert.Equal("97%", TileTexts(ResultTile(0))[0]);
             Call(Side, "pictureBox1_Click", null, EventArgs.Empty);
@@ -307,10 +307,8 @@ namespace Tests
             try
             {
                 Call(Side, "search_btn_Click", null, EventArgs.Empty);
-                WaitSent("FaceCaptureSearch_Request");
-                Reply("FaceCaptureSearch_Response", "{\"targets\":[{\"cameraName\":\"Car park camera\"},{\"cameraName\":\"Entrance camera\"}]}");
-                Until(() => Field<Label>(Display, "SearchStatusLabel").Text == "1 matching captures");
-                Assert.Equal("Entrance camera", TileTexts(ResultTile(0))[1]);
+                JObject request = Json(WaitSent("FaceCaptureSearch_Request").szData);
+                Assert.Equal(new[] { "Entrance camera" }, request["cameras"].ToObject<string[]>());
             }
             finally { Call(Side, "ClearListBtn_Click", null, EventArgs.Empty); }
         }

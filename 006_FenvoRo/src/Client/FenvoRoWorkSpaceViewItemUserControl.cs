@@ -23,8 +23,8 @@ namespace FenvoRo.Client
     /// A face alarm carries "key:value;" pairs in its Description (Similarity, FaceLibName, Name,
     /// Gender, BirthDate), the captured face as its first snapshot and the library face as its
     /// second. A search reply is the face server's JSON with its targets, each with captureTime,
-    /// cameraName, similarity (by picture), ageGroup, gender and picture (Base64 JPEG); the captures
-    /// of cameras other than the chosen ones are left out.
+    /// cameraName, similarity (by picture), ageGroup, gender and faceImage (Base64 JPEG). A search
+    /// names the chosen cameras (none: every camera).
     /// </summary>
     public class FenvoRoWorkSpaceViewItemUserControl : ViewItemUserControl
     {
@@ -43,10 +43,6 @@ namespace FenvoRo.Client
         /// Face model of the last picture chosen for a search by picture.
         /// </summary>
         private string m_szTargetModelData = "";
-        /// <summary>
-        /// Names of the cameras chosen for the last search; none: every camera.
-        /// </summary>
-        private List<string> m_lstSearchCamera = new List<string>();
 
         private Panel FaceAlarmPanel;
         private Panel SearchPanel;
@@ -106,6 +102,7 @@ namespace FenvoRo.Client
                 MessageBox.Show("No face recognition server is configured!");
                 return;
             }
+            List<string> lstCamera = struParam.lstSelectedCamera == null ? new List<string>() : struParam.lstSelectedCamera.Select(s => s.Name).ToList();
             if (struParam.bImage)
             {
                 if (m_szTargetModelData == "")
@@ -118,6 +115,7 @@ namespace FenvoRo.Client
                 objForm.endTime = struParam.struEndTime;
                 objForm.similarity = struParam.similarity;
                 objForm.targetModelData = m_szTargetModelData;
+                objForm.cameras = lstCamera;
                 MilestoneDataInteraction.GetInstance().SendChat("FaceCaptureSearchByPic_Request", JsonConvert.SerializeObject(objForm));
             }
             else
@@ -129,10 +127,10 @@ namespace FenvoRo.Client
                     ageGroup = struParam.ageGroup,
                     gender = struParam.gender,
                     glass = struParam.glass,
-                    smile = struParam.smile
+                    smile = struParam.smile,
+                    cameras = lstCamera
                 }));
             }
-            m_lstSearchCamera = struParam.lstSelectedCamera == null ? new List<string>() : struParam.lstSelectedCamera.Select(s => s.Name).ToList();
             ResultFlowPanel.Controls.Clear();
             SearchStatusLabel.Text = "Searching...";
             DisplaySearch();
@@ -226,9 +224,9 @@ namespace FenvoRo.Client
         {
             ResultFlowPanel.Controls.Clear();
             JArray lstTarget = JObject.Parse(szResult)["targets"] as JArray ?? new JArray();
-            foreach (JToken objTarget in lstTarget.Where(t => m_lstSearchCamera.Count == 0 || m_lstSearchCamera.Contains((string)t["cameraName"])))
+            foreach (JToken objTarget in lstTarget)
             {
-                string szImage = (string)objTarget["picture"];
+                string szImage = (string)objTarget["faceImage"];
                 JToken objTime = objTarget["captureTime"];
                 string szTime = objTime != null && objTime.Type == JTokenType.Date ? ((DateTime)objTime).ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss") : (string)objTime;
                 FaceMatchPanel objTile = fnCreateTile(string.IsNullOrEmpty(szImage) ? null : Convert.FromBase64String(szImage),
@@ -236,7 +234,7 @@ namespace FenvoRo.Client
                     (string)objTarget["gender"], (string)objTarget["ageGroup"]);
                 ResultFlowPanel.Controls.Add(objTile);
             }
-            SearchStatusLabel.Text = ResultFlowPanel.Controls.Count + " matching captures";
+            SearchStatusLabel.Text = lstTarget.Count + " matching captures";
         }
 
         private FaceMatchPanel fnCreateTile(byte[] bySnap, string szSimilarity, string szLibName, string szName, string szGender, string szAge)
