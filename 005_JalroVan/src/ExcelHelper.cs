@@ -52,11 +52,10 @@ namespace JalroVan
                 #region 选定导出Excel文件的保存路径
                 //选择目录提示框
                 string filter = "*.xlsx|*.xlsx|*.xls|*.xls";
-                // This CLSID is resolved through COM to create an Excel application instance.
-                // Excel must be installed, and if it is missing the creation throws into the outer
-                // catch.
+                // The interop type creates the Excel application through COM. Excel must be installed,
+                // and if it is missing the creation throws into the outer catch.
                 Excel.Application excel =
-                    Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"))) as Excel.Application;
+                    new Excel.Application();
                 if (excel == null)
                 {
                     message = "Unable to create the Excel object, the computer maybe not install Excel!";
@@ -194,7 +193,7 @@ namespace JalroVan
                 #endregion
                 #region  创建Excel对象
                 Excel.Application excel =
-                    Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"))) as Excel.Application;
+                    new Excel.Application();
                 if (excel == null)
                 {
                     message = "Unable to create the Excel object, the computer maybe not install Excel!";
@@ -308,7 +307,7 @@ namespace JalroVan
         private void ArrayToExcelTemplate(string[] columns, string localFilePath, string SheetName, ref string message)
         {
             Excel.Application excel =
-                Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"))) as Excel.Application;
+                new Excel.Application();
             if (excel == null)
             {
                 message = "Unable to create the Excel object, the computer maybe not install Excel!";
@@ -528,7 +527,7 @@ namespace JalroVan
                     return null;
                 }
                 Excel.Application excel =
-                    Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"))) as Excel.Application;
+                    new Excel.Application();
                 #endregion
                 OleDbConnection olecon = new OleDbConnection();
                 //声明变量

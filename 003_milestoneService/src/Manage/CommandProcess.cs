@@ -809,8 +809,9 @@ namespace milestoneService.Manage
             miXmlDocument.AppendChild(miRoot);
 
             XmlElement miStatus = miXmlDocument.CreateElement("status");
-            // The status is written as the enum member name.
-            miStatus.InnerText = szStatus.ToString();
+            // The status is written as the enum member name in lower case ("success", "fail"), the
+            // names the client parses.
+            miStatus.InnerText = szStatus.ToString().ToLowerInvariant();
             miRoot.AppendChild(miStatus);
 
             // A null szJson leaves out the content element entirely, while an empty string

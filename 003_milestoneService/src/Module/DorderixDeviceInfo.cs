@@ -8,6 +8,12 @@ namespace milestoneService.Module
 {
     public class DorderixDeviceInfo
     {
+        /// <summary>State of the face-library server, kept in m_RunStatus: online once its login succeeded.</summary>
+        public static class EM_FACE_STATUS
+        {
+            public const RunStatus ONLINE = RunStatus.Enabled;
+        }
+
         public string m_iID;
         public string m_szIP;
         public int m_iPort;

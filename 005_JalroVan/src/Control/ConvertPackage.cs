@@ -27,7 +27,9 @@ namespace JalroVan.Control
     {
         GetMetaDataDevNum,
         GetANPRDevNum,
-        GetAlarmDevNum
+        GetAlarmDevNum,
+        GetFaceDevNum,
+        GetBodyCameraDevNum
     }
 
     /// <summary>
