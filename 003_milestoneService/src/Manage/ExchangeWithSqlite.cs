@@ -98,7 +98,7 @@ namespace milestoneService.Manage
         private static XmlElement Add(XmlElement parent, string szName, string szText)
         {
             XmlElement element = parent.OwnerDocument.CreateElement(szName);
-            if (szText != null)
+            if (!string.IsNullOrEmpty(szText))
                 element.InnerText = szText;
             parent.AppendChild(element);
             return element;
