@@ -66,15 +66,20 @@ namespace milestoneService.Module
 
         public void fnStartRecvSDKAlarm(int iCommand)
         {
-            if (m_clSDKAlarmService == null)
+            // The ANPR and face start threads of one device may get here at the same time; they
+            // must share one service.
+            lock (locker)
             {
-                AlarmDeviceParam alarmDeviceInfo = new AlarmDeviceParam();
-                alarmDeviceInfo.m_szIP = m_szIP;
-                alarmDeviceInfo.m_szUserName = m_szUserName;
-                alarmDeviceInfo.m_szPWD = m_szPWD;
-                alarmDeviceInfo.m_iPort = m_iSDKPort;
-                alarmDeviceInfo.m_lstChannel = m_lstChannel;
-                m_clSDKAlarmService = new SDKAlarmService(alarmDeviceInfo);
+                if (m_clSDKAlarmService == null)
+                {
+                    AlarmDeviceParam alarmDeviceInfo = new AlarmDeviceParam();
+                    alarmDeviceInfo.m_szIP = m_szIP;
+                    alarmDeviceInfo.m_szUserName = m_szUserName;
+                    alarmDeviceInfo.m_szPWD = m_szPWD;
+                    alarmDeviceInfo.m_iPort = m_iSDKPort;
+                    alarmDeviceInfo.m_lstChannel = m_lstChannel;
+                    m_clSDKAlarmService = new SDKAlarmService(alarmDeviceInfo);
+                }
             }
             m_clSDKAlarmService.StartAlarmService(iCommand);
         }

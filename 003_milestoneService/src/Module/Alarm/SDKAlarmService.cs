@@ -2,6 +2,7 @@ using milestoneService;
 using milestoneService.Include;
 using milestoneService.Manage;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Runtime.InteropServices;
@@ -24,7 +25,8 @@ namespace milestoneService.Module.Alarm
         private List<int> m_lstCommand = new List<int>();//报警类型
 
         private bool disposed = false;
-        private Dictionary<int, RunStatus> m_dicAlarmTypeStatus = new Dictionary<int, RunStatus>();//报警类型运行状态
+        // Read by the request handlers while the start and stop threads write it.
+        private ConcurrentDictionary<int, RunStatus> m_dicAlarmTypeStatus = new ConcurrentDictionary<int, RunStatus>();//报警类型运行状态
         private SDKAlarmProcess m_SDKAlarmProcess;
         private AlarmDeviceParam m_struDevInfo = new AlarmDeviceParam();
         private CounterLock m_iCountAlarm = new CounterLock();
@@ -252,7 +254,7 @@ namespace milestoneService.Module.Alarm
         {
             if (!m_dicAlarmTypeStatus.ContainsKey(iCommand))
             {
-                m_dicAlarmTypeStatus.Add(iCommand, RunStatus.Enabling);
+                m_dicAlarmTypeStatus.TryAdd(iCommand, RunStatus.Enabling);
             }
             else
             {
