@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml;
+using Chat.Client;
 using JalroVan.Control;
 using JalroVan.TransBase;
 using milestoneService;
@@ -97,6 +99,33 @@ namespace Tests
             Assert.Equal("7001", officers[0]["PoliceID"]);
             Assert.Equal("Anna", TestService.Text(officers[0]["PoliceName"]));
             Assert.Equal("Night", TestService.Text(officers[0]["PoliceGroup"]));
+        }
+
+        [Fact]
+        public void TheOfficerListChatRequestIsAnsweredFromTheDatabase()
+        {
+            _client.fnAddPoliceInfo(new UploadPoliceInfo { m_sPoliceID = "7301", m_szPoliceName = TestService.B64("Fay"), m_szPoliceGroup = TestService.B64("Day") });
+            var replies = new BlockingCollection<ChatData>();
+            MessageReceiver receiver = (message, dest, source) =>
+            {
+                ChatData data = (ChatData)message.Data;
+                if (data.szType == "PoliceInfoList_Response") replies.Add(data);
+                return null;
+            };
+            ChatClient.GetInstance().ChatEvent += receiver;
+            try
+            {
+                ChatClient.GetInstance().OnClickSend(new ChatData { szType = "PoliceInfoList_Request", szData = "", szIp = "" });
+                ChatData reply;
+                Assert.True(replies.TryTake(out reply, 5000));
+                XmlDocument officers = new XmlDocument();
+                officers.LoadXml(reply.szData);
+                XmlNode fay = officers.SelectSingleNode("/PoliceInfoList/PoliceInfo[ID='7301']");
+                Assert.Equal("Fay", fay["Name"].InnerText);
+                Assert.Equal("Day", fay["GroupName"].InnerText);
+                Assert.Equal("false", fay["Online"].InnerText);
+            }
+            finally { ChatClient.GetInstance().ChatEvent -= receiver; }
         }
 
         [Fact]
