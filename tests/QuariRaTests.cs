@@ -97,6 +97,7 @@ namespace Tests
                 // Refused files leave the dialog open with OK enabled again; an import closes it.
                 Ui.PumpUntil(() => form.IsDisposed || (ok.Enabled && messages.Any(m => !m.StartsWith("The license plate information"))));
                 if (!form.IsDisposed) form.Close();
+                if (path != "") File.Delete(path);
             });
         }
 

@@ -28,7 +28,7 @@ namespace Tests
                 if (_db != null) return;
                 StandIns.Start();
                 _db = Path.Combine(Path.GetTempPath(), "milestoneService-" + Guid.NewGuid().ToString("N") + ".db");
-                AppDomain.CurrentDomain.ProcessExit += (s, e) => File.Delete(_db);
+                AppDomain.CurrentDomain.DomainUnload += (s, e) => File.Delete(_db);
                 DorderixTcpClient.m_szIP = "127.0.0.1";
                 DorderixTcpClient.m_iPort = ServiceMain.fnStart(_db, 0, "admin", "admin");
             }
