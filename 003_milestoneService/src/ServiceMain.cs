@@ -57,6 +57,7 @@ namespace milestoneService
                     CommandProcess.fnSyncMetadata(channel, device.m_szIP, device.m_iPort, device.m_szUserName, device.m_szPWD);
             }
             ChatClient.GetInstance().ChatEvent += ExchangeByChat.HandleMilestoneChatCallBack;
+            MipDriverExchange.fnStartGatewayPoll();
             int iListenPort = ConvertPackage.fnStart(iPort);
             LogHelper.WriteLog(typeof(ServiceMain), "milestoneService started: " + MipDriverExchange.fnGetDeviceInfo().Count + " devices, port " + iListenPort + ", database " + szDbPath);
             return iListenPort;
@@ -65,6 +66,7 @@ namespace milestoneService
         public static void fnStop()
         {
             ConvertPackage.fnStop();
+            MipDriverExchange.fnStopGatewayPoll();
             ChatClient.GetInstance().ChatEvent -= ExchangeByChat.HandleMilestoneChatCallBack;
             LogHelper.WriteLog(typeof(ServiceMain), "milestoneService stopped");
         }

@@ -574,6 +574,8 @@ namespace milestoneService.Manage
                                 {
                                     string strOldStatus = deviceInfo.m_lstChannel[j].m_szStatus;
                                     deviceInfo.m_lstChannel[j].m_szEhomeID = deviceListRet.SearchResult.MatchList[i].Device.EhomeParams.EhomeID;
+                                    // A body camera registers with its officer's police ID.
+                                    deviceInfo.m_lstChannel[j].m_szPoliceID = deviceListRet.SearchResult.MatchList[i].Device.EhomeParams.EhomeID;
                                     deviceInfo.m_lstChannel[j].m_bBodyCamera = true;
                                     deviceInfo.m_lstChannel[j].m_szDeviceIndex = deviceListRet.SearchResult.MatchList[i].Device.devIndex;
 

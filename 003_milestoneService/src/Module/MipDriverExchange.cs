@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Threading;
 using ConfigAPIClient;
 using milestoneService.Manage;
 using VideoOS.ConfigurationAPI;
@@ -60,10 +61,54 @@ namespace milestoneService.Module
                         channel.m_FQID = item.FQID;
                     device.m_lstChannel.Add(channel);
                 }
+                fnProbeDevice(device);
                 lstDevice.Add(device);
             }
             m_lstDeviceInfo = lstDevice;
         }
+
+        /// <summary>
+        /// Asks the device what it is and can do: login (its cameras' status), gateway or not, SDK
+        /// port, metadata, ANPR and face abilities; a gateway's body cameras from its device list.
+        /// </summary>
+        public static void fnProbeDevice(DorderixDeviceSDKInfo device)
+        {
+            bool bLogin = ExchangeWithDevice.LoginCheck(device);
+            foreach (DorderixChannel channel in device.m_lstChannel)
+                channel.m_szStatus = bLogin ? "online" : "offline";
+            if (!bLogin)
+                return;
+            device.m_bDorderixGateWay = ExchangeWithDevice.LoginCheckDorderixGateWay(device) == 0;
+            device.m_iSDKPort = ExchangeWithDevice.fnGetSDKPort(device);
+            ExchangeWithDevice.fnGetMetaAbilityOne(device, "Responding");
+            ExchangeWithDevice.fnGetANPRAbilityOne(device);
+            ExchangeWithDevice.fnGetFaceAbilityOne(device);
+            if (device.m_bDorderixGateWay)
+                ExchangeWithDevice.fnGetDorderixChannelList(device);
+        }
+
+        private static Thread m_pollThread;
+        /// <summary>Time between two polls of the gateways' device lists.</summary>
+        public static int m_iPollInterval = 5000;
+
+        /// <summary>Polls every gateway's device list, so body cameras go online and offline.</summary>
+        public static void fnStartGatewayPoll()
+        {
+            Thread thread = new Thread(() =>
+            {
+                while (m_pollThread == Thread.CurrentThread)
+                {
+                    Thread.Sleep(m_iPollInterval);
+                    foreach (DorderixDeviceSDKInfo device in m_lstDeviceInfo.ToArray())
+                        if (device.m_bDorderixGateWay && m_pollThread == Thread.CurrentThread)
+                            ExchangeWithDevice.fnGetDorderixChannelList(device);
+                }
+            }) { IsBackground = true, Name = "Gateway poll" };
+            m_pollThread = thread;
+            thread.Start();
+        }
+
+        public static void fnStopGatewayPoll() { m_pollThread = null; }
 
         private static string Value(ConfigurationItem item, string szKey)
         {
