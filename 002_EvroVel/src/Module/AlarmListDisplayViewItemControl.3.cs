@@ -1179,9 +1179,9 @@ namespace EvroVel.Module
                     string _Remark64 = Convert.ToBase64String(Encoding.Default.GetBytes(m_szRemark.Text));
                     displayAlarmLine.Description = s + "Remark:" + _Remark64 + ";";
                     m_DataGridAlarm.Rows[i].Tag = displayAlarmLine;
-                    // Column 8 is the remark column: it follows the image, time, search, plate,
-                    // source, type, plate type, country and plate colour columns.
-                    m_DataGridAlarm.Rows[i].Cells[8].Value = m_szRemark.Text;
+                    // Column 10 is the remark column: it follows the image, time, search, plate,
+                    // source, type, plate type, country, plate colour and speed columns.
+                    m_DataGridAlarm.Rows[i].Cells[10].Value = m_szRemark.Text;
                     m_DataGridAlarm.Rows[i].DefaultCellStyle.Font = new System.Drawing.Font("宋体", 12, FontStyle.Regular, GraphicsUnit.Pixel);
                 }
             }

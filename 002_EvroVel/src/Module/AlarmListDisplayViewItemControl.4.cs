@@ -73,9 +73,9 @@ namespace EvroVel.Module
             if (iStartNum - m_iCurrentNum >= 100)
             {
                 m_iCurrentNum = m_iCurrentNum + 100;
-                // Fewer than 99 rows past the new start means this is the last page. It ends at
-                // the list end and the right arrow pictures hide.
-                if (iStartNum - m_iCurrentNum < 99)
+                // At most 100 rows from the new start on means this is the last page. It ends
+                // at the list end and the right arrow pictures hide.
+                if (iStartNum - m_iCurrentNum < 100)
                 {
                     m_unFilterPicLeft.Visible = true;
                     m_filterpicleft.Visible = true;
@@ -328,7 +328,7 @@ namespace EvroVel.Module
             if (iStartNum - m_iCurrentNum >= 100)
             {
                 m_iCurrentNum = m_iCurrentNum + 100;
-                if (iStartNum - m_iCurrentNum < 99)
+                if (iStartNum - m_iCurrentNum < 100)
                 {
                     m_unFilterPicLeft.Visible = true;
                     m_filterpicleft.Visible = true;
@@ -490,6 +490,7 @@ namespace EvroVel.Module
             m_comboColor.SelectedIndex = -1;
             m_szPlateNumberFilter.Text = "";
             m_szSourceFilter.Text = "";
+            m_lstSelectedCamera.Clear();
             m_checkPlate.Checked = false;
             m_labelFilterStatus2.Text = "No filter";
             m_labelFilterStatus1.Text = "No filter";

@@ -1053,5 +1053,61 @@ namespace EvroVel.Module
             this.PerformLayout();
 
         }
+
+        private System.ComponentModel.IContainer components = null;
+        private Label label1;
+        private Label label2;
+        private Label label3;
+        private Label label4;
+        private Label label5;
+        private Label label6;
+        private Label label7;
+        private Label label8;
+        private Label label9;
+        private Label label10;
+        private Label label11;
+        private Label label12;
+        private Label label13;
+        private Label label14;
+        private Label label15;
+        private Label _selectedWorkSpaceLabel;
+        private Label _selectedWorkSpaceStateLabel;
+        private Label m_labelAll;
+        private Label m_labelReaded;
+        private Label m_labelUnread;
+        private Label m_labelFilterStatus2;
+        private Label m_labelTime;
+        private Label m_labelSource;
+        private Label m_labelBlackList;
+        private Label m_labelRemark;
+        private Label m_labelColor;
+        private Label m_labelVehicleType;
+        private Panel m_panelQuickFilter;
+        private Panel m_panelAll;
+        private Panel m_panelAlarmAll;
+        private Panel m_panelFilterAll;
+        private Panel m_panelDetail;
+        private Panel m_pPlayback;
+        private Panel m_panelControl;
+        private Panel m_panelPlayback;
+        private Panel SourceSelectPanel;
+        private Button m_buttonSearch;
+        private Button m_buttonClearSearch;
+        private Button m_buttonSave;
+        private Button m_szSourceFilter;
+        private Button pictureBox4;
+        private Button pictureBox5;
+        private Button SourceSelectBtn;
+        private PictureBox pictureBox1;
+        private PictureBox pictureBox6;
+        private PictureBox pictureBox7;
+        private ComboBox m_comboColor;
+        private ComboBox m_comboSearchType;
+        private TextBox m_szPlateNumberFilter;
+        private TextBox m_uiUpperLimit;
+        private DateTimePicker m_dataTimeFrom;
+        private DateTimePicker m_dataTimeEnd;
+        private CheckBox m_checkPlate;
+        private TreeView SelectCameraTreeView;
     }
 }

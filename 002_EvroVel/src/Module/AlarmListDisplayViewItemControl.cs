@@ -14,11 +14,58 @@ using VideoOS.Platform.Messaging;
 using VideoOS.Platform.Proxy.Alarm;
 using VideoOS.Platform.Proxy.AlarmClient;
 using VideoOS.Platform.UI;
+using EvroVel.Module.Data;
 
 namespace EvroVel.Module
 {
     public partial class AlarmListDisplayViewItemControl : ViewItemUserControl
     {
+        private IAlarmClient alarmClient;
+        private MessageCommunication _messageCommunication;
+        private object _obj1;
+        private CtrlAutoSize autosize;
+        private List<AlarmLine> listReaded = new List<AlarmLine>();
+        private List<AlarmLine> alarmsListFilterAll = new List<AlarmLine>();
+        private List<EventLine> eventsListFilterAll = new List<EventLine>();
+        private List<EventLine> eventsListAll = new List<EventLine>();
+        private List<EventLine> eventsListAllNoMatch = new List<EventLine>();
+        private List<EventLine> eventsListAllAnpr = new List<EventLine>();
+        private int m_iSearchAlarmOrEvent = 0;
+        private List<Item> m_lstSelectedCamera = new List<Item>();
+
+        /// <summary>
+        /// Watch-list types of the alarm messages ANPR_List1..ANPR_List10.
+        /// </summary>
+        private enum em_ANPRAlarmType
+        {
+            em_byType_list1, em_byType_list2, em_byType_list3, em_byType_list4, em_byType_list5,
+            em_byType_list6, em_byType_list7, em_byType_list8, em_byType_list9, em_byType_list10
+        }
+
+        public AlarmListDisplayViewItemControl()
+        {
+            InitializeComponent();
+            alarmsListFilterTimeAll = new List<AlarmLine>();
+            alarmsListForAnprTypeAll = new List<AlarmLine>();
+            alarmsListForAnprType = new List<AlarmLine>();
+            listUnread = new List<AlarmLine>();
+
+            ServerId serverId = EnvironmentManager.Instance.MasterSite.ServerId;
+            MessageCommunicationManager.Start(serverId);
+            _messageCommunication = MessageCommunicationManager.Get(serverId);
+            alarmClient = new AlarmClientManager().GetAlarmClient(serverId);
+
+            // The alarm's camera is shown in the viewer at the time the playback controller is
+            // moved to (FillCameraSelection).
+            _playbackFQID = ClientControl.Instance.GeneratePlaybackController();
+            imageViewerControl = new ImageViewerControl();
+            imageViewerControl.Dock = DockStyle.Fill;
+            m_panelPlayback.Controls.Add(imageViewerControl);
+            _playbackUserControl = new PlaybackUserControl();
+            _playbackUserControl.Dock = DockStyle.Fill;
+            m_panelControl.Controls.Add(_playbackUserControl);
+        }
+
         // 启动的时候，初始化DataGrid
         private void InitDataGrid()
         {
@@ -97,21 +144,12 @@ namespace EvroVel.Module
         {
             try
             {
-                // Offset 0 and Int32.MaxValue ask for every alarm whose source name is exactly
-                // "ANPR_List". They come newest first, so GetRange(0, n) below always keeps the
-                // newest n.
+                // Offset 0 and Int32.MaxValue ask for every alarm. They come newest first, so
+                // GetRange(0, n) below always keeps the newest n.
                 AlarmLine[] alarms = alarmClient.GetAlarmLines(0, Int32.MaxValue,
                 new AlarmFilter()
                 {
-                    Conditions = new Condition[]
-                    {
-                        new Condition()
-                        {
-                            Operator = Operator.Equals,
-                            Target = Target.SourceName,
-                            Value = "ANPR_List"
-                        }
-                    },
+                    Conditions = new Condition[] { },
                     Orders = new OrderBy[]
                     {
                         new OrderBy()
@@ -124,7 +162,9 @@ namespace EvroVel.Module
 
                 foreach (AlarmLine a in alarms)
                 {
-                    alarmsListForAnprTypeAll.Add(a);
+                    // Only the watch-list alarms (ANPR_List1..10) are kept, as for live alarms.
+                    if (fnParseVehicleAlarmType(a.Message) != -1)
+                        alarmsListForAnprTypeAll.Add(a);
                 }
 
                 // 先取得所有的报警
@@ -803,6 +843,242 @@ namespace EvroVel.Module
                 new CommunicationIdFilter("Server.NewAlarmIndication"),
                 null,
                 EndPointType.Server);
+        }
+
+        // 关闭插件
+        public void ClosePlun()
+        {
+            if (_obj1 != null)
+            {
+                _messageCommunication.UnRegisterCommunicationFilter(_obj1);
+                _obj1 = null;
+            }
+            imageViewerControl.Disconnect();
+        }
+
+        private void Control_Resize_Event(object sender, EventArgs e)
+        {
+            autosize.setControls(this, 0);
+        }
+
+        private void HideSelectCameraArea()
+        {
+            SelectCameraTreeView.Nodes.Clear();
+            SourceSelectPanel.Hide();
+        }
+
+        // 快速筛选: 0 All, 1 Readed, 2 Unread
+        private int fnGetQuickFilterIndex()
+        {
+            if (m_panelUnread.BackColor == Color.Gray)
+                return 2;
+            if (m_panelReaded.BackColor == Color.Gray)
+                return 1;
+            return 0;
+        }
+
+        /// <summary>
+        /// Marks the clicked quick filter and shows its list. While a custom search is active the
+        /// search results are filtered; otherwise the status labels follow the filter, because the
+        /// live alarm handler reads them.
+        /// </summary>
+        private void fnQuickFilter(Panel panel, string szStatus, int iIndex)
+        {
+            m_panelAll.BackColor = m_panelQuickFilter.BackColor;
+            m_panelReaded.BackColor = m_panelQuickFilter.BackColor;
+            m_panelUnread.BackColor = m_panelQuickFilter.BackColor;
+            panel.BackColor = Color.Gray;
+            m_bRightTab = false;
+            if (m_labelFilterStatus1.Text == "Custom Search")
+            {
+                if (m_iSearchAlarmOrEvent == 1)
+                    fnParseFilterEvents(1, 0);
+                else
+                    fnParseFilterAlarms(1, iIndex);
+                return;
+            }
+            m_labelFilterStatus1.Text = szStatus;
+            m_labelFilterStatus2.Text = szStatus;
+            fnParseFilterAlarms(0, iIndex);
+        }
+
+        private void alarmAll_Click(object sender, EventArgs e)
+        {
+            fnQuickFilter(m_panelAll, "No filter", 0);
+        }
+
+        private void alarmRead_Click(object sender, EventArgs e)
+        {
+            fnQuickFilter(m_panelReaded, "Readed", 1);
+        }
+
+        private void alarmUnread_Click(object sender, EventArgs e)
+        {
+            fnQuickFilter(m_panelUnread, "Unread", 2);
+        }
+
+        private void arrowRight_Click(object sender, EventArgs e)
+        {
+            fnGetRightRangeAlarm(m_labelFilterStatus1.Text == "Custom Search" ? 1 : 0, fnGetQuickFilterIndex());
+        }
+
+        /// <summary>
+        /// Pages back 100 rows: the start goes back two pages and the right-page helper moves it
+        /// one page forward again, rebuilding the grid and the range labels.
+        /// </summary>
+        private void arrowLeft_Click(object sender, EventArgs e)
+        {
+            if (m_iCurrentNum <= 100)
+            {
+                return;
+            }
+            m_iCurrentNum = m_iCurrentNum - 200;
+            m_bRightTab = false;
+            fnGetRightRangeAlarm(m_labelFilterStatus1.Text == "Custom Search" ? 1 : 0, fnGetQuickFilterIndex());
+            if (m_iCurrentNum == 1)
+            {
+                m_unFilterPicLeft.Visible = false;
+                m_filterpicleft.Visible = false;
+            }
+        }
+
+        // 来源摄像头选择
+        private void button2_Click_1(object sender, EventArgs e)
+        {
+            if (SourceSelectPanel.Visible)
+            {
+                HideSelectCameraArea();
+                return;
+            }
+            List<Item> cameras = MilestoneDataInteraction.GetInstance().GetCameras() ?? new List<Item>();
+            SelectCameraTreeView.BeginUpdate();
+            foreach (Item camera in cameras)
+            {
+                TreeNode node = new TreeNode(camera.Name);
+                node.Name = camera.Name;
+                node.Tag = NodeType.Camera;
+                node.Checked = m_lstSelectedCamera.Exists(s => s.Name == camera.Name);
+                SelectCameraTreeView.Nodes.Add(node);
+            }
+            SelectCameraTreeView.EndUpdate();
+            SourceSelectPanel.Show();
+            SourceSelectPanel.BringToFront();
+        }
+
+        private void SourceSelectBtn_Click(object sender, EventArgs e)
+        {
+            List<Item> cameras = MilestoneDataInteraction.GetInstance().GetCameras() ?? new List<Item>();
+            m_lstSelectedCamera = cameras.FindAll(camera => SelectCameraTreeView.Nodes.Cast<TreeNode>().Any(
+                node => node.Checked && (NodeType)node.Tag == NodeType.Camera && node.Name == camera.Name));
+            m_szSourceFilter.Text = string.Join(",", m_lstSelectedCamera.Select(camera => camera.Name));
+            HideSelectCameraArea();
+        }
+
+        /// <summary>
+        /// Asks the alarm client for the alarms (search type Match) or events (NoMatch, All) in
+        /// the chosen time range from one source, then keeps those whose description matches the
+        /// plate, vehicle colour and "No Plate Number" fields of the filter form.
+        /// </summary>
+        private Alarms_Events_List Search_Click(string sourceName)
+        {
+            List<Condition> conditions = new List<Condition>();
+            if (m_dataTimeFrom.Checked)
+                conditions.Add(new Condition() { Operator = Operator.GreaterThan, Target = Target.Timestamp, Value = m_dataTimeFrom.Value.ToUniversalTime() });
+            if (m_dataTimeEnd.Checked)
+                conditions.Add(new Condition() { Operator = Operator.LessThan, Target = Target.Timestamp, Value = m_dataTimeEnd.Value.ToUniversalTime() });
+            if (sourceName != "")
+                conditions.Add(new Condition() { Operator = Operator.Equals, Target = Target.SourceName, Value = sourceName });
+            OrderBy[] orders = new OrderBy[] { new OrderBy() { Order = Order.Descending, Target = Target.Timestamp } };
+
+            Alarms_Events_List result = new Alarms_Events_List();
+            try
+            {
+                if (m_iSearchAlarmOrEvent == 0)
+                {
+                    alarmsListFilterTimeAll.Clear();
+                    getFilterANPRAlarmFromService(alarmClient.GetAlarmLines(0, Int32.MaxValue, new AlarmFilter() { Conditions = conditions.ToArray(), Orders = orders }));
+                    result.alarmsListBeforeFilter = alarmsListFilterTimeAll.FindAll(a => fnMatchSearch(a.Description));
+                }
+                else
+                {
+                    EventLine[] events = alarmClient.GetEventLines(0, Int32.MaxValue, new EventFilter() { Conditions = conditions.ToArray(), Orders = orders });
+                    // NoMatch keeps the plate reads that matched no list (no Name entry).
+                    result.eventsListBeforeFilter = events.Where(ev => fnMatchSearch(ev.CustomTag)
+                        && (m_comboSearchType.SelectedIndex != 1 || !(";" + ev.CustomTag).Contains(";Name:"))).ToList();
+                }
+            }
+            catch
+            {
+                return null;
+            }
+            return result;
+        }
+
+        private bool fnMatchSearch(string description)
+        {
+            Dictionary<string, string> dic;
+            try
+            {
+                dic = description.TrimEnd(';').Split(';').ToDictionary(s => s.Split(':')[0], s => s.Split(':')[1]);
+            }
+            catch
+            {
+                return false;
+            }
+            string szPlate = dic.ContainsKey("PlateNumber") ? dic["PlateNumber"] : "";
+            if (m_checkPlate.Checked && szPlate != "")
+                return false;
+            if (m_szPlateNumberFilter.Text != "" && szPlate.IndexOf(m_szPlateNumberFilter.Text, StringComparison.OrdinalIgnoreCase) < 0)
+                return false;
+            if (m_comboColor.SelectedIndex != -1)
+            {
+                // Same codes as the colour combo: index + 1, the last item (other color) is 255.
+                int iColor = m_comboColor.SelectedIndex == 14 ? 255 : m_comboColor.SelectedIndex + 1;
+                if (!dic.ContainsKey("Color") || dic["Color"] != iColor.ToString())
+                    return false;
+            }
+            return true;
+        }
+
+        // 车辆颜色: the codes of the colour combo, 1..14 and 255 for other color
+        private string fnParseVehicleColor(string code)
+        {
+            int iCode;
+            if (!int.TryParse(code, out iCode))
+                return "unknown";
+            if (iCode == 255)
+                iCode = 15;
+            return (iCode >= 1 && iCode <= 15) ? m_comboColor.Items[iCode - 1].ToString() : "unknown";
+        }
+
+        // 车辆类型
+        private string fnParseVehicleType(string code)
+        {
+            switch (code)
+            {
+                case "1": return "car";
+                case "2": return "bus";
+                case "3": return "truck";
+                case "4": return "van";
+                case "5": return "motorcycle";
+                case "255": return "other type";
+                default: return "unknown";
+            }
+        }
+
+        // 车牌颜色
+        private string fnParsePlateColor(string code)
+        {
+            switch (code)
+            {
+                case "1": return "blue";
+                case "2": return "yellow";
+                case "3": return "white";
+                case "4": return "black";
+                case "5": return "green";
+                case "255": return "other color";
+                default: return "unknown";
+            }
         }
     }
 
