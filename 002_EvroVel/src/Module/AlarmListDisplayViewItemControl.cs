@@ -45,6 +45,9 @@ namespace EvroVel.Module
         public AlarmListDisplayViewItemControl()
         {
             InitializeComponent();
+            // The layout helper scales from the size the control has now, its design size after
+            // the font scaling of InitializeComponent; the Tag's 1095:579 is not that size.
+            this.Tag = Width + ":" + Height;
             alarmsListFilterTimeAll = new List<AlarmLine>();
             alarmsListForAnprTypeAll = new List<AlarmLine>();
             alarmsListForAnprType = new List<AlarmLine>();
@@ -64,6 +67,18 @@ namespace EvroVel.Module
             _playbackUserControl = new PlaybackUserControl();
             _playbackUserControl.Dock = DockStyle.Fill;
             m_panelControl.Controls.Add(_playbackUserControl);
+            m_DataGridAlarm.CellFormatting += m_DataGridAlarm_CellFormatting;
+        }
+
+        // The image column holds the icon's bytes; Mono's image cell does not make them a picture.
+        private void m_DataGridAlarm_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+        {
+            byte[] bytes = e.Value as byte[];
+            if (bytes != null)
+            {
+                e.Value = Image.FromStream(new MemoryStream(bytes));
+                e.FormattingApplied = true;
+            }
         }
 
         // 启动的时候，初始化DataGrid
