@@ -1059,11 +1059,9 @@ namespace EvroVel.Module
         private string fnParseVehicleColor(string code)
         {
             int iCode;
-            if (!int.TryParse(code, out iCode))
+            if (!int.TryParse(code, out iCode) || iCode < 1 || (iCode > 14 && iCode != 255))
                 return "unknown";
-            if (iCode == 255)
-                iCode = 15;
-            return (iCode >= 1 && iCode <= 15) ? m_comboColor.Items[iCode - 1].ToString() : "unknown";
+            return m_comboColor.Items[iCode == 255 ? 14 : iCode - 1].ToString();
         }
 
         // 车辆类型
