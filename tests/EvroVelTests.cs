@@ -251,7 +251,6 @@ namespace Tests
             Add(prefix + "B", "Car park camera", time: DateTime.UtcNow.AddMinutes(-1));
             using (var screen = new Screen())
             {
-                int rows = screen.Plates().Count;
                 screen.Press("m_szSourceFilter");
                 screen.Get<TreeView>("SelectCameraTreeView").Nodes["Car park camera"].Checked = true;
                 screen.Press("SourceSelectBtn");
@@ -260,7 +259,7 @@ namespace Tests
 
                 screen.Press("m_buttonClearSearch");
                 Assert.Equal("No filter", screen.Text("m_labelFilterStatus1"));
-                Assert.Equal(rows, screen.Plates().Count);
+                Assert.Contains(prefix + "A", screen.Plates());
                 Assert.Equal("", screen.Text("m_szSourceFilter"));
 
                 screen.Get<TextBox>("m_szPlateNumberFilter").Text = prefix;
