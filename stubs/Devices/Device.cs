@@ -1,5 +1,6 @@
 // Plain stand-in for one camera, body-camera gateway or face server: answers the ISAPI paths the service calls.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -32,6 +33,7 @@ namespace Devices
         readonly List<Capture> m_captures = new List<Capture>();
         readonly List<byte[]> m_pictures = new List<byte[]>();
         readonly object m_lock = new object();
+        readonly List<BlockingCollection<JObject>> m_streams = new List<BlockingCollection<JObject>>();
         HttpServer m_server;
 
         class Capture
@@ -60,7 +62,11 @@ namespace Devices
             m_server.Start();
         }
 
-        public void Stop() { if (m_server != null) m_server.Stop(); }
+        public void Stop()
+        {
+            if (m_server != null) m_server.Stop();
+            lock (m_streams) m_streams.ForEach(s => s.CompleteAdding());
+        }
 
         void AddCapture(CaptureSettings info, byte[] picture)
         {
@@ -79,7 +85,7 @@ namespace Devices
                 switch ((string)e["type"])
                 {
                     case "count":
-                        m_counts.Add(new CountSettings { channel = e.Value<int?>("channel") ?? 1, time = time, enter = e.Value<int?>("enter") ?? 0, exit = e.Value<int?>("exit") ?? 0 });
+                        m_counts.Add(new CountSettings { channel = e.Value<int?>("channel") ?? 1, time = time, enter = e.Value<int?>("enter") ?? 0, exit = e.Value<int?>("exit") ?? 0, pass = e.Value<int?>("pass") ?? 0 });
                         break;
                     case "camera":
                         BodyCameraSettings camera = Settings.bodyCameras.FirstOrDefault(b => b.policeID == (string)e["policeID"] || b.devIndex == (string)e["devIndex"]);
@@ -133,6 +139,8 @@ namespace Devices
             {
                 if (Is(r, "GET", "/ISAPI/Security/userCheck", out m))
                     return Xml(200, "<userCheck><statusValue>200</statusValue><statusString>OK</statusString></userCheck>");
+                if (Is(r, "GET", "/ISAPI/Event/notification/alertStream", out m))
+                    return AlertStream();
                 if (Is(r, "GET", "/ISAPI/System/deviceInfo", out m))
                     return DeviceInfo(r);
                 if (Is(r, "GET", "/ISAPI/System/capabilities", out m))
@@ -169,6 +177,79 @@ namespace Devices
             }
             return Status(r, 403, 4, "Invalid Operation", "notSupport");
         }
+
+        #region event stream
+        /// <summary>
+        /// The event stream: multipart/mixed, one JSON EventNotificationAlert per event handed in from
+        /// now on that the device reports, until the client or the device closes it.
+        /// </summary>
+        HttpResponse AlertStream()
+        {
+            BlockingCollection<JObject> alerts = new BlockingCollection<JObject>();
+            Action<Device, JObject> raised = (d, e) => { JObject a = Alert(e); if (a != null && !alerts.IsAddingCompleted) alerts.Add(a); };
+            EventRaised += raised;
+            lock (m_streams) m_streams.Add(alerts);
+            return new HttpResponse { ContentType = "multipart/mixed; boundary=boundary", Writer = stream =>
+            {
+                try
+                {
+                    JObject alert;
+                    while (!alerts.IsCompleted)
+                    {
+                        // Without an event a line break every five seconds finds a client that has gone.
+                        byte[] body = alerts.TryTake(out alert, 5000) ? Encoding.UTF8.GetBytes(alert.ToString()) : null;
+                        byte[] part = Encoding.UTF8.GetBytes(body == null ? "\r\n"
+                            : "--boundary\r\nContent-Type: application/json; charset=\"UTF-8\"\r\nContent-Length: " + body.Length + "\r\n\r\n" + alert + "\r\n");
+                        stream.Write(part, 0, part.Length);
+                        stream.Flush();
+                    }
+                }
+                finally
+                {
+                    EventRaised -= raised;
+                    lock (m_streams) m_streams.Remove(alerts);
+                }
+            } };
+        }
+
+        /// <summary>
+        /// What the device reports of an event, else null: a camera's count with the day's totals of
+        /// the channel up to it; on a gateway a body camera's io (SOS), gps (decimal degrees, sent in
+        /// hundredths of an arc-second) and coming online (an officer took it).
+        /// </summary>
+        JObject Alert(JObject e)
+        {
+            string type = (string)e["type"];
+            JObject a = new JObject { ["ipAddress"] = Settings.ip, ["portNo"] = Settings.port, ["dateTime"] = e["time"], ["eventState"] = "active" };
+            if (Type == "camera" && type == "count")
+            {
+                int channel = e.Value<int?>("channel") ?? 1;
+                DateTime time = e.Value<DateTime>("time");
+                List<CountSettings> today;
+                lock (m_lock) today = m_counts.Where(c => c.channel == channel && c.time.Date == time.Date && c.time <= time).ToList();
+                a["channelID"] = channel;
+                a["eventType"] = "PeopleCounting";
+                a["eventDescription"] = "peopleCounting alarm";
+                a["peopleCounting"] = new JObject { ["enter"] = today.Sum(c => c.enter), ["exit"] = today.Sum(c => c.exit), ["pass"] = today.Sum(c => c.pass) };
+                return new JObject { ["EventNotificationAlert"] = a };
+            }
+            if (Type != "gateway" || !(type == "io" || type == "gps" || type == "camera" && e.Value<bool>("online"))) return null;
+            BodyCameraSettings b = Settings.bodyCameras.FirstOrDefault(c => c.policeID == (string)e["policeID"] || c.devIndex == (string)e["devIndex"]);
+            if (b == null) return null;
+            a["channelID"] = b.chanNo;
+            a["devIndex"] = b.devIndex;
+            a["policeID"] = b.policeID;
+            a["eventType"] = type == "io" ? "IO" : type == "gps" ? "GPSUpload" : "policeInfoChange";
+            a["eventDescription"] = type == "io" ? "SOS" : type == "gps" ? "GPS upload" : "police officer on duty";
+            if (type == "gps")
+            {
+                double longitude = e.Value<double?>("longitude") ?? 0, latitude = e.Value<double?>("latitude") ?? 0;
+                a["GPS"] = new JObject { ["divisionEW"] = longitude < 0 ? "W" : "E", ["longitude"] = (long)Math.Round(Math.Abs(longitude) * 360000),
+                    ["divisionNS"] = latitude < 0 ? "S" : "N", ["latitude"] = (long)Math.Round(Math.Abs(latitude) * 360000) };
+            }
+            return new JObject { ["EventNotificationAlert"] = a };
+        }
+        #endregion
 
         #region system
         HttpResponse DeviceInfo(HttpRequest r)

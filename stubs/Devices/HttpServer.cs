@@ -43,6 +43,8 @@ namespace Devices
         public string ContentType = "application/xml";
         public byte[] Body = new byte[0];
         public string Challenge;
+        /// <summary>Writes a long-lived body after the head, which then has no length: the connection closes at its end.</summary>
+        public Action<Stream> Writer;
 
         public static HttpResponse Of(int status, string contentType, string text)
         {
@@ -177,13 +179,14 @@ namespace Devices
             StringBuilder head = new StringBuilder();
             head.Append("HTTP/1.1 ").Append(response.Status).Append(' ').Append(Reason(response.Status)).Append("\r\n");
             head.Append("Content-Type: ").Append(response.ContentType).Append("; charset=UTF-8\r\n");
-            head.Append("Content-Length: ").Append(response.Body.Length).Append("\r\n");
+            if (response.Writer == null) head.Append("Content-Length: ").Append(response.Body.Length).Append("\r\n");
             if (response.Challenge != null) head.Append("WWW-Authenticate: ").Append(response.Challenge).Append("\r\n");
             head.Append("Connection: close\r\n\r\n");
             byte[] bytes = Encoding.ASCII.GetBytes(head.ToString());
             stream.Write(bytes, 0, bytes.Length);
             stream.Write(response.Body, 0, response.Body.Length);
             stream.Flush();
+            if (response.Writer != null) response.Writer(stream);
         }
 
         static string Reason(int status)

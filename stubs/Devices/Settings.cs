@@ -61,7 +61,7 @@ namespace Devices
     {
         public int channel = 1;
         public System.DateTime time;
-        public int enter, exit;
+        public int enter, exit, pass;
     }
 
     /// <summary>A face capture kept by the face server; without a picture file one is drawn.</summary>
