@@ -75,6 +75,7 @@ namespace SmartClient
             _definitions = definitions;
             Text = "Example host";
             Size = new Size(1400, 900);
+            WindowState = FormWindowState.Maximized;
             BackColor = Color.FromArgb(40, 40, 40);
             Controls.Add(_workspaces);
             foreach (PluginDefinition d in definitions) { d.Init(); _closers.Add(d.Close); }
