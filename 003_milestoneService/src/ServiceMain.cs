@@ -20,6 +20,8 @@ namespace milestoneService
     {
         /// <summary>Device SDK alarm callback; each SDKAlarmService adds its handler.</summary>
         public static CHCNetSDK.MSGCallBack m_falarmData;
+        /// <summary>The one message callback registered with the device SDK (kept here so it stays alive).</summary>
+        private static readonly CHCNetSDK.MSGCallBack m_fnSDKMessage = fnSDKMessage;
 
         public ServiceMain()
         {
@@ -46,6 +48,8 @@ namespace milestoneService
         {
             EnvironmentManager.Instance.EnvironmentType = EnvironmentType.Service;
             SQLite.m_szDbPath = szDbPath;
+            CHCNetSDK.NET_DVR_Init();
+            CHCNetSDK.NET_DVR_SetDVRMessageCallBack_V30(m_fnSDKMessage, IntPtr.Zero);
             MipDriverExchange.fnLoadDeviceInfo(szVmsUser, szVmsPassword);
             new ExchangeSqlite().fnRestoreStatus(MipDriverExchange.fnGetDeviceInfo());
             foreach (DorderixDeviceSDKInfo device in MipDriverExchange.fnGetDeviceInfo())
@@ -69,6 +73,13 @@ namespace milestoneService
             MipDriverExchange.fnStopGatewayPoll();
             ChatClient.GetInstance().ChatEvent -= ExchangeByChat.HandleMilestoneChatCallBack;
             LogHelper.WriteLog(typeof(ServiceMain), "milestoneService stopped");
+        }
+
+        private static void fnSDKMessage(int lCommand, ref CHCNetSDK.NET_DVR_ALARMER pAlarmer, IntPtr pAlarmInfo, uint dwBufLen, IntPtr pUser)
+        {
+            CHCNetSDK.MSGCallBack fnAlarmData = m_falarmData;
+            if (fnAlarmData != null)
+                fnAlarmData(lCommand, ref pAlarmer, pAlarmInfo, dwBufLen, pUser);
         }
 
         private static string Setting(string szName, string szDefault)

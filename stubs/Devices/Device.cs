@@ -35,6 +35,7 @@ namespace Devices
         readonly object m_lock = new object();
         readonly List<BlockingCollection<JObject>> m_streams = new List<BlockingCollection<JObject>>();
         HttpServer m_server;
+        SdkPort m_sdk;
 
         class Capture
         {
@@ -60,12 +61,18 @@ namespace Devices
         {
             m_server = new HttpServer(IPAddress.Parse(Settings.ip), Settings.port, Settings.tls ? cert : null, Handle);
             m_server.Start();
+            if (Type == "camera")
+            {
+                m_sdk = new SdkPort(this);
+                m_sdk.Start();
+            }
         }
 
         public void Stop()
         {
             if (m_server != null) m_server.Stop();
             lock (m_streams) m_streams.ForEach(s => s.CompleteAdding());
+            if (m_sdk != null) m_sdk.Stop();
         }
 
         void AddCapture(CaptureSettings info, byte[] picture)

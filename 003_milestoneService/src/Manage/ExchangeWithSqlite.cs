@@ -9,7 +9,7 @@ using milestoneService.Module.Encrypt;
 namespace milestoneService.Manage
 {
     /// <summary>
-    /// Database contents handed on: the plate lists to the devices whose plate alarms run, and the
+    /// Database contents handed on: the plate lists to the devices logged in through the SDK, and the
     /// officers and groups as the XML the body-camera plug-in reads (names decoded from Base64).
     /// </summary>
     public static class ExchangeWithSqlite
@@ -20,11 +20,9 @@ namespace milestoneService.Manage
             foreach (DataRow list in sqlite.ExecuteQuery("SELECT BlackListNameIndex, BlackListName FROM BlackListName").Rows)
             {
                 DataTable dtEntries = sqlite.ExecuteQuery("SELECT LicensePlate, remark FROM BlackList WHERE BlackListNameIndex = @p0", list[0]);
+                // Also to devices whose plate alarms are off, so they match the current lists once on again.
                 foreach (DorderixDeviceSDKInfo device in lstDeviceInfo)
-                {
-                    if (device.fnGetAlarmTypeRunStatus((int)GeneralAlarmType.SDKLPRAlarm) == RunStatus.Enabled)
-                        device.fnSetBlackList(Convert.ToInt32(list[0]), dtEntries, list[1].ToString(), true);
-                }
+                    device.fnSetBlackList(Convert.ToInt32(list[0]), dtEntries, list[1].ToString(), true);
             }
         }
 

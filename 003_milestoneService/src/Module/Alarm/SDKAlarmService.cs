@@ -75,7 +75,9 @@ namespace milestoneService.Module.Alarm
         /// <param name="iIndex"></param>
         public void fnUpdateBlackList(int iIndex, DataTable dtBlackList, string szName, bool bBlackList)
         {
-            m_SDKAlarmProcess.fnUpdateBlackList(iIndex, dtBlackList, szName, bBlackList);
+            // Without a login there is no processor yet; it reads the stored lists when it is made.
+            if (m_SDKAlarmProcess != null)
+                m_SDKAlarmProcess.fnUpdateBlackList(iIndex, dtBlackList, szName, bBlackList);
         }
 
         /// <summary>
