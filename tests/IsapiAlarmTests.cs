@@ -142,18 +142,17 @@ namespace Tests
                 AlarmSet(camera, true);
                 Assert.Equal(RunStatus.Enabled, Status(camera));
                 int before = PeopleCounting("Entrance camera").Length;
-                DateTime time = DateTime.Today.AddMinutes(5);
+                DateTime time = new DateTime(2025, 1, 6, 8, 5, 0);
                 device.Raise(new JObject { ["type"] = "count", ["time"] = time, ["enter"] = 5, ["exit"] = 2 });
                 device.Raise(new JObject { ["type"] = "count", ["time"] = time.AddMinutes(1), ["enter"] = 3, ["pass"] = 4 });
                 EventLine[] lines = PeopleCounting("Entrance camera");
                 for (int i = 0; i < 50 && lines.Length < before + 2; i++, Thread.Sleep(100))
                     lines = PeopleCounting("Entrance camera");
-                EventLine last = lines.Last();
+                EventLine last = lines.Single(l => l.Timestamp == time.AddMinutes(1).ToUniversalTime());
                 Assert.Equal("Enter:8\r\nExit:2\r\nPass:4", last.CustomTag);
-                Assert.Equal(time.AddMinutes(1).ToUniversalTime(), last.Timestamp);
                 Assert.Equal(camera.m_lstChannel[0].m_FQID.ObjectId, last.SourceId);
                 AlarmLine alarm = client.GetAlarmLines(0, 1000, new AlarmFilter { Orders = new[] { new OrderBy { Target = Target.Timestamp } }, Conditions = new[] {
-                    new Condition { Operator = Operator.Equals, Target = Target.Message, Value = "PeopleCounting" } } }).Last();
+                    new Condition { Operator = Operator.Equals, Target = Target.Message, Value = "PeopleCounting" } } }).Last(a => a.Timestamp == last.Timestamp);
                 Assert.Equal("Entrance camera", alarm.SourceName);
                 Assert.Equal(last.CustomTag, alarm.CustomTag);
             }
@@ -194,6 +193,29 @@ namespace Tests
                 ChatClient.GetInstance().ChatEvent -= receiver;
                 AlarmSet(gateway, false);
             }
+        }
+
+        [Fact]
+        public void AnArmedDeviceIsReadAgainAfterItRestarts()
+        {
+            DorderixDeviceSDKInfo camera = m_site.Camera;
+            Device device = m_site.Site.Devices[0];
+            try
+            {
+                AlarmSet(camera, true);
+                Assert.Equal(RunStatus.Enabled, Status(camera));
+                int before = PeopleCounting("Entrance camera").Length;
+                device.Stop();
+                device.Start(null);
+                EventLine[] lines = PeopleCounting("Entrance camera");
+                for (int i = 0; i < 50 && lines.Length == before; i++, Thread.Sleep(100))
+                {
+                    device.Raise(new JObject { ["type"] = "count", ["enter"] = 1 });
+                    lines = PeopleCounting("Entrance camera");
+                }
+                Assert.NotEqual(before, lines.Length);
+            }
+            finally { AlarmSet(camera, false); }
         }
 
         [Fact]
