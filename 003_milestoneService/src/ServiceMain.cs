@@ -72,6 +72,10 @@ namespace milestoneService
             ConvertPackage.fnStop();
             MipDriverExchange.fnStopGatewayPoll();
             ChatClient.GetInstance().ChatEvent -= ExchangeByChat.HandleMilestoneChatCallBack;
+            foreach (DorderixDeviceSDKInfo device in MipDriverExchange.fnGetDeviceInfo())
+                foreach (DorderixChannel channel in device.m_lstChannel)
+                    if (channel.m_fenlaNixMipDriver != null)
+                        channel.m_fenlaNixMipDriver.fnStopMetaData();
             LogHelper.WriteLog(typeof(ServiceMain), "milestoneService stopped");
         }
 

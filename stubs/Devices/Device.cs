@@ -155,6 +155,8 @@ namespace Devices
                         + "<EventCap><isSupportFaceContrast>" + Flag(Settings.face) + "</isSupportFaceContrast></EventCap></DeviceCap>");
                 if (Is(r, "GET", @"/ISAPI/Streaming/channels/(\d+)/metadata/capabilities", out m) && Settings.metadata && Channel(m) <= Settings.channels)
                     return Xml(200, "<MetadataCap><channelID>" + Channel(m) + "</channelID><isSupportMetadata>true</isSupportMetadata></MetadataCap>");
+                if (Is(r, "GET", @"/ISAPI/Streaming/channels/(\d+)/metadata", out m) && Settings.metadata && Channel(m) <= Settings.channels)
+                    return Xml(200, Metadata(Channel(m)));
                 if (Is(r, "GET", "/ISAPI/Traffic/capabilities", out m) && Settings.anpr)
                     return Xml(200, "<TrafficCap><plateCap><isSupportPlateList>true</isSupportPlateList></plateCap></TrafficCap>");
                 if (Is(r, "GET", "/ISAPI/Security/adminAccesses", out m))
@@ -305,6 +307,26 @@ namespace Devices
             string rule;
             return Rules.TryGetValue(channel, out rule) ? rule
                 : "<BehaviorRule><id>1</id><RuleList><Rule><id>1</id><enabled>true</enabled><eventType>linedetection</eventType></Rule></RuleList></BehaviorRule>";
+        }
+
+        /// <summary>
+        /// The channel's metadata: for each enabled rule of its behaviour rule the event type, and from the
+        /// last "behavior" event handed in for the channel and event type whether it is alerted and the crossing direction.
+        /// </summary>
+        string Metadata(int channel)
+        {
+            XmlDocument rule = new XmlDocument();
+            rule.LoadXml(Rule(channel));
+            StringBuilder xml = new StringBuilder("<Metadata><channelID>" + channel + "</channelID><BehaviorAnalysisList>");
+            foreach (XmlElement item in rule.GetElementsByTagName("Rule"))
+            {
+                if (item["enabled"] != null && item["enabled"].InnerText != "true") continue;
+                string type = item["eventType"] == null ? "" : item["eventType"].InnerText;
+                JObject e = Events.LastOrDefault(x => (string)x["type"] == "behavior" && (x.Value<int?>("channel") ?? 1) == channel && (string)x["eventType"] == type);
+                xml.Append("<BehaviorAnalysis><ruleID>" + Esc(item["id"] == null ? "" : item["id"].InnerText) + "</ruleID><eventType>" + Esc(type) + "</eventType><alerted>"
+                    + Flag(e != null && (e.Value<bool?>("alerted") ?? true)) + "</alerted><crossDirection>" + Esc(e == null ? "" : (string)e["direction"]) + "</crossDirection></BehaviorAnalysis>");
+            }
+            return xml.Append("</BehaviorAnalysisList></Metadata>").ToString();
         }
 
         HttpResponse SaveRule(HttpRequest r, int channel)

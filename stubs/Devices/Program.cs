@@ -52,7 +52,7 @@ namespace Devices
 
         /// <summary>
         /// Devices.exe [settings.json]: starts the devices until Enter or kill.
-        /// Devices.exe event &lt;device ip&gt; type=&lt;plate|face|io|gps|count|camera&gt; key=value...: hands the device an event.
+        /// Devices.exe event &lt;device ip&gt; type=&lt;plate|face|io|gps|count|camera|behavior&gt; key=value...: hands the device an event.
         /// </summary>
         public static int Main(string[] args)
         {
