@@ -287,7 +287,7 @@ namespace Tests
         {
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(Ask(ChatCsType.StartAudioIntercom_RequestType, "1002", "", ChatCsType.AudioParam_ResponseType)[0].szData);
-            Assert.Equal("16 G.711ulaw 45678", doc.SelectSingleNode("//BitRate").InnerText + " " + doc.SelectSingleNode("//CompressionType").InnerText + " " + doc.SelectSingleNode("//Port").InnerText);
+            Assert.Equal("16 G.711ulaw " + milestoneService.Model.AudioListener.m_iPort, doc.SelectSingleNode("//BitRate").InnerText + " " + doc.SelectSingleNode("//CompressionType").InnerText + " " + doc.SelectSingleNode("//Port").InnerText);
             Assert.Equal("", Ask(ChatCsType.StartAudioIntercom_RequestType, "1003", "", ChatCsType.AudioParam_ResponseType)[0].szData);
         }
 

@@ -6,6 +6,7 @@ using Chat.Client;
 using Common;
 using log4net.Config;
 using milestoneService.Manage;
+using milestoneService.Model;
 using milestoneService.Module;
 using VideoOS.Platform;
 
@@ -13,8 +14,8 @@ namespace milestoneService
 {
     /// <summary>
     /// The Windows service "milestoneService" (Program starts the same in console mode). Settings,
-    /// appSettings of milestoneService.exe.config: ListenPort (45612), DatabasePath
-    /// (milestoneService.db, beside the program), VmsUser and VmsPassword (the VMS account).
+    /// appSettings of milestoneService.exe.config: ListenPort (45612), AudioPort (45678, the two-way
+    /// audio relay), DatabasePath (milestoneService.db, beside the program), VmsUser and VmsPassword (the VMS account).
     /// </summary>
     public class ServiceMain : ServiceBase
     {
@@ -37,14 +38,16 @@ namespace milestoneService
         {
             XmlConfigurator.Configure();
             string szDbPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Setting("DatabasePath", "milestoneService.db"));
-            return fnStart(szDbPath, Convert.ToInt32(Setting("ListenPort", "45612")), Setting("VmsUser", "admin"), Setting("VmsPassword", "admin"));
+            return fnStart(szDbPath, Convert.ToInt32(Setting("ListenPort", "45612")), Setting("VmsUser", "admin"), Setting("VmsPassword", "admin"),
+                Convert.ToInt32(Setting("AudioPort", "45678")));
         }
 
         /// <summary>
         /// Logs in to the VMS, builds the device list, restores and applies the stored statuses,
-        /// subscribes to the chat and starts the request listener (port 0: any free port, returned).
+        /// subscribes to the chat and starts the request listener (port 0: any free port, returned) and
+        /// the audio relay listener (port 0: any free port, AudioListener.m_iPort).
         /// </summary>
-        public static int fnStart(string szDbPath, int iPort, string szVmsUser, string szVmsPassword)
+        public static int fnStart(string szDbPath, int iPort, string szVmsUser, string szVmsPassword, int iAudioPort = 0)
         {
             EnvironmentManager.Instance.EnvironmentType = EnvironmentType.Service;
             SQLite.m_szDbPath = szDbPath;
@@ -63,6 +66,7 @@ namespace milestoneService
             ChatClient.GetInstance().ChatEvent += ExchangeByChat.HandleMilestoneChatCallBack;
             MipDriverExchange.fnStartGatewayPoll();
             int iListenPort = ConvertPackage.fnStart(iPort);
+            AudioListener.fnStart(iAudioPort);
             LogHelper.WriteLog(typeof(ServiceMain), "milestoneService started: " + MipDriverExchange.fnGetDeviceInfo().Count + " devices, port " + iListenPort + ", database " + szDbPath);
             return iListenPort;
         }
@@ -70,6 +74,7 @@ namespace milestoneService
         public static void fnStop()
         {
             ConvertPackage.fnStop();
+            AudioListener.fnStop();
             MipDriverExchange.fnStopGatewayPoll();
             ChatClient.GetInstance().ChatEvent -= ExchangeByChat.HandleMilestoneChatCallBack;
             foreach (DorderixDeviceSDKInfo device in MipDriverExchange.fnGetDeviceInfo())

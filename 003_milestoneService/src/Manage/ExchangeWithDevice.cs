@@ -431,7 +431,7 @@ namespace milestoneService.Manage
                 root.AppendChild(audioEncode);
 
                 XmlElement port = document.CreateElement("Port");
-                port.InnerText = "45678";
+                port.InnerText = Model.AudioListener.m_iPort.ToString();
                 root.AppendChild(port);
 
                 XmlElement username = document.CreateElement("UserName");
