@@ -54,6 +54,7 @@ namespace Tests
         public void Dispose()
         {
             Site.Stop();
+            MipDriverExchange.fnLoadDeviceInfo("admin", "admin");
         }
     }
 
