@@ -7,6 +7,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Xml;
+using Chat.Client;
+using Chat.Entity;
 using Devices;
 using JalroVan.Control;
 using JalroVan.TransBase;
@@ -176,6 +178,20 @@ namespace Tests
             Assert.Equal(port, listed.m_iMetadataPort);
             Assert.Equal(RunStatus.Disabled, WaitFor(id, RunStatus.Enabled));
             Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", port));
+        }
+
+        [Fact]
+        public void MetadataChannelFQIDRequestSavesTheRuleOnTheCameraEachTime()
+        {
+            Device camera = m_site.Site.Devices[0];
+            DorderixDeviceSDKInfo device = m_site.DeviceOf("Entrance camera");
+            int saves = camera.RuleSaves;
+            for (int i = 1; i <= 2; i++)
+            {
+                ChatClient.GetInstance().OnClickSend(new ChatData { szType = ChatCsType.MetadataChannelFQID_RequestType, szIp = "", szData = device.m_lstChannel[0].m_FQID.ToString() });
+                for (int j = 0; j < 50 && camera.RuleSaves < saves + i; j++) Thread.Sleep(100);
+                Assert.Equal(saves + i, camera.RuleSaves);
+            }
         }
 
         [Fact]

@@ -335,7 +335,7 @@ namespace Devices
             try { doc.LoadXml(r.Text); }
             catch (XmlException) { return Status(r, 400, 5, "Invalid XML Format", "badXmlFormat"); }
             if (doc.DocumentElement.Name != "BehaviorRule") return Status(r, 400, 6, "Invalid XML Content", "badXmlContent");
-            Rules[channel] = doc.OuterXml;
+            Rules[channel] = doc.DocumentElement.OuterXml;
             RuleSaves++;
             return Status(r, 200, 1, "OK", "ok");
         }
