@@ -53,8 +53,8 @@ namespace Tests
 
         public void Dispose()
         {
-            MipDriverExchange.fnGetDeviceInfo().Clear();
             Site.Stop();
+            MipDriverExchange.fnLoadDeviceInfo("admin", "admin");
             File.Delete(SQLite.m_szDbPath);
             SQLite.m_szDbPath = m_szOldDb;
         }

@@ -51,6 +51,7 @@ namespace Tests
             CarPark.m_szPWD = "wrong";
         }
 
+        /// <summary>Leaves the service with the site's devices.</summary>
         public void Dispose()
         {
             Site.Stop();
