@@ -6,7 +6,7 @@ using VideoOS.Platform.Background;
 namespace EvroVel.Background
 {
     /// <summary>
-    /// The plug-in's background part, loaded in the Smart Client; it has no work of its own.
+    /// The plug-in's background part, loaded in the desktop client; it has no work of its own.
     /// </summary>
     public class EvroVelBackgroundPlugin : BackgroundPlugin
     {
