@@ -201,9 +201,9 @@ namespace VmsServer
         /// <summary>The lines that meet every condition, in the orders asked (else as added), from "from", at most "count".</summary>
         private static IEnumerable<T> Select<T>(IEnumerable<T> lines, JObject request)
         {
-            JToken filter = request["filter"];
-            var conditions = filter == null || filter["Conditions"] == null ? new Condition[0] : filter["Conditions"].ToObject<Condition[]>();
-            var orders = filter == null || filter["Orders"] == null ? new OrderBy[0] : filter["Orders"].ToObject<OrderBy[]>();
+            var filter = request["filter"] as JObject;
+            var conditions = filter?["Conditions"]?.ToObject<Condition[]>() ?? new Condition[0];
+            var orders = filter?["Orders"]?.ToObject<OrderBy[]>() ?? new OrderBy[0];
             IEnumerable<T> result = lines.Where(l => conditions.All(c => Meets(Value(l, c.Target), c)));
             IOrderedEnumerable<T> ordered = null;
             foreach (OrderBy o in orders)
