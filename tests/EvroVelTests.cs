@@ -156,13 +156,14 @@ namespace Tests
         [Fact]
         public void ANewAlarmAppearsLiveOnTop()
         {
+            // The view opens on a site with no alarm yet, the first page empty.
+            ((List<Alarm>)typeof(VmsServer.Server).GetField("_alarms", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StandIns.Start())).Clear();
             using (var screen = new Screen())
             {
-                int all = WatchListAlarms().Count;
                 string plate = Unique();
                 Add(plate, "Car park camera");
                 Until(() => screen.Plates().FirstOrDefault() == plate);
-                Assert.Equal("All(" + (all + 1) + ")", screen.Text("m_labelAll"));
+                Assert.Equal("All(1)", screen.Text("m_labelAll"));
                 Assert.Equal(plate, screen.Text("m_szPlate"));
             }
         }

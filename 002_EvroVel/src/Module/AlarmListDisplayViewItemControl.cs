@@ -455,8 +455,10 @@ namespace EvroVel.Module
                     if (m_iAllAlarm == 0)
                     {
                         // With no alarms the position is 0 and the range labels are left as they
-                        // are.
+                        // are; the (empty) first page is current, so a live alarm goes on top.
                         m_iCurrentNum = 0;
+                        m_filterpicleft.Visible = false;
+                        m_unFilterPicLeft.Visible = false;
                     }
                     else if (m_iAllAlarm > 0 && m_iAllAlarm <= 100)
                     {
