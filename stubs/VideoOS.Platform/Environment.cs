@@ -128,6 +128,15 @@ namespace VideoOS.Platform
         {
             control.BackColor = System.Drawing.Color.FromArgb(40, 40, 40);
             control.ForeColor = System.Drawing.Color.WhiteSmoke;
+            ThemeCells(control);
+        }
+
+        /// <summary>Grid cells take the theme's background too; colours the grid sets itself stand.</summary>
+        private static void ThemeCells(Control control)
+        {
+            var grid = control as DataGridView;
+            if (grid != null) grid.DefaultCellStyle.BackColor = System.Drawing.Color.FromArgb(40, 40, 40);
+            foreach (Control child in control.Controls) ThemeCells(child);
         }
     }
 }

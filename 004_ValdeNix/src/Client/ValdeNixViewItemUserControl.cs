@@ -2055,6 +2055,13 @@ namespace ValdeNix.Client
 
         private void PoliceTreeView_DrawNode(object sender, DrawTreeNodeEventArgs e)
         {
+            // Mono fills the node white before this handler and then draws only its text, so the
+            // tree's background (or the selection) is painted first; .NET's default drawing
+            // paints over it.
+            using (Brush brush = new SolidBrush((e.State & TreeNodeStates.Selected) != 0 ? SystemColors.Highlight : this.PoliceTreeView.BackColor))
+            {
+                e.Graphics.FillRectangle(brush, e.Node.Bounds);
+            }
             // With DrawDefault set, the system draws every node as usual despite the owner-draw
             // mode.
             e.DrawDefault = true;
