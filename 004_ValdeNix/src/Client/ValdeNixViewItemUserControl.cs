@@ -700,6 +700,13 @@ namespace ValdeNix.Client
                 string port = string.Empty;
                 string userName = string.Empty;
                 string password = string.Empty;
+                // The service answers an empty text when it has no audio for the officer (camera
+                // offline, or its gateway refused the account); the form is told so.
+                if (string.IsNullOrEmpty(struChatData.szData))
+                {
+                    this.m_previewForm.HandleAudioParam(result, ip, port, channel, bitRate, compressionType, userName, password);
+                    return;
+                }
                 // Any element absent from the reply keeps its empty string.
                 if (null != struChatData.szData)
                 {
