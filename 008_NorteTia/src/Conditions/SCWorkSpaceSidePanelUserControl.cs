@@ -144,10 +144,10 @@ namespace NorteTia.Conditions
         /// <param name="enumCurTab">当前选项卡</param>
         public void fnHandleTabChangedEvent(SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
         {
-            // On the report tab the type panel is hidden and the camera panel moves to the top. On
-            // any other tab the panel is shown. The state flag keeps repeated tab events from
+            // On the realtime tab the type panel is hidden and the camera panel moves to the top. On
+            // the history tab the panel is shown. The state flag keeps repeated tab events from
             // re-toggling it.
-            if (SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Report == enumCurTab)
+            if (SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Realtime == enumCurTab)
             {
                 if (this.m_bReportTypePanelState)
                 {

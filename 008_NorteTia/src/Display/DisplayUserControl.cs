@@ -214,6 +214,11 @@ namespace NorteTia.Display
                 lock (m_csLock)
                 {
                     var chatData = message.Data as ChatData; 
+                    // The chat carries every part's messages; only people counting replies are read here.
+                    if (chatData == null || chatData.szType != "PeopleCounting_Response")
+                    {
+                        return null;
+                    }
                     // ParseXML has already told the user about a failure when it returns null.
                     List<PeopleCountingData> struPeopleCountingData = ParseXML(chatData.szIp, chatData.szData);
                     if (struPeopleCountingData != null)

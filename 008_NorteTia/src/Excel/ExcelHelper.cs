@@ -65,7 +65,7 @@ namespace NorteTia.Excel
             // The spreadsheet application is created as a COM object from its class id. A new,
             // separate process is started on each call, and that process is killed again at the
             // end of this method.
-            Microsoft.Office.Interop.Excel.Application excelApp = (Microsoft.Office.Interop.Excel.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+            Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
             if (excelApp == null) { message = "Unable to create the Excel object, the computer maybe not install Excel!"; return; };
             Microsoft.Office.Interop.Excel.Workbooks workActory = excelApp.Workbooks;
             // xlWBATWorksheet starts the workbook with a single sheet. The Add below puts a second
@@ -180,7 +180,7 @@ namespace NorteTia.Excel
             {
                 string FileNameNew = saveFileDialog.FileName.ToString();
                 #region 创建表单（仅针对表名进行修改）
-                Microsoft.Office.Interop.Excel.Application excelApp = (Microsoft.Office.Interop.Excel.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+                Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
                 if (excelApp == null) { message = "Unable to create the Excel object, the computer maybe not install Excel!"; return; };
                 Microsoft.Office.Interop.Excel.Workbooks workActory = excelApp.Workbooks;
                 Microsoft.Office.Interop.Excel.Workbook workBook = workActory.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
@@ -277,7 +277,7 @@ namespace NorteTia.Excel
         private void ArrayToExcelTemplate(string[] columns, string localFilePath, string SheetName, ref string message)
         {
             #region 创建表单（仅针对表名进行修改）
-            Microsoft.Office.Interop.Excel.Application excelApp = (Microsoft.Office.Interop.Excel.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+            Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
             if (excelApp == null) { message = "Unable to create the Excel object, the computer maybe not install Excel!"; return; };
             Microsoft.Office.Interop.Excel.Workbooks workActory = excelApp.Workbooks;
             Microsoft.Office.Interop.Excel.Workbook workBook = workActory.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
@@ -476,7 +476,7 @@ namespace NorteTia.Excel
             DataSet ds;
             // The application instance is used here only to read its version, which decides the
             // provider.
-            Microsoft.Office.Interop.Excel.Application excelApp = (Microsoft.Office.Interop.Excel.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+            Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
             OleDbConnection obj_Connection = new OleDbConnection();
             try
             {
