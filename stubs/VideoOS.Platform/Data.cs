@@ -105,24 +105,26 @@ namespace VideoOS.Platform.Data
 
         public void Close() { _sequences = null; }
 
-        /// <summary>The frame at or before the UTC time inside a recording, else null.</summary>
+        /// <summary>
+        /// The latest frame at or before the UTC time (in a gap, the last frame of the sequence before it), else null.
+        /// A sequence has a frame each second from its start, and its last frame at its end.
+        /// </summary>
         public object GetAtOrBefore(DateTime utc)
         {
             if (_sequences == null) throw new CommunicationMIPException("JPEGVideoSource is not initialised");
-            foreach (SiteSequence s in _sequences)
+            SiteSequence s = null;
+            foreach (SiteSequence candidate in _sequences)
+                if (candidate.Start <= utc && (s == null || candidate.Start > s.Start)) s = candidate;
+            if (s == null) return null;
+            DateTime t = utc >= s.End ? s.End : s.Start.AddSeconds(Math.Floor((utc - s.Start).TotalSeconds));
+            return new JPEGData
             {
-                if (utc < s.Start || utc > s.End) continue;
-                DateTime t = s.Start.AddSeconds(Math.Floor((utc - s.Start).TotalSeconds));
-                return new JPEGData
-                {
-                    DateTime = t,
-                    PreviousDateTime = t > s.Start ? t.AddSeconds(-1) : t,
-                    NextDateTime = t.AddSeconds(1) <= s.End ? t.AddSeconds(1) : t,
-                    Bytes = Render(_item.Name, t),
-                    CroppingDefined = new Rectangle(0, 0, 640, 360)
-                };
-            }
-            return null;
+                DateTime = t,
+                PreviousDateTime = t == s.Start ? t : t == s.End ? s.Start.AddSeconds(Math.Ceiling((s.End - s.Start).TotalSeconds) - 1) : t.AddSeconds(-1),
+                NextDateTime = t == s.End ? t : t.AddSeconds(1) < s.End ? t.AddSeconds(1) : s.End,
+                Bytes = Render(_item.Name, t),
+                CroppingDefined = new Rectangle(0, 0, 640, 360)
+            };
         }
 
         internal static byte[] Render(string camera, DateTime utc)

@@ -1026,9 +1026,13 @@ namespace ValdeNix.Client
                                 }
                                 else if (xn2.Name.Equals("ip"))
                                 {
-                                    // The ip text fills both szChannelIp and szChannelInfo. Unlike
-                                    // the ref overload, this method ignores a chan element.
                                     struPoliceInfo.szChannelIp = xn2.InnerText;
+                                    struPoliceInfo.szChannelInfo = xn2.InnerText;
+                                }
+                                else if (xn2.Name.Equals("chan"))
+                                {
+                                    // As in the ref overload: the camera's name, which the playback
+                                    // timeline looks for among the host's cameras.
                                     struPoliceInfo.szChannelInfo = xn2.InnerText;
                                 }
                             }

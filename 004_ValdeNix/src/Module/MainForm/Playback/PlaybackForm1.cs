@@ -904,6 +904,13 @@ namespace ValdeNix.Module.MainForm.Playback
 
         private void splitContainer1_Panel1_SizeChanged(object sender, EventArgs e)
         {
+            // On Mono a distance set while the split container is still laying out is undone, so
+            // it is set once that layout is done.
+            if (sender != null && IsHandleCreated)
+            {
+                BeginInvoke(new EventHandler(splitContainer1_Panel1_SizeChanged), null, e);
+                return;
+            }
             // Reapplied on every resize, because the fixed layout values do not follow the form
             // height by themselves.
             splitContainer1.SplitterDistance = splitContainer1.Height - 90;
