@@ -19,7 +19,7 @@ namespace Tests
     /// The body-camera plug-in in the example host, on its own UI thread, with the chat through a
     /// VMS server stand-in in this process; the tests send what the service and the devices send.
     /// </summary>
-    public class ValdeNixTests : IClassFixture<ValdeNixTests.Host>
+    public partial class ValdeNixTests : IClassFixture<ValdeNixTests.Host>
     {
         public class Host : IDisposable
         {
