@@ -158,6 +158,7 @@ namespace Tests
             comparison.SnapshotList.Add(new Snapshot { Image = Jpeg(Color.Blue) });
             comparison.SnapshotList.Add(new Snapshot { Image = Jpeg(Color.Green) });
             client.Add(comparison);
+            Until(() => tiles.Controls.Count == before + 1);
             client.Add(alarm("Face Capture", ""));
 
             Until(() => tiles.Controls.Count == before + 2);
