@@ -232,7 +232,8 @@ namespace Tests
 
             Alarms.Add(new Alarm { Description = "", EventHeader = new EventHeader { Message = "PeopleCounting", Name = "PeopleCounting", Timestamp = DateTime.UtcNow, CustomTag = "Enter:7\r\nExit:2\r\nPass:0", Source = new EventSource { Name = "Body camera 1003" } } });
 
-            Until(() => Field<Label>(Display, "EnterLabel").Text == "7");
+            // The point is added last, after the labels.
+            Until(() => Field<Label>(Display, "EnterLabel").Text == "7" && curve.Points.Count == before + 1);
             Assert.Equal("5", Field<Label>(Display, "StayLabel").Text);
             Assert.Equal(before + 1, curve.Points.Count);
             Assert.Equal(7, curve.Points.Last().YValues[0]);

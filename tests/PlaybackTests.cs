@@ -73,19 +73,21 @@ namespace Tests
             return Field<TreeView>(host.Control, "PoliceTreeView").Nodes.Cast<TreeNode>().SelectMany(g => g.Nodes.Cast<TreeNode>()).FirstOrDefault(n => n.Name == id);
         }
 
-        /// <summary>A click on the node's text in the officer tree (painted meanwhile, as the host fixture keeps it unpainted).</summary>
+        /// <summary>
+        /// A click on the node's text in the officer tree. The host fixture keeps the tree unpainted (Mono can wait
+        /// forever to scroll a painted tree), so it is painted only to place the click.
+        /// </summary>
         private void Press(Func<TreeNode> find)
         {
             Ui(() =>
             {
                 TreeView tree = Field<TreeView>(host.Control, "PoliceTreeView");
                 TreeNode node = find();
-                node.Expand();
                 if (node.Parent != null) node.Parent.Expand();
                 tree.EndUpdate();
-                host.Control.GetType().GetMethod("PoliceTreeView_MouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(host.Control,
-                    new object[] { tree, new MouseEventArgs(MouseButtons.Left, 1, node.Bounds.X + 4, node.Bounds.Y + 2, 0) });
+                var click = new MouseEventArgs(MouseButtons.Left, 1, node.Bounds.X + 4, node.Bounds.Y + 2, 0);
                 tree.BeginUpdate();
+                host.Control.GetType().GetMethod("PoliceTreeView_MouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(host.Control, new object[] { tree, click });
             });
         }
 

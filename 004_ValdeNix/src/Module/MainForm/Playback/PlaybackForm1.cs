@@ -358,8 +358,12 @@ namespace ValdeNix.Module.MainForm.Playback
         {
             if (this.InvokeRequired)
             {
-                ShowEventDelegate d = new ShowEventDelegate(ShowJPEG);
-                this.BeginInvoke(d, new object[] { jpegData });
+                // The worker can outlive the window by one pass; its frame is then dropped.
+                if (this.IsHandleCreated)
+                {
+                    ShowEventDelegate d = new ShowEventDelegate(ShowJPEG);
+                    this.BeginInvoke(d, new object[] { jpegData });
+                }
             }
             else
             {
@@ -444,8 +448,11 @@ namespace ValdeNix.Module.MainForm.Playback
         {
             if ((this.InvokeRequired))
             {
-                ShowErrorDelegate d = new ShowErrorDelegate(ShowError);
-                this.BeginInvoke(d, new object[] { errorText });
+                if (this.IsHandleCreated)
+                {
+                    ShowErrorDelegate d = new ShowErrorDelegate(ShowError);
+                    this.BeginInvoke(d, new object[] { errorText });
+                }
             }
             else
             {
