@@ -3,7 +3,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Sockets;
 using System.Xml;
 using Chat.Client;
 using Chat.Entity;
@@ -31,13 +30,8 @@ namespace Tests
         public DeviceSiteFixture()
         {
             TestService.Start();
-            Random random = new Random();
-            for (int attempt = 0; Site == null; attempt++)
-            {
-                Prefix = "127.0.0." + random.Next(100, 240);
-                try { Site = Site.Start(Settings(int.Parse(Prefix.Substring(8)))); }
-                catch (SocketException) when (attempt < 10) { }
-            }
+            Site = StandIns.StartSite(Settings);
+            Prefix = Site.Devices[0].Settings.ip;
             MipDriverExchange.fnLoadDeviceInfo("admin", "admin");
             foreach (DorderixDeviceSDKInfo device in MipDriverExchange.fnGetDeviceInfo())
             {

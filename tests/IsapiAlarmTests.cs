@@ -3,7 +3,6 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using System.Threading;
 using System.Xml;
 using Chat.Client;
@@ -30,20 +29,10 @@ namespace Tests
         {
             StandIns.Start();
             SQLite.m_szDbPath = Path.Combine(Path.GetTempPath(), "isapialarm-" + Guid.NewGuid().ToString("N") + ".db");
-            Random random = new Random();
-            string ip = null;
-            for (int attempt = 0; Site == null; attempt++)
-            {
-                ip = "127.0.0." + random.Next(100, 240);
-                try
-                {
-                    Site = Site.Start(new SiteSettings { devices = {
-                        new DeviceSettings { name = "Entrance camera", ip = ip, password = "Entrance123" },
-                        new DeviceSettings { name = "Body-camera gateway", type = "gateway", ip = ip.Remove(8) + (int.Parse(ip.Substring(8)) + 1), password = "Gateway123", channels = 0,
-                            bodyCameras = { new BodyCameraSettings { policeID = "1001", devIndex = "BC-1", chanNo = 1 } } } } });
-                }
-                catch (SocketException) when (attempt < 10) { }
-            }
+            Site = StandIns.StartSite(first => new SiteSettings { devices = {
+                new DeviceSettings { name = "Entrance camera", ip = "127.0.0." + first, password = "Entrance123" },
+                new DeviceSettings { name = "Body-camera gateway", type = "gateway", ip = "127.0.0." + (first + 1), password = "Gateway123", channels = 0,
+                    bodyCameras = { new BodyCameraSettings { policeID = "1001", devIndex = "BC-1", chanNo = 1 } } } } });
             MipDriverExchange.fnLoadDeviceInfo("admin", "admin");
             Camera = MipDriverExchange.fnGetDeviceInfo().Single(d => d.m_szIP == "127.0.0.21");
             Gateway = MipDriverExchange.fnGetDeviceInfo().Single(d => d.m_szIP == "127.0.0.23");

@@ -26,18 +26,9 @@ namespace Tests
         public MetadataFixture()
         {
             TestService.Start();
-            Random random = new Random();
-            for (int attempt = 0; Site == null; attempt++)
-            {
-                int first = random.Next(100, 240);
-                try
-                {
-                    Site = Site.Start(new SiteSettings { devices = {
-                        new DeviceSettings { name = "Entrance camera", ip = "127.0.0." + first, password = "Entrance123", metadata = true },
-                        new DeviceSettings { name = "Car park camera", ip = "127.0.0." + (first + 1), password = "CarPark123", channels = 2 } } });
-                }
-                catch (SocketException) when (attempt < 10) { }
-            }
+            Site = StandIns.StartSite(first => new SiteSettings { devices = {
+                new DeviceSettings { name = "Entrance camera", ip = "127.0.0." + first, password = "Entrance123", metadata = true },
+                new DeviceSettings { name = "Car park camera", ip = "127.0.0." + (first + 1), password = "CarPark123", channels = 2 } } });
             Point();
         }
 

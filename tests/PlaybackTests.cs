@@ -21,15 +21,13 @@ namespace Tests
     /// Body-camera playback in the example host: officer 1001's camera records without a break
     /// (2024 to 2030), officer 1002's in three pieces on 6 January 2025 (site file).
     /// </summary>
-    public class PlaybackTests : IClassFixture<ValdeNixTests.Host>, IDisposable
+    public class PlaybackTests : ValdeNixHostTests, IClassFixture<ValdeNixTests.Host>, IDisposable
     {
-        private readonly ValdeNixTests.Host host;
         private readonly PlaybackForm1 form;
         private readonly TimeLineUserControl timeline;
 
-        public PlaybackTests(ValdeNixTests.Host host)
+        public PlaybackTests(ValdeNixTests.Host host) : base(host)
         {
-            this.host = host;
             form = Field<PlaybackForm1>(host.Control, "m_playbackForm");
             timeline = Field<TimeLineUserControl>(form, "m_objTimeLineUserControl");
             ChatClient.GetInstance().OnClickSend(new ChatData { szType = "PoliceGroup_Response", szData = "<PoliceGroupList><GroupName>Patrol</GroupName></PoliceGroupList>" });
@@ -51,26 +49,6 @@ namespace Tests
         {
             return "<PoliceInfo><ID>" + id + "</ID><Name>Officer " + id + "</Name><GroupName>Patrol</GroupName><Online>true</Online>"
                 + "<SOSStatus>false</SOSStatus><ip>127.0.0.23</ip><chan>Body camera " + id + "</chan></PoliceInfo>";
-        }
-
-        private T Ui<T>(Func<T> f) { return (T)host.Window.Invoke(f); }
-
-        private void Ui(Action a) { host.Window.Invoke(a); }
-
-        private static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
-        private void Until(Func<bool> condition)
-        {
-            for (int i = 0; i < 100 && !Ui(condition); i++) Thread.Sleep(50);
-            Assert.True(Ui(condition));
-        }
-
-        private TreeNode Node(string id)
-        {
-            return Field<TreeView>(host.Control, "PoliceTreeView").Nodes.Cast<TreeNode>().SelectMany(g => g.Nodes.Cast<TreeNode>()).FirstOrDefault(n => n.Name == id);
         }
 
         /// <summary>
@@ -206,15 +184,7 @@ namespace Tests
             NextFrame("Body camera 1001", DateTime.MinValue);
             DateTimePicker picker = Field<DateTimePicker>(timeline, "dateTimePicker1");
             host.Window.BeginInvoke((Action)(() => picker.Value = new DateTime(2025, 1, 6)));
-            Form message = null;
-            for (int i = 0; i < 100 && message == null; i++)
-            {
-                Thread.Sleep(50);
-                message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
-            }
-            Assert.NotNull(message);
-            Assert.Equal("Stop playback first.", Ui(() => message.Text));
-            Ui(() => message.Close());
+            Assert.Equal("Stop playback first.", CloseMessage());
             Until(() => picker.Value.Date == TimelineTime.Date);
             Assert.Equal("Forward", Mode);
         }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Sockets;
 using System.Threading;
 using Devices;
 using JalroVan.Control;
@@ -31,18 +30,9 @@ namespace Tests
         public SdkAlarmFixture()
         {
             TestService.Start();
-            Random random = new Random();
-            for (int attempt = 0; Site == null; attempt++)
-            {
-                string ip = "127.0.0." + random.Next(100, 240);
-                try
-                {
-                    Site = Site.Start(new SiteSettings { devices = {
-                        new DeviceSettings { name = "Entrance camera", ip = ip, password = "Entrance123", anpr = true, face = true },
-                        new DeviceSettings { name = "Car park camera", ip = ip.Substring(0, 8) + (int.Parse(ip.Substring(8)) + 1), password = "CarPark123", anpr = true } } });
-                }
-                catch (SocketException) when (attempt < 10) { }
-            }
+            Site = StandIns.StartSite(first => new SiteSettings { devices = {
+                new DeviceSettings { name = "Entrance camera", ip = "127.0.0." + first, password = "Entrance123", anpr = true, face = true },
+                new DeviceSettings { name = "Car park camera", ip = "127.0.0." + (first + 1), password = "CarPark123", anpr = true } } });
             MipDriverExchange.fnLoadDeviceInfo("admin", "admin");
             Entrance = MipDriverExchange.fnGetDeviceInfo().Single(d => d.m_szIP == "127.0.0.21");
             CarPark = MipDriverExchange.fnGetDeviceInfo().Single(d => d.m_szIP == "127.0.0.22");

@@ -1,4 +1,8 @@
-// Test helper: one VMS server stand-in inside the test process, on a free port, with the host SDK stand-in pointed at it.
+// Test helpers: one VMS server stand-in inside the test process, on a free port, with the host SDK stand-in pointed at
+// it; device stand-ins on free addresses.
+using System;
+using System.Net.Sockets;
+using Devices;
 using VideoOS.Platform;
 
 namespace Tests
@@ -21,6 +25,20 @@ namespace Tests
                     EnvironmentManager.Instance.MasterSite.ServerId.Serverport = _server.Start(0);
                 }
                 return _server;
+            }
+        }
+
+        /// <summary>
+        /// Plays the devices of settings(x) on free addresses from 127.0.0.x on, x a random 100..239, tried again
+        /// elsewhere (ten times at most) while an address is taken.
+        /// </summary>
+        public static Site StartSite(Func<int, SiteSettings> settings)
+        {
+            Random random = new Random();
+            for (int attempt = 0; ; attempt++)
+            {
+                try { return Site.Start(settings(random.Next(100, 240))); }
+                catch (SocketException) when (attempt < 10) { }
             }
         }
     }

@@ -19,7 +19,56 @@ namespace Tests
     /// The body-camera plug-in in the example host, on its own UI thread, with the chat through a
     /// VMS server stand-in in this process; the tests send what the service and the devices send.
     /// </summary>
-    public partial class ValdeNixTests : IClassFixture<ValdeNixTests.Host>
+    /// <summary>What the tests in the body-camera plug-in's host share: its UI thread, fields and officer tree.</summary>
+    public abstract class ValdeNixHostTests
+    {
+        protected readonly ValdeNixTests.Host host;
+
+        protected ValdeNixHostTests(ValdeNixTests.Host host) { this.host = host; }
+
+        protected T Ui<T>(Func<T> f)
+        {
+            return (T)host.Window.Invoke(f);
+        }
+
+        protected void Ui(Action a)
+        {
+            host.Window.Invoke(a);
+        }
+
+        protected static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        protected void Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !Ui(condition); i++) Thread.Sleep(50);
+            Assert.True(Ui(condition));
+        }
+
+        protected TreeNode Node(string id)
+        {
+            return Ui(() => Field<TreeView>(host.Control, "PoliceTreeView").Nodes.Cast<TreeNode>().SelectMany(g => g.Nodes.Cast<TreeNode>()).FirstOrDefault(n => n.Name == id));
+        }
+
+        /// <summary>The modal message the plug-in shows (within 5 s), after the test has closed it.</summary>
+        protected string CloseMessage()
+        {
+            Form message = null;
+            for (int i = 0; i < 100 && message == null; i++)
+            {
+                Thread.Sleep(50);
+                message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+            }
+            Assert.NotNull(message);
+            string text = Ui(() => message.Text);
+            Ui(() => message.Close());
+            return text;
+        }
+    }
+
+    public partial class ValdeNixTests : ValdeNixHostTests, IClassFixture<ValdeNixTests.Host>
     {
         public class Host : IDisposable
         {
@@ -68,11 +117,8 @@ namespace Tests
             }
         }
 
-        private readonly Host host;
-
-        public ValdeNixTests(Host host)
+        public ValdeNixTests(Host host) : base(host)
         {
-            this.host = host;
             Ui(() => Activate(ValdeNixDefinition.g_szPreviewTabName));
             Ui(() => Call("AllToolStripMenuItem_Click", null, EventArgs.Empty));
             Ui(() => Field<TextBox>("SearchTextBox").Text = "");
@@ -99,21 +145,6 @@ namespace Tests
             return ",\"GPS\":{\"divisionEW\":\"" + ew + "\",\"longitude\":" + longitude + ",\"divisionNS\":\"" + ns + "\",\"latitude\":" + latitude + "}";
         }
 
-        private T Ui<T>(Func<T> f)
-        {
-            return (T)host.Window.Invoke(f);
-        }
-
-        private void Ui(Action a)
-        {
-            host.Window.Invoke(a);
-        }
-
-        private static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
         private T Field<T>(string name)
         {
             return Field<T>(host.Control, name);
@@ -128,12 +159,6 @@ namespace Tests
         {
             ((SetViewItemBackgroundColorWorkSpaceToolbarPlugin)host.Definition.WorkSpaceToolbarPlugins.First(t => t.GenerateWorkSpaceToolbarPluginInstance().Title == title))
                 .GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().Activate();
-        }
-
-        private void Until(Func<bool> condition)
-        {
-            for (int i = 0; i < 100 && !Ui(condition); i++) Thread.Sleep(50);
-            Assert.True(Ui(condition));
         }
 
         private static void Send(string type, string data, string ip = "")
@@ -167,11 +192,6 @@ namespace Tests
         {
             return Ui(() => Field<TreeView>("PoliceTreeView").Nodes.Cast<TreeNode>()
                 .SelectMany(g => new[] { g.Text }.Concat(g.Nodes.Cast<TreeNode>().Select(n => g.Text + "/" + n.Text))).ToList());
-        }
-
-        private TreeNode Node(string id)
-        {
-            return Ui(() => Field<TreeView>("PoliceTreeView").Nodes.Cast<TreeNode>().SelectMany(g => g.Nodes.Cast<TreeNode>()).FirstOrDefault(n => n.Name == id));
         }
 
         private ValdeNixViewItemUserControl.PoliceInfo Police(string id)
@@ -348,15 +368,7 @@ namespace Tests
         public void UnknownOfficerInSOSPreviewShowsItsMessage()
         {
             Send("SOS_Preview", "9999");
-            Form message = null;
-            for (int i = 0; i < 100 && message == null; i++)
-            {
-                Thread.Sleep(50);
-                message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
-            }
-            Assert.NotNull(message);
-            Assert.Equal("The police officer does not exist.", Ui(() => message.Text));
-            Ui(() => message.Close());
+            Assert.Equal("The police officer does not exist.", CloseMessage());
         }
     }
 }

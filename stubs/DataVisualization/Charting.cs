@@ -22,7 +22,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
     {
         internal Chart Owner;
 
-        protected void Changed()
+        internal void Changed()
         {
             if (Owner != null && Owner.IsHandleCreated) Owner.Invalidate();
         }
@@ -186,8 +186,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public Color BackColor { get; set; }
         public Axis AxisX { get; private set; }
         public Axis AxisY { get; private set; }
-
-        internal void Repaint() { Changed(); }
     }
 
     public class Axis
@@ -204,9 +202,9 @@ namespace System.Windows.Forms.DataVisualization.Charting
             LineColor = Color.Black;
         }
 
-        public double Minimum { get { return m_dMinimum; } set { m_dMinimum = value; m_area.Repaint(); } }
-        public double Maximum { get { return m_dMaximum; } set { m_dMaximum = value; m_area.Repaint(); } }
-        public double Interval { get { return m_dInterval; } set { m_dInterval = value; m_area.Repaint(); } }
+        public double Minimum { get { return m_dMinimum; } set { m_dMinimum = value; m_area.Changed(); } }
+        public double Maximum { get { return m_dMaximum; } set { m_dMaximum = value; m_area.Changed(); } }
+        public double Interval { get { return m_dInterval; } set { m_dInterval = value; m_area.Changed(); } }
         public DateTimeIntervalType IntervalType { get; set; }
         public LabelStyle LabelStyle { get; private set; }
         public Color LineColor { get; set; }
@@ -261,8 +259,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public string Legend { get; set; }
         public string ToolTip { get; set; }
         public DataPointCollection Points { get; private set; }
-
-        internal void Repaint() { Changed(); }
     }
 
     public class DataPoint
@@ -282,14 +278,14 @@ namespace System.Windows.Forms.DataVisualization.Charting
         {
             double x = xValue is DateTime ? ((DateTime)xValue).ToOADate() : Convert.ToDouble(xValue);
             Add(new DataPoint { XValue = x, YValues = Array.ConvertAll(yValue, v => Convert.ToDouble(v)) });
-            m_series.Repaint();
+            m_series.Changed();
             return Count - 1;
         }
 
         protected override void ClearItems()
         {
             base.ClearItems();
-            m_series.Repaint();
+            m_series.Changed();
         }
     }
 

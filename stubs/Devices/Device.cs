@@ -95,7 +95,7 @@ namespace Devices
                         m_counts.Add(new CountSettings { channel = e.Value<int?>("channel") ?? 1, time = time, enter = e.Value<int?>("enter") ?? 0, exit = e.Value<int?>("exit") ?? 0, pass = e.Value<int?>("pass") ?? 0 });
                         break;
                     case "camera":
-                        BodyCameraSettings camera = Settings.bodyCameras.FirstOrDefault(b => b.policeID == (string)e["policeID"] || b.devIndex == (string)e["devIndex"]);
+                        BodyCameraSettings camera = BodyCamera(e);
                         if (camera == null) throw new ArgumentException("no such body camera");
                         camera.online = e.Value<bool>("online");
                         break;
@@ -221,6 +221,12 @@ namespace Devices
             } };
         }
 
+        /// <summary>The event's body camera, by policeID or devIndex; null when the gateway has none.</summary>
+        BodyCameraSettings BodyCamera(JObject e)
+        {
+            return Settings.bodyCameras.FirstOrDefault(b => b.policeID == (string)e["policeID"] || b.devIndex == (string)e["devIndex"]);
+        }
+
         /// <summary>
         /// What the device reports of an event, else null: a camera's count with the day's totals of
         /// the channel up to it; on a gateway a body camera's io (SOS), gps (decimal degrees, sent in
@@ -243,7 +249,7 @@ namespace Devices
                 return new JObject { ["EventNotificationAlert"] = a };
             }
             if (Type != "gateway" || !(type == "io" || type == "gps" || type == "camera" && e.Value<bool>("online"))) return null;
-            BodyCameraSettings b = Settings.bodyCameras.FirstOrDefault(c => c.policeID == (string)e["policeID"] || c.devIndex == (string)e["devIndex"]);
+            BodyCameraSettings b = BodyCamera(e);
             if (b == null) return null;
             a["channelID"] = b.chanNo;
             a["devIndex"] = b.devIndex;
@@ -482,14 +488,19 @@ namespace Devices
 
         static JObject Ok(HttpRequest r)
         {
-            return new JObject { ["requestURL"] = r.Uri, ["statusCode"] = 1, ["statusString"] = "OK", ["subStatusCode"] = "ok", ["errorCode"] = 0, ["errorMsg"] = "ok" };
+            return StatusJson(r, 1, "OK", "ok");
+        }
+
+        static JObject StatusJson(HttpRequest r, int code, string text, string sub)
+        {
+            return new JObject { ["requestURL"] = r.Uri, ["statusCode"] = code, ["statusString"] = text, ["subStatusCode"] = sub, ["errorCode"] = code == 1 ? 0 : 0x60000000 + code, ["errorMsg"] = sub };
         }
 
         /// <summary>The ISAPI status reply: ResponseStatus XML, or its JSON form for JSON requests.</summary>
         static HttpResponse Status(HttpRequest r, int http, int code, string text, string sub)
         {
             if (IsJson(r))
-                return Json(http, new JObject { ["requestURL"] = r.Uri, ["statusCode"] = code, ["statusString"] = text, ["subStatusCode"] = sub, ["errorCode"] = code == 1 ? 0 : 0x60000000 + code, ["errorMsg"] = sub });
+                return Json(http, StatusJson(r, code, text, sub));
             return Xml(http, "<ResponseStatus><requestURL>" + Esc(r.Uri) + "</requestURL><statusCode>" + code + "</statusCode><statusString>" + text
                 + "</statusString><subStatusCode>" + sub + "</subStatusCode></ResponseStatus>");
         }

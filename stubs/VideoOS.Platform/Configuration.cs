@@ -89,12 +89,6 @@ namespace VideoOS.Platform
         public Item GetItem(FQID fqid) { return fqid == null ? null : GetItem(fqid.ObjectId); }
 
         internal Item GetItem(Guid id) { Item item; return _byId.TryGetValue(id, out item) ? item : null; }
-
-        internal Item FindByName(string name)
-        {
-            foreach (Item item in _byId.Values) if (item.Name == name) return item;
-            return null;
-        }
     }
 
     internal class Site

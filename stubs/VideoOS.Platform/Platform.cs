@@ -11,6 +11,7 @@ using VideoOS.Platform.Messaging;
 using Message = VideoOS.Platform.Messaging.Message;
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("SmartClient")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("VmsServer")]
 
 namespace VideoOS.Platform
 {

@@ -9,7 +9,9 @@ using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using VideoOS.Platform;
 using VideoOS.Platform.Data;
+using VideoOS.Platform.Messaging;
 using VideoOS.Platform.Proxy.Alarm;
 
 namespace VmsServer
@@ -44,8 +46,6 @@ namespace VmsServer
             new Thread(AcceptLoop) { IsBackground = true }.Start();
             return ((IPEndPoint)_listener.LocalEndpoint).Port;
         }
-
-        public void Stop() { _listener.Stop(); }
 
         private void AcceptLoop()
         {
@@ -153,12 +153,9 @@ namespace VmsServer
         {
             Stamp(alarm.EventHeader);
             lock (_lock) _alarms.Add(alarm);
-            Relay(new JObject
-            {
-                ["op"] = "message", ["id"] = "Server.NewAlarmIndication",
-                ["type"] = typeof(Alarm).FullName + ", " + typeof(Alarm).Assembly.GetName().Name,
-                ["data"] = JToken.FromObject(alarm)
-            });
+            JObject line = Wire.FromMessage(new Message(MessageId.Server.NewAlarmIndication, alarm), null, null);
+            line["op"] = "message";
+            Relay(line);
             return JToken.FromObject(alarm.EventHeader.ID);
         }
 

@@ -8,6 +8,7 @@ using System.Xml;
 using Common;
 using milestoneService.Include;
 using milestoneService.Module;
+using milestoneService.Module.Encrypt;
 
 namespace milestoneService.Manage
 {
@@ -26,11 +27,29 @@ namespace milestoneService.Manage
         /// <summary>Starts listening (port 0: any free port) and returns the port.</summary>
         public static int fnStart(int iPort)
         {
+            m_listener = fnListen(iPort, "RequestListener", client => ThreadPool.QueueUserWorkItem(state => HandleClient(client)));
+            return ((IPEndPoint)m_listener.LocalEndpoint).Port;
+        }
+
+        /// <summary>
+        /// Listens on the port (0: any free port) and hands each connection to the handler, on a background
+        /// thread of the given name, until the listener is stopped.
+        /// </summary>
+        public static TcpListener fnListen(int iPort, string szName, Action<TcpClient> handleClient)
+        {
             TcpListener listener = new TcpListener(IPAddress.Any, iPort);
             listener.Start();
-            m_listener = listener;
-            new Thread(() => AcceptLoop(listener)) { IsBackground = true, Name = "RequestListener" }.Start();
-            return ((IPEndPoint)listener.LocalEndpoint).Port;
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    TcpClient client;
+                    try { client = listener.AcceptTcpClient(); }
+                    catch (Exception) { return; }
+                    handleClient(client);
+                }
+            }) { IsBackground = true, Name = szName }.Start();
+            return listener;
         }
 
         public static void fnStop()
@@ -38,17 +57,6 @@ namespace milestoneService.Manage
             if (m_listener != null)
                 m_listener.Stop();
             m_listener = null;
-        }
-
-        private static void AcceptLoop(TcpListener listener)
-        {
-            while (true)
-            {
-                TcpClient client;
-                try { client = listener.AcceptTcpClient(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(state => HandleClient(client));
-            }
         }
 
         private static void HandleClient(TcpClient client)
@@ -66,7 +74,7 @@ namespace milestoneService.Manage
                         // A connection check closes without sending anything.
                         if (szBody == null)
                             return;
-                        szReply = fnDispatch(Encoding.ASCII.GetString(Convert.FromBase64String(szBody)));
+                        szReply = fnDispatch(Base64Helper.Base64Decode(Encoding.ASCII, szBody));
                     }
                     catch (Exception ex)
                     {
@@ -74,7 +82,7 @@ namespace milestoneService.Manage
                         szReply = CommandProcess.fnPackResponseHead(null, ResponseStatus.Fail);
                     }
                     // The client decodes the reply with its default encoding.
-                    string szBase64 = Convert.ToBase64String(Encoding.Default.GetBytes(szReply));
+                    string szBase64 = Base64Helper.Base64Encode(Encoding.Default, szReply);
                     byte[] arrReply = Encoding.ASCII.GetBytes("<Head>" + szBase64.Length + "</Head>" + szBase64);
                     stream.Write(arrReply, 0, arrReply.Length);
                 }

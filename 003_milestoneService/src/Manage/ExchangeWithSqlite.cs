@@ -16,14 +16,12 @@ namespace milestoneService.Manage
     {
         public static void fnUpdateBlackListRun(List<DorderixDeviceSDKInfo> lstDeviceInfo)
         {
-            SQLite sqlite = new SQLite();
-            foreach (DataRow list in sqlite.ExecuteQuery("SELECT BlackListNameIndex, BlackListName FROM BlackListName").Rows)
+            // Also to devices whose plate alarms are off, so they match the current lists once on again.
+            new ANPRSqlite().ReadBlackLists((iIndex, dtEntries, szName) =>
             {
-                DataTable dtEntries = sqlite.ExecuteQuery("SELECT LicensePlate, remark FROM BlackList WHERE BlackListNameIndex = @p0", list[0]);
-                // Also to devices whose plate alarms are off, so they match the current lists once on again.
                 foreach (DorderixDeviceSDKInfo device in lstDeviceInfo)
-                    device.fnSetBlackList(Convert.ToInt32(list[0]), dtEntries, list[1].ToString(), true);
-            }
+                    device.fnSetBlackList(iIndex, dtEntries, szName, true);
+            });
         }
 
         /// <summary>&lt;PoliceInfoList&gt; with one &lt;PoliceInfo&gt; (ID, Name, GroupName, Online, SOSStatus, ip, chan) per officer.</summary>

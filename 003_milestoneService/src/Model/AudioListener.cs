@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using milestoneService.Common;
+using milestoneService.Manage;
 
 namespace milestoneService.Model
 {
@@ -18,11 +19,21 @@ namespace milestoneService.Model
         /// <summary>Starts listening (port 0: any free port) and returns the port.</summary>
         public static int fnStart(int iPort)
         {
-            TcpListener listener = new TcpListener(IPAddress.Any, iPort);
-            listener.Start();
-            m_listener = listener;
-            m_iPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-            new Thread(() => AcceptLoop(listener)) { IsBackground = true, Name = "AudioListener" }.Start();
+            m_listener = ConvertPackage.fnListen(iPort, "AudioListener", client => new Thread(() =>
+            {
+                try
+                {
+                    AudioInstance instance = new AudioInstance();
+                    instance.fnSetTcpClient(client);
+                    instance.fnConnectClient();
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.WriteLog(typeof(AudioListener), ex);
+                    client.Close();
+                }
+            }) { IsBackground = true }.Start());
+            m_iPort = ((IPEndPoint)m_listener.LocalEndpoint).Port;
             return m_iPort;
         }
 
@@ -31,30 +42,6 @@ namespace milestoneService.Model
             if (m_listener != null)
                 m_listener.Stop();
             m_listener = null;
-        }
-
-        private static void AcceptLoop(TcpListener listener)
-        {
-            while (true)
-            {
-                TcpClient client;
-                try { client = listener.AcceptTcpClient(); }
-                catch (Exception) { return; }
-                new Thread(() =>
-                {
-                    try
-                    {
-                        AudioInstance instance = new AudioInstance();
-                        instance.fnSetTcpClient(client);
-                        instance.fnConnectClient();
-                    }
-                    catch (Exception ex)
-                    {
-                        LogHelper.WriteLog(typeof(AudioListener), ex);
-                        client.Close();
-                    }
-                }) { IsBackground = true }.Start();
-            }
         }
     }
 }

@@ -1,5 +1,6 @@
+using System;
 using System.Collections.Generic;
-using System.Text;
+using System.Data;
 using milestoneService.Include;
 using Newtonsoft.Json;
 
@@ -40,9 +41,17 @@ namespace milestoneService.Module
         /// <summary>Entries of the list with this (plain text) name, columns LicensePlate and remark.</summary>
         public string SearchBlackList(string szBlackListName)
         {
-            string szName = System.Convert.ToBase64String(Encoding.UTF8.GetBytes(szBlackListName ?? ""));
+            string szName = Encrypt.Base64Helper.Base64Encode(szBlackListName ?? "");
             return JsonConvert.SerializeObject(new SQLite().ExecuteQuery("SELECT LicensePlate, remark FROM BlackList WHERE BlackListNameIndex = "
                 + "(SELECT BlackListNameIndex FROM BlackListName WHERE BlackListName = @p0)", szName));
+        }
+
+        /// <summary>Hands each stored list to the action: its index, its entries (LicensePlate, remark) and its name.</summary>
+        public void ReadBlackLists(Action<int, DataTable, string> handle)
+        {
+            SQLite sqlite = new SQLite();
+            foreach (DataRow list in sqlite.ExecuteQuery("SELECT BlackListNameIndex, BlackListName FROM BlackListName").Rows)
+                handle(Convert.ToInt32(list[0]), sqlite.ExecuteQuery("SELECT LicensePlate, remark FROM BlackList WHERE BlackListNameIndex = @p0", list[0]), list[1].ToString());
         }
 
         public string SearchBlackListName()

@@ -797,7 +797,7 @@ namespace ValdeNix.Client
                 // Full replacement. SOS flags and GPS positions are discarded along with the old
                 // entries, and an empty reply leaves no officers.
                 this.m_lstPoliceInfo.Clear();
-                this.ParsePoliceInfoList(struChatData.szData);
+                this.ParsePoliceInfoList(struChatData.szData, ref this.m_lstPoliceInfo);
                 this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
             }
             finally
@@ -1026,13 +1026,9 @@ namespace ValdeNix.Client
                                 }
                                 else if (xn2.Name.Equals("ip"))
                                 {
+                                    // The ip text fills both szChannelIp and szChannelInfo. Unlike
+                                    // the ref overload, this method ignores a chan element.
                                     struPoliceInfo.szChannelIp = xn2.InnerText;
-                                    struPoliceInfo.szChannelInfo = xn2.InnerText;
-                                }
-                                else if (xn2.Name.Equals("chan"))
-                                {
-                                    // As in the ref overload: the camera's name, which the playback
-                                    // timeline looks for among the host's cameras.
                                     struPoliceInfo.szChannelInfo = xn2.InnerText;
                                 }
                             }

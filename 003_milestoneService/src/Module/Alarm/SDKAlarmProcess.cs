@@ -30,9 +30,7 @@ namespace milestoneService.Module.Alarm
             m_iUserID = iUserID;
             m_lstChannel = lstChannel;
             // The lists stored before this login; each later change comes through fnUpdateBlackList.
-            SQLite sqlite = new SQLite();
-            foreach (DataRow list in sqlite.ExecuteQuery("SELECT BlackListNameIndex, BlackListName FROM BlackListName").Rows)
-                fnUpdateBlackList(Convert.ToInt32(list[0]), sqlite.ExecuteQuery("SELECT LicensePlate, remark FROM BlackList WHERE BlackListNameIndex = @p0", list[0]), list[1].ToString(), true);
+            new ANPRSqlite().ReadBlackLists((iIndex, dtBlackList, szName) => fnUpdateBlackList(iIndex, dtBlackList, szName, true));
         }
 
         public void fnUpdateBlackList(int iIndex, DataTable dtBlackList, string szName, bool bBlackList)
