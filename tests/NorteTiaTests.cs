@@ -36,11 +36,13 @@ namespace Tests
         public static string SaveAs;
         public static volatile bool Answering;
         private static Form s_answered;
+        private static Thread s_ui;
+        private static volatile bool s_stopped;
 
         public static void Start()
         {
             var ready = new ManualResetEvent(false);
-            var ui = new Thread(() =>
+            s_ui = new Thread(() =>
             {
                 EnvironmentType previous = EnvironmentManager.Instance.EnvironmentType;
                 EnvironmentManager.Instance.EnvironmentType = EnvironmentType.SmartClient;
@@ -51,21 +53,43 @@ namespace Tests
                 timer.Start();
                 ready.Set();
                 // Mono's X11 queue can fail on a window another thread dropped; the loop goes on.
-                while (true)
+                while (!s_stopped)
                 {
                     try { Application.Run(); }
                     catch (NullReferenceException) { }
                 }
             }) { IsBackground = true };
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
+            s_ui.SetApartmentState(ApartmentState.STA);
+            s_ui.Start();
             ready.WaitOne();
+        }
+
+        /// <summary>
+        /// When the people counting tests are done, the plug-in leaves the alarms and the chat and its UI thread ends:
+        /// Mono's X11 driver fails at times while windows of two UI threads paint, and later classes host their own.
+        /// </summary>
+        public static void Stop()
+        {
+            DisplayUserControl display = NorteTiaDefinition.m_objNorteTia.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance();
+            NorteTia.Data.MilestoneDataInteraction.GetInstance().MilestoneAlarmNotify -= display.fnHandleMilestoneAlarmCallBack;
+            NorteTia.Data.MilestoneDataInteraction.GetInstance().ChatNotify -= display.fnHandleMilestoneChatCallBack;
+            s_stopped = true;
+            display.Invoke((Action)Application.ExitThread);
+            s_ui.Join(10000);
+        }
+
+        public class Fixture : IDisposable
+        {
+            public void Dispose() { Stop(); }
         }
 
         /// <summary>The newest modal dialog: the file name into a save dialog, OK elsewhere (its texts kept).</summary>
         private static void Answer()
         {
-            Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+            Form form;
+            // Another thread's form can open or close meanwhile; the next tick looks again.
+            try { form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible); }
+            catch (InvalidOperationException) { return; }
             if (form == null || form == s_answered || (!Answering && form.InvokeRequired)) return;
             s_answered = form;
             lock (Boxes)
@@ -91,7 +115,7 @@ namespace Tests
         }
     }
 
-    public class NorteTiaTests : IDisposable
+    public class NorteTiaTests : IClassFixture<NorteTiaUi.Fixture>, IDisposable
     {
         private static readonly NorteTiaDefinition Definition = NorteTiaUi.Definition;
         private static readonly DisplayUserControl Display;

@@ -64,7 +64,12 @@ namespace VideoOS.Platform
         {
             var r = token as Registration;
             if (r == null) return;
-            lock (_registrations) _registrations.Remove(r);
+            // The server keeps one subscription per id for this process: it ends with the id's last receiver here.
+            lock (_registrations)
+            {
+                _registrations.Remove(r);
+                if (_registrations.Exists(x => x.Id == r.Id)) return;
+            }
             TryWrite(new JObject { ["op"] = "unregister", ["id"] = r.Id });
         }
 
