@@ -52,12 +52,15 @@ namespace Tests
                 timer.Tick += (s, e) => Answer();
                 timer.Start();
                 ready.Set();
-                // Mono's X11 queue can fail on a window another thread dropped; the loop goes on.
+                // Mono's X11 queue can fail on a window another thread dropped; the loop goes on until Stop, then this
+                // thread itself closes its windows (Application.Run did not always end on an ExitThread here).
                 while (!s_stopped)
                 {
-                    try { Application.Run(); }
+                    try { Application.DoEvents(); }
                     catch (NullReferenceException) { }
+                    Thread.Sleep(10);
                 }
+                Application.ExitThread();
             }) { IsBackground = true };
             s_ui.SetApartmentState(ApartmentState.STA);
             s_ui.Start();
@@ -74,7 +77,6 @@ namespace Tests
             NorteTia.Data.MilestoneDataInteraction.GetInstance().MilestoneAlarmNotify -= display.fnHandleMilestoneAlarmCallBack;
             NorteTia.Data.MilestoneDataInteraction.GetInstance().ChatNotify -= display.fnHandleMilestoneChatCallBack;
             s_stopped = true;
-            display.Invoke((Action)Application.ExitThread);
             s_ui.Join(10000);
         }
 
