@@ -160,7 +160,8 @@ namespace Tests
             ClickTimeline(-200);
             DateTime clicked = TimelineTime.ToUniversalTime();
             Assert.True(clicked < played);
-            Assert.Equal(clicked.AddTicks(-(clicked.Ticks % TimeSpan.TicksPerSecond)), NextFrame("Body camera 1001", played));
+            // A frame the stopped playback had under way may come first.
+            Until(() => Shown == clicked.AddTicks(-(clicked.Ticks % TimeSpan.TicksPerSecond)));
             // The controller is moved to the frame shown, and the timeline with it.
             Until(() => TimelineTime.ToUniversalTime() == Shown);
         }
