@@ -51,25 +51,7 @@ namespace Tests
                 + "<SOSStatus>false</SOSStatus><ip>127.0.0.23</ip><chan>Body camera " + id + "</chan></PoliceInfo>";
         }
 
-        /// <summary>
-        /// A click on the node's text in the officer tree. The host fixture keeps the tree unpainted (Mono can wait
-        /// forever to scroll a painted tree), so it is painted only to place the click.
-        /// </summary>
-        private void Press(Func<TreeNode> find)
-        {
-            Ui(() =>
-            {
-                TreeView tree = Field<TreeView>(host.Control, "PoliceTreeView");
-                TreeNode node = find();
-                if (node.Parent != null) node.Parent.Expand();
-                tree.EndUpdate();
-                var click = new MouseEventArgs(MouseButtons.Left, 1, node.Bounds.X + 4, node.Bounds.Y + 2, 0);
-                tree.BeginUpdate();
-                host.Control.GetType().GetMethod("PoliceTreeView_MouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(host.Control, new object[] { tree, click });
-            });
-        }
-
-        private void Select(string id) { Press(() => Node(id)); }
+        private void Select(string id) { MouseDown(() => Node(id), 4); }
 
         private void Click(string control) { Ui(() => Field<Button>(form, control).PerformClick()); }
 
@@ -194,7 +176,7 @@ namespace Tests
         public void PlayWithNoOfficerSelectedShowsItsMessage()
         {
             Select("1001");
-            Press(() => Node("1001").Parent);
+            MouseDown(() => Node("1001").Parent, 4);
             Ui(() => Field<PictureBox>(form, "pictureBox").Image = new Bitmap(64, 48));
             Click("ForwardBtn");
             Assert.Equal("Stop", Mode);

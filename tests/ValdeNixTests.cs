@@ -15,10 +15,6 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>
-    /// The body-camera plug-in in the example host, on its own UI thread, with the chat through a
-    /// VMS server stand-in in this process; the tests send what the service and the devices send.
-    /// </summary>
     /// <summary>What the tests in the body-camera plug-in's host share: its UI thread, fields and officer tree.</summary>
     public abstract class ValdeNixHostTests
     {
@@ -52,6 +48,25 @@ namespace Tests
             return Ui(() => Field<TreeView>(host.Control, "PoliceTreeView").Nodes.Cast<TreeNode>().SelectMany(g => g.Nodes.Cast<TreeNode>()).FirstOrDefault(n => n.Name == id));
         }
 
+        /// <summary>
+        /// A left mouse press on the node (an officer's, or a group's), dx pixels right of where its text starts. The host
+        /// fixture keeps the tree unpainted (Mono can wait forever to scroll a painted tree), so it is painted only to place
+        /// the press.
+        /// </summary>
+        protected void MouseDown(Func<TreeNode> find, int dx)
+        {
+            Ui(() =>
+            {
+                TreeView tree = Field<TreeView>(host.Control, "PoliceTreeView");
+                TreeNode node = find();
+                if (node.Parent != null) node.Parent.Expand();
+                tree.EndUpdate();
+                host.Control.GetType().GetMethod("PoliceTreeView_MouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(host.Control, new object[] { tree, new MouseEventArgs(MouseButtons.Left, 1, node.Bounds.X + dx, node.Bounds.Y + 2, 0) });
+                tree.BeginUpdate();
+            });
+        }
+
         /// <summary>The modal message the plug-in shows (within 5 s), after the test has closed it.</summary>
         protected string CloseMessage()
         {
@@ -68,6 +83,10 @@ namespace Tests
         }
     }
 
+    /// <summary>
+    /// The body-camera plug-in in the example host, on its own UI thread, with the chat through a
+    /// VMS server stand-in in this process; the tests send what the service and the devices send.
+    /// </summary>
     public partial class ValdeNixTests : ValdeNixHostTests, IClassFixture<ValdeNixTests.Host>
     {
         public class Host : IDisposable
@@ -199,20 +218,6 @@ namespace Tests
             return Ui(() => Field<List<ValdeNixViewItemUserControl.PoliceInfo>>("m_lstPoliceInfo").Single(p => p.szPoliceID == id));
         }
 
-        /// <summary>A left mouse press on the officer's node, dx pixels right of where its text starts.</summary>
-        private void MouseDown(string id, int dx)
-        {
-            Ui(() =>
-            {
-                TreeNode node = Node(id);
-                TreeView tree = Field<TreeView>("PoliceTreeView");
-                node.Parent.Expand();
-                tree.EndUpdate();
-                Call("PoliceTreeView_MouseDown", tree, new MouseEventArgs(MouseButtons.Left, 1, node.Bounds.X + dx, node.Bounds.Y + 2, 0));
-                tree.BeginUpdate();
-            });
-        }
-
         /// <summary>The markers drawn on the map: officer ID and latitude, longitude.</summary>
         private Dictionary<string, Tuple<double, double>> Markers()
         {
@@ -317,7 +322,7 @@ namespace Tests
         {
             Send("Event_IO", Event("SOS button"), "1003");
             Until(() => Police("1003").bSOSStatus);
-            MouseDown("1003", -4);
+            MouseDown(() => Node("1003"), -4);
             Assert.False(Police("1003").bSOSStatus);
             Assert.Equal(4, Node("1003").ImageIndex);
             Assert.Equal("", Ui(() => Field<Label>("SOSCountLabel").Text ?? ""));
@@ -346,7 +351,7 @@ namespace Tests
         [Fact]
         public void SelectingAnOfficerStartsTheLiveViewOfItsCamera()
         {
-            MouseDown("1001", 4);
+            MouseDown(() => Node("1001"), 4);
             Assert.Equal("1001", WaitSent("StartPreview_Request").szData);
             Send("StartPreview_Response", "Body camera 1001");
             ImageViewerControl viewer = Field<ImageViewerControl>(Field<Form>("m_previewForm"), "m_imageViewer");
