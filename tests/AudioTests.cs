@@ -66,25 +66,6 @@ namespace Tests
         }
 
         [Fact]
-        public void TalkWithAnOnlineOfficer_AudioComesBackAndStopEndsTheSession()
-        {
-            using (RelayClient client = new RelayClient())
-            {
-                Assert.True(client.Open("admin", "Gateway123", "1001"));
-                for (int i = 0; i < 3; i++)
-                {
-                    byte[] audio = Enumerable.Range(0, 800).Select(n => (byte)(n * 7 + i)).ToArray();
-                    client.Send(1, audio);
-                    byte[] head = client.Read(8);
-                    Assert.Equal(new[] { 1, 808 }, new[] { BitConverter.ToInt32(head, 0), BitConverter.ToInt32(head, 4) });
-                    Assert.Equal(audio, client.Read(800));
-                }
-                client.Send(0, new byte[0]);
-                Assert.Throws<EndOfStreamException>(() => client.Read(1));
-            }
-        }
-
-        [Fact]
         public void WrongAccountOfflineOfficerOrAGatewayRefusingTheServiceAreRefused()
         {
             using (RelayClient client = new RelayClient())

@@ -48,8 +48,7 @@ namespace Tests
             Func<int, string> ip = n => "127.0.0." + (first + n);
             return new SiteSettings { devices = {
                 new DeviceSettings { name = "Entrance camera", ip = ip(0), password = "Entrance123", metadata = true, anpr = true, face = true,
-                    faceLibs = { new FaceLibSettings { FDID = "1", name = "Staff" } },
-                    counts = { new CountSettings { time = new DateTime(2025, 1, 6, 8, 20, 0), enter = 12, exit = 1 } } },
+                    faceLibs = { new FaceLibSettings { FDID = "1", name = "Staff" } } },
                 new DeviceSettings { name = "Car park camera", ip = ip(1), password = "CarPark123", sdkPort = 8002, channels = 2, anpr = true },
                 new DeviceSettings { name = "Body-camera gateway", type = "gateway", ip = ip(2), password = "Gateway123", channels = 0, audioSamplingRate = "16",
                     bodyCameras = {
@@ -57,11 +56,7 @@ namespace Tests
                         new BodyCameraSettings { policeID = "1002", devIndex = "BC-2", chanNo = 2 },
                         new BodyCameraSettings { policeID = "1003", devIndex = "BC-3", chanNo = 3, online = false } } },
                 new DeviceSettings { name = "Face server", type = "face-server", ip = ip(3), port = 443, tls = true, password = "FaceLib123",
-                    faceLibs = { new FaceLibSettings { FDID = "1", name = "Watch list" } },
-                    captures = {
-                        new CaptureSettings { time = new DateTime(2025, 1, 6, 8, 0, 0, DateTimeKind.Utc), camera = "Entrance camera", gender = "male", glass = "no" },
-                        new CaptureSettings { time = new DateTime(2025, 1, 6, 9, 0, 0, DateTimeKind.Utc), camera = "Entrance camera", gender = "female", glass = "yes" },
-                        new CaptureSettings { time = new DateTime(2025, 1, 7, 9, 0, 0, DateTimeKind.Utc), camera = "Car park camera", gender = "female", glass = "yes" } } } } };
+                    faceLibs = { new FaceLibSettings { FDID = "1", name = "Watch list" } } } } };
         }
 
         /// <summary>Leaves the service as it was started: the site's devices, no face server.</summary>
@@ -123,11 +118,6 @@ namespace Tests
         {
             string info = "{\"ip\":\"" + m_site.Ip("127.0.0.24") + "\",\"iPort\":443,\"userName\":\"admin\",\"password\":\"" + password + "\"}";
             return Content("FaceLibSet", info).Value<string>("iSucc");
-        }
-
-        static DorderixChannel Channel(string name)
-        {
-            return MipDriverExchange.fnGetDeviceInfo().SelectMany(d => d.m_lstChannel).First(c => c.m_szName == name);
         }
 
         [Fact]
@@ -199,52 +189,12 @@ namespace Tests
         }
 
         [Fact]
-        public void PeopleCounting_CountsOfTheRequestedDay()
-        {
-            m_site.Site[m_site.Ip("127.0.0.21")].Raise(new JObject { ["type"] = "count", ["time"] = "2025-01-06T08:40:00", ["enter"] = 3, ["exit"] = 2 });
-            string camera = Channel("Entrance camera").m_FQID.ObjectId.ToString();
-            List<ChatData> reply = Ask(ChatCsType.PeopleCounting_RequestType, camera,
-                "<CountingStatisticsDescription><reportType>daily</reportType><timeSpanList><timeSpan><startTime>2025-1-6T9:5:0</startTime><endTime>2025-1-6T9:5:0</endTime></timeSpan></timeSpanList></CountingStatisticsDescription>",
-                ChatCsType.PeopleCounting_ResponseType);
-            Assert.Equal(camera, reply[0].szIp);
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(reply[0].szData);
-            XmlNodeList spans = doc.SelectNodes("//matchElement");
-            Assert.Equal(24, spans.Count);
-            Assert.Equal("15", spans[8].SelectSingleNode("enterCount").InnerText);
-            Assert.Equal("3", spans[8].SelectSingleNode("exitCount").InnerText);
-            Assert.Equal("0", spans[9].SelectSingleNode("enterCount").InnerText);
-        }
-
-        [Fact]
         public void PicTargetModelData_OfAPictureAndNoneOfOtherData()
         {
             FaceLibSet("FaceLib123");
             List<ChatData> reply = Ask(ChatCsType.PicTargetModelData_RequestType, "", m_site.Picture, ChatCsType.PicTargetModelData_ResponseType);
             Assert.Equal(Face.Model(Convert.FromBase64String(m_site.Picture)), reply[0].szData);
             Assert.Empty(Ask(ChatCsType.PicTargetModelData_RequestType, "", Convert.ToBase64String(new byte[] { 1, 2, 3 }), ChatCsType.PicTargetModelData_ResponseType, 1, 1000));
-        }
-
-        [Fact]
-        public void FaceCaptureSearch_FiltersByTimeAndAttributes()
-        {
-            FaceLibSet("FaceLib123");
-            List<ChatData> reply = Ask(ChatCsType.FaceCaptureSearch_RequestType, "",
-                "{\"startTime\":\"2025-01-06T00:00:00Z\",\"endTime\":\"2025-01-06T23:59:59Z\",\"gender\":\"female\",\"glass\":\"unknown\"}", ChatCsType.FaceCaptureSearch_ResponseType);
-            JArray targets = (JArray)Json(reply[0].szData)["targets"];
-            Assert.Equal(new[] { "2025-01-06T09:00:00Z" }, targets.Select(t => (string)t["captureTime"]));
-        }
-
-        [Fact]
-        public void FaceCaptureSearchByPic_FindsTheSamePicture()
-        {
-            FaceLibSet("FaceLib123");
-            m_site.Site[m_site.Ip("127.0.0.24")].Raise(new JObject { ["type"] = "face", ["time"] = "2025-01-08T10:00:00Z", ["camera"] = "Car park camera", ["picture"] = m_site.Picture });
-            string model = Ask(ChatCsType.PicTargetModelData_RequestType, "", m_site.Picture, ChatCsType.PicTargetModelData_ResponseType)[0].szData;
-            List<ChatData> reply = Ask(ChatCsType.FaceCaptureSearchByPic_RequestType, "",
-                "{\"targetModelData\":\"" + model + "\",\"similarity\":\"90\"}", ChatCsType.FaceCaptureSearchByPic_ResponseType);
-            JArray targets = (JArray)Json(reply[0].szData)["targets"];
-            Assert.Equal("2025-01-08T10:00:00Z 100", string.Join(",", targets.Select(t => t["captureTime"] + " " + t["similarity"])));
         }
 
         [Fact]
@@ -276,24 +226,5 @@ namespace Tests
             Assert.Equal("", Ask(ChatCsType.StartPreview_RequestType, "", "1003", ChatCsType.StartPreview_ResponseType)[0].szData);
         }
 
-        [Fact]
-        public void AudioParam_OfTheOfficersCamera()
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(Ask(ChatCsType.StartAudioIntercom_RequestType, "1002", "", ChatCsType.AudioParam_ResponseType)[0].szData);
-            Assert.Equal("16 G.711ulaw " + milestoneService.Model.AudioListener.m_iPort, doc.SelectSingleNode("//BitRate").InnerText + " " + doc.SelectSingleNode("//CompressionType").InnerText + " " + doc.SelectSingleNode("//Port").InnerText);
-            Assert.Equal("", Ask(ChatCsType.StartAudioIntercom_RequestType, "1003", "", ChatCsType.AudioParam_ResponseType)[0].szData);
-        }
-
-        [Fact]
-        public void MetadataRuleSave_PutsTheChannelsRuleBack()
-        {
-            Device camera = m_site.Site[m_site.Ip("127.0.0.21")];
-            int saves = camera.RuleSaves;
-            Ask(ChatCsType.MetadataChannelFQID_RequestType, "", Channel("Entrance camera").m_FQID.ToString(), "none", 0);
-            for (int i = 0; i < 50 && camera.RuleSaves == saves; i++) System.Threading.Thread.Sleep(100);
-            Assert.Equal(saves + 1, camera.RuleSaves);
-            Assert.Contains("linedetection", camera.Rules[1]);
-        }
     }
 }

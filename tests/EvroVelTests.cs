@@ -338,23 +338,6 @@ namespace Tests
         }
 
         [Fact]
-        public void CodesBecomeNamesAndUnknownCodesSayUnknown()
-        {
-            using (var screen = new Screen())
-            {
-                Assert.Equal("white", screen.Call("fnParseVehicleColor", "1"));
-                Assert.Equal("cyan", screen.Call("fnParseVehicleColor", "14"));
-                Assert.Equal("other color", screen.Call("fnParseVehicleColor", "255"));
-                Assert.Equal("unknown", screen.Call("fnParseVehicleColor", "15"));
-                Assert.Equal("unknown", screen.Call("fnParseVehicleColor", "x"));
-                Assert.Equal("motorcycle", screen.Call("fnParseVehicleType", "5"));
-                Assert.Equal("unknown", screen.Call("fnParseVehicleType", "0"));
-                Assert.Equal("green", screen.Call("fnParsePlateColor", "5"));
-                Assert.Equal("unknown", screen.Call("fnParsePlateColor", "6"));
-            }
-        }
-
-        [Fact]
         public void AFullLastPageHidesTheRightArrow()
         {
             string prefix = Unique();

@@ -211,16 +211,21 @@ namespace Tests
         public void ADeviceThatRefusesTheLoginStaysDisabled()
         {
             DorderixDeviceSDKInfo camera = m_site.Camera;
-            string password = camera.m_szPWD;
-            camera.m_szPWD = "wrong";
+            DeviceSettings device = m_site.Site.Devices[0].Settings;
+            device.password = "changed";
             try
             {
                 AlarmSet(camera, true);
                 Assert.Equal(RunStatus.Disabled, Status(camera));
+                // Once the device takes the account again, arming anew enables it.
+                AlarmSet(camera, false);
+                device.password = camera.m_szPWD;
+                AlarmSet(camera, true);
+                Assert.Equal(RunStatus.Enabled, Status(camera));
             }
             finally
             {
-                camera.m_szPWD = password;
+                device.password = camera.m_szPWD;
                 AlarmSet(camera, false);
             }
         }

@@ -192,10 +192,22 @@ namespace Tests
         [Fact]
         public void AWrongDevicePasswordLeavesTheStatusDisabled()
         {
+            DeviceSettings device = _site.Site.Devices[1].Settings;
             SetANPR(_site.CarPark, true);
             Assert.False(WaitStatus(_site.CarPark, 2, RunStatus.Enabled, 1500));
             Assert.True(WaitStatus(_site.CarPark, 2, RunStatus.Disabled, 100));
-            SetANPR(_site.CarPark, false);
+            // Once the device takes the stored password, the same request logs in and enables.
+            device.password = _site.CarPark.m_szPWD;
+            try
+            {
+                SetANPR(_site.CarPark, true);
+                Assert.True(WaitStatus(_site.CarPark, 2, RunStatus.Enabled));
+            }
+            finally
+            {
+                SetANPR(_site.CarPark, false);
+                device.password = "CarPark123";
+            }
         }
     }
 }

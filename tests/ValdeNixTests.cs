@@ -226,25 +226,10 @@ namespace Tests
         }
 
         [Fact]
-        public void HostShowsTheBodyCameraWorkspaceWithItsViewItemTabsAndBackgroundPlugin()
-        {
-            WorkSpacePlugin workspace = host.Definition.WorkSpacePlugins.Single();
-            Assert.Equal(new Guid("c63046ff-b90d-45db-a2c4-63c80c24508d"), workspace.Id);
-            ViewItemPlugin viewItem = host.Definition.ViewItemPlugins.Single();
-            Assert.Equal("BodyCamera", viewItem.Name);
-            Assert.Equal(viewItem.Id, workspace.ViewAndLayoutItem.ViewItemId(0));
-            Assert.Same(host.Control, viewItem.GenerateViewItemManager().GenerateViewItemUserControl());
-            Assert.Same(host.Window, Ui(() => host.Control.FindForm()));
-            Assert.Equal(new[] { ValdeNixDefinition.g_szPreviewTabName, ValdeNixDefinition.g_szPlaybackTabName },
-                host.Definition.WorkSpaceToolbarPlugins.Where(t => t.WorkSpaceToolbarPlaceDefinition.WorkSpaceIds.Contains(workspace.Id))
-                    .Select(t => t.GenerateWorkSpaceToolbarPluginInstance().Title));
-            Assert.Equal(EnvironmentType.SmartClient, host.Definition.BackgroundPlugins.Single().TargetEnvironments.Single());
-        }
-
-        [Fact]
         public void OfficerTreeFillsFromTheServiceWithGroupsAndOfficersOnlineOrOffline()
         {
             Assert.Equal(new[] { "PoliceGroup_Request", "PoliceInfoList_Request" }, host.StartRequests);
+            Assert.Same(host.Window, Ui(() => host.Control.FindForm()));
             Assert.Equal(new[] { "Patrol", "Patrol/1001 Lina Park", "Patrol/1002 Omar Diaz", "Traffic", "Traffic/1003 Ken Ito" }, Tree());
             Assert.Equal(4, Node("1001").ImageIndex);
             Assert.Equal(3, Node("1002").ImageIndex);

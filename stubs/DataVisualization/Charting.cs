@@ -12,9 +12,9 @@ using System.Windows.Forms;
 namespace System.Windows.Forms.DataVisualization.Charting
 {
     public enum SeriesChartType { Line }
-    public enum ChartDashStyle { NotSet, Dash, DashDot, DashDotDot, Dot, Solid }
-    public enum DateTimeIntervalType { Auto, Number, Years, Months, Weeks, Days, Hours, Minutes, Seconds }
-    public enum Docking { Top, Right, Bottom, Left }
+    public enum ChartDashStyle { NotSet, Dash }
+    public enum DateTimeIntervalType { Auto, Hours }
+    public enum Docking { Top }
     public enum ChartElementType { Nothing, DataPoint }
 
     /// <summary>A part of a chart; a change repaints the chart it belongs to.</summary>
@@ -125,7 +125,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
         {
             double step = axis.Interval > 0 ? axis.Interval : (axis.Maximum - axis.Minimum) / 10;
             if (bHorizontal && axis.IntervalType == DateTimeIntervalType.Hours) step /= 24;
-            if (bHorizontal && axis.IntervalType == DateTimeIntervalType.Minutes) step /= 24 * 60;
             using (var line = new Pen(axis.LineColor))
             using (var text = new SolidBrush(axis.LabelStyle.ForeColor))
             {

@@ -18,7 +18,7 @@ namespace Devices
     /// <summary>
     /// One device of the settings. Events a person hands in (POST /standin/event) are kept in
     /// <see cref="Events"/> and raised through <see cref="EventRaised"/>, so other parts of this
-    /// program (alarm and event-stream stand-ins) and other processes (GET /standin/events?from=N) read them.
+    /// program (alarm and event-stream stand-ins) read them.
     /// </summary>
     public class Device
     {
@@ -117,9 +117,6 @@ namespace Devices
         {
             if (r.Path == "/standin/event" && r.Method == "POST")
                 return Json(200, Raise(JObject.Parse(r.Text)));
-            if (r.Path == "/standin/events")
-                lock (m_lock)
-                    return Json(200, new JArray(Events.Skip(Math.Max(0, int.Parse(r.Arg("from") ?? "1") - 1))));
             return Status(r, 404, 4, "Invalid Operation", "notSupport");
         }
         #endregion
@@ -149,7 +146,7 @@ namespace Devices
                 if (Is(r, "GET", "/ISAPI/Event/notification/alertStream", out m))
                     return AlertStream();
                 if (Is(r, "GET", "/ISAPI/System/deviceInfo", out m))
-                    return DeviceInfo(r);
+                    return DeviceInfo();
                 if (Is(r, "GET", "/ISAPI/System/capabilities", out m))
                     return Xml(200, "<DeviceCap><SysCap><isSupportMetadata>" + Flag(Settings.metadata) + "</isSupportMetadata></SysCap>"
                         + "<EventCap><isSupportFaceContrast>" + Flag(Settings.face) + "</isSupportFaceContrast></EventCap></DeviceCap>");
@@ -267,12 +264,10 @@ namespace Devices
         #endregion
 
         #region system
-        HttpResponse DeviceInfo(HttpRequest r)
+        HttpResponse DeviceInfo()
         {
             string deviceType = Type == "gateway" ? "Gateway" : Type == "face-server" ? "FaceServer" : "IPCamera";
-            if (IsJson(r))
-                return Json(200, new JObject { ["DeviceInfo"] = new JObject { ["deviceName"] = Settings.name, ["deviceID"] = Settings.ip, ["model"] = "stand-in", ["deviceType"] = deviceType } });
-            return Xml(200, "<DeviceInfo><deviceName>" + Esc(Settings.name) + "</deviceName><deviceID>" + Settings.ip + "</deviceID><model>stand-in</model><deviceType>" + deviceType + "</deviceType></DeviceInfo>");
+            return Json(200, new JObject { ["DeviceInfo"] = new JObject { ["deviceName"] = Settings.name, ["deviceID"] = Settings.ip, ["model"] = "stand-in", ["deviceType"] = deviceType } });
         }
 
         static string Access(int id, string protocol, int port)
@@ -293,7 +288,7 @@ namespace Devices
                     ["devStatus"] = b.online ? "online" : "offline",
                     ["EhomeParams"] = new JObject { ["EhomeID"] = b.policeID, ["chanNo"] = b.chanNo } } });
             return Json(200, new JObject { ["SearchResult"] = new JObject {
-                ["numOfMatches"] = matches.Count, ["totalMatches"] = Settings.bodyCameras.Count, ["MatchList"] = matches } });
+                ["numOfMatches"] = matches.Count, ["MatchList"] = matches } });
         }
 
         HttpResponse TwoWayAudio(HttpRequest r)
@@ -384,11 +379,11 @@ namespace Devices
             if (IsJson(r))
             {
                 JObject ok = Ok(r);
-                ok["FDLib"] = new JArray(Settings.faceLibs.Select(l => new JObject { ["FDID"] = l.FDID, ["name"] = l.name, ["faceLibType"] = l.faceLibType }));
+                ok["FDLib"] = new JArray(Settings.faceLibs.Select(l => new JObject { ["FDID"] = l.FDID, ["name"] = l.name }));
                 return Json(200, ok);
             }
             return Xml(200, "<FDLibBaseCfgList>" + string.Concat(Settings.faceLibs.Select(l =>
-                "<FDLibBaseCfg><FDID>" + Esc(l.FDID) + "</FDID><name>" + Esc(l.name) + "</name><faceLibType>" + l.faceLibType + "</faceLibType></FDLibBaseCfg>")) + "</FDLibBaseCfgList>");
+                "<FDLibBaseCfg><FDID>" + Esc(l.FDID) + "</FDID><name>" + Esc(l.name) + "</name></FDLibBaseCfg>")) + "</FDLibBaseCfgList>");
         }
 
         HttpResponse Upload(HttpRequest r)
@@ -435,9 +430,8 @@ namespace Devices
                 .Select(c => new { c, similarity = byPicture ? Face.Similarity(model, c.Model) : 0 })
                 .Where(x => !byPicture || x.similarity >= threshold)
                 .OrderByDescending(x => x.similarity).ThenBy(x => x.c.Info.time).ToList();
-            int position = con.Value<int?>("searchResultPosition") ?? 0, max = con.Value<int?>("maxResults") ?? 100;
             JArray targets = new JArray();
-            foreach (var x in found.Skip(position).Take(max))
+            foreach (var x in found)
             {
                 JObject t = new JObject { ["captureTime"] = x.c.Info.time.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ"), ["cameraName"] = x.c.Info.camera,
                     ["ageGroup"] = x.c.Info.ageGroup, ["gender"] = x.c.Info.gender, ["glass"] = x.c.Info.glass, ["smile"] = x.c.Info.smile,
@@ -447,7 +441,6 @@ namespace Devices
             }
             JObject ok = Ok(r);
             ok["numOfMatches"] = targets.Count;
-            ok["totalMatches"] = found.Count;
             ok["targets"] = targets;
             return Json(200, ok);
         }

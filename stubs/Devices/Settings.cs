@@ -45,7 +45,7 @@ namespace Devices
 
     public class FaceLibSettings
     {
-        public string FDID, name, faceLibType = "blackFD";
+        public string FDID, name;
     }
 
     /// <summary>A body camera (or a dock station, devType "DockStation") behind a gateway.</summary>

@@ -31,9 +31,9 @@ namespace VideoOS.Platform.Proxy.Alarm
         public string CustomTag { get; set; }
     }
 
-    public enum Operator { Equals, NotEquals, LessThan, GreaterThan, BeginsWith, Contains }
+    public enum Operator { Equals, LessThan, GreaterThan }
 
-    public enum Target { Message, SourceName, ObjectName, Timestamp, State, Priority, CustomTag }
+    public enum Target { Message, SourceName, ObjectName, Timestamp }
 
     public enum Order { Ascending, Descending }
 

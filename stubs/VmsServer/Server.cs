@@ -222,19 +222,15 @@ namespace VmsServer
 
         private static bool Meets(object actual, Condition c)
         {
-            if (actual == null) return c.Operator == Operator.NotEquals && c.Value != null;
+            if (actual == null) return false;
             int cmp;
             if (actual is DateTime) cmp = ((DateTime)actual).CompareTo(Convert.ToDateTime(c.Value).ToUniversalTime());
-            else if (actual is int) cmp = ((int)actual).CompareTo(Convert.ToInt32(c.Value));
             else cmp = string.CompareOrdinal((string)actual, Convert.ToString(c.Value));
             switch (c.Operator)
             {
                 case Operator.Equals: return cmp == 0;
-                case Operator.NotEquals: return cmp != 0;
                 case Operator.LessThan: return cmp < 0;
                 case Operator.GreaterThan: return cmp > 0;
-                case Operator.BeginsWith: return ((string)actual).StartsWith(Convert.ToString(c.Value), StringComparison.Ordinal);
-                case Operator.Contains: return ((string)actual).Contains(Convert.ToString(c.Value));
             }
             return false;
         }

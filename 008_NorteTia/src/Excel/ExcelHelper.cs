@@ -62,7 +62,7 @@ namespace NorteTia.Excel
             #endregion
 
             #region 创建表单（仅针对表名进行修改）
-            // The spreadsheet application is created as a COM object from its class id. A new,
+            // The spreadsheet application is created through its interop type. A new,
             // separate process is started on each call, and that process is killed again at the
             // end of this method.
             Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
