@@ -53,14 +53,16 @@ namespace Tests
                 timer.Start();
                 ready.Set();
                 // Mono's X11 queue can fail on a window another thread dropped; the loop goes on until Stop, then this
-                // thread itself closes its windows (Application.Run did not always end on an ExitThread here).
+                // thread itself closes its windows. Not through ExitThread: without Application.Run here, Mono posts its
+                // quit message to the first UI thread, the tests' own, whose next modal dialog would then end at once.
                 while (!s_stopped)
                 {
                     try { Application.DoEvents(); }
                     catch (NullReferenceException) { }
                     Thread.Sleep(10);
                 }
-                Application.ExitThread();
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList())
+                    form.Close();
             }) { IsBackground = true };
             s_ui.SetApartmentState(ApartmentState.STA);
             s_ui.Start();
