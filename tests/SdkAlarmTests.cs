@@ -193,6 +193,7 @@ namespace Tests
         public void AWrongDevicePasswordLeavesTheStatusDisabled()
         {
             DeviceSettings device = _site.Site.Devices[1].Settings;
+            string password = device.password;
             SetANPR(_site.CarPark, true);
             Assert.False(WaitStatus(_site.CarPark, 2, RunStatus.Enabled, 1500));
             Assert.True(WaitStatus(_site.CarPark, 2, RunStatus.Disabled, 100));
@@ -206,7 +207,7 @@ namespace Tests
             finally
             {
                 SetANPR(_site.CarPark, false);
-                device.password = "CarPark123";
+                device.password = password;
             }
         }
     }
