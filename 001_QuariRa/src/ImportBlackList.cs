@@ -117,9 +117,9 @@ namespace QuariRa
                     // becomes "QUIx".
                     lic.m_szLicense = Convert.ToBase64String(Encoding.UTF8.GetBytes((dtRow[ExcelHelper.columnListOut[0]].ToString())));
                     lic.m_szRemark = Convert.ToBase64String(Encoding.UTF8.GetBytes((dtRow[ExcelHelper.columnListOut[1]].ToString())));
-                    // Base64 of an empty cell is an empty string, so rows with no plate are
-                    // dropped here. The 2000 limit above counts rows before this filter.
-                    if (!lic.m_szLicense.Trim().Equals(""))
+                    // Rows whose plate cell is empty or blank are dropped here. The 2000 limit
+                    // above counts rows before this filter.
+                    if (!dtRow[ExcelHelper.columnListOut[0]].ToString().Trim().Equals(""))
                     {
                         lstbl.m_lstBlackList.Add(lic);
                     }
