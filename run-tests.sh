@@ -6,6 +6,8 @@ export MONO_IOMAP=all
 dotnet build VmsParts.slnx -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 out=$(mktemp)
+# The service checks the device stand-in's certificate, which this user's Mono then trusts.
+cert-sync --user stubs/Devices/standin.crt >/dev/null
 timeout 1800 xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -parallel none "$@" 2>&1 | tee "$out"
 summary=$(grep -E "Total: [0-9]+" "$out" | tail -1)
 total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/')

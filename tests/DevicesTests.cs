@@ -88,7 +88,7 @@ namespace Tests
         }
 
         /// <summary>Sends the service a chat request and returns the replies of the given type that come back within the time.</summary>
-        static List<ChatData> Ask(string type, string ip, string data, string replyType, int count = 1, int wait = 5000)
+        static List<ChatData> Ask(string type, string ip, string data, string replyType, int count = 1, int wait = 5000, string uuid = null)
         {
             BlockingCollection<ChatData> replies = new BlockingCollection<ChatData>();
             MessageReceiver receiver = (message, dest, source) =>
@@ -100,7 +100,7 @@ namespace Tests
             ChatClient.GetInstance().ChatEvent += receiver;
             try
             {
-                ChatClient.GetInstance().OnClickSend(new ChatData { szType = type, szIp = ip, szData = data });
+                ChatClient.GetInstance().OnClickSend(new ChatData { szType = type, szIp = ip, szData = data, szUuid = uuid });
                 List<ChatData> result = new List<ChatData>();
                 ChatData one;
                 while (result.Count < count && replies.TryTake(out one, wait)) result.Add(one);
@@ -114,9 +114,9 @@ namespace Tests
             return JsonConvert.DeserializeObject<JObject>(text, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
         }
 
-        string FaceLibSet(string password)
+        string FaceLibSet(string password, string ip = null)
         {
-            string info = "{\"ip\":\"" + m_site.Ip("127.0.0.24") + "\",\"iPort\":443,\"userName\":\"admin\",\"password\":\"" + password + "\"}";
+            string info = "{\"ip\":\"" + (ip ?? m_site.Ip("127.0.0.24")) + "\",\"iPort\":443,\"userName\":\"admin\",\"password\":\"" + password + "\"}";
             return Content("FaceLibSet", info).Value<string>("iSucc");
         }
 
@@ -186,6 +186,12 @@ namespace Tests
             config = Content("FaceLibConfig", "");
             Assert.Equal(2, (int)config["iSucc"]);
             Assert.Equal("", (string)config["ip"]);
+
+            // A face server whose certificate does not name its address (127.0.1.x) is not logged in to.
+            Site other = StandIns.StartSite(first => new SiteSettings { devices = {
+                new DeviceSettings { name = "Face server", type = "face-server", ip = "127.0.1." + first, port = 443, tls = true, password = "FaceLib123" } } });
+            try { Assert.Equal("2", FaceLibSet("FaceLib123", other.Devices[0].Settings.ip)); }
+            finally { other.Stop(); }
         }
 
         [Fact]
@@ -224,6 +230,8 @@ namespace Tests
         {
             Assert.Equal("Body camera 1001", Ask(ChatCsType.StartPreview_RequestType, "", "1001", ChatCsType.StartPreview_ResponseType)[0].szData);
             Assert.Equal("", Ask(ChatCsType.StartPreview_RequestType, "", "1003", ChatCsType.StartPreview_ResponseType)[0].szData);
+            // The reply carries the request's id.
+            Assert.Equal("preview-1", Ask(ChatCsType.StartPreview_RequestType, "", "1001", ChatCsType.StartPreview_ResponseType, uuid: "preview-1")[0].szUuid);
         }
 
     }

@@ -173,7 +173,7 @@ namespace milestoneService.Manage
                     itemChat.szIp = convreChannel.m_FQID.ObjectId.ToString();
                     itemChat.szData = result;
                     itemChat.szType = ChatCsType.PeopleCounting_ResponseType;
-                    if (itemChat.szUuid != null && !itemChat.szUuid.Equals(""))
+                    if (data.szUuid != null && !data.szUuid.Equals(""))
                     {
                         itemChat.szUuid = data.szUuid;
                     }
@@ -214,7 +214,7 @@ namespace milestoneService.Manage
 
             ret.szData = PreviewUnitID;
             ret.szType = ChatCsType.StartPreview_ResponseType;
-            if (ret.szUuid != null && !ret.szUuid.Equals(""))
+            if (data.szUuid != null && !data.szUuid.Equals(""))
             {
                 ret.szUuid = data.szUuid;
             }
@@ -291,7 +291,7 @@ namespace milestoneService.Manage
 
             ret.szData = strIntercomParam;
             ret.szType = ChatCsType.AudioParam_ResponseType;
-            if (ret.szUuid != null && !ret.szUuid.Equals(""))
+            if (data.szUuid != null && !data.szUuid.Equals(""))
             {
                 ret.szUuid = data.szUuid;
             }
@@ -303,7 +303,7 @@ namespace milestoneService.Manage
             ret.szIp = "";
             ret.szData = ExchangeWithSqlite.fnUpdateGroupInfo();
             ret.szType = ChatCsType.PoliceGroup_ResponseType;
-            if (ret.szUuid != null && !ret.szUuid.Equals(""))
+            if (data.szUuid != null && !data.szUuid.Equals(""))
             {
                 ret.szUuid = data.szUuid;
             }
@@ -315,7 +315,7 @@ namespace milestoneService.Manage
             ret.szIp = "";
             ret.szData = ExchangeWithSqlite.fnUpdatePoliceInfo();
             ret.szType = ChatCsType.PoliceInfoList_ResponseType;
-            if (ret.szUuid != null && !ret.szUuid.Equals(""))
+            if (data.szUuid != null && !data.szUuid.Equals(""))
             {
                 ret.szUuid = data.szUuid;
             }
@@ -327,7 +327,6 @@ namespace milestoneService.Manage
             DorderixDeviceInfo tmpDevice = MipDriverExchange.fnGetFaceLibDeviceInfo();
             byte[] imgByte = null;
             imgByte = Convert.FromBase64String(data.szData);
-            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => true;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
             var postUrl = "https://" + tmpDevice.m_szIP + ":" + tmpDevice.m_iPort + "/ISAPI/Intelligent/uploadStorageCloud?format=json";
             UploadStorageInfo uploadStorageInfo = new UploadStorageInfo();
@@ -363,7 +362,7 @@ namespace milestoneService.Manage
                     ret.szIp = "no ip";
                     ret.szData = pictureAnalysisRet.targets[0].targetModelData;
                     ret.szType = ChatCsType.PicTargetModelData_ResponseType;
-                    if (ret.szUuid != null && !ret.szUuid.Equals(""))
+                    if (data.szUuid != null && !data.szUuid.Equals(""))
                     {
                         ret.szUuid = data.szUuid;
                     }
@@ -378,7 +377,6 @@ namespace milestoneService.Manage
             if (con == null)
                 return false;
             DorderixDeviceInfo tmpDevice = MipDriverExchange.fnGetFaceLibDeviceInfo();
-            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => true;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
             var serverUrl = "https://" + tmpDevice.m_szIP + "/ISAPI/SDT/Face/pictureAnalysis";//根据入队算法库ip地址做修改
             WebClient webClient = new WebClient();
@@ -414,7 +412,7 @@ namespace milestoneService.Manage
                 itemChat.szIp = "";
                 itemChat.szData = "Online";
                 itemChat.szType = ChatCsType.FaceRecognitionStatus_ResponseType;
-                if (itemChat.szUuid != null && !itemChat.szUuid.Equals(""))
+                if (data.szUuid != null && !data.szUuid.Equals(""))
                 {
                     itemChat.szUuid = data.szUuid;
                 }
@@ -426,7 +424,7 @@ namespace milestoneService.Manage
             ret.szIp = "";
             ret.szData = "Offline";
             ret.szType = ChatCsType.FaceRecognitionStatus_ResponseType;
-            if (ret.szUuid != null && !ret.szUuid.Equals(""))
+            if (data.szUuid != null && !data.szUuid.Equals(""))
             {
                 ret.szUuid = data.szUuid;
             }
@@ -435,7 +433,6 @@ namespace milestoneService.Manage
         private static void HandleFaceRecognitionLibNameRequest(ChatData data)
         {
             DorderixDeviceInfo tmpDevice = MipDriverExchange.fnGetFaceLibDeviceInfo();
-            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => true;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
             var serverUrl = string.Empty;
             UTF8Encoding encoding = new UTF8Encoding();
@@ -460,7 +457,7 @@ namespace milestoneService.Manage
                 itemChat.szIp = "";
                 itemChat.szData = result;
                 itemChat.szType = ChatCsType.FaceRecognitionLibName_ResponseType;
-                if (itemChat.szUuid != null && !itemChat.szUuid.Equals(""))
+                if (data.szUuid != null && !data.szUuid.Equals(""))
                 {
                     itemChat.szUuid = data.szUuid;
                 }
@@ -470,7 +467,6 @@ namespace milestoneService.Manage
         private static void HandleFaceCaptureSearchByPicRequest(ChatData data)
         {
             DorderixDeviceInfo tmpDevice = MipDriverExchange.fnGetFaceLibDeviceInfo();
-            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => true;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
             if (tmpDevice.m_RunStatus != DorderixDeviceInfo.EM_FACE_STATUS.ONLINE)
             {
@@ -496,7 +492,7 @@ namespace milestoneService.Manage
                     itemChat.szIp = "";
                     itemChat.szData = result;
                     itemChat.szType = ChatCsType.FaceCaptureSearchByPic_ResponseType;
-                    if (itemChat.szUuid != null && !itemChat.szUuid.Equals(""))
+                    if (data.szUuid != null && !data.szUuid.Equals(""))
                     {
                         itemChat.szUuid = data.szUuid;
                     }
@@ -514,7 +510,6 @@ namespace milestoneService.Manage
         {
             LogHelper.WriteLog(typeof(MipDriverExchange), "HandleFaceCaptureSearchRequest");
             DorderixDeviceInfo tmpDevice = MipDriverExchange.fnGetFaceLibDeviceInfo();
-            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => true;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
             if (tmpDevice.m_RunStatus != DorderixDeviceInfo.EM_FACE_STATUS.ONLINE)
             {
@@ -538,7 +533,7 @@ namespace milestoneService.Manage
                     itemChat.szIp = "";
                     itemChat.szData = result;
                     itemChat.szType = ChatCsType.FaceCaptureSearch_ResponseType;
-                    if (itemChat.szUuid != null && !itemChat.szUuid.Equals(""))
+                    if (data.szUuid != null && !data.szUuid.Equals(""))
                     {
                         itemChat.szUuid = data.szUuid;
                     }
@@ -579,7 +574,7 @@ namespace milestoneService.Manage
                         itemChat.szIp = iDorderixDevice.m_szIP;
                         itemChat.szData = strResult;
                         itemChat.szType = ChatCsType.FaceDeviceLibName_ResponseType;
-                        if (itemChat.szUuid != null && !itemChat.szUuid.Equals(""))
+                        if (data.szUuid != null && !data.szUuid.Equals(""))
                         {
                             itemChat.szUuid = data.szUuid;
                         }

@@ -214,7 +214,6 @@ namespace milestoneService.Manage
                 string reqURL = "https://" + deviceInfo.m_szIP + ":" + deviceInfo.m_iPort + "/ISAPI/Security/userCheck";
                 string responseString = string.Empty;
 
-                ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback((sender, certificate, chain, sslPolicyErrors) => true); //验证服务器证书回调自动验证
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 HttpClient httpClient = new HttpClient();
                 int statusInfo = httpClient.HttpRequest(deviceInfo.m_szUserName, deviceInfo.m_szPWD, reqURL, reqType, ref responseString);
@@ -249,7 +248,6 @@ namespace milestoneService.Manage
                 ip = devInfo.ip; username = devInfo.userName; password = devInfo.password; port = devInfo.iPort;
                 MipDriverExchange.m_webClient.Credentials = new NetworkCredential(username, password);
                 MipDriverExchange.m_webClient.BaseAddress = "https://" + ip + ":" + port;
-                ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback((sender, certificate, chain, sslPolicyErrors) => true); //验证服务器证书回调自动验证
 
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
