@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Xml;
 using Chat.Client;
@@ -118,6 +119,23 @@ namespace Tests
             m_site.Site.Devices[0].Raise(new JObject { ["type"] = "count", ["enter"] = 1 });
             Thread.Sleep(1000);
             Assert.Equal(before, PeopleCounting("Entrance camera").Length);
+        }
+
+        [Fact]
+        public void AlarmOnAndOffAtOnceEndsWithoutAService()
+        {
+            DorderixDeviceSDKInfo camera = m_site.Camera;
+            MethodInfo sync = typeof(ConvertPackage).Assembly.GetType("milestoneService.Manage.CommandProcess").GetMethod("fnSyncAlarm");
+            for (int i = 0; i < 100; i++)
+            {
+                foreach (bool status in new[] { true, false })
+                {
+                    camera.m_bAlarmStatus = status;
+                    sync.Invoke(null, new object[] { camera });
+                }
+                for (int j = 0; j < 500 && camera.m_AlarmService != null; j++) Thread.Sleep(10);
+                Assert.Null(camera.m_AlarmService);
+            }
         }
 
         [Fact]

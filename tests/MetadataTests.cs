@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Xml;
 using Chat.Client;
@@ -155,6 +156,24 @@ namespace Tests
             }
             finally { Set(id, false, port); }
             Assert.Equal(RunStatus.Disabled, WaitFor(id, RunStatus.Disabled));
+        }
+
+        [Fact]
+        public void MetadataOnAndOffAtOnceEndsWithoutADriver()
+        {
+            DorderixDeviceSDKInfo device = m_site.DeviceOf("Entrance camera");
+            milestoneService.Module.DorderixChannel channel = device.m_lstChannel[0];
+            MethodInfo sync = typeof(MipDriverExchange).Assembly.GetType("milestoneService.Manage.CommandProcess").GetMethod("fnSyncMetadata");
+            for (int i = 0; i < 100; i++)
+            {
+                foreach (bool status in new[] { true, false })
+                {
+                    channel.m_bMetadataStatus = status;
+                    sync.Invoke(null, new object[] { channel, device.m_szIP, device.m_iPort, device.m_szUserName, device.m_szPWD });
+                }
+                for (int j = 0; j < 500 && channel.m_fenlaNixMipDriver != null; j++) Thread.Sleep(10);
+                Assert.Null(channel.m_fenlaNixMipDriver);
+            }
         }
 
         [Fact]

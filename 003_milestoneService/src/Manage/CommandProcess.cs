@@ -675,11 +675,11 @@ namespace milestoneService.Manage
                 // one service per device.
                 if (deviceInfo.m_bAlarmStatus && (deviceInfo.m_AlarmService == null))
                 {
-                    deviceInfo.m_AlarmService = new Module.Alarm.ISAPIAlarmService(0);
+                    Module.Alarm.ISAPIAlarmService alarmService = deviceInfo.m_AlarmService = new Module.Alarm.ISAPIAlarmService(0);
                     deviceInfo.m_AlarmService.fnSetRunStatus(RunStatus.Enabling);
                     ThreadStart threadStart = (() =>
                     {
-                        deviceInfo.m_AlarmService.fnStartAlarmWithStatus(deviceInfo.m_szIP, deviceInfo.m_iPort, deviceInfo.m_szUserName, deviceInfo.m_szPWD, deviceInfo.m_lstChannel);
+                        alarmService.fnStartAlarmWithStatus(deviceInfo.m_szIP, deviceInfo.m_iPort, deviceInfo.m_szUserName, deviceInfo.m_szPWD, deviceInfo.m_lstChannel);
                     });
                     // The service runs on its own thread, so the request returns before the camera
                     // connection is made. The reply does not mean the alarm service is running
@@ -688,10 +688,11 @@ namespace milestoneService.Manage
                 }
                 else if (!deviceInfo.m_bAlarmStatus && (deviceInfo.m_AlarmService != null))
                 {
+                    Module.Alarm.ISAPIAlarmService alarmService = deviceInfo.m_AlarmService;
                     deviceInfo.m_AlarmService.fnSetRunStatus(RunStatus.Disabling);
                     ThreadStart threadStart = (() =>
                     {
-                        deviceInfo.m_AlarmService.fnStopAlarmService();
+                        alarmService.fnStopAlarmService();
                         // The device keeps its service reference until the stop completes. A
                         // re-enable that arrives while stopping does not create a new service.
                         deviceInfo.m_AlarmService = null;
@@ -712,23 +713,24 @@ namespace milestoneService.Manage
                 // start another one.
                 if (channel.m_bMetadataStatus && channel.m_bMetadataAbility && (channel.m_fenlaNixMipDriver == null))
                 {
-                    channel.m_fenlaNixMipDriver = new MIPDriver.FenlaNixMipDriver();
+                    MIPDriver.FenlaNixMipDriver driver = channel.m_fenlaNixMipDriver = new MIPDriver.FenlaNixMipDriver();
                     channel.m_fenlaNixMipDriver.fnSetRunStatus(RunStatus.Enabling);
                     ThreadStart threadStart = (() =>
                     {
                         // Each start gets its own MetadataService instance.
                         Device.MetadataService miMetadataService = new Device.MetadataService();
-                        channel.m_fenlaNixMipDriver.fnStartMetadata(szIP, iPort, szUserName, szPWD, channel, miMetadataService);
+                        driver.fnStartMetadata(szIP, iPort, szUserName, szPWD, channel, miMetadataService);
                     });
 
                     new Thread(threadStart).Start();
                 }
                 else if (!channel.m_bMetadataStatus && (channel.m_fenlaNixMipDriver != null))
                 {
+                    MIPDriver.FenlaNixMipDriver driver = channel.m_fenlaNixMipDriver;
                     channel.m_fenlaNixMipDriver.fnSetRunStatus(RunStatus.Disabling);
                     ThreadStart threadStart = (() =>
                     {
-                        channel.m_fenlaNixMipDriver.fnStopMetaData();
+                        driver.fnStopMetaData();
                         // The reference is cleared only after the stop finishes on the worker
                         // thread. Until then, a call asking to enable again sees a non-null driver
                         // and starts nothing.
