@@ -33,10 +33,12 @@ namespace Tests
                 m_stream = m_client.GetStream();
             }
 
-            public void Send(int head, byte[] payload)
+            /// <summary>Sends the frame in pieces of the given size, a pause between them.</summary>
+            public void Send(int head, byte[] payload, int piece = int.MaxValue)
             {
                 byte[] frame = BitConverter.GetBytes(head).Concat(BitConverter.GetBytes(8 + payload.Length)).Concat(payload).ToArray();
-                m_stream.Write(frame, 0, frame.Length);
+                for (int i = 0; i < frame.Length; i += piece, Thread.Sleep(20))
+                    m_stream.Write(frame, i, Math.Min(piece, frame.Length - i));
             }
 
             public byte[] Read(int count)
@@ -80,6 +82,19 @@ namespace Tests
                     Assert.False(client.Open("admin", "changed", "1002"));
             }
             finally { gateway.m_szPWD = "Gateway123"; }
+        }
+
+        [Fact]
+        public void AudioThatArrivesInPiecesComesBackWhole()
+        {
+            using (RelayClient client = new RelayClient())
+            {
+                Assert.True(client.Open("admin", "Gateway123", "1001"));
+                byte[] audio = Enumerable.Range(0, 160).Select(i => (byte)i).ToArray();
+                client.Send(1, audio, 4);
+                Assert.Equal(8 + audio.Length, BitConverter.ToInt32(client.Read(8), 4));
+                Assert.Equal(audio, client.Read(audio.Length));
+            }
         }
     }
 

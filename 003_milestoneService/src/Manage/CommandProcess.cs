@@ -592,6 +592,7 @@ namespace milestoneService.Manage
             catch (Exception e)
             {
                 Common.LogHelper.WriteLog(typeof(CommandProcess),"fnAddPoliceGroup exception:" + e.ToString());
+                return fnPackResponseHead(null, ResponseStatus.Fail);
             }
             // The group list goes out before the officer info, in that order.
             ExchangeByChat.fnSendClientGroupListInfo();//添加警员组时，同步群聊客户端警员分组列表

@@ -155,6 +155,8 @@ namespace milestoneService.Model
                     return true;
                 }
 
+                DllInterface.StopRtspVoiceTalk(m_pRtsp);
+                m_pRtsp = IntPtr.Zero;
                 return false;
             }
             Common.LogHelper.WriteLog(typeof(AudioInstance), "[HandleStartVoiceTalkRequest] mismatch deviceIndex with PoliceID: " + policeID);
@@ -165,7 +167,9 @@ namespace milestoneService.Model
         {
             try
             {
-                if (m_pRtsp == IntPtr.Zero)
+                // Taken once, so the send and receive threads failing together stop the talk once.
+                IntPtr pRtsp = Interlocked.Exchange(ref m_pRtsp, IntPtr.Zero);
+                if (pRtsp == IntPtr.Zero)
                 {
                     Common.LogHelper.WriteLog(typeof(AudioInstance), "[fnStopVoiceTalk] m_pRtsp is null");
                     return;
@@ -173,8 +177,7 @@ namespace milestoneService.Model
 
                 m_bThreadExit = true;
 
-                DllInterface.StopRtspVoiceTalk(m_pRtsp);
-                m_pRtsp = IntPtr.Zero;
+                DllInterface.StopRtspVoiceTalk(pRtsp);
                 if (m_tcpStream != null)
                 {
                     m_tcpStream.Close();
@@ -320,7 +323,7 @@ namespace milestoneService.Model
                     {
                         System.Array.Clear(recByteBuf, 0, 800);
                         int iRetHeadSize = Marshal.SizeOf(structRetHead);
-                        m_tcpStream.Read(recByteBuf, 0, iRetHeadSize);
+                        fnReadFull(recByteBuf, iRetHeadSize);
                         structRetHead = (INTER_RET_HEAD)BytesToStruct(recByteBuf, structRetHead.GetType(), Marshal.SizeOf(structRetHead));
                         if (structRetHead.dwStatic == 0)
                         {
@@ -331,7 +334,7 @@ namespace milestoneService.Model
                             int iLen = structRetHead.dwLength - iRetHeadSize;
 
                             System.Array.Clear(recByteBuf, 0, 800);
-                            int recvLen = m_tcpStream.Read(recByteBuf, 0, iLen);
+                            int recvLen = fnReadFull(recByteBuf, iLen);
                             if (recvLen > 0 && recvLen <= 800)
                             {
                                 if (m_pRtsp == IntPtr.Zero)
@@ -359,6 +362,18 @@ namespace milestoneService.Model
             }
         }
         
+        // Reads iCount bytes; fewer only when the stream ends, as a head or payload may come in pieces.
+        int fnReadFull(byte[] arrBuf, int iCount)
+        {
+            int iRead = 0, n;
+            do
+            {
+                n = m_tcpStream.Read(arrBuf, iRead, iCount - iRead);
+                iRead += n;
+            } while (n > 0 && iRead < iCount);
+            return iRead;
+        }
+
         public static bool fnPoliceInfoValid(string userName, string password, string policeID)
         {
             List<DorderixDeviceSDKInfo> lstDorderixDevice = MipDriverExchange.fnGetDeviceInfo();

@@ -50,7 +50,8 @@ namespace milestoneService.Module.Alarm
 
             // The delegate is kept in a field so StopAlarm can remove the same instance from
             // ServiceMain.m_falarmData; a fresh delegate would not match and would stay
-            // subscribed.
+            // subscribed. One left by an arming that failed is removed first.
+            ServiceMain.m_falarmData -= m_fnMsgCB;
             m_fnMsgCB = new CHCNetSDK.MSGCallBack(MsgCallback);
 
             ServiceMain.m_falarmData += m_fnMsgCB;
@@ -86,12 +87,12 @@ namespace milestoneService.Module.Alarm
         /// <param name="iCommand"></param>
         public void SetAlarmType(int iCommand)
         {
-            m_lstCommand.Add(iCommand);
+            lock (m_lstCommand) m_lstCommand.Add(iCommand);
         }
 
         public bool deleteAlarmType(int iCommand)
         {
-            return m_lstCommand.Remove(iCommand);
+            lock (m_lstCommand) return m_lstCommand.Remove(iCommand);
         }
 
         /// <summary>
@@ -166,6 +167,7 @@ namespace milestoneService.Module.Alarm
             // The handler is attached to the shared ServiceMain.m_falarmData, so events for types
             // this instance has not subscribed are dropped here.
             bool bExist = false;
+            lock (m_lstCommand)
             foreach (int c in m_lstCommand)
             {
                 if (lCommand == c)
