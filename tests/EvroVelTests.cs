@@ -201,6 +201,25 @@ namespace Tests
         }
 
         [Fact]
+        public void ClickingAnUnreadAlarmKeepsItsPriority()
+        {
+            string plate = Unique(), live = Unique();
+            Guid id = Add(plate);
+            using (var screen = new Screen())
+            {
+                screen.Click(plate);
+                Assert.Equal(4, Client.Get(id).State);
+                Assert.Equal(2, Client.Get(id).EventHeader.Priority);
+
+                Guid liveId = Add(live);
+                Until(() => screen.Plates().Contains(live));
+                screen.Click(live);
+                Assert.Equal(4, Client.Get(liveId).State);
+                Assert.Equal(2, Client.Get(liveId).EventHeader.Priority);
+            }
+        }
+
+        [Fact]
         public void SearchFindsByPlateColourSpeedTimeAndSourceCamera()
         {
             string prefix = Unique();

@@ -149,6 +149,7 @@ namespace EvroVel.Module
                                 alarmLine.Message = alarm.EventHeader.Message;
                                 alarmLine.Description = alarm.Description;
                                 alarmLine.State = alarm.State;
+                                alarmLine.Priority = alarm.EventHeader.Priority;
                                 alarmLine.Timestamp = alarm.EventHeader.Timestamp;
                                 alarmLine.SourceName = alarm.EventHeader.Source.Name;
 

@@ -1040,8 +1040,8 @@ namespace EvroVel.Module
                         alarmLine.State = 4;
                         _selectedRow.Tag = alarmLine;
 
-                        // Writes state 4 with priority 1 back to the server.
-                        alarmClient.UpdateAlarm(alarmLine.Id, "", 4, 1, DateTime.UtcNow, "");
+                        // Writes state 4 back to the server; the alarm keeps its priority.
+                        alarmClient.UpdateAlarm(alarmLine.Id, "", 4, alarmLine.Priority, DateTime.UtcNow, "");
                         m_iAlarmReaded++;
                         m_iAlarmUnread--;
                         fnUpdataAlarmNum();
