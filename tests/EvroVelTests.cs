@@ -357,6 +357,37 @@ namespace Tests
         }
 
         [Fact]
+        public void SavingARemarkWhileTheGridHoldsEventRowsSavesItForTheShownAlarm()
+        {
+            string plate = Unique();
+            Guid id = Add(plate);
+            Item camera = Configuration.Instance.GetItemsByKind(Kind.Camera)[0].GetChildren().Single(c => c.Name == "Entrance camera");
+            Client.AddEvent(new AnalyticsEvent
+            {
+                EventHeader = new EventHeader
+                {
+                    Message = "ANPR", Source = new EventSource { Name = camera.Name, FQID = camera.FQID }, Timestamp = DateTime.UtcNow,
+                    CustomTag = "Color:5;VehicleType:1;SnapshotNum:0;PlateNumber:" + plate + "E;Country:1;PlateColor:2;Speed:50;"
+                }
+            });
+            using (var screen = new Screen())
+            {
+                screen.Click(plate);
+                ComboBox type = screen.Get<ComboBox>("m_comboSearchType");
+                type.SelectedIndex = 2;
+                screen.Get<TextBox>("m_szPlateNumberFilter").Text = plate;
+                screen.Press("m_buttonSearch");
+                Assert.Equal(new[] { plate + "E" }, screen.Plates());
+
+                // Back to alarms, the Save button shows again while the event rows stay.
+                type.SelectedIndex = 0;
+                screen.Get<TextBox>("m_szRemark").Text = "stolen car";
+                screen.Press("m_buttonSave");
+            }
+            Assert.Equal(100, Client.Get(id).State);
+        }
+
+        [Fact]
         public void AFullLastPageHidesTheRightArrow()
         {
             string prefix = Unique();

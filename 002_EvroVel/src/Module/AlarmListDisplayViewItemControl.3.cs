@@ -1161,10 +1161,9 @@ namespace EvroVel.Module
 
             for (int i = 0; i < m_DataGridAlarm.Rows.Count; i++)
             {
-                // This assumes every grid row holds an AlarmLine. On an event row the cast gives
-                // null, and reading Id then throws.
+                // An event row (left by an event search) holds no AlarmLine and is skipped.
                 AlarmLine displayAlarmLine = m_DataGridAlarm.Rows[i].Tag as AlarmLine;
-                if (displayAlarmLine.Id == m_displayAlarm.EventHeader.ID)
+                if (displayAlarmLine != null && displayAlarmLine.Id == m_displayAlarm.EventHeader.ID)
                 {
                     string s = displayAlarmLine.Description;
                     if (s.Contains("Remark"))
