@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using EvroVel;
 using EvroVel.Module;
 using VideoOS.Platform;
+using VideoOS.Platform.Client;
 using VideoOS.Platform.Data;
 using VideoOS.Platform.Messaging;
 using VideoOS.Platform.Proxy.Alarm;
@@ -165,6 +166,33 @@ namespace Tests
                 Until(() => screen.Plates().FirstOrDefault() == plate);
                 Assert.Equal("All(1)", screen.Text("m_labelAll"));
                 Assert.Equal(plate, screen.Text("m_szPlate"));
+            }
+        }
+
+        [Fact]
+        public void EveryViewItemShownAndOneReopenedAfterDisposalGetsItsOwnAlarmList()
+        {
+            string plate = Unique();
+            Add(plate);
+            Func<Control, List<string>> plates = c => ((DataGridView)typeof(AlarmListDisplayViewItemControl).GetField("m_DataGridAlarm", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(c)).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[3].Value).ToList();
+            using (var screen = new Screen())
+            {
+                // The host asks the manager for a control for each view item it shows.
+                ViewItemManager manager = screen.Definition.ViewItemPlugins[0].GenerateViewItemManager();
+                for (int i = 0; i < 2; i++)
+                {
+                    using (var form = new Form { Size = new Size(1300, 800) })
+                    {
+                        ViewItemUserControl control = manager.GenerateViewItemUserControl();
+                        form.Controls.Add(control);
+                        form.Show();
+                        Application.DoEvents();
+                        Assert.Same(form, control.Parent);
+                        Assert.NotSame(form, screen.Ui.Parent);
+                        Assert.Contains(plate, plates(control));
+                    }
+                }
             }
         }
 

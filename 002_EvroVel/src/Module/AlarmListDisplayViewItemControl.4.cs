@@ -680,6 +680,9 @@ namespace EvroVel.Module
 
         protected override void Dispose(bool disposing)
         {
+            // A control the host disposes gets no more live alarms.
+            if (disposing)
+                ClosePlun();
             if (disposing && components != null)
             {
                 components.Dispose();

@@ -4,8 +4,8 @@ namespace EvroVel.Module {
 
     public class AlarmListDisplayViewItemManager : ViewItemManager {
         /// <summary>
-        /// One control is created with the manager, so every call to GenerateViewItemUserControl
-        /// hands back this same instance.
+        /// One control is created with the manager; GenerateViewItemUserControl hands it out, and
+        /// a new one once it is shown or disposed. This field holds the last one handed out.
         /// </summary>
         public AlarmListDisplayViewItemControl  ui = new AlarmListDisplayViewItemControl();
         public AlarmListDisplayViewItemManager()
@@ -18,6 +18,8 @@ namespace EvroVel.Module {
         /// </summary>
         /// <returns></returns>
         public override ViewItemUserControl GenerateViewItemUserControl() {
+            if (ui.IsDisposed || ui.Parent != null)
+                ui = new AlarmListDisplayViewItemControl();
             return ui;
         }
 
