@@ -73,7 +73,7 @@ namespace EvroVel.Module.Data {
                                 Value = objCamera.Name
                             },
                             new Condition{
-                                Operator=Operator.LessThan,
+                                Operator=Operator.GreaterThan,
                                 Target=Target.Timestamp,
                                 Value=DateTime.Today.ToUniversalTime()
                             }
