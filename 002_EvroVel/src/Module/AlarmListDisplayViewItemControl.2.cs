@@ -64,7 +64,7 @@ namespace EvroVel.Module
             {"132","Gambia"},{"133","Georgia"},{"134","Ghana"},{"135","Gibraltar"},{"136","Greenland"},{"137","Grenada"},{"138","Guam"},
             {"139","Guatemala"},{"140","Guinea"},{"141","Guinea-Bissau"},{"142","Guyana"},{"143","Haiti"},{"144","Honduras"},{"145","Iceland"},
             {"146","India"},{"147","Indonesia"},{"148","Iran"},{"149","Iraq"},{"150","Israel"},{"151","Jamaica"},{"152","Jordan"},{"153","Kazakhstan"},
-            {"154","Kenya"},{"155","Kiribati"},{"156","Korea North(ROK)"},{"157","Korea South(DPRK)"},{"158","Kosovo"},{"159","Kuwait"},{"160","Kyrgyzstan"},
+            {"154","Kenya"},{"155","Kiribati"},{"156","Korea North(DPRK)"},{"157","Korea South(ROK)"},{"158","Kosovo"},{"159","Kuwait"},{"160","Kyrgyzstan"},
             {"161","Laos"},{"162","Latvia"},{"163","Lebanon"},{"164","Lesotho"},{"165","Liberia"},{"166","Libya"},{"167","Liechtenstein"},{"168","Lithuania"},
             {"169","Macedonia"},{"170","Madagascar"},{"171","Malawi"},{"172","Malaysia"},{"173","Maldives"},{"174","Mali"},{"175","Malta"},{"176","Marshall Islands"},
             {"177","Mauritania"},{"178","Mauritius"},{"179","Mexico"},{"180","Micronesia"},{"181","Moldova"},{"182","Monaco"},{"183","Mongolia"},{"184","Montenegro"},
@@ -470,10 +470,9 @@ namespace EvroVel.Module
                                                 if (m_bRightTab)
                                                 {
                                                     // This is the first number on the last page of 100.
-                                                    // For example, 257 alarms gives 257 - 57 + 1 = 201,
-                                                    // so the label reads "201-257". An exact multiple
-                                                    // such as 300 gives 301, which is past the total.
-                                                    int iStepnum = m_iAllAlarm - m_iAllAlarm % 100 + 1;
+                                                    // For example, 257 alarms gives 256 - 56 + 1 = 201,
+                                                    // so the label reads "201-257"; 300 gives "201-300".
+                                                    int iStepnum = (m_iAllAlarm - 1) - (m_iAllAlarm - 1) % 100 + 1;
                                                     m_unFilterLabel.Text = iStepnum.ToString() + "-" + m_iAllAlarm.ToString();
                                                     m_filterLabel.Text = iStepnum.ToString() + "-" + m_iAllAlarm.ToString();
 
@@ -600,7 +599,7 @@ namespace EvroVel.Module
                                                     // This uses the same last-page start as the
                                                     // no-filter case, applied to the unread count. For
                                                     // example, 130 unread gives "101-130".
-                                                    int iStepnum = m_iAlarmUnread - m_iAlarmUnread % 100 + 1;
+                                                    int iStepnum = (m_iAlarmUnread - 1) - (m_iAlarmUnread - 1) % 100 + 1;
                                                     m_unFilterLabel.Text = iStepnum.ToString() + "-" + m_iAlarmUnread.ToString();
                                                     m_filterLabel.Text = iStepnum.ToString() + "-" + m_iAlarmUnread.ToString();
 
