@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using EvroVel;
 using EvroVel.Module;
 using VideoOS.Platform;
+using VideoOS.Platform.Client;
 using VideoOS.Platform.Data;
 using VideoOS.Platform.Messaging;
 using VideoOS.Platform.Proxy.Alarm;
@@ -169,6 +170,33 @@ namespace Tests
         }
 
         [Fact]
+        public void EveryViewItemShownAndOneReopenedAfterDisposalGetsItsOwnAlarmList()
+        {
+            string plate = Unique();
+            Add(plate);
+            Func<Control, List<string>> plates = c => ((DataGridView)typeof(AlarmListDisplayViewItemControl).GetField("m_DataGridAlarm", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(c)).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[3].Value).ToList();
+            using (var screen = new Screen())
+            {
+                // The host asks the manager for a control for each view item it shows.
+                ViewItemManager manager = screen.Definition.ViewItemPlugins[0].GenerateViewItemManager();
+                for (int i = 0; i < 2; i++)
+                {
+                    using (var form = new Form { Size = new Size(1300, 800) })
+                    {
+                        ViewItemUserControl control = manager.GenerateViewItemUserControl();
+                        form.Controls.Add(control);
+                        form.Show();
+                        Application.DoEvents();
+                        Assert.Same(form, control.Parent);
+                        Assert.NotSame(form, screen.Ui.Parent);
+                        Assert.Contains(plate, plates(control));
+                    }
+                }
+            }
+        }
+
+        [Fact]
         public void ClickingARowShowsItsDetailMovesPlaybackAndMarksItRead()
         {
             string plate = Unique();
@@ -197,6 +225,25 @@ namespace Tests
             finally
             {
                 EnvironmentManager.Instance.UnRegisterReceiver(receiver);
+            }
+        }
+
+        [Fact]
+        public void ClickingAnUnreadAlarmKeepsItsPriority()
+        {
+            string plate = Unique(), live = Unique();
+            Guid id = Add(plate);
+            using (var screen = new Screen())
+            {
+                screen.Click(plate);
+                Assert.Equal(4, Client.Get(id).State);
+                Assert.Equal(2, Client.Get(id).EventHeader.Priority);
+
+                Guid liveId = Add(live);
+                Until(() => screen.Plates().Contains(live));
+                screen.Click(live);
+                Assert.Equal(4, Client.Get(liveId).State);
+                Assert.Equal(2, Client.Get(liveId).EventHeader.Priority);
             }
         }
 
@@ -335,6 +382,37 @@ namespace Tests
             {
                 Assert.Equal("stolen car", screen.Row(plate).Cells[10].Value);
             }
+        }
+
+        [Fact]
+        public void SavingARemarkWhileTheGridHoldsEventRowsSavesItForTheShownAlarm()
+        {
+            string plate = Unique();
+            Guid id = Add(plate);
+            Item camera = Configuration.Instance.GetItemsByKind(Kind.Camera)[0].GetChildren().Single(c => c.Name == "Entrance camera");
+            Client.AddEvent(new AnalyticsEvent
+            {
+                EventHeader = new EventHeader
+                {
+                    Message = "ANPR", Source = new EventSource { Name = camera.Name, FQID = camera.FQID }, Timestamp = DateTime.UtcNow,
+                    CustomTag = "Color:5;VehicleType:1;SnapshotNum:0;PlateNumber:" + plate + "E;Country:1;PlateColor:2;Speed:50;"
+                }
+            });
+            using (var screen = new Screen())
+            {
+                screen.Click(plate);
+                ComboBox type = screen.Get<ComboBox>("m_comboSearchType");
+                type.SelectedIndex = 2;
+                screen.Get<TextBox>("m_szPlateNumberFilter").Text = plate;
+                screen.Press("m_buttonSearch");
+                Assert.Equal(new[] { plate + "E" }, screen.Plates());
+
+                // Back to alarms, the Save button shows again while the event rows stay.
+                type.SelectedIndex = 0;
+                screen.Get<TextBox>("m_szRemark").Text = "stolen car";
+                screen.Press("m_buttonSave");
+            }
+            Assert.Equal(100, Client.Get(id).State);
         }
 
         [Fact]

@@ -1040,8 +1040,8 @@ namespace EvroVel.Module
                         alarmLine.State = 4;
                         _selectedRow.Tag = alarmLine;
 
-                        // Writes state 4 with priority 1 back to the server.
-                        alarmClient.UpdateAlarm(alarmLine.Id, "", 4, 1, DateTime.UtcNow, "");
+                        // Writes state 4 back to the server; the alarm keeps its priority.
+                        alarmClient.UpdateAlarm(alarmLine.Id, "", 4, alarmLine.Priority, DateTime.UtcNow, "");
                         m_iAlarmReaded++;
                         m_iAlarmUnread--;
                         fnUpdataAlarmNum();
@@ -1161,10 +1161,9 @@ namespace EvroVel.Module
 
             for (int i = 0; i < m_DataGridAlarm.Rows.Count; i++)
             {
-                // This assumes every grid row holds an AlarmLine. On an event row the cast gives
-                // null, and reading Id then throws.
+                // An event row (left by an event search) holds no AlarmLine and is skipped.
                 AlarmLine displayAlarmLine = m_DataGridAlarm.Rows[i].Tag as AlarmLine;
-                if (displayAlarmLine.Id == m_displayAlarm.EventHeader.ID)
+                if (displayAlarmLine != null && displayAlarmLine.Id == m_displayAlarm.EventHeader.ID)
                 {
                     string s = displayAlarmLine.Description;
                     if (s.Contains("Remark"))
