@@ -170,6 +170,30 @@ namespace Tests
         }
 
         [Fact]
+        public void PluginClosedAndInitAgain_HandlesEachAlarmAndSearchOnce()
+        {
+            Definition.Close();
+            EnvironmentType previous = EnvironmentManager.Instance.EnvironmentType;
+            EnvironmentManager.Instance.EnvironmentType = EnvironmentType.SmartClient;
+            Definition.Init();
+            EnvironmentManager.Instance.EnvironmentType = previous;
+            FlowLayoutPanel tiles = Field<FlowLayoutPanel>(Display, "AlarmFlowPanel");
+            int before = tiles.Controls.Count;
+            IAlarmClient client = new AlarmClientManager().GetAlarmClient(EnvironmentManager.Instance.MasterSite.FQID.ServerId);
+            client.Add(new Alarm { EventHeader = new EventHeader { Message = "Face Capture" }, Description = "Name:Bob;" });
+            Until(() => tiles.Controls.Count >= before + 1);
+            FaceServerOnline();
+            Definition.m_objSearchToolbar.GenerateWorkSpaceToolbarPluginInstance().Activate();
+            lock (Sent) Sent.Clear();
+            Call(Side, "search_btn_Click", null, EventArgs.Empty);
+            WaitSent("FaceCaptureSearch_Request");
+
+            Thread.Sleep(500);
+            Assert.Equal(before + 1, tiles.Controls.Count);
+            lock (Sent) Assert.DoesNotContain(Sent, c => c.szType == "FaceCaptureSearch_Request");
+        }
+
+        [Fact]
         public void FaceAlarm_OfAnUncheckedLibrary_IsNotShown()
         {
             Display.fnHandleMilestoneChatCallBack(new Message("Chat.ChatData", new ChatData { szType = "FaceRecognitionLibName_Response", szData = "{\"FDLib\":[{\"FDID\":\"9\",\"name\":\"Banned\"}]}" }), null, null);

@@ -132,8 +132,8 @@ namespace FenvoRo
                 m_objFaceAlarmToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += m_objConditionSidePanel.GetSCWorkSpaceSidePanelUserControlInstance().fnHandleTabChangedEvent;
 
 
-                // The alarm source outlives this definition, and Close never unsubscribes, so
-                // these subscriptions keep the display control reachable until the process ends.
+                // The alarm source outlives this definition, so Close unsubscribes these handlers
+                // again, as all the others above.
                 MilestoneDataInteraction.GetInstance().MilestoneAlarmNotify += m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance().fnHandleMilestoneAlarmCallBack;
                 MilestoneDataInteraction.GetInstance().ChatNotify += m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance().fnHandleMilestoneChatCallBack;
             }
@@ -141,8 +141,8 @@ namespace FenvoRo
 
 
         /// <summary>
-        /// Only the registration lists are cleared; the plugin objects and their event wiring stay
-        /// alive for a later Init.
+        /// The registration lists are cleared and the handlers Init subscribed are removed; the
+        /// plugin objects stay alive for a later Init, which subscribes them again.
         /// </summary>
         public override void Close()
         {
@@ -150,6 +150,18 @@ namespace FenvoRo
             _viewItemPlugin.Clear();
             _workSpacePlugins.Clear();
             _workSpaceToolbarPlugins.Clear();
+
+            if (m_objFaceAlarmToolbar != null)
+            {
+                FenvoRoWorkSpaceViewItemUserControl objDisplay = m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance();
+                m_objConditionSidePanel.GetSCWorkSpaceSidePanelUserControlInstance().ConditionsChangedNotify -= objDisplay.fnHandleConditionsParamChangedAlarm;
+                m_objSearchToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= objDisplay.fnHandleTabChangedEvent;
+                m_objFaceAlarmToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= objDisplay.fnHandleTabChangedEvent;
+                m_objSearchToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= m_objConditionSidePanel.GetSCWorkSpaceSidePanelUserControlInstance().fnHandleTabChangedEvent;
+                m_objFaceAlarmToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= m_objConditionSidePanel.GetSCWorkSpaceSidePanelUserControlInstance().fnHandleTabChangedEvent;
+                MilestoneDataInteraction.GetInstance().MilestoneAlarmNotify -= objDisplay.fnHandleMilestoneAlarmCallBack;
+                MilestoneDataInteraction.GetInstance().ChatNotify -= objDisplay.fnHandleMilestoneChatCallBack;
+            }
         }
         #endregion
 
