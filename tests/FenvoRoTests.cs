@@ -194,6 +194,18 @@ namespace Tests
         }
 
         [Fact]
+        public void FaceTile_GivenAnEmptyValue_FitsItsLabels()
+        {
+            // A tile as the display makes it, on a thread of its own: a label fit that never ends leaves it running.
+            var tile = new FaceMatchPanel[1];
+            var thread = new Thread(() => { tile[0] = new FaceMatchPanel(320); tile[0].Similarity = ""; tile[0].Gender = " "; }) { IsBackground = true };
+            thread.Start();
+            for (int i = 0; i < 200 && !thread.Join(50); i++) Application.DoEvents();
+            Assert.False(thread.IsAlive);
+            Assert.Equal(new[] { "", "" }, new[] { TileTexts(tile[0])[0], TileTexts(tile[0])[3] });
+        }
+
+        [Fact]
         public void FaceAlarm_OfAnUncheckedLibrary_IsNotShown()
         {
             Display.fnHandleMilestoneChatCallBack(new Message("Chat.ChatData", new ChatData { szType = "FaceRecognitionLibName_Response", szData = "{\"FDLib\":[{\"FDID\":\"9\",\"name\":\"Banned\"}]}" }), null, null);

@@ -134,8 +134,8 @@ namespace FenvoRo.Client
                 // the fitted size set at the end is in the same unit.
                 control.Font = new Font(fFamily, control.Font.Size, control.Font.Style, GraphicsUnit.World);
                 float fFontSize = control.Font.Size;
-                // Measuring always uses Calibri, whatever family the label itself shows.
-                Font ft = new Font("Calibri", fFontSize);
+                // Measuring uses the label's own family, style and unit.
+                Font ft = new Font(fFamily, fFontSize, control.Font.Style, GraphicsUnit.World);
                 Graphics graph = this.CreateGraphics();
                 double dWidth = graph.MeasureString(sText, ft).Width;
                 // Shrinks in 0.25 steps until the text fits the label width. For example, text
@@ -143,29 +143,30 @@ namespace FenvoRo.Client
                 while (control.Width < dWidth)
                 {
                     fFontSize -= 0.25f;
-                    ft = new Font("Calibri", fFontSize);
+                    ft = new Font(fFamily, fFontSize, control.Font.Style, GraphicsUnit.World);
                     dWidth = graph.MeasureString(sText, ft).Width;
                 }
                 // Then grows in 0.25 steps while more than 10 units of width are still spare, so
-                // short text fills the label.
-                while (control.Width > (dWidth + 10))
+                // short text fills the label; empty text measures 0 at any size and is not grown.
+                while (sText != "" && control.Width > (dWidth + 10))
                 {
                     fFontSize += 0.25f;
-                    ft = new Font("Calibri", fFontSize);
+                    ft = new Font(fFamily, fFontSize, control.Font.Style, GraphicsUnit.World);
                     dWidth = graph.MeasureString(sText, ft).Width;
                 }
 
                 //Fit height
-                Font fNew = new Font("Calibri", fFontSize);
+                Font fNew = new Font(fFamily, fFontSize, control.Font.Style, GraphicsUnit.World);
                 double dHeight = graph.MeasureString(sText, fNew).Height;
                 // The height pass only shrinks, capping a font that the width pass grew taller
                 // than the label.
                 while (control.Height < dHeight)
                 {
                     fFontSize -= 0.25f;
-                    fNew = new Font("Calibri", fFontSize);
+                    fNew = new Font(fFamily, fFontSize, control.Font.Style, GraphicsUnit.World);
                     dHeight = graph.MeasureString(sText, fNew).Height;
                 }
+                graph.Dispose();
 
                 control.Font = new Font(fFamily, fFontSize, control.Font.Style, GraphicsUnit.World);
                 // Writes back the trimmed text. If trimming changed it, TextChanged runs this

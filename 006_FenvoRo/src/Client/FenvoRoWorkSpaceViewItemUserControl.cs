@@ -246,7 +246,7 @@ namespace FenvoRo.Client
                 objTile.memoryStream = new MemoryStream(bySnap);
                 objTile.SnapPicture = Image.FromStream(new MemoryStream(bySnap));
             }
-            // A label never gets empty text: the tile's font fitting does not end on it.
+            // A missing value shows as "-".
             objTile.Similarity = string.IsNullOrWhiteSpace(szSimilarity) ? "-" : szSimilarity + "%";
             objTile.FaceLibName = fnText(szLibName);
             objTile.Name = fnText(szName);
