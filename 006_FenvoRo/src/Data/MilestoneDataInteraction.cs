@@ -53,6 +53,10 @@ namespace FenvoRo.Data
         private AlarmClientManager m_objAlarmClientManager;
         private VideoOS.Platform.Messaging.MessageCommunication m_objMessageCommunication;
         private IAlarmClient m_objAlarmClient;
+        /// <summary>
+        /// Set once Init has run through; until then GetInstance runs Init again.
+        /// </summary>
+        private volatile bool m_bInit;
         #endregion
 
         #region VideoOS callback
@@ -80,18 +84,20 @@ namespace FenvoRo.Data
         public static MilestoneDataInteraction GetInstance()
         {
             // Double-checked creation: the outer test avoids locking on every call, the inner one
-            // stops two threads both constructing.
-            if (m_objInstance == null)
+            // stops two threads both constructing or initialising. An instance whose Init failed
+            // is kept, with its subscribers, and initialised again on the next call.
+            if (m_objInstance == null || !m_objInstance.m_bInit)
             {
                 lock (m_csLock)
                 {
-                    if (m_objInstance == null)
+                    if (m_objInstance == null || !m_objInstance.m_bInit)
                     {
                         // A TypeLoadException leaves the instance null so a later call retries;
                         // callers must handle a null return.
                         try
                         {
-                            m_objInstance = new MilestoneDataInteraction();
+                            if (m_objInstance == null)
+                                m_objInstance = new MilestoneDataInteraction();
                             m_objInstance.Init();
                         }
                         catch (System.TypeLoadException)
@@ -218,6 +224,7 @@ namespace FenvoRo.Data
             }
             catch (System.Exception ex)
             {
+                EnvironmentManager.Instance.Log(true, "MilestoneDataInteraction AlarmCallBack()", "Analysis exception", ex);
             }
 
             return null;
@@ -241,14 +248,17 @@ namespace FenvoRo.Data
                 m_objAlarmClientManager = new AlarmClientManager();
                 m_objAlarmClient = m_objAlarmClientManager.GetAlarmClient(EnvironmentManager.Instance.MasterSite.ServerId);
 
-                // The returned filter object is kept so the finalizer can unregister it.
-                m_objAlarm = m_objMessageCommunication.RegisterCommunicationFilter(
-                    new VideoOS.Platform.MessageReceiver(fnAlarmCallBack),
-                    new VideoOS.Platform.Messaging.CommunicationIdFilter(VideoOS.Platform.Messaging.MessageId.Server.NewAlarmIndication));
+                // The returned filter object is kept so the finalizer can unregister it, and so an
+                // Init run again after a failure does not register it twice.
+                if (m_objAlarm == null)
+                    m_objAlarm = m_objMessageCommunication.RegisterCommunicationFilter(
+                        new VideoOS.Platform.MessageReceiver(fnAlarmCallBack),
+                        new VideoOS.Platform.Messaging.CommunicationIdFilter(VideoOS.Platform.Messaging.MessageId.Server.NewAlarmIndication));
 
                 // Chat subscription comes last, so a failure earlier skips it; the catch only
-                // logs, leaving a partly initialised instance.
+                // logs, leaving the instance to be initialised again by the next GetInstance.
                 Chat.Client.ChatClient.GetInstance().ChatEvent += fnChatCallBack;
+                m_bInit = true;
             }
             catch (System.Exception ex)
             {
