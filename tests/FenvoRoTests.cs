@@ -351,6 +351,22 @@ namespace Tests
         }
 
         [Fact]
+        public void CameraChooser_OpenedAgainAfterASearchInIt_ListsTheCameras()
+        {
+            Definition.m_objSearchToolbar.GenerateWorkSpaceToolbarPluginInstance().Activate();
+            Call(Side, "SelectCameraBtn_Click", null, EventArgs.Empty);
+            TreeView chooser = Field<TreeView>(Side, "SelectCameraTreeView");
+            Field<TextBox>(Side, "SearchTextBox").Text = "Car";
+            Assert.Null(chooser.Nodes["Entrance camera"]);
+            Call(Side, "SelectCameraBtn_Click", null, EventArgs.Empty);
+
+            Call(Side, "SelectCameraBtn_Click", null, EventArgs.Empty);
+            Assert.True(Field<Panel>(Side, "SelectCameraPanel").Visible);
+            Assert.NotNull(chooser.Nodes["Entrance camera"]);
+            Call(Side, "SelectCameraBtn_Click", null, EventArgs.Empty);
+        }
+
+        [Fact]
         public void Search_WithoutFaceServer_OrWithoutAFaceInThePicture_ShowsItsMessage_AndSendsNothing()
         {
             var param = new FenvoRoSidePanelUserControl.SearchParam { bImage = true, similarity = "80", struStartTime = "2024-05-01T00:00:00Z", struEndTime = "2024-05-02T00:00:00Z" };

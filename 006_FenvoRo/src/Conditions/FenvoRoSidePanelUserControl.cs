@@ -475,7 +475,8 @@ namespace FenvoRo.Conditions
         // Returns without touching the picker when no server cameras are loaded.
         if (m_lstServerCamera.Count == 0)
           return;
-        string strCameraName = SearchTextBox.Text;
+        // The placeholder set when the picker opens filters nothing.
+        string strCameraName = SearchTextBox.Text == "Search cameras..." ? "" : SearchTextBox.Text;
         List<Item> objList1 = new List<Item>();
         foreach (Item tServerCamera in m_lstServerCamera)
         {
@@ -534,7 +535,9 @@ namespace FenvoRo.Conditions
         if (openFileDialog1.ShowDialog() == DialogResult.OK)
         {
           string fileName = openFileDialog1.FileName;
-          m_pictureDisplay.Image = Image.FromFile(fileName);
+          // A copy is shown, so the file is released at once.
+          using (Image objFileImage = Image.FromFile(fileName))
+            m_pictureDisplay.Image = new Bitmap(objFileImage);
           // The loaded picture is also sent to the server for analysis. On success the similarity
           // threshold is forced on with a default of 80, and only the value can be edited.
           sendGetPicTargetModelDataRequest(m_pictureDisplay.Image);//send to Plugin
