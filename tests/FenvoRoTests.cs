@@ -170,6 +170,42 @@ namespace Tests
         }
 
         [Fact]
+        public void PluginClosedAndInitAgain_HandlesEachAlarmAndSearchOnce()
+        {
+            Definition.Close();
+            EnvironmentType previous = EnvironmentManager.Instance.EnvironmentType;
+            EnvironmentManager.Instance.EnvironmentType = EnvironmentType.SmartClient;
+            Definition.Init();
+            EnvironmentManager.Instance.EnvironmentType = previous;
+            FlowLayoutPanel tiles = Field<FlowLayoutPanel>(Display, "AlarmFlowPanel");
+            int before = tiles.Controls.Count;
+            IAlarmClient client = new AlarmClientManager().GetAlarmClient(EnvironmentManager.Instance.MasterSite.FQID.ServerId);
+            client.Add(new Alarm { EventHeader = new EventHeader { Message = "Face Capture" }, Description = "Name:Bob;" });
+            Until(() => tiles.Controls.Count >= before + 1);
+            FaceServerOnline();
+            Definition.m_objSearchToolbar.GenerateWorkSpaceToolbarPluginInstance().Activate();
+            lock (Sent) Sent.Clear();
+            Call(Side, "search_btn_Click", null, EventArgs.Empty);
+            WaitSent("FaceCaptureSearch_Request");
+
+            Thread.Sleep(500);
+            Assert.Equal(before + 1, tiles.Controls.Count);
+            lock (Sent) Assert.DoesNotContain(Sent, c => c.szType == "FaceCaptureSearch_Request");
+        }
+
+        [Fact]
+        public void FaceTile_GivenAnEmptyValue_FitsItsLabels()
+        {
+            // A tile as the display makes it, on a thread of its own: a label fit that never ends leaves it running.
+            var tile = new FaceMatchPanel[1];
+            var thread = new Thread(() => { tile[0] = new FaceMatchPanel(320); tile[0].Similarity = ""; tile[0].Gender = " "; }) { IsBackground = true };
+            thread.Start();
+            for (int i = 0; i < 200 && !thread.Join(50); i++) Application.DoEvents();
+            Assert.False(thread.IsAlive);
+            Assert.Equal(new[] { "", "" }, new[] { TileTexts(tile[0])[0], TileTexts(tile[0])[3] });
+        }
+
+        [Fact]
         public void FaceAlarm_OfAnUncheckedLibrary_IsNotShown()
         {
             Display.fnHandleMilestoneChatCallBack(new Message("Chat.ChatData", new ChatData { szType = "FaceRecognitionLibName_Response", szData = "{\"FDLib\":[{\"FDID\":\"9\",\"name\":\"Banned\"}]}" }), null, null);
@@ -312,6 +348,22 @@ namespace Tests
                 Assert.Equal(new[] { "Entrance camera" }, request["cameras"].ToObject<string[]>());
             }
             finally { Call(Side, "ClearListBtn_Click", null, EventArgs.Empty); }
+        }
+
+        [Fact]
+        public void CameraChooser_OpenedAgainAfterASearchInIt_ListsTheCameras()
+        {
+            Definition.m_objSearchToolbar.GenerateWorkSpaceToolbarPluginInstance().Activate();
+            Call(Side, "SelectCameraBtn_Click", null, EventArgs.Empty);
+            TreeView chooser = Field<TreeView>(Side, "SelectCameraTreeView");
+            Field<TextBox>(Side, "SearchTextBox").Text = "Car";
+            Assert.Null(chooser.Nodes["Entrance camera"]);
+            Call(Side, "SelectCameraBtn_Click", null, EventArgs.Empty);
+
+            Call(Side, "SelectCameraBtn_Click", null, EventArgs.Empty);
+            Assert.True(Field<Panel>(Side, "SelectCameraPanel").Visible);
+            Assert.NotNull(chooser.Nodes["Entrance camera"]);
+            Call(Side, "SelectCameraBtn_Click", null, EventArgs.Empty);
         }
 
         [Fact]
