@@ -86,9 +86,9 @@ namespace Tests
             _site.Site.Devices[0].Raise(new JObject { ["type"] = "plate", ["plate"] = plate, ["plateColor"] = 2, ["vehicleColor"] = 3, ["vehicleType"] = 1, ["country"] = 5, ["speed"] = speed });
         }
 
-        private void ListPlates(string index, params string[] plates)
+        private List<LicenseStatus> ListPlates(string index, params string[] plates)
         {
-            _client.fnAddBlackList(new UpLoadBlackList
+            return _client.fnAddBlackList(new UpLoadBlackList
             {
                 m_szBlackListNameIndex = index, m_bAppenList = true,
                 m_lstBlackList = plates.Select(p => new License { m_szLicense = TestService.B64(p), m_szRemark = TestService.B64("note " + p) }).ToList()
@@ -197,6 +197,8 @@ namespace Tests
             SetANPR(_site.CarPark, true);
             Assert.False(WaitStatus(_site.CarPark, 2, RunStatus.Enabled, 1500));
             Assert.True(WaitStatus(_site.CarPark, 2, RunStatus.Disabled, 100));
+            // A plate list changed meanwhile is stored and answered, the device without a login skipped.
+            Assert.Single(ListPlates("3", "NL404"));
             // Once the device takes the stored password, the same request logs in and enables.
             device.password = _site.CarPark.m_szPWD;
             try
