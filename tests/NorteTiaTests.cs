@@ -308,6 +308,28 @@ namespace Tests
             File.Delete(file + ".xlsx");
         }
 
+        [Fact]
+        public void Export_OfTwentyFiveCameras_WritesEveryColumnAndRow()
+        {
+            List<Item> cameras = Enumerable.Range(1, 25).Select(i => new Item(new FQID(null, Guid.Empty, Guid.NewGuid(), FolderType.No, Kind.Camera), "Hall camera " + i)).ToList();
+            OnUi(() => Display.fnHandleConditionsParamChangedAlarm(new SCWorkSpaceSidePanelUserControl.ConditionsParam { lstSelectedCamera = cameras }));
+            Answer(cameras[0], "PeopleCounting_Response", Report(5, 1, 7, 2));
+            Answer(cameras[24], "PeopleCounting_Response", Report(3, 0));
+            Assert.Equal(24, Field<DataTable>(Display, "m_objDataTable").Rows.Count);
+            string file = Path.Combine(Path.GetTempPath(), "nortetia-export-" + Guid.NewGuid().ToString("N"));
+
+            NorteTiaUi.SaveAs = file + ".xls";
+            Call(Display, "ExportButton_Click");
+
+            string[] lines = File.ReadAllLines(file + ".xlsx");
+            File.Delete(file + ".xlsx");
+            Assert.Equal(25, lines.Length);
+            Assert.Equal("Time," + string.Join(",", cameras.Select(c => c.Name)), lines[0]);
+            Assert.Equal("00:00-01:00,5" + new string(',', 24) + "3", lines[1]);
+            Assert.Equal("01:00-02:00,7" + new string(',', 24), lines[2]);
+            Assert.Equal("23:00-23:59" + new string(',', 25), lines[24]);
+        }
+
         /// <summary>
         /// Shows a camera the service does not know (so only this test answers its report request), with one report.
         /// </summary>

@@ -90,14 +90,14 @@ namespace NorteTia.Excel
             }
             string strName = "A";
             // The last column letter is built from the column count. Three columns give x = 0 and
-            // "C". Twenty-eight columns give x = 1, so the letters are "A" plus 'A' + 28 - 26 - 1
-            // = 'B', which makes "AB".
-            int x = totalcount / 26;
+            // "C", twenty-six give x = 0 and "Z". Twenty-eight columns give x = 1, so the letters
+            // are "A" plus 'A' + 28 - 26 - 1 = 'B', which makes "AB".
+            int x = (totalcount - 1) / 26;
             string Columns = x == 0 ? "" : ((char)((int)('A') + (x - 1))).ToString();
             Columns += ((char)((int)('A') + totalcount - x * 26 - 1));
-            // count is still 0 here, so for fewer than 26 columns the row part is "1". Three
-            // columns give the range A1:C1, which is exactly the size of the 1 x totalcount array.
-            range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + ((int)(count - x * 26) + 1).ToString()];
+            // count is still 0 here, so the row part is "1". Three columns give the range A1:C1,
+            // which is exactly the size of the 1 x totalcount array.
+            range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + (count + 1).ToString()];
             // The cells are set to text before the values go in, so that headers which look like
             // numbers or dates are kept as typed.
             range.NumberFormatLocal = "@";  //把单元格设置成文本类型
@@ -217,12 +217,12 @@ namespace NorteTia.Excel
                     }
                 }
                 string strName = "A";
-                int x = totalcount / 26;
+                int x = (totalcount - 1) / 26;
                 string Columns = x == 0 ? "" : ((char)((int)('A') + (x - 1))).ToString();
                 Columns += ((char)((int)('A') + totalcount - x * 26 - 1));
-                // For fewer than 26 columns the last row is columnsCount + 1. With 5 data rows and
-                // 3 columns the range is A1:C6, which matches the size of the array.
-                range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + ((int)(columnsCount - x * 26) + 1).ToString()];
+                // The last row is columnsCount + 1. With 5 data rows and 3 columns the range is
+                // A1:C6, which matches the size of the array.
+                range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + (columnsCount + 1).ToString()];
                 // Every cell, including the data cells, is stored as text, so number and date
                 // values lose their type in the file.
                 range.NumberFormatLocal = "@";
