@@ -339,38 +339,49 @@ namespace NorteTia.Excel
         {
             (new Action(() =>
             {
-                // If the file does not exist, the callback is never called. A caller waiting on it
-                // gets no signal at all.
+                // A missing file or a read that throws reaches the callback as a message with no
+                // table, as a failed OLE DB read does.
+                String message = String.Empty;
+                DataTable dataTable = null;
                 if (File.Exists(localFilePath))
                 {
-                    String message = String.Empty;
                     string extName = Path.GetExtension(localFilePath);
-                    DataTable dataTable;
-                    // Only the extension decides the reader. Anything whose extension contains
-                    // ".csv" goes through the text parser, and everything else goes through OLE
-                    // DB.
-                    if (extName.ToLower().Contains(".csv"))
+                    try
                     {
-                        dataTable = ImportCSVFile(localFilePath, "Table1", ref message);
-                    }
-                    else
-                    {
-                        dataTable = ImportExcelFile(localFilePath, "Table1", SheetName, ref message);
-                    }
-
-                    if (callback != null)
-                    {
-                        if (form.InvokeRequired)
+                        // Only the extension decides the reader. Anything whose extension contains
+                        // ".csv" goes through the text parser, and everything else goes through OLE
+                        // DB.
+                        if (extName.ToLower().Contains(".csv"))
                         {
-                            // The work runs on a thread-pool thread through BeginInvoke, so the
-                            // callback is marshalled back to the form's UI thread before it
-                            // touches any controls.
-                            form.Invoke(callback, new Object[] { message, dataTable });
+                            dataTable = ImportCSVFile(localFilePath, "Table1", ref message);
                         }
                         else
                         {
-                            callback.Invoke(message, dataTable);
+                            dataTable = ImportExcelFile(localFilePath, "Table1", SheetName, ref message);
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        message = ex.Message;
+                    }
+                }
+                else
+                {
+                    message = "File not found: " + localFilePath;
+                }
+
+                if (callback != null)
+                {
+                    if (form.InvokeRequired)
+                    {
+                        // The work runs on a thread-pool thread through BeginInvoke, so the
+                        // callback is marshalled back to the form's UI thread before it
+                        // touches any controls.
+                        form.Invoke(callback, new Object[] { message, dataTable });
+                    }
+                    else
+                    {
+                        callback.Invoke(message, dataTable);
                     }
                 }
 
@@ -413,7 +424,7 @@ namespace NorteTia.Excel
             {
                 oneA = 0;
                 twoA = 0;
-                if (strLine.IndexOf('\"') > 0)
+                if (strLine.IndexOf('\"') >= 0)
                 {
                     IsFilter = true;
                 }
@@ -426,7 +437,8 @@ namespace NorteTia.Excel
                 while (IsFilter == true)
                 {
                     // Each pass takes the first pair of quotes, turns the commas inside it into
-                    // '|', and drops the quotes. The loop ends once no quote is left in the line.
+                    // '|', and drops the quotes. The loop ends once no quote is left in the line,
+                    // or when the quote left has no partner, which then stays in the data.
                     twoA = strLine.IndexOf('\"');
                     //一个数据对儿的结束千分号位置和两个千分号之间的逗号
                     oneA = strLine.Length - 1;
@@ -444,6 +456,10 @@ namespace NorteTia.Excel
                         strTemp = strTemp.Replace(',', '|').Replace("\"", string.Empty);
                         //替换带有千分号和逗号的数据
                         strLine = strLine.Replace(ReplaceChar, strTemp);
+                    }
+                    else
+                    {
+                        IsFilter = false;
                     }
                     if (strLine.IndexOf('\"') == -1)
                     {
