@@ -268,6 +268,30 @@ namespace Tests
         }
 
         [Fact]
+        public void CameraPicker_OpenedAgainAfterASearch_ListsEveryCamera()
+        {
+            Call(Side, "ClearListBtn_Click");
+            Call(Side, "SelectCameraBtn_Click");
+            TreeView picker = Field<TreeView>(Side, "SelectCameraTreeView");
+            try
+            {
+                string[] all = picker.Nodes.Cast<TreeNode>().Select(n => n.Name).ToArray();
+                Assert.Equal(6, all.Length);
+                OnUi(() => Field<TextBox>(Side, "SearchTextBox").Text = "Car park");
+                Assert.Equal(new[] { "Car park camera", "Car park camera 2" }, picker.Nodes.Cast<TreeNode>().Select(n => n.Name).ToArray());
+
+                Call(Side, "SelectCameraBtn_Click");
+                Call(Side, "SelectCameraBtn_Click");
+
+                Assert.Equal(all, picker.Nodes.Cast<TreeNode>().Select(n => n.Name).ToArray());
+            }
+            finally
+            {
+                Call(Side, "SelectCameraBtn_Click");
+            }
+        }
+
+        [Fact]
         public void ReportType_IsRequestedPerCameraOverChat_AndTheRepliesAreChartedAndTabled()
         {
             OnUi(() => { Field<ComboBox>(Side, "StatisticsTypeComboBox").SelectedIndex = 1; Field<ComboBox>(Side, "ReportTypeComboBox").SelectedIndex = 2; });

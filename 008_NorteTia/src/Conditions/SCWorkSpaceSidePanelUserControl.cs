@@ -411,9 +411,8 @@ namespace NorteTia.Conditions
         /// </summary>
         private void ShowSelectCameraArea()
         {
-            // Setting this text raises TextChanged. That rebuilds the tree from the search filter,
-            // and the placeholder matches no camera name unless a name contains it. Any other text
-            // would replace the list AddItemToSelectCameraTreeView just built.
+            // Setting this text raises TextChanged, which leaves the placeholder unsearched, so the
+            // list AddItemToSelectCameraTreeView just built stays.
             this.SearchTextBox.Text = "Search cameras...";
             this.SelectCameraPanel.Show();
             this.m_bCameraListAreaState = true;
@@ -860,9 +859,9 @@ namespace NorteTia.Conditions
             // reentry from that same thread. It does not serialize work across threads.
             lock (m_csSearchLock)
             {
-                // With no server cameras loaded the tree is left as it is. Setting the placeholder
-                // text before the first load therefore leaves it untouched.
-                if (this.m_lstServerCamera.Count == 0)
+                // With no server cameras loaded, or the placeholder in the box, the tree is left as
+                // it is; the placeholder is no search.
+                if (this.m_lstServerCamera.Count == 0 || this.SearchTextBox.Text == "Search cameras...")
                     return;
                 // The checked set is read from the tree before it is cleared, so ticks survive a
                 // change of search text. A camera checked earlier but filtered out by the previous
