@@ -268,6 +268,22 @@ namespace Tests
         }
 
         [Fact]
+        public void PeopleCountingAlarm_OnAControlOpenSinceYesterday_IsWithinTheChartsDay()
+        {
+            Choose("Body camera 1001");
+            Chart chart = Field<Chart>(Display, "RealtimeChart");
+            // The X axis as the control set it when it was built the day before.
+            OnUi(() => { chart.ChartAreas[0].AxisX.Minimum = DateTime.Today.AddDays(-1).ToOADate(); chart.ChartAreas[0].AxisX.Maximum = DateTime.Today.AddMinutes(-1).ToOADate(); });
+            int before = chart.Series[0].Points.Count;
+
+            Alarms.Add(new Alarm { Description = "", EventHeader = new EventHeader { Message = "PeopleCounting", Name = "PeopleCounting", Timestamp = DateTime.UtcNow, CustomTag = "Enter:6\r\nExit:1\r\nPass:0", Source = new EventSource { Name = "Body camera 1001" } } });
+
+            Until(() => Field<Label>(Display, "EnterLabel").Text == "6" && chart.Series[0].Points.Count == before + 1);
+            double x = chart.Series[0].Points.Last().XValue;
+            Assert.InRange(x, chart.ChartAreas[0].AxisX.Minimum, chart.ChartAreas[0].AxisX.Maximum);
+        }
+
+        [Fact]
         public void CameraPicker_OpenedAgainAfterASearch_ListsEveryCamera()
         {
             Call(Side, "ClearListBtn_Click");

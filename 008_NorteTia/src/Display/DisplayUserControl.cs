@@ -341,7 +341,7 @@ namespace NorteTia.Display
             RealtimeChart.BackColor = Color.FromArgb(40, 40, 40);
             RealtimeChart.ChartAreas[0].AxisX.LabelStyle.Format = "HH:mm";
             // A time-only string parses to today's date, so the X axis spans 00:00 to 23:59 of the
-            // day the control was built.
+            // day the control was built; each realtime update sets it again to the current day.
             RealtimeChart.ChartAreas[0].AxisX.Minimum = DateTime.Parse("00:00").ToOADate();
             RealtimeChart.ChartAreas[0].AxisX.Maximum = DateTime.Parse("23:59").ToOADate();
             RealtimeChart.ChartAreas[0].AxisX.IntervalType = DateTimeIntervalType.Hours;
@@ -453,6 +453,8 @@ namespace NorteTia.Display
                 RealtimeChart.ChartAreas[0].AxisY.Maximum *= 2;
                 RealtimeChart.ChartAreas[0].AxisY.Interval *= 2;
             }
+            RealtimeChart.ChartAreas[0].AxisX.Minimum = DateTime.Parse("00:00").ToOADate();
+            RealtimeChart.ChartAreas[0].AxisX.Maximum = DateTime.Parse("23:59").ToOADate();
             RealtimeChart.Series[0].Points.AddXY(m_struCurPeopleCountingDate.struStartTime, m_struCurPeopleCountingDate.iEnter);
         }
 
@@ -468,6 +470,8 @@ namespace NorteTia.Display
             // The designer series is replaced by a new one, and RealtimeUpdateAlarmDate appends to
             // Series[0], which is the series added below.
             RealtimeChart.Series.Clear();
+            RealtimeChart.ChartAreas[0].AxisX.Minimum = DateTime.Parse("00:00").ToOADate();
+            RealtimeChart.ChartAreas[0].AxisX.Maximum = DateTime.Parse("23:59").ToOADate();
             RealtimeChart.ChartAreas[0].AxisY.Maximum = 50;
             RealtimeChart.ChartAreas[0].AxisY.Interval = 5;
             while ((double)m_struCurPeopleCountingDate.iEnter >= RealtimeChart.ChartAreas[0].AxisY.Maximum)
