@@ -308,6 +308,29 @@ namespace Tests
         }
 
         [Fact]
+        public void SidePanel_ClosedWithTheHostWindow_IsDisposedWithItsImages()
+        {
+            SCWorkSpaceSidePanelUserControl panel = null;
+            bool imagesDisposed = false;
+            OnUi(() =>
+            {
+                var plugin = new NorteTia.Client.NorteTiaSidePanelPlugin();
+                plugin.Init();
+                panel = (SCWorkSpaceSidePanelUserControl)plugin.GenerateUserControl();
+                panel.Init();
+                Field<ImageList>(panel, "CameraImageList").Disposed += (s, e) => imagesDisposed = true;
+                var window = new Form();
+                window.Controls.Add(panel);
+                window.Show();
+                panel.Close();
+                window.Close();
+            });
+
+            Until(() => panel.IsDisposed);
+            Assert.True(imagesDisposed);
+        }
+
+        [Fact]
         public void ReportType_IsRequestedPerCameraOverChat_AndTheRepliesAreChartedAndTabled()
         {
             OnUi(() => { Field<ComboBox>(Side, "StatisticsTypeComboBox").SelectedIndex = 1; Field<ComboBox>(Side, "ReportTypeComboBox").SelectedIndex = 2; });

@@ -955,6 +955,11 @@ namespace NorteTia.Conditions
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         #region 界面布局
