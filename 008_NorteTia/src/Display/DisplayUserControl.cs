@@ -1250,15 +1250,19 @@ namespace NorteTia.Display
                 while (PeopleEnteredLabel.Width < stringWidth)
                 {
                     fontSize -= 0.25f;
+                    font.Dispose();
                     font = new System.Drawing.Font("Calibri", fontSize);
                     stringWidth = graphics.MeasureString(reDrawText_PeopleEnterd, font).Width;
                 }
                 while (PeopleEnteredLabel.Width > (stringWidth + 10))
                 {
                     fontSize += 0.25f;
+                    font.Dispose();
                     font = new System.Drawing.Font("Calibri", fontSize);
                     stringWidth = graphics.MeasureString(reDrawText_PeopleEnterd, font).Width;
                 }
+                font.Dispose();
+                graphics.Dispose();
                 PeopleEnteredLabel.Font = new System.Drawing.Font(family, fontSize , PeopleEnteredLabel.Font.Style, System.Drawing.GraphicsUnit.World);
                 PeopleEnteredLabel.Text = reDrawText_PeopleEnterd;
                
@@ -1291,15 +1295,19 @@ namespace NorteTia.Display
                 while (PeopleExitedLabel.Width < stringWidth)
                 {
                     fontSize -= 0.25f;
+                    font.Dispose();
                     font = new System.Drawing.Font("Calibri", fontSize);
                     stringWidth = graphics.MeasureString(reDrawText_PeopleExited, font).Width;
                 }
                 while (PeopleExitedLabel.Width > (stringWidth + 10))
                 {
                     fontSize += 0.25f;
+                    font.Dispose();
                     font = new System.Drawing.Font("Calibri", fontSize);
                     stringWidth = graphics.MeasureString(reDrawText_PeopleExited, font).Width;
                 }
+                font.Dispose();
+                graphics.Dispose();
                 PeopleExitedLabel.Font = new System.Drawing.Font(family, fontSize, PeopleExitedLabel.Font.Style, System.Drawing.GraphicsUnit.World);
                 PeopleExitedLabel.Text = reDrawText_PeopleExited;
             }
