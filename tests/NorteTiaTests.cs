@@ -268,6 +268,69 @@ namespace Tests
         }
 
         [Fact]
+        public void PeopleCountingAlarm_OnAControlOpenSinceYesterday_IsWithinTheChartsDay()
+        {
+            Choose("Body camera 1001");
+            Chart chart = Field<Chart>(Display, "RealtimeChart");
+            // The X axis as the control set it when it was built the day before.
+            OnUi(() => { chart.ChartAreas[0].AxisX.Minimum = DateTime.Today.AddDays(-1).ToOADate(); chart.ChartAreas[0].AxisX.Maximum = DateTime.Today.AddMinutes(-1).ToOADate(); });
+            int before = chart.Series[0].Points.Count;
+
+            Alarms.Add(new Alarm { Description = "", EventHeader = new EventHeader { Message = "PeopleCounting", Name = "PeopleCounting", Timestamp = DateTime.UtcNow, CustomTag = "Enter:6\r\nExit:1\r\nPass:0", Source = new EventSource { Name = "Body camera 1001" } } });
+
+            Until(() => Field<Label>(Display, "EnterLabel").Text == "6" && chart.Series[0].Points.Count == before + 1);
+            double x = chart.Series[0].Points.Last().XValue;
+            Assert.InRange(x, chart.ChartAreas[0].AxisX.Minimum, chart.ChartAreas[0].AxisX.Maximum);
+        }
+
+        [Fact]
+        public void CameraPicker_OpenedAgainAfterASearch_ListsEveryCamera()
+        {
+            Call(Side, "ClearListBtn_Click");
+            Call(Side, "SelectCameraBtn_Click");
+            TreeView picker = Field<TreeView>(Side, "SelectCameraTreeView");
+            try
+            {
+                string[] all = picker.Nodes.Cast<TreeNode>().Select(n => n.Name).ToArray();
+                Assert.Equal(6, all.Length);
+                OnUi(() => Field<TextBox>(Side, "SearchTextBox").Text = "Car park");
+                Assert.Equal(new[] { "Car park camera", "Car park camera 2" }, picker.Nodes.Cast<TreeNode>().Select(n => n.Name).ToArray());
+
+                Call(Side, "SelectCameraBtn_Click");
+                Call(Side, "SelectCameraBtn_Click");
+
+                Assert.Equal(all, picker.Nodes.Cast<TreeNode>().Select(n => n.Name).ToArray());
+            }
+            finally
+            {
+                Call(Side, "SelectCameraBtn_Click");
+            }
+        }
+
+        [Fact]
+        public void SidePanel_ClosedWithTheHostWindow_IsDisposedWithItsImages()
+        {
+            SCWorkSpaceSidePanelUserControl panel = null;
+            bool imagesDisposed = false;
+            OnUi(() =>
+            {
+                var plugin = new NorteTia.Client.NorteTiaSidePanelPlugin();
+                plugin.Init();
+                panel = (SCWorkSpaceSidePanelUserControl)plugin.GenerateUserControl();
+                panel.Init();
+                Field<ImageList>(panel, "CameraImageList").Disposed += (s, e) => imagesDisposed = true;
+                var window = new Form();
+                window.Controls.Add(panel);
+                window.Show();
+                panel.Close();
+                window.Close();
+            });
+
+            Until(() => panel.IsDisposed);
+            Assert.True(imagesDisposed);
+        }
+
+        [Fact]
         public void ReportType_IsRequestedPerCameraOverChat_AndTheRepliesAreChartedAndTabled()
         {
             OnUi(() => { Field<ComboBox>(Side, "StatisticsTypeComboBox").SelectedIndex = 1; Field<ComboBox>(Side, "ReportTypeComboBox").SelectedIndex = 2; });
@@ -306,6 +369,28 @@ namespace Tests
             Assert.Equal(new[] { "Time,Car park camera 2", "Monday,3", "Tuesday,4", "Wednesday,5", "Thursday,2", "Friday,5", "Saturday,5", "Sunday,9" },
                 File.ReadAllLines(file + ".xlsx"));
             File.Delete(file + ".xlsx");
+        }
+
+        [Fact]
+        public void Export_OfTwentyFiveCameras_WritesEveryColumnAndRow()
+        {
+            List<Item> cameras = Enumerable.Range(1, 25).Select(i => new Item(new FQID(null, Guid.Empty, Guid.NewGuid(), FolderType.No, Kind.Camera), "Hall camera " + i)).ToList();
+            OnUi(() => Display.fnHandleConditionsParamChangedAlarm(new SCWorkSpaceSidePanelUserControl.ConditionsParam { lstSelectedCamera = cameras }));
+            Answer(cameras[0], "PeopleCounting_Response", Report(5, 1, 7, 2));
+            Answer(cameras[24], "PeopleCounting_Response", Report(3, 0));
+            Assert.Equal(24, Field<DataTable>(Display, "m_objDataTable").Rows.Count);
+            string file = Path.Combine(Path.GetTempPath(), "nortetia-export-" + Guid.NewGuid().ToString("N"));
+
+            NorteTiaUi.SaveAs = file + ".xls";
+            Call(Display, "ExportButton_Click");
+
+            string[] lines = File.ReadAllLines(file + ".xlsx");
+            File.Delete(file + ".xlsx");
+            Assert.Equal(25, lines.Length);
+            Assert.Equal("Time," + string.Join(",", cameras.Select(c => c.Name)), lines[0]);
+            Assert.Equal("00:00-01:00,5" + new string(',', 24) + "3", lines[1]);
+            Assert.Equal("01:00-02:00,7" + new string(',', 24), lines[2]);
+            Assert.Equal("23:00-23:59" + new string(',', 25), lines[24]);
         }
 
         /// <summary>

@@ -90,14 +90,14 @@ namespace NorteTia.Excel
             }
             string strName = "A";
             // The last column letter is built from the column count. Three columns give x = 0 and
-            // "C". Twenty-eight columns give x = 1, so the letters are "A" plus 'A' + 28 - 26 - 1
-            // = 'B', which makes "AB".
-            int x = totalcount / 26;
+            // "C", twenty-six give x = 0 and "Z". Twenty-eight columns give x = 1, so the letters
+            // are "A" plus 'A' + 28 - 26 - 1 = 'B', which makes "AB".
+            int x = (totalcount - 1) / 26;
             string Columns = x == 0 ? "" : ((char)((int)('A') + (x - 1))).ToString();
             Columns += ((char)((int)('A') + totalcount - x * 26 - 1));
-            // count is still 0 here, so for fewer than 26 columns the row part is "1". Three
-            // columns give the range A1:C1, which is exactly the size of the 1 x totalcount array.
-            range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + ((int)(count - x * 26) + 1).ToString()];
+            // count is still 0 here, so the row part is "1". Three columns give the range A1:C1,
+            // which is exactly the size of the 1 x totalcount array.
+            range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + (count + 1).ToString()];
             // The cells are set to text before the values go in, so that headers which look like
             // numbers or dates are kept as typed.
             range.NumberFormatLocal = "@";  //把单元格设置成文本类型
@@ -217,12 +217,12 @@ namespace NorteTia.Excel
                     }
                 }
                 string strName = "A";
-                int x = totalcount / 26;
+                int x = (totalcount - 1) / 26;
                 string Columns = x == 0 ? "" : ((char)((int)('A') + (x - 1))).ToString();
                 Columns += ((char)((int)('A') + totalcount - x * 26 - 1));
-                // For fewer than 26 columns the last row is columnsCount + 1. With 5 data rows and
-                // 3 columns the range is A1:C6, which matches the size of the array.
-                range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + ((int)(columnsCount - x * 26) + 1).ToString()];
+                // The last row is columnsCount + 1. With 5 data rows and 3 columns the range is
+                // A1:C6, which matches the size of the array.
+                range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + (columnsCount + 1).ToString()];
                 // Every cell, including the data cells, is stored as text, so number and date
                 // values lose their type in the file.
                 range.NumberFormatLocal = "@";
@@ -339,38 +339,49 @@ namespace NorteTia.Excel
         {
             (new Action(() =>
             {
-                // If the file does not exist, the callback is never called. A caller waiting on it
-                // gets no signal at all.
+                // A missing file or a read that throws reaches the callback as a message with no
+                // table, as a failed OLE DB read does.
+                String message = String.Empty;
+                DataTable dataTable = null;
                 if (File.Exists(localFilePath))
                 {
-                    String message = String.Empty;
                     string extName = Path.GetExtension(localFilePath);
-                    DataTable dataTable;
-                    // Only the extension decides the reader. Anything whose extension contains
-                    // ".csv" goes through the text parser, and everything else goes through OLE
-                    // DB.
-                    if (extName.ToLower().Contains(".csv"))
+                    try
                     {
-                        dataTable = ImportCSVFile(localFilePath, "Table1", ref message);
-                    }
-                    else
-                    {
-                        dataTable = ImportExcelFile(localFilePath, "Table1", SheetName, ref message);
-                    }
-
-                    if (callback != null)
-                    {
-                        if (form.InvokeRequired)
+                        // Only the extension decides the reader. Anything whose extension contains
+                        // ".csv" goes through the text parser, and everything else goes through OLE
+                        // DB.
+                        if (extName.ToLower().Contains(".csv"))
                         {
-                            // The work runs on a thread-pool thread through BeginInvoke, so the
-                            // callback is marshalled back to the form's UI thread before it
-                            // touches any controls.
-                            form.Invoke(callback, new Object[] { message, dataTable });
+                            dataTable = ImportCSVFile(localFilePath, "Table1", ref message);
                         }
                         else
                         {
-                            callback.Invoke(message, dataTable);
+                            dataTable = ImportExcelFile(localFilePath, "Table1", SheetName, ref message);
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        message = ex.Message;
+                    }
+                }
+                else
+                {
+                    message = "File not found: " + localFilePath;
+                }
+
+                if (callback != null)
+                {
+                    if (form.InvokeRequired)
+                    {
+                        // The work runs on a thread-pool thread through BeginInvoke, so the
+                        // callback is marshalled back to the form's UI thread before it
+                        // touches any controls.
+                        form.Invoke(callback, new Object[] { message, dataTable });
+                    }
+                    else
+                    {
+                        callback.Invoke(message, dataTable);
                     }
                 }
 
@@ -413,7 +424,7 @@ namespace NorteTia.Excel
             {
                 oneA = 0;
                 twoA = 0;
-                if (strLine.IndexOf('\"') > 0)
+                if (strLine.IndexOf('\"') >= 0)
                 {
                     IsFilter = true;
                 }
@@ -426,7 +437,8 @@ namespace NorteTia.Excel
                 while (IsFilter == true)
                 {
                     // Each pass takes the first pair of quotes, turns the commas inside it into
-                    // '|', and drops the quotes. The loop ends once no quote is left in the line.
+                    // '|', and drops the quotes. The loop ends once no quote is left in the line,
+                    // or when the quote left has no partner, which then stays in the data.
                     twoA = strLine.IndexOf('\"');
                     //一个数据对儿的结束千分号位置和两个千分号之间的逗号
                     oneA = strLine.Length - 1;
@@ -444,6 +456,10 @@ namespace NorteTia.Excel
                         strTemp = strTemp.Replace(',', '|').Replace("\"", string.Empty);
                         //替换带有千分号和逗号的数据
                         strLine = strLine.Replace(ReplaceChar, strTemp);
+                    }
+                    else
+                    {
+                        IsFilter = false;
                     }
                     if (strLine.IndexOf('\"') == -1)
                     {
