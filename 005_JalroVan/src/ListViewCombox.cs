@@ -50,10 +50,10 @@ namespace JalroVan
             ListViewItem item = _listView.GetItemAt(x, y);
             if (item != null)
             {
-                _selectedSubItem = item.GetSubItemAt(x, y);
-                if (_selectedSubItem != null)
+                ListViewItem.ListViewSubItem subItem = item.GetSubItemAt(x, y);
+                if (subItem != null)
                 {
-                    int cols = item.SubItems.IndexOf(_selectedSubItem);
+                    int cols = item.SubItems.IndexOf(subItem);
                     if (cols == 0)
                     {
                         _combox.Visible = false;
@@ -61,6 +61,7 @@ namespace JalroVan
                     else  if (cols == _showColumn)
                     {
                         _selectedItem = item;
+                        _selectedSubItem = subItem;
                         // The 2-pixel offset and the list's Left and Top turn the sub-item bounds
                         // into coordinates in the shared parent container.
                         int offset = 2;
@@ -72,7 +73,10 @@ namespace JalroVan
                         if (_combox != null)
                         {
                             _combox.Bounds = rect;
+                            // Showing the cell's group is no pick, so nothing is sent for it.
+                            _combox.SelectedIndexChanged -= combox_SelectedIndexChanged;
                             _combox.Text = _selectedSubItem.Text;
+                            _combox.SelectedIndexChanged += combox_SelectedIndexChanged;
                             _combox.Visible = true;
                             _combox.BringToFront();
                             _combox.Focus();
@@ -105,13 +109,17 @@ namespace JalroVan
         void _combox_MouseLeave(object sender, EventArgs e)
         {
             // Commits the typed text only when the pointer has really left the box, since
-            // MouseLeave also fires when moving onto child parts.
+            // MouseLeave also fires when moving onto child parts. A changed group goes through the
+            // same limit and upload as a picked one.
             Point combox_point = this._combox.PointToClient(Cursor.Position);
             if (!this._combox.ClientRectangle.Contains(combox_point))
             {
                 if (_selectedSubItem != null)
                 {
-                    _selectedSubItem.Text = _combox.Text;
+                    if (_combox.Text != _selectedSubItem.Text)
+                    {
+                        combox_SelectedIndexChanged(sender, e);
+                    }
                     _combox.Visible = false;
                 }
             }
