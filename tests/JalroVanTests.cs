@@ -1,7 +1,12 @@
 using System;
 using System.Data;
 using System.Drawing;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using JalroVan;
 using JalroVan.Control;
@@ -136,6 +141,44 @@ namespace Tests
             });
             Assert.Equal("Night", cellText);
             Assert.Equal("Night", GroupOf("7206"));
+        }
+
+        [Fact]
+        public void AReplyCutShortEndsTheRequestAsAFailure()
+        {
+            // A service that announces 100 characters, sends 8 and closes its side.
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                using (TcpClient peer = listener.AcceptTcpClient())
+                {
+                    peer.ReceiveTimeout = 15000;
+                    NetworkStream stream = peer.GetStream();
+                    byte[] buffer = new byte[4096];
+                    stream.Read(buffer, 0, buffer.Length);
+                    byte[] reply = Encoding.ASCII.GetBytes("<Head>100</Head>PFJlc3Bv");
+                    stream.Write(reply, 0, reply.Length);
+                    peer.Client.Shutdown(SocketShutdown.Send);
+                    try { while (stream.Read(buffer, 0, buffer.Length) > 0) { } } catch (IOException) { }
+                }
+            }) { IsBackground = true }.Start();
+            int port = DorderixTcpClient.m_iPort;
+            DorderixTcpClient.m_iPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            try
+            {
+                int count = -1;
+                Thread request = new Thread(() => count = new ConvertPackage().fnGetListCount(FunctionType.GetAlarmDevNum)) { IsBackground = true };
+                request.Start();
+                Assert.True(request.Join(10000), "the request did not end");
+                Assert.Equal(0, count);
+            }
+            finally
+            {
+                DorderixTcpClient.m_iPort = port;
+                listener.Stop();
+                DorderixTcpClient.TryConnect();
+            }
         }
     }
 }

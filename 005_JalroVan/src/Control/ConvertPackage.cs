@@ -742,7 +742,7 @@ namespace JalroVan.Control
                 XmlElement xmlChannelFQID = xmlDoc.CreateElement("ChannelFQID");
                 // m_FQID must be set; the DorderixChannel constructor leaves it null.
                 string szChannelFQID  = clChannel.m_FQID.ToXmlNode().OuterXml;
-                AESHelper.EncryptAes(szChannelFQID);
+                szChannelFQID = AESHelper.EncryptAes(szChannelFQID);
                 xmlChannelFQID.InnerText = szChannelFQID;
                 XmlChannel.AppendChild(xmlChannelFQID);
             }

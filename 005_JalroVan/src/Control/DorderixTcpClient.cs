@@ -79,10 +79,11 @@ namespace JalroVan.Control
 
         public String SendContentWithRecv(String szXmlPackage)
         {
+            TcpClient client = null;
             try
             {
                 //创建客户端
-                TcpClient client = new TcpClient(m_szIP, m_iPort);
+                client = new TcpClient(m_szIP, m_iPort);
                 //获取网络流对象
                 NetworkStream stream = client.GetStream();
 
@@ -124,6 +125,11 @@ namespace JalroVan.Control
                     {
                         byte[] buffertemp1 = new byte[iLenth - szRecvMsg.Length];
                         iRecvLen = stream.Read(buffertemp1, 0, buffertemp1.Length);
+                        // The server closed its side before the whole body came.
+                        if (iRecvLen == 0)
+                        {
+                            throw new System.IO.EndOfStreamException("Reply shorter than its announced length");
+                        }
                         szRecvMsg += Encoding.Default.GetString(buffertemp1, 0, iRecvLen);
                     }
                     szRecvMsg = Base64Helper.Base64Decode(Encoding.Default, szRecvMsg);
@@ -138,6 +144,10 @@ namespace JalroVan.Control
                 // Any failure marks the client disconnected and falls through to a fail reply that
                 // callers parse like a real one.
                 m_bConnected = false;
+                if (client != null)
+                {
+                    client.Close();
+                }
             }
 
             return "<Response><status>fail</status></Response>";
