@@ -116,6 +116,25 @@ namespace Tests
         }
 
         [Fact]
+        public void QuotedFirstFieldsAndLoneQuotesAreImported()
+        {
+            ConvertPackage client = new ConvertPackage();
+            client.fnChangeBlackListName(new BlackListName { m_szBlackListNameIndex = "2", m_szBlackListName = TestService.B64("Imported") });
+
+            Import(Csv("LicensePlate,remark\n\"AB,123\",first car\nCD456,5\" wheels\nEF789,tall\"\n"));
+
+            DataTable plates = client.fnSearchBlackList("Imported");
+            Assert.Equal(new[] { "AB,123 first car", "CD456 5\" wheels", "EF789 tall\"" },
+                plates.Rows.Cast<DataRow>().Select(r => TestService.Text(r["LicensePlate"]) + " " + TestService.Text(r["remark"])).OrderBy(s => s));
+        }
+
+        [Fact]
+        public void ALineWithMoreFieldsThanTheHeaderIsRefused()
+        {
+            Assert.Equal("The file has no data!", Import(Csv("LicensePlate,remark\nAB123,red, big car\n")).Last());
+        }
+
+        [Fact]
         public void AnEmptyPathAndAWrongHeaderAreRefused()
         {
             List<string> messages = Import("");

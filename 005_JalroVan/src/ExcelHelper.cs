@@ -389,7 +389,17 @@ namespace JalroVan
                     //如果是.CSV文件就用.CSv的方式打开
                     if (extension.ToLower().Contains(".csv"))
                     {
-                        dt = ImportCSVFile(localFilePath, "Table1", ref message);
+                        try
+                        {
+                            dt = ImportCSVFile(localFilePath, "Table1", ref message);
+                        }
+                        catch (Exception ex)
+                        {
+                            // An empty file or a line with more fields than the header: no table,
+                            // and the callback is still called.
+                            message = ex.Message;
+                            dt = null;
+                        }
                     }
                     else
                     {
@@ -456,9 +466,7 @@ namespace JalroVan
 
                 start = 0;
                 index = 0;
-                // Quoted fields are detected only when the quote is not the first character. A
-                // line that starts with a quote is split as it stands.
-                if (strLine.IndexOf('\"') > 0)
+                if (strLine.IndexOf('\"') >= 0)
                 {
                     hasFind = true;
                 }
@@ -485,9 +493,8 @@ namespace JalroVan
                         temp = temp.Replace(',', '|').Replace("\"", string.Empty);
                         strLine = strLine.Replace(tempNoChange, temp);
                     }
-                    // An unmatched quote with no closing partner is never removed, so this loop
-                    // would not end.
-                    if (strLine.IndexOf('\"') == -1)
+                    // An unmatched quote has no closing partner and stays in the text as it is.
+                    if (start - index <= 0 || strLine.IndexOf('\"') == -1)
                     {
                         hasFind = false;
                     }
