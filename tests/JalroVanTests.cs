@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -179,6 +180,21 @@ namespace Tests
                 listener.Stop();
                 DorderixTcpClient.TryConnect();
             }
+        }
+
+        [Fact]
+        public void AnExportOfMoreThanTwentySixColumnsWritesEveryRow()
+        {
+            DataTable table = new DataTable();
+            for (int c = 0; c < 27; c++) table.Columns.Add("C" + c);
+            for (int r = 0; r < 30; r++) table.Rows.Add(Enumerable.Range(0, 27).Select(c => (object)TestService.B64(r + "." + c)).ToArray());
+            string path = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".xlsx");
+            Ui.Run(messages => { string message = ""; new ExcelHelper().DataTableToExcel("export", "plates", ref message, table); }, path);
+            string[] lines = File.ReadAllLines(path);
+            File.Delete(path);
+            Assert.Equal(31, lines.Length);
+            Assert.Equal(string.Join(",", Enumerable.Range(0, 27).Select(c => "C" + c)), lines[0]);
+            Assert.Equal(string.Join(",", Enumerable.Range(0, 27).Select(c => "29." + c)), lines[30]);
         }
     }
 }

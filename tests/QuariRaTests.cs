@@ -160,5 +160,19 @@ namespace Tests
             Assert.Equal("LicensePlate,remark", File.ReadAllLines(path)[0]);
             File.Delete(path);
         }
+
+        [Fact]
+        public void ATemplateOfTwentySixColumnsOrMoreHasEveryHeader()
+        {
+            foreach (int count in new[] { 26, 27 })
+            {
+                string[] columns = Enumerable.Range(1, count).Select(i => "C" + i).ToArray();
+                string path = Path.Combine(Path.GetTempPath(), "template-" + Guid.NewGuid().ToString("N") + ".xlsx");
+                Ui.Run(messages => { string message = ""; new JalroVan.ExcelHelper().SaveExcelTemplate(columns, "template", "plateNumber", ref message); }, path);
+                Assert.True(File.Exists(path), count + " columns: no file");
+                Assert.Equal(new[] { string.Join(",", columns) }, File.ReadAllLines(path));
+                File.Delete(path);
+            }
+        }
     }
 }

@@ -52,15 +52,6 @@ namespace JalroVan
                 #region 选定导出Excel文件的保存路径
                 //选择目录提示框
                 string filter = "*.xlsx|*.xlsx|*.xls|*.xls";
-                // The interop type creates the Excel application through COM. Excel must be installed,
-                // and if it is missing the creation throws into the outer catch.
-                Excel.Application excel =
-                    new Excel.Application();
-                if (excel == null)
-                {
-                    message = "Unable to create the Excel object, the computer maybe not install Excel!";
-                    return;
-                }
                 SaveFileDialog saveFileDialog = new SaveFileDialog();
                 saveFileDialog.DefaultExt = "xlsx";
                 saveFileDialog.FileName = FileName;
@@ -77,6 +68,15 @@ namespace JalroVan
                 }
                 string localFilePath = saveFileDialog.FileName.ToString();
                 #endregion
+                // The interop type creates the Excel application through COM. Excel must be installed,
+                // and if it is missing the creation throws into the outer catch.
+                Excel.Application excel =
+                    new Excel.Application();
+                if (excel == null)
+                {
+                    message = "Unable to create the Excel object, the computer maybe not install Excel!";
+                    return;
+                }
                 //创建一个工作簿
                 Excel.Workbooks workbooks = excel.Workbooks;
                 Excel.Workbook workbook = workbooks.Add(Excel.XlWBATemplate.xlWBATWorksheet);
@@ -102,14 +102,13 @@ namespace JalroVan
                 }
                 string startColumn = "A";
                 // Builds the last column letter from the count. Example: 2 columns gives remainder
-                // 0 and "B", and 28 columns gives "AB". An exact multiple such as 26 gives char
-                // 0x40, which is not a column letter.
-                int remainder = columnsCount / 26;
+                // 0 and "B", 26 gives "Z", and 28 columns gives "AB".
+                int remainder = (columnsCount - 1) / 26;
                 string personalizedValue1 = (remainder == 0) ? "" : ((char)(0x41 + (remainder - 1))).ToString();
                 string personalizedValue2 = ((char)(0x41 + (columnsCount - remainder * 26 - 1))).ToString();
                 string endColumn = personalizedValue1 + personalizedValue2;
                 //设置单元格式为字符串类型
-                range = worksheet.get_Range(startColumn + "1", endColumn + (rowIndex - remainder * 26 + 1).ToString());
+                range = worksheet.get_Range(startColumn + "1", endColumn + (rowIndex + 1).ToString());
                 range.NumberFormatLocal = "@";
                 //为单元格赋值
                 range.Value = title;
@@ -238,12 +237,12 @@ namespace JalroVan
                     }
                 }
                 string startColumn = "A";
-                int remainder = colCount / 26;
+                int remainder = (colCount - 1) / 26;
                 string personalizedValue1 = (remainder == 0) ? "" : ((char)(0x41 + (remainder - 1))).ToString();
                 string personalizedValue2 = ((char)(0x41 + (colCount - remainder * 26 - 1))).ToString();
                 string endColumn = personalizedValue1 + personalizedValue2;
                 //设置单元格式为字符串类型
-                range = worksheet.get_Range(startColumn + "1",endColumn + (rowCount - remainder * 26 +1).ToString());
+                range = worksheet.get_Range(startColumn + "1",endColumn + (rowCount + 1).ToString());
                 range.NumberFormatLocal = "@";
                 //为单元格赋值
                 range.Value = value;
@@ -547,7 +546,7 @@ namespace JalroVan
                         strCon = "Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + strFileName + ";Extended Properties='Excel 8.0;IMEX=1;HDR=YES;'";
                     }
                     else//office2007
-                        strCon = "Provider=Microsoft.ACE.OLEDB.12.0;Extended Properties='Excel 8.0;IMEX=1;HDR=YES'; Data Source=" + strFileName;
+                        strCon = "Provider=Microsoft.ACE.OLEDB.12.0;Extended Properties='" + (System.IO.Path.GetExtension(strFileName).ToLower() == ".xlsx" ? "Excel 12.0 Xml" : "Excel 8.0") + ";IMEX=1;HDR=YES'; Data Source=" + strFileName;
                     #endregion
                     olecon.ConnectionString = strCon;
                     //连接外部资源
@@ -587,6 +586,17 @@ namespace JalroVan
                 {
                     // Runs on every path inside the inner try, including the early returns.
                     olecon.Close();
+                    // Excel was started only for its version; its process is ended as after an
+                    // export, and a failure to end it does not change the import.
+                    try
+                    {
+                        int lpdwProcessId;
+                        GetWindowThreadProcessId(new IntPtr(excel.Hwnd), out lpdwProcessId);
+                        System.Diagnostics.Process.GetProcessById(lpdwProcessId).Kill();
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
             catch
