@@ -116,6 +116,25 @@ namespace Tests
         }
 
         [Fact]
+        public void QuotedFirstFieldsAndLoneQuotesAreImported()
+        {
+            ConvertPackage client = new ConvertPackage();
+            client.fnChangeBlackListName(new BlackListName { m_szBlackListNameIndex = "2", m_szBlackListName = TestService.B64("Imported") });
+
+            Import(Csv("LicensePlate,remark\n\"AB,123\",first car\nCD456,5\" wheels\nEF789,tall\"\n"));
+
+            DataTable plates = client.fnSearchBlackList("Imported");
+            Assert.Equal(new[] { "AB,123 first car", "CD456 5\" wheels", "EF789 tall\"" },
+                plates.Rows.Cast<DataRow>().Select(r => TestService.Text(r["LicensePlate"]) + " " + TestService.Text(r["remark"])).OrderBy(s => s));
+        }
+
+        [Fact]
+        public void ALineWithMoreFieldsThanTheHeaderIsRefused()
+        {
+            Assert.Equal("The file has no data!", Import(Csv("LicensePlate,remark\nAB123,red, big car\n")).Last());
+        }
+
+        [Fact]
         public void AnEmptyPathAndAWrongHeaderAreRefused()
         {
             List<string> messages = Import("");
@@ -140,6 +159,20 @@ namespace Tests
             }, path);
             Assert.Equal("LicensePlate,remark", File.ReadAllLines(path)[0]);
             File.Delete(path);
+        }
+
+        [Fact]
+        public void ATemplateOfTwentySixColumnsOrMoreHasEveryHeader()
+        {
+            foreach (int count in new[] { 26, 27 })
+            {
+                string[] columns = Enumerable.Range(1, count).Select(i => "C" + i).ToArray();
+                string path = Path.Combine(Path.GetTempPath(), "template-" + Guid.NewGuid().ToString("N") + ".xlsx");
+                Ui.Run(messages => { string message = ""; new JalroVan.ExcelHelper().SaveExcelTemplate(columns, "template", "plateNumber", ref message); }, path);
+                Assert.True(File.Exists(path), count + " columns: no file");
+                Assert.Equal(new[] { string.Join(",", columns) }, File.ReadAllLines(path));
+                File.Delete(path);
+            }
         }
     }
 }
