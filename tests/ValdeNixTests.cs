@@ -127,10 +127,9 @@ namespace Tests
                 }
             }
 
-            /// <summary>Closes the host and the SOS popup; the closed control leaves the chat, so it does not fail the later classes' messages.</summary>
+            /// <summary>Closes the host and the SOS popup.</summary>
             public void Dispose()
             {
-                NorteTia.Data.MilestoneDataInteraction.GetInstance().ChatNotify -= Control.fnHandleMilestoneChatCallBack;
                 Window.Invoke((Action)(() => { SOSMessage.GetInstance().Dispose(); Window.Close(); }));
                 ui.Join(10000);
             }
@@ -352,6 +351,24 @@ namespace Tests
             Assert.Equal("All Police Officers", Ui(() => Field<Label>("PoliceTypeLabel").Text));
             Ui(() => Activate(ValdeNixDefinition.g_szPreviewTabName));
             Assert.True(Ui(() => Field<Panel>("PreviewPanel").Visible && !Field<Panel>("PlaybackPanel").Visible));
+        }
+
+        [Fact]
+        public void PluginOpenedAfterAClosedOneGetsTheChatMessages()
+        {
+            var closed = new Host();
+            closed.Dispose();
+            var opened = new Host();
+            try
+            {
+                Send("Event_policeInfoChange", Event("police officer on duty"), "1001");
+                Sync();
+                Assert.Equal("Event Info (1)", (string)opened.Window.Invoke((Func<string>)(() => Field<Button>(opened.Control, "OpenAlarmBtn").Text)));
+            }
+            finally
+            {
+                opened.Dispose();
+            }
         }
 
         [Fact]

@@ -2132,6 +2132,11 @@ namespace ValdeNix.Client
 
         protected override void Dispose(bool disposing)
         {
+            // The chat interaction outlives this control, so the constructor's subscription ends here.
+            if (disposing)
+            {
+                MilestoneDataInteraction.GetInstance().ChatNotify -= new MilestoneDataInteraction.MilestoneAlarmEvent(fnHandleMilestoneChatCallBack);
+            }
             if (disposing && (this.components != null))
             {
                 this.components.Dispose();
