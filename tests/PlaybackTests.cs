@@ -215,5 +215,20 @@ namespace Tests
             EnvironmentManager.Instance.SendMessage(new Message("SmartClient.PlaybackCommand",
                 new PlaybackCommandData { Command = "PlayStop" }), controller);
         }
+
+        [Fact]
+        public void ClosingThePluginReleasesThePlaybackFormAndItsController()
+        {
+            var other = new ValdeNixTests.Host();
+            PlaybackForm1 playback = Field<PlaybackForm1>(other.Control, "m_playbackForm");
+            TimeLineUserControl otherTimeline = Field<TimeLineUserControl>(playback, "m_objTimeLineUserControl");
+            other.Dispose();
+            Assert.True(playback.IsDisposed);
+            // The closed form's controller moving no longer reaches the form.
+            DateTime shown = otherTimeline.GetTimeLineTime();
+            EnvironmentManager.Instance.SendMessage(new Message("SmartClient.PlaybackCommand", new PlaybackCommandData
+                { Command = "Goto", DateTime = new DateTime(2025, 1, 6, 9, 0, 0, DateTimeKind.Utc) }), Field<FQID>(playback, "m_objPlaybackController"));
+            Assert.Equal(shown, otherTimeline.GetTimeLineTime());
+        }
     }
 }

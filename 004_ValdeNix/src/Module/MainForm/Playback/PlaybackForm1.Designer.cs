@@ -6,6 +6,15 @@ namespace ValdeNix.Module.MainForm.Playback
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                VideoOS.Platform.EnvironmentManager.Instance.UnRegisterReceiver(m_objPlaybackTimeReceiver);
+            }
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         private void InitializeComponent()

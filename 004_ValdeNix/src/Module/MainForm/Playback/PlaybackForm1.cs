@@ -23,6 +23,7 @@ namespace ValdeNix.Module.MainForm.Playback
     public partial class PlaybackForm1 : System.Windows.Forms.Form
     {
         FQID m_objPlaybackController;
+        object m_objPlaybackTimeReceiver = null;
         public string m_enumPlayMode = "Stop";
         double m_dwPlaySpeed = 1.0;
         private PlaybackTimeInformationData m_curPlaybackTimeInformationData = null;
@@ -88,8 +89,8 @@ namespace ValdeNix.Module.MainForm.Playback
             // the client's shared one.
             m_objPlaybackController = ClientControl.Instance.GeneratePlaybackController();
             // Time indications from the controller feed TimeChangedHandler, which the worker
-            // thread turns into frame fetches.
-            EnvironmentManager.Instance.RegisterReceiver(PlaybackTimeChangedHandler, new MessageIdFilter("SmartClient.PlaybackCurrentTimeIndication"));
+            // thread turns into frame fetches. Dispose unregisters it.
+            m_objPlaybackTimeReceiver = EnvironmentManager.Instance.RegisterReceiver(PlaybackTimeChangedHandler, new MessageIdFilter("SmartClient.PlaybackCurrentTimeIndication"));
 
             // The worker thread runs until MyClose sets the exit flag.
             m_objRecvThread = new System.Threading.Thread(new System.Threading.ThreadStart(JPEGRecvThread));
