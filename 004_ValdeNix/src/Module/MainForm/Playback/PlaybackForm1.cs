@@ -172,7 +172,8 @@ namespace ValdeNix.Module.MainForm.Playback
                         m_objJPEGVideoSource.Close();
                         m_objJPEGVideoSource = null;
                     }
-                    m_curPlayingChannel = m_userSelectedNewlyChannel;
+                    Item openingChannel = m_userSelectedNewlyChannel;
+                    m_curPlayingChannel = openingChannel;
                     m_objJPEGVideoSource = new JPEGVideoSource(m_curPlayingChannel);
                     try
                     {
@@ -253,10 +254,10 @@ namespace ValdeNix.Module.MainForm.Playback
                             ShowError("");
                         }
 
-                        // Cleared only after a successful open. On failure the catch re-arms it
-                        // with the current channel, and the 3 second sleep below turns that into a
-                        // retry loop.
-                        m_userSelectedNewlyChannel = null;
+                        // Cleared only after a successful open, and only if no other channel was
+                        // chosen meanwhile. On failure the catch re-arms it with the current
+                        // channel, and the 3 second sleep below turns that into a retry loop.
+                        Interlocked.CompareExchange(ref m_userSelectedNewlyChannel, null, openingChannel);
                         bIsErrorHappened = false;
                     }
                     catch (System.Exception exc)
@@ -268,6 +269,7 @@ namespace ValdeNix.Module.MainForm.Playback
 
                         bIsErrorHappened = true;
 
+                        m_objJPEGVideoSource.Close();
                         m_objJPEGVideoSource = null;
 
                         // Reopening the same channel on the next pass is how a lost connection
@@ -338,6 +340,7 @@ namespace ValdeNix.Module.MainForm.Playback
 
                             bIsErrorHappened = true;
 
+                            m_objJPEGVideoSource.Close();
                             m_objJPEGVideoSource = null;
 
                             m_userSelectedNewlyChannel = m_curPlayingChannel;
@@ -351,6 +354,11 @@ namespace ValdeNix.Module.MainForm.Playback
                 }
             }
 
+            if (m_objJPEGVideoSource != null)
+            {
+                m_objJPEGVideoSource.Close();
+                m_objJPEGVideoSource = null;
+            }
             EnvironmentManager.Instance.Log("ValdeNix", true, "JPEGRecvThread", "exit");
         }
 
