@@ -93,6 +93,19 @@ namespace Tests
         }
 
         [Fact]
+        public void EachNewFrameReleasesTheFrameShownBefore()
+        {
+            Select("1001");
+            Speed("xToolStripMenuItem6");
+            Click("ForwardBtn");
+            NextFrame("Body camera 1001", DateTime.MinValue);
+            Tuple<Image, DateTime> before = Ui(() => Tuple.Create(Field<PictureBox>(form, "pictureBox").Image, Shown));
+            NextFrame("Body camera 1001", before.Item2);
+            // A released picture has no size any more.
+            Assert.Throws<ArgumentException>(() => before.Item1.Width);
+        }
+
+        [Fact]
         public void PlayReverseGoesBackAtAQuarterSpeed()
         {
             Select("1001");

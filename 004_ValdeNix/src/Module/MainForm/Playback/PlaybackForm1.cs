@@ -385,11 +385,17 @@ namespace ValdeNix.Module.MainForm.Playback
                         System.IO.MemoryStream ms = new System.IO.MemoryStream(jpegData.Bytes);
                         Bitmap bm = new Bitmap(ms);
                         // The frame is scaled to the picture box whenever sizes differ. A
-                        // same-size frame is shown unscaled.
+                        // same-size frame is shown unscaled. The frame shown before is released.
+                        Image oldImage = pictureBox.Image;
                         if (bm.Width != pictureBox.Width || bm.Height != pictureBox.Height)
+                        {
                             pictureBox.Image = new Bitmap(bm, pictureBox.Size);
+                            bm.Dispose();
+                        }
                         else
                             pictureBox.Image = bm;
+                        if (oldImage != null)
+                            oldImage.Dispose();
                         Rectangle rectangle = jpegData.CroppingDefined;
 
                         ms.Close();
