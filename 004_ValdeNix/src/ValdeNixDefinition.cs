@@ -126,6 +126,9 @@ namespace ValdeNix
         public override void Close()
         {
             m_objValdeNix.GetValdeNixViewItemPluginInstance().GetValdeNixViewItemManagerInstance().GetValdeNixViewItemUserControlInstance().MyClose();
+            // Init subscribes the tab handler again.
+            m_objPreviewToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= m_objValdeNix.GetValdeNixViewItemPluginInstance().GetValdeNixViewItemManagerInstance().GetValdeNixViewItemUserControlInstance().fnHandleTabChangedEvent;
+            m_objPlaybackToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= m_objValdeNix.GetValdeNixViewItemPluginInstance().GetValdeNixViewItemManagerInstance().GetValdeNixViewItemUserControlInstance().fnHandleTabChangedEvent;
 
             _viewItemPlugin.Clear();
             _backgroundPlugins.Clear();

@@ -53,12 +53,14 @@ namespace ValdeNix.Background
         private void Run()
         {
             EnvironmentManager.Instance.Log(false, "ValdeNix background thread", "Now starting...");
-            while (!_stop)
+            // A thread that a later Init has replaced stops too.
+            while (!_stop && _thread == System.Threading.Thread.CurrentThread)
             {
                 System.Threading.Thread.Sleep(2000);
             }
             EnvironmentManager.Instance.Log(false, "ValdeNix background thread", "Now stopping...");
-            _thread = null;
+            if (_thread == System.Threading.Thread.CurrentThread)
+                _thread = null;
         }
     }
 }
