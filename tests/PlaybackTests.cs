@@ -93,6 +93,19 @@ namespace Tests
         }
 
         [Fact]
+        public void EachNewFrameReleasesTheFrameShownBefore()
+        {
+            Select("1001");
+            Speed("xToolStripMenuItem6");
+            Click("ForwardBtn");
+            NextFrame("Body camera 1001", DateTime.MinValue);
+            Tuple<Image, DateTime> before = Ui(() => Tuple.Create(Field<PictureBox>(form, "pictureBox").Image, Shown));
+            NextFrame("Body camera 1001", before.Item2);
+            // A released picture has no size any more.
+            Assert.Throws<ArgumentException>(() => before.Item1.Width);
+        }
+
+        [Fact]
         public void PlayReverseGoesBackAtAQuarterSpeed()
         {
             Select("1001");
@@ -214,6 +227,21 @@ namespace Tests
             Thread.Sleep(500);
             EnvironmentManager.Instance.SendMessage(new Message("SmartClient.PlaybackCommand",
                 new PlaybackCommandData { Command = "PlayStop" }), controller);
+        }
+
+        [Fact]
+        public void ClosingThePluginReleasesThePlaybackFormAndItsController()
+        {
+            var other = new ValdeNixTests.Host();
+            PlaybackForm1 playback = Field<PlaybackForm1>(other.Control, "m_playbackForm");
+            TimeLineUserControl otherTimeline = Field<TimeLineUserControl>(playback, "m_objTimeLineUserControl");
+            other.Dispose();
+            Assert.True(playback.IsDisposed);
+            // The closed form's controller moving no longer reaches the form.
+            DateTime shown = otherTimeline.GetTimeLineTime();
+            EnvironmentManager.Instance.SendMessage(new Message("SmartClient.PlaybackCommand", new PlaybackCommandData
+                { Command = "Goto", DateTime = new DateTime(2025, 1, 6, 9, 0, 0, DateTimeKind.Utc) }), Field<FQID>(playback, "m_objPlaybackController"));
+            Assert.Equal(shown, otherTimeline.GetTimeLineTime());
         }
     }
 }

@@ -23,6 +23,7 @@ namespace ValdeNix.Module.MainForm.Playback
     public partial class PlaybackForm1 : System.Windows.Forms.Form
     {
         FQID m_objPlaybackController;
+        object m_objPlaybackTimeReceiver = null;
         public string m_enumPlayMode = "Stop";
         double m_dwPlaySpeed = 1.0;
         private PlaybackTimeInformationData m_curPlaybackTimeInformationData = null;
@@ -88,8 +89,8 @@ namespace ValdeNix.Module.MainForm.Playback
             // the client's shared one.
             m_objPlaybackController = ClientControl.Instance.GeneratePlaybackController();
             // Time indications from the controller feed TimeChangedHandler, which the worker
-            // thread turns into frame fetches.
-            EnvironmentManager.Instance.RegisterReceiver(PlaybackTimeChangedHandler, new MessageIdFilter("SmartClient.PlaybackCurrentTimeIndication"));
+            // thread turns into frame fetches. Dispose unregisters it.
+            m_objPlaybackTimeReceiver = EnvironmentManager.Instance.RegisterReceiver(PlaybackTimeChangedHandler, new MessageIdFilter("SmartClient.PlaybackCurrentTimeIndication"));
 
             // The worker thread runs until MyClose sets the exit flag.
             m_objRecvThread = new System.Threading.Thread(new System.Threading.ThreadStart(JPEGRecvThread));
@@ -171,7 +172,8 @@ namespace ValdeNix.Module.MainForm.Playback
                         m_objJPEGVideoSource.Close();
                         m_objJPEGVideoSource = null;
                     }
-                    m_curPlayingChannel = m_userSelectedNewlyChannel;
+                    Item openingChannel = m_userSelectedNewlyChannel;
+                    m_curPlayingChannel = openingChannel;
                     m_objJPEGVideoSource = new JPEGVideoSource(m_curPlayingChannel);
                     try
                     {
@@ -252,10 +254,10 @@ namespace ValdeNix.Module.MainForm.Playback
                             ShowError("");
                         }
 
-                        // Cleared only after a successful open. On failure the catch re-arms it
-                        // with the current channel, and the 3 second sleep below turns that into a
-                        // retry loop.
-                        m_userSelectedNewlyChannel = null;
+                        // Cleared only after a successful open, and only if no other channel was
+                        // chosen meanwhile. On failure the catch re-arms it with the current
+                        // channel, and the 3 second sleep below turns that into a retry loop.
+                        Interlocked.CompareExchange(ref m_userSelectedNewlyChannel, null, openingChannel);
                         bIsErrorHappened = false;
                     }
                     catch (System.Exception exc)
@@ -267,6 +269,7 @@ namespace ValdeNix.Module.MainForm.Playback
 
                         bIsErrorHappened = true;
 
+                        m_objJPEGVideoSource.Close();
                         m_objJPEGVideoSource = null;
 
                         // Reopening the same channel on the next pass is how a lost connection
@@ -337,6 +340,7 @@ namespace ValdeNix.Module.MainForm.Playback
 
                             bIsErrorHappened = true;
 
+                            m_objJPEGVideoSource.Close();
                             m_objJPEGVideoSource = null;
 
                             m_userSelectedNewlyChannel = m_curPlayingChannel;
@@ -350,6 +354,11 @@ namespace ValdeNix.Module.MainForm.Playback
                 }
             }
 
+            if (m_objJPEGVideoSource != null)
+            {
+                m_objJPEGVideoSource.Close();
+                m_objJPEGVideoSource = null;
+            }
             EnvironmentManager.Instance.Log("ValdeNix", true, "JPEGRecvThread", "exit");
         }
 
@@ -376,11 +385,17 @@ namespace ValdeNix.Module.MainForm.Playback
                         System.IO.MemoryStream ms = new System.IO.MemoryStream(jpegData.Bytes);
                         Bitmap bm = new Bitmap(ms);
                         // The frame is scaled to the picture box whenever sizes differ. A
-                        // same-size frame is shown unscaled.
+                        // same-size frame is shown unscaled. The frame shown before is released.
+                        Image oldImage = pictureBox.Image;
                         if (bm.Width != pictureBox.Width || bm.Height != pictureBox.Height)
+                        {
                             pictureBox.Image = new Bitmap(bm, pictureBox.Size);
+                            bm.Dispose();
+                        }
                         else
                             pictureBox.Image = bm;
+                        if (oldImage != null)
+                            oldImage.Dispose();
                         Rectangle rectangle = jpegData.CroppingDefined;
 
                         ms.Close();
