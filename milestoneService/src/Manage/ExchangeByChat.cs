@@ -146,8 +146,8 @@ namespace milestoneService.Manage
             {
                 ChatData data = _data as ChatData;
                 LogHelper.WriteLog(typeof(ExchangeByChat), "HandlePeopleCountingRequest()");
-                DorderixDeviceSDKInfo dorderixAddPersonCfg = new DorderixDeviceSDKInfo();
-                DorderixChannel convreChannel = new DorderixChannel();
+                DorderixDeviceSDKInfo countingDevice = new DorderixDeviceSDKInfo();
+                DorderixChannel countingChannel = new DorderixChannel();
                 List<DorderixDeviceSDKInfo> deviceInfoList = MipDriverExchange.fnGetDeviceInfo();
                 foreach (var tmpDevice in deviceInfoList)
                 {
@@ -155,22 +155,22 @@ namespace milestoneService.Manage
                     {
                         if (channel.m_FQID != null && channel.m_FQID.ObjectId.ToString().Equals(data.szIp))
                         {
-                            convreChannel = channel;
-                            dorderixAddPersonCfg = tmpDevice;
+                            countingChannel = channel;
+                            countingDevice = tmpDevice;
                         }
                     }
                 }
-                if (dorderixAddPersonCfg == null) return;
-                var userName = dorderixAddPersonCfg.m_szUserName;
-                var pwd = dorderixAddPersonCfg.m_szPWD;
-                var serverUrl = "http://" + dorderixAddPersonCfg.m_szIP + "/ISAPI/System/Video/inputs/channels/" + 1 + "/counting/search";
+                if (countingDevice == null) return;
+                var userName = countingDevice.m_szUserName;
+                var pwd = countingDevice.m_szPWD;
+                var serverUrl = "http://" + countingDevice.m_szIP + "/ISAPI/System/Video/inputs/channels/" + 1 + "/counting/search";
                 var result = string.Empty;
                 milestoneService.Module.Http.HttpClient httpClient = new milestoneService.Module.Http.HttpClient();
                 httpClient.HttpPut(userName, pwd, serverUrl, "POST", data.szData, ref result);
                 if (result != string.Empty)
                 {
                     ChatData itemChat = new ChatData();
-                    itemChat.szIp = convreChannel.m_FQID.ObjectId.ToString();
+                    itemChat.szIp = countingChannel.m_FQID.ObjectId.ToString();
                     itemChat.szData = result;
                     itemChat.szType = ChatCsType.PeopleCounting_ResponseType;
                     if (data.szUuid != null && !data.szUuid.Equals(""))
@@ -229,9 +229,9 @@ namespace milestoneService.Manage
                 return;
             }
 
-            Byte[] indexArr = new Byte[1024];
-            indexArr = Convert.FromBase64String(data.szData);
-            DllInterface.SendRtspAudioDataVoiceTalk(m_pRtsp, indexArr, indexArr.Length, m_pRtsp);
+            Byte[] arrVoiceData = new Byte[1024];
+            arrVoiceData = Convert.FromBase64String(data.szData);
+            DllInterface.SendRtspAudioDataVoiceTalk(m_pRtsp, arrVoiceData, arrVoiceData.Length, m_pRtsp);
         }
         private static void RtspVoiceDataCallBack(Int32 iCode, IntPtr pData, Int32 iLen)
         {
@@ -241,9 +241,9 @@ namespace milestoneService.Manage
                 {
                     ChatData pRet = new ChatData();
                     pRet.szIp = Convert.ToString(iLen);
-                    byte[] c = new byte[iLen];
-                    Marshal.Copy(pData, c, 0, iLen);
-                    pRet.szData = Convert.ToBase64String(c); ;
+                    byte[] arrVoiceData = new byte[iLen];
+                    Marshal.Copy(pData, arrVoiceData, 0, iLen);
+                    pRet.szData = Convert.ToBase64String(arrVoiceData); ;
                     pRet.szType = ChatCsType.AudioIntercomData_ResponseType;
                     ChatClient.GetInstance().OnClickSend(pRet);
                 }
@@ -588,8 +588,8 @@ namespace milestoneService.Manage
         {
             List<DorderixDeviceSDKInfo> DeviceList = MipDriverExchange.fnGetDeviceInfo();
             DorderixDeviceSDKInfo curDevice = new DorderixDeviceSDKInfo();
-            bool exitFouncChannel = false;
-            int m_iChanIndex = 0;
+            bool bFoundChannel = false;
+            int iChanIndex = 0;
             foreach (DorderixDeviceSDKInfo tmpDevice in DeviceList)
             {
                 if (!tmpDevice.m_bDorderixGateWay)
@@ -599,14 +599,14 @@ namespace milestoneService.Manage
                         if (tmpDevice.m_lstChannel[i].m_FQID != null && tmpDevice.m_lstChannel[i].m_FQID.ToString() == data.szData)
                         {
                             curDevice = tmpDevice;
-                            exitFouncChannel = true;
-                            m_iChanIndex = i;
+                            bFoundChannel = true;
+                            iChanIndex = i;
                             break;
                         }
                     }
-                    if (exitFouncChannel)
+                    if (bFoundChannel)
                     {
-                        ExchangeWithDevice.DeviceSaveMetadataRule(curDevice, m_iChanIndex);
+                        ExchangeWithDevice.DeviceSaveMetadataRule(curDevice, iChanIndex);
                         break;
                     }
                 }
