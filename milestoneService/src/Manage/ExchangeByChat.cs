@@ -137,7 +137,7 @@ namespace milestoneService.Manage
             {
                 Name = "ValdeNix Background Thread"
             };
-            thread.Start((object)data);
+            thread.Start(data);
 
         }
         private static void Run(object _data)
@@ -177,7 +177,7 @@ namespace milestoneService.Manage
                     {
                         itemChat.szUuid = data.szUuid;
                     }
-                    LogHelper.WriteLog(typeof(ExchangeByChat), (((ChatCsType.PeopleCounting_ResponseType + "   ") + result)));
+                    LogHelper.WriteLog(typeof(ExchangeByChat), ChatCsType.PeopleCounting_ResponseType + "   " + result);
                     ChatClient.GetInstance().OnClickSend(itemChat);
                 }
             }

@@ -372,7 +372,6 @@ namespace milestoneService.Manage
                     {
                         string strRet = string.Empty;
                         string strURL = "http://" + deviceInfo.m_szIP + ":" + deviceInfo.m_iPort + "/ISAPI/Intelligent/channels/" + deviceInfo.m_lstChannel[iChannelIndex].m_iChannel + "/behaviorRule/1";
-                        HttpClient httpPut = new HttpClient();
                         int statusSave = httpClient.HttpPut(deviceInfo.m_szUserName, deviceInfo.m_szPWD, strURL, "PUT", responseString, ref strRet);
 
                         if (statusSave == 0)

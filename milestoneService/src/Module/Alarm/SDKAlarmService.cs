@@ -184,13 +184,13 @@ namespace milestoneService.Module.Alarm
 
             switch (lCommand)
             {
-                case (int)(CHCNetSDK.COMM_ITS_PLATE_RESULT):
+                case CHCNetSDK.COMM_ITS_PLATE_RESULT:
                     m_SDKAlarmProcess.ProcessCommAlarm_ITSPlate(ref pAlarmer, pAlarmInfo, dwBufLen, pUser);
                     break;
-                case (int)CHCNetSDK.COMM_UPLOAD_FACESNAP_RESULT:
+                case CHCNetSDK.COMM_UPLOAD_FACESNAP_RESULT:
                     m_SDKAlarmProcess.ProcessCommAlarm_FaceSnap(ref pAlarmer, pAlarmInfo, dwBufLen, pUser);
                     break;
-                case (int)CHCNetSDK.COMM_SNAP_MATCH_ALARM:
+                case CHCNetSDK.COMM_SNAP_MATCH_ALARM:
                     // Only snap-match processing is wrapped, so its exceptions are logged and do
                     // not leave the callback.
                     try
