@@ -621,7 +621,7 @@ namespace milestoneService.Manage
         public static string fnBodyCameraConfig(List<DorderixDeviceSDKInfo> lstDeviceInfo, string szJson)
         {
             ListCondition miListCondition = JsonConvert.DeserializeObject<ListCondition>(szJson);
-            List<BodyCameraInfo> lstGateWayInfo = new List<BodyCameraInfo>();
+            List<BodyCameraInfo> lstBodyCameraInfo = new List<BodyCameraInfo>();
             foreach (DorderixDeviceSDKInfo miDorderixDeviceSDKInfo in lstDeviceInfo)
             {
                 // Body cameras are channels flagged m_bBodyCamera on gateway devices only.
@@ -633,18 +633,18 @@ namespace milestoneService.Manage
                     {
                         if (miDorderixChannel.m_bBodyCamera)
                         {
-                            BodyCameraInfo miGateWayInfo = new BodyCameraInfo();
-                            miGateWayInfo.m_szDeviceStatus = miDorderixChannel.m_szStatus;
-                            miGateWayInfo.m_szPoliceID = miDorderixChannel.m_szPoliceID;
+                            BodyCameraInfo miBodyCameraInfo = new BodyCameraInfo();
+                            miBodyCameraInfo.m_szDeviceStatus = miDorderixChannel.m_szStatus;
+                            miBodyCameraInfo.m_szPoliceID = miDorderixChannel.m_szPoliceID;
                             // The gateway's address is reported, not the body camera's own.
-                            miGateWayInfo.m_szGateWayIP = miDorderixDeviceSDKInfo.m_szIP;
-                            miGateWayInfo.m_szCameraName = miDorderixChannel.m_szName;
-                            lstGateWayInfo.Add(miGateWayInfo);
+                            miBodyCameraInfo.m_szGateWayIP = miDorderixDeviceSDKInfo.m_szIP;
+                            miBodyCameraInfo.m_szCameraName = miDorderixChannel.m_szName;
+                            lstBodyCameraInfo.Add(miBodyCameraInfo);
                         }
                     }
                 }
             }
-            string szRetContent = JsonConvert.SerializeObject(lstGateWayInfo);
+            string szRetContent = JsonConvert.SerializeObject(lstBodyCameraInfo);
             return fnPackResponseHead(szRetContent, ResponseStatus.Success);
         }
 
@@ -805,7 +805,7 @@ namespace milestoneService.Manage
         }
         #endregion
 
-        public static string fnPackResponseHead(string szJson, ResponseStatus szStatus)
+        public static string fnPackResponseHead(string szJson, ResponseStatus emStatus)
         {
             XmlDocument miXmlDocument = new XmlDocument();
             XmlElement miRoot = miXmlDocument.CreateElement("Response");
@@ -814,7 +814,7 @@ namespace milestoneService.Manage
             XmlElement miStatus = miXmlDocument.CreateElement("status");
             // The status is written as the enum member name in lower case ("success", "fail"), the
             // names the client parses.
-            miStatus.InnerText = szStatus.ToString().ToLowerInvariant();
+            miStatus.InnerText = emStatus.ToString().ToLowerInvariant();
             miRoot.AppendChild(miStatus);
 
             // A null szJson leaves out the content element entirely, while an empty string

@@ -56,8 +56,8 @@ namespace milestoneService.Module
 
         public string SearchGroupName()
         {
-            DataTable dtPoliceInfo = SearchGroupNameDatatable();
-            return JsonConvert.SerializeObject(dtPoliceInfo);
+            DataTable dtGroupName = SearchGroupNameDatatable();
+            return JsonConvert.SerializeObject(dtGroupName);
         }
 
 

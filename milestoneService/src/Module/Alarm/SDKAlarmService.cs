@@ -43,10 +43,10 @@ namespace milestoneService.Module.Alarm
         /// <returns></returns>
         public int StartAlarm()
         {
-            CHCNetSDK.NET_DVR_SETUPALARM_PARAM m_struAlarmParam = new CHCNetSDK.NET_DVR_SETUPALARM_PARAM();
-            m_struAlarmParam.dwSize = (uint)Marshal.SizeOf(m_struAlarmParam);
-            m_struAlarmParam.byLevel = 1; //0- 一级布防,1- 二级布防
-            m_struAlarmParam.byAlarmInfoType = 1;//智能交通设备有效，新报警信息类型
+            CHCNetSDK.NET_DVR_SETUPALARM_PARAM struAlarmParam = new CHCNetSDK.NET_DVR_SETUPALARM_PARAM();
+            struAlarmParam.dwSize = (uint)Marshal.SizeOf(struAlarmParam);
+            struAlarmParam.byLevel = 1; //0- 一级布防,1- 二级布防
+            struAlarmParam.byAlarmInfoType = 1;//智能交通设备有效，新报警信息类型
 
             // The delegate is kept in a field so StopAlarm can remove the same instance from
             // ServiceMain.m_falarmData; a fresh delegate would not match and would stay
@@ -55,7 +55,7 @@ namespace milestoneService.Module.Alarm
             m_fnMsgCB = new CHCNetSDK.MSGCallBack(MsgCallback);
 
             ServiceMain.m_falarmData += m_fnMsgCB;
-            return CHCNetSDK.NET_DVR_SetupAlarmChan_V41(m_iUserID, ref m_struAlarmParam);
+            return CHCNetSDK.NET_DVR_SetupAlarmChan_V41(m_iUserID, ref struAlarmParam);
         }
 
         /// <summary>
