@@ -9,8 +9,7 @@ namespace milestoneService.Manage
     {
         internal static VideoOS.ConfigurationAPI.Property GetProperty(VideoOS.ConfigurationAPI.ConfigurationItem item, string key)
         {
-            var x = item.Properties.Where(p => string.Compare(p.Key, key, StringComparison.InvariantCultureIgnoreCase) == 0);
-            return x.FirstOrDefault();
+            return item.Properties.Where(p => string.Compare(p.Key, key, StringComparison.InvariantCultureIgnoreCase) == 0).FirstOrDefault();
         }
 
         internal static string ConvertXmlToString(XmlDocument xmlDoc)
