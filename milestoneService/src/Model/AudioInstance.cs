@@ -78,15 +78,15 @@ namespace milestoneService.Model
             System.Array.Copy(arrCommBuff, Marshal.SizeOf(structCommHead), arrSendBuff, 0, ret - Marshal.SizeOf(structCommHead));
             string sTempSendBuf = Encoding.UTF8.GetString(arrSendBuff);
             
-            string[] ss = sTempSendBuf.Split('\0');
+            string[] arrFields = sTempSendBuf.Split('\0');
             bool bSucceed = false;
 
-            if (ss.Count() < 1)
+            if (arrFields.Count() < 1)
             {
                 return;
             }
 
-            string info = RSAHelper.DecryptString(ss[0], sTempRsaKey[0]);
+            string info = RSAHelper.DecryptString(arrFields[0], sTempRsaKey[0]);
             
             string[] infos = info.Split(';');
             if (infos.Count() >= 3 && AudioInstance.fnPoliceInfoValid(infos[0], infos[1], infos[2]) && this.fnStartVoiceTalk(infos[2]))
