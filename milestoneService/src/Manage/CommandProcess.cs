@@ -754,7 +754,7 @@ namespace milestoneService.Manage
                 {
                     ThreadStart threadStart = (() =>
                     {
-                        deviceInfo.fnStartRecvSDKAlarm((int)GeneralAlarmType.SDKLPRAlarm); ;
+                        deviceInfo.fnStartRecvSDKAlarm((int)GeneralAlarmType.SDKLPRAlarm);
                     });
                     new Thread(threadStart).Start();
                 }
@@ -762,7 +762,7 @@ namespace milestoneService.Manage
                 {
                     ThreadStart threadStart = (() =>
                     {
-                        deviceInfo.fnStopRecvSDKAlarm((int)GeneralAlarmType.SDKLPRAlarm); ;
+                        deviceInfo.fnStopRecvSDKAlarm((int)GeneralAlarmType.SDKLPRAlarm);
                     });
                     new Thread(threadStart).Start();
                 }

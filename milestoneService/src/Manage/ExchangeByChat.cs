@@ -243,7 +243,7 @@ namespace milestoneService.Manage
                     pRet.szIp = Convert.ToString(iLen);
                     byte[] arrVoiceData = new byte[iLen];
                     Marshal.Copy(pData, arrVoiceData, 0, iLen);
-                    pRet.szData = Convert.ToBase64String(arrVoiceData); ;
+                    pRet.szData = Convert.ToBase64String(arrVoiceData);
                     pRet.szType = ChatCsType.AudioIntercomData_ResponseType;
                     ChatClient.GetInstance().OnClickSend(pRet);
                 }
