@@ -247,9 +247,9 @@ namespace JalroVan.Control
             fnSendContentWithRecvJson(jsonCmd, "FaceSet");
         }
 
-        public FaceLibResult fnSetFaceLibInfo(FaceLibInfo lstRunStatus)
+        public FaceLibResult fnSetFaceLibInfo(FaceLibInfo clFaceLibInfo)
         {
-            var jsonCmd = Newtonsoft.Json.JsonConvert.SerializeObject(lstRunStatus);
+            var jsonCmd = Newtonsoft.Json.JsonConvert.SerializeObject(clFaceLibInfo);
             string szResponse = fnSendContentWithRecvJson(jsonCmd, "FaceLibSet");
 
             return Newtonsoft.Json.JsonConvert.DeserializeObject<FaceLibResult>(szResponse);
@@ -610,22 +610,22 @@ namespace JalroVan.Control
             xmlCommand.InnerText = szCommand;
             xmlRoot.AppendChild(xmlCommand);
 
-            XmlElement xmlDeviceList = xmlDoc.CreateElement("Device");
-            xmlRoot.AppendChild(xmlDeviceList);
+            XmlElement xmlDevice = xmlDoc.CreateElement("Device");
+            xmlRoot.AppendChild(xmlDevice);
 
-            XmlElement xmlDevice = xmlDoc.CreateElement("IP");
-            xmlDevice.InnerText = deviceInfo.m_szIP;
-            xmlDeviceList.AppendChild(xmlDevice);
+            XmlElement xmlDeviceIP = xmlDoc.CreateElement("IP");
+            xmlDeviceIP.InnerText = deviceInfo.m_szIP;
+            xmlDevice.AppendChild(xmlDeviceIP);
             
             XmlElement xmlPort = xmlDoc.CreateElement("port");
             xmlPort.InnerText = deviceInfo.m_iPort.ToString();
-            xmlDeviceList.AppendChild(xmlPort);
+            xmlDevice.AppendChild(xmlPort);
 
             if (szCommand.Equals("getMetadataRun"))
             {
                 XmlElement xmlChannel = xmlDoc.CreateElement("channelNum");
                 xmlChannel.InnerText = deviceInfo.m_lstChannels[0].m_iChannel.ToString();
-                xmlDeviceList.AppendChild(xmlChannel);
+                xmlDevice.AppendChild(xmlChannel);
             }
             
             return ConvertXmlToString(xmlDoc);
