@@ -123,14 +123,14 @@ namespace JalroVan.Control
                     // declared length is taken from the stream.
                     while (iLenth - szRecvMsg.Length > 0)
                     {
-                        byte[] buffertemp1 = new byte[iLenth - szRecvMsg.Length];
-                        iRecvLen = stream.Read(buffertemp1, 0, buffertemp1.Length);
+                        byte[] bufferRest = new byte[iLenth - szRecvMsg.Length];
+                        iRecvLen = stream.Read(bufferRest, 0, bufferRest.Length);
                         // The server closed its side before the whole body came.
                         if (iRecvLen == 0)
                         {
                             throw new System.IO.EndOfStreamException("Reply shorter than its announced length");
                         }
-                        szRecvMsg += Encoding.Default.GetString(buffertemp1, 0, iRecvLen);
+                        szRecvMsg += Encoding.Default.GetString(bufferRest, 0, iRecvLen);
                     }
                     szRecvMsg = Base64Helper.Base64Decode(Encoding.Default, szRecvMsg);
                 }
