@@ -104,9 +104,9 @@ namespace JalroVan
                 // Builds the last column letter from the count. Example: 2 columns gives remainder
                 // 0 and "B", 26 gives "Z", and 28 columns gives "AB".
                 int remainder = (columnsCount - 1) / 26;
-                string personalizedValue1 = (remainder == 0) ? "" : ((char)(0x41 + (remainder - 1))).ToString();
-                string personalizedValue2 = ((char)(0x41 + (columnsCount - remainder * 26 - 1))).ToString();
-                string endColumn = personalizedValue1 + personalizedValue2;
+                string szFirstLetter = (remainder == 0) ? "" : ((char)(0x41 + (remainder - 1))).ToString();
+                string szSecondLetter = ((char)(0x41 + (columnsCount - remainder * 26 - 1))).ToString();
+                string endColumn = szFirstLetter + szSecondLetter;
                 //设置单元格式为字符串类型
                 range = worksheet.get_Range(startColumn + "1", endColumn + (rowIndex + 1).ToString());
                 range.NumberFormatLocal = "@";
@@ -238,9 +238,9 @@ namespace JalroVan
                 }
                 string startColumn = "A";
                 int remainder = (colCount - 1) / 26;
-                string personalizedValue1 = (remainder == 0) ? "" : ((char)(0x41 + (remainder - 1))).ToString();
-                string personalizedValue2 = ((char)(0x41 + (colCount - remainder * 26 - 1))).ToString();
-                string endColumn = personalizedValue1 + personalizedValue2;
+                string szFirstLetter = (remainder == 0) ? "" : ((char)(0x41 + (remainder - 1))).ToString();
+                string szSecondLetter = ((char)(0x41 + (colCount - remainder * 26 - 1))).ToString();
+                string endColumn = szFirstLetter + szSecondLetter;
                 //设置单元格式为字符串类型
                 range = worksheet.get_Range(startColumn + "1",endColumn + (rowCount + 1).ToString());
                 range.NumberFormatLocal = "@";
