@@ -25,7 +25,7 @@ namespace EvroVel.Module
             string strType;
             string strSourceName;
             string strRemark = "";
-            string strSpeedLimit;
+            string strMatchedList;
             string strAlarmCountry;
             string strPlateColor;
             string strSpeed;
@@ -156,17 +156,17 @@ namespace EvroVel.Module
                         try
                         {
                             // Name holds comma-separated Base64 pieces. Each piece is decoded as
-                            // UTF-8 and the pieces are rejoined with commas into strSpeedLimit.
+                            // UTF-8 and the pieces are rejoined with commas into strMatchedList.
                             // One undecodable piece skips the row. Without the key the cell shows
                             // "None".
-                            var strConfidenceTemp = dict["Name"].ToString().Split(',');
-                            strSpeedLimit = "";
-                            foreach (var strtemp in strConfidenceTemp)
+                            var strListNames = dict["Name"].ToString().Split(',');
+                            strMatchedList = "";
+                            foreach (var strtemp in strListNames)
                             {
-                                strSpeedLimit += Encoding.UTF8.GetString(Convert.FromBase64String(strtemp));
-                                strSpeedLimit += ",";
+                                strMatchedList += Encoding.UTF8.GetString(Convert.FromBase64String(strtemp));
+                                strMatchedList += ",";
                             }
-                            strSpeedLimit = strSpeedLimit.Substring(0, strSpeedLimit.Length - 1);
+                            strMatchedList = strMatchedList.Substring(0, strMatchedList.Length - 1);
                         }
                         catch
                         {
@@ -174,7 +174,7 @@ namespace EvroVel.Module
                         }
                     }
                     else
-                        strSpeedLimit = "None";
+                        strMatchedList = "None";
                     if (dict.ContainsKey("Color"))
                     {
                         strTemp = dict["Color"].ToString();
@@ -245,8 +245,8 @@ namespace EvroVel.Module
                         }
                     }
                     row.Tag = line;
-                    int strImageNum = Convert.ToInt32(strSnapshotNum);
-                    if (strImageNum>0)
+                    int iSnapshotNum = Convert.ToInt32(strSnapshotNum);
+                    if (iSnapshotNum>0)
                     {
                         MemoryStream tempImage = new MemoryStream();
                         m_pictureBoxImageIcon.Image.Save(tempImage, m_pictureBoxImageIcon.Image.RawFormat);
@@ -255,7 +255,7 @@ namespace EvroVel.Module
                         // source, colour, type, country, plate colour, speed, remark. Remark is
                         // the eleventh value, which is the column the paint handler sizes as
                         // Columns[10].
-                        row.CreateCells(m_DataGridAlarm, pic, strTime, strSpeedLimit, strLicence, strSourceName, strColor, strType, strAlarmCountry, strPlateColor, strSpeed, strRemark);
+                        row.CreateCells(m_DataGridAlarm, pic, strTime, strMatchedList, strLicence, strSourceName, strColor, strType, strAlarmCountry, strPlateColor, strSpeed, strRemark);
 
                         int iRow = m_DataGridAlarm.RowCount;
                         // Inserting at RowCount appends, so rows keep the list order.
@@ -276,7 +276,7 @@ namespace EvroVel.Module
                         MemoryStream tempImage = new MemoryStream();
                         m_pictureBoxNull.Image.Save(tempImage, m_pictureBoxNull.Image.RawFormat);
                         Byte[] pic = tempImage.ToArray();
-                        row.CreateCells(m_DataGridAlarm, pic, strTime, strSpeedLimit, strLicence, strSourceName, strColor, strType, strAlarmCountry, strPlateColor, strSpeed, strRemark);
+                        row.CreateCells(m_DataGridAlarm, pic, strTime, strMatchedList, strLicence, strSourceName, strColor, strType, strAlarmCountry, strPlateColor, strSpeed, strRemark);
 
                         int iRow = m_DataGridAlarm.RowCount;
                         m_DataGridAlarm.Rows.Insert(iRow, row);
@@ -306,21 +306,21 @@ namespace EvroVel.Module
             string strType;
             string strSourceName;
             string strRemark = "";
-            string strSpeedLimit;
+            string strMatchedList;
             string strAlarmCountry;
             string strPlateColor;
             string strSpeed;
             string strSnapshotNum = "";
             int iStartNum = 0;
             int iEndNum = 0;
-            List<EventLine> alarmListNow = new List<EventLine>();
+            List<EventLine> eventListNow = new List<EventLine>();
 
             if (iIndex == 0)
             {
                 iStartNum = eventsListFilterAll.Count;
                 // GetRange takes a shallow copy, so the page reads a fixed snapshot even if
                 // eventsListFilterAll changes later.
-                alarmListNow = eventsListFilterAll.GetRange(0,iStartNum);
+                eventListNow = eventsListFilterAll.GetRange(0,iStartNum);
             }
 
             // There is no m_bRightTab branch here. Once the last event page is shown, a further
@@ -370,7 +370,7 @@ namespace EvroVel.Module
             InitDataGrid();
             for (int h = m_iCurrentNum - 1; h < iEndNum; h++)
             {
-                EventLine line = alarmListNow[h];
+                EventLine line = eventListNow[h];
                 DataGridViewRow row = new DataGridViewRow();
 
                 if (line != null)
@@ -394,14 +394,14 @@ namespace EvroVel.Module
                     {
                         try
                         {
-                            var strConfidenceTemp = dict["Name"].ToString().Split(',');
-                            strSpeedLimit = "";
-                            foreach (var strtemp in strConfidenceTemp)
+                            var strListNames = dict["Name"].ToString().Split(',');
+                            strMatchedList = "";
+                            foreach (var strtemp in strListNames)
                             {
-                                strSpeedLimit += Encoding.UTF8.GetString(Convert.FromBase64String(strtemp));
-                                strSpeedLimit += ",";
+                                strMatchedList += Encoding.UTF8.GetString(Convert.FromBase64String(strtemp));
+                                strMatchedList += ",";
                             }
-                            strSpeedLimit = strSpeedLimit.Substring(0, strSpeedLimit.Length - 1);
+                            strMatchedList = strMatchedList.Substring(0, strMatchedList.Length - 1);
                         }
                         catch
                         {
@@ -409,7 +409,7 @@ namespace EvroVel.Module
                         }
                     }
                     else
-                        strSpeedLimit = "None";
+                        strMatchedList = "None";
                     if (dict.ContainsKey("Color"))
                     {
                         strTemp = dict["Color"].ToString();
@@ -448,13 +448,13 @@ namespace EvroVel.Module
                     strRemark = "";
 
                     row.Tag = line;
-                    int strImageNum = Convert.ToInt32(strSnapshotNum);
-                    if (strImageNum > 0)
+                    int iSnapshotNum = Convert.ToInt32(strSnapshotNum);
+                    if (iSnapshotNum > 0)
                     {
                         MemoryStream tempImage = new MemoryStream();
                         m_pictureBoxImageIcon.Image.Save(tempImage, m_pictureBoxImageIcon.Image.RawFormat);
                         Byte[] pic = tempImage.ToArray();
-                        row.CreateCells(m_DataGridAlarm, pic, strTime, strSpeedLimit, strLicence, strSourceName, strColor, strType, strAlarmCountry, strPlateColor, strSpeed, strRemark);
+                        row.CreateCells(m_DataGridAlarm, pic, strTime, strMatchedList, strLicence, strSourceName, strColor, strType, strAlarmCountry, strPlateColor, strSpeed, strRemark);
 
                         int iRow = m_DataGridAlarm.RowCount;
                         m_DataGridAlarm.Rows.Insert(iRow, row);
@@ -464,7 +464,7 @@ namespace EvroVel.Module
                         MemoryStream tempImage = new MemoryStream();
                         m_pictureBoxNull.Image.Save(tempImage, m_pictureBoxNull.Image.RawFormat);
                         Byte[] pic = tempImage.ToArray();
-                        row.CreateCells(m_DataGridAlarm, pic, strTime, strSpeedLimit, strLicence, strSourceName, strColor, strType, strAlarmCountry, strPlateColor, strSpeed, strRemark);
+                        row.CreateCells(m_DataGridAlarm, pic, strTime, strMatchedList, strLicence, strSourceName, strColor, strType, strAlarmCountry, strPlateColor, strSpeed, strRemark);
 
                         int iRow = m_DataGridAlarm.RowCount;
                         m_DataGridAlarm.Rows.Insert(iRow, row);
