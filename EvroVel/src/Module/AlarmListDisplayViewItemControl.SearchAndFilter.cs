@@ -34,18 +34,18 @@ namespace EvroVel.Module
             // Set when any filter field holds a value. If no field is set, the cached lists are
             // shown again and no search is made.
             Boolean b_NotNull = false;
-//车牌颜色
-            int iPlateColor = m_comboColor.SelectedIndex;
+//车辆颜色
+            int iVehicleColor = m_comboColor.SelectedIndex;
 
-            if (iPlateColor != -1)
+            if (iVehicleColor != -1)
             {
                 // The combo index is zero-based but colour codes start at 1, so index 0 becomes
                 // code 1. Index 14 would become 15, which is sent as 255 instead.
-                iPlateColor = iPlateColor + 1;
+                iVehicleColor = iVehicleColor + 1;
                 b_NotNull = true;
-                if (iPlateColor == 15)
+                if (iVehicleColor == 15)
                 {
-                    iPlateColor = 255;
+                    iVehicleColor = 255;
                 }
             }
 
@@ -86,8 +86,8 @@ namespace EvroVel.Module
                 m_iSearchAlarmOrEvent = 1;
             }
 
-            Boolean b_AllFive = m_checkPlate.Checked;
-            if (b_AllFive)
+            Boolean b_NoPlate = m_checkPlate.Checked;
+            if (b_NoPlate)
             {
                 b_NotNull = true;
             }
@@ -398,10 +398,10 @@ namespace EvroVel.Module
             string source;//来源
             String plateColor;//车牌颜色
             string remark;
-            string type;
-            string plateType;
+            string vehicleColor;
+            string vehicleType;
             string country;
-            string search;
+            string matchedList;
             string speed;
             string plateNumber = "";
             string snapshotNum;
@@ -434,15 +434,15 @@ namespace EvroVel.Module
                         // Name holds comma-separated Base64 UTF-8 pieces. Each piece is decoded
                         // and the pieces are rejoined with commas, and the final comma is removed.
                         string[] str = keyValuePairs["Name"].ToString().Split(',');
-                        search = "";
+                        matchedList = "";
                         foreach (string s in str)
                         {
-                            search += Encoding.UTF8.GetString(Convert.FromBase64String(s));
-                            search += ",";
+                            matchedList += Encoding.UTF8.GetString(Convert.FromBase64String(s));
+                            matchedList += ",";
 
                         }
 
-                        search = search.Substring(0, search.Length - 1);
+                        matchedList = matchedList.Substring(0, matchedList.Length - 1);
 
                     }
                     catch
@@ -452,27 +452,27 @@ namespace EvroVel.Module
                 }
                 else
                 {
-                    search = "None"; //报警类型
+                    matchedList = "None"; //报警类型
                 }
 
                 if (keyValuePairs.ContainsKey("Color"))
                 {
                     String s_Color = keyValuePairs["Color"].ToString();
-                    type = fnParseVehicleColor(s_Color);//车辆颜色
+                    vehicleColor = fnParseVehicleColor(s_Color);//车辆颜色
                 }
                 else
                 {
-                    type = ""; //车辆颜色
+                    vehicleColor = ""; //车辆颜色
                 }
 
                 if (keyValuePairs.ContainsKey("VehicleType"))
                 {
                     String s_VehicleType = keyValuePairs["VehicleType"].ToString();
-                    plateType = fnParseVehicleType(s_VehicleType);//车辆类型
+                    vehicleType = fnParseVehicleType(s_VehicleType);//车辆类型
                 }
                 else
                 {
-                    plateType = ""; //车辆类型
+                    vehicleType = ""; //车辆类型
                 }
 
                 if (keyValuePairs.ContainsKey("SnapshotNum"))
@@ -539,14 +539,14 @@ namespace EvroVel.Module
                     System.IO.MemoryStream MStream = new System.IO.MemoryStream();
                     this.m_pictureBoxImageIcon.Image.Save(MStream, this.m_pictureBoxImageIcon.Image.RawFormat);
                     byte[] arrImage = MStream.ToArray();
-                    dgrow.CreateCells(m_DataGridAlarm, arrImage, time, search, plateNumber, source, type, plateType, country, plateColor, speed, remark);
+                    dgrow.CreateCells(m_DataGridAlarm, arrImage, time, matchedList, plateNumber, source, vehicleColor, vehicleType, country, plateColor, speed, remark);
                 }
                 else
                 {
                     System.IO.MemoryStream MStream = new System.IO.MemoryStream();
                     this.m_pictureBoxNull.Image.Save(MStream, this.m_pictureBoxNull.Image.RawFormat);
                     byte[] arrImage = MStream.ToArray();
-                    dgrow.CreateCells(m_DataGridAlarm, arrImage, time, search, plateNumber, source, type, plateType, country, plateColor, speed, remark);
+                    dgrow.CreateCells(m_DataGridAlarm, arrImage, time, matchedList, plateNumber, source, vehicleColor, vehicleType, country, plateColor, speed, remark);
                 }
 
                 // Rows are added at the end, so the grid keeps the same order as the list.
@@ -789,10 +789,10 @@ namespace EvroVel.Module
             string source;//来源
             String plateColor;//车牌颜色
             string remark;
-            string type;
-            string plateType;
+            string vehicleColor;
+            string vehicleType;
             string country;
-            string search;
+            string matchedList;
             string speed;
             string plateNumber = "";
             string snapshotNum;
@@ -825,15 +825,15 @@ namespace EvroVel.Module
                         try
                         {
                             string[] str = keyValuePairs["Name"].ToString().Split(',');
-                            search = "";
+                            matchedList = "";
                             foreach (string s in str)
                             {
-                                search += Encoding.UTF8.GetString(Convert.FromBase64String(s));
-                                search += ",";
+                                matchedList += Encoding.UTF8.GetString(Convert.FromBase64String(s));
+                                matchedList += ",";
 
                             }
 
-                            search = search.Substring(0, search.Length - 1);
+                            matchedList = matchedList.Substring(0, matchedList.Length - 1);
 
                         }
                         catch
@@ -843,7 +843,7 @@ namespace EvroVel.Module
                     }
                     else
                     {
-                        search = "None"; //报警类型
+                        matchedList = "None"; //报警类型
                         // With type index 0, an alarm without a Name is left out of the grid. It
                         // is still counted in the totals calculated above.
                         if (m_comboSearchType.SelectedIndex == 0)
@@ -855,21 +855,21 @@ namespace EvroVel.Module
                     if (keyValuePairs.ContainsKey("Color"))
                     {
                         String s_Color = keyValuePairs["Color"].ToString();
-                        type = fnParseVehicleColor(s_Color);//车辆颜色
+                        vehicleColor = fnParseVehicleColor(s_Color);//车辆颜色
                     }
                     else
                     {
-                        type = ""; //车辆颜色
+                        vehicleColor = ""; //车辆颜色
                     }
 
                     if (keyValuePairs.ContainsKey("VehicleType"))
                     {
                         String s_VehicleType = keyValuePairs["VehicleType"].ToString();
-                        plateType = fnParseVehicleType(s_VehicleType);//车辆类型
+                        vehicleType = fnParseVehicleType(s_VehicleType);//车辆类型
                     }
                     else
                     {
-                        plateType = ""; //车辆类型
+                        vehicleType = ""; //车辆类型
                     }
 
                     if (keyValuePairs.ContainsKey("SnapshotNum"))
@@ -964,14 +964,14 @@ namespace EvroVel.Module
                         System.IO.MemoryStream MStream = new System.IO.MemoryStream();
                         this.m_pictureBoxImageIcon.Image.Save(MStream, this.m_pictureBoxImageIcon.Image.RawFormat);
                         byte[] arrImage = MStream.ToArray();
-                        dgrow.CreateCells(m_DataGridAlarm, arrImage, time, search, plateNumber, source, type, plateType, country, plateColor, speed, remark);
+                        dgrow.CreateCells(m_DataGridAlarm, arrImage, time, matchedList, plateNumber, source, vehicleColor, vehicleType, country, plateColor, speed, remark);
                     }
                     else
                     {
                         System.IO.MemoryStream MStream = new System.IO.MemoryStream();
                         this.m_pictureBoxNull.Image.Save(MStream, this.m_pictureBoxNull.Image.RawFormat);
                         byte[] arrImage = MStream.ToArray();
-                        dgrow.CreateCells(m_DataGridAlarm, arrImage, time, search, plateNumber, source, type, plateType, country, plateColor, speed, remark);
+                        dgrow.CreateCells(m_DataGridAlarm, arrImage, time, matchedList, plateNumber, source, vehicleColor, vehicleType, country, plateColor, speed, remark);
                     }
 
                     int index = this.m_DataGridAlarm.RowCount;
@@ -1178,8 +1178,8 @@ namespace EvroVel.Module
                     string _Remark64 = Convert.ToBase64String(Encoding.Default.GetBytes(m_szRemark.Text));
                     displayAlarmLine.Description = s + "Remark:" + _Remark64 + ";";
                     m_DataGridAlarm.Rows[i].Tag = displayAlarmLine;
-                    // Column 10 is the remark column: it follows the image, time, search, plate,
-                    // source, type, plate type, country, plate colour and speed columns.
+                    // Column 10 is the remark column: it follows the image, time, matched list, plate,
+                    // source, vehicle colour, vehicle type, country, plate colour and speed columns.
                     m_DataGridAlarm.Rows[i].Cells[10].Value = m_szRemark.Text;
                     m_DataGridAlarm.Rows[i].DefaultCellStyle.Font = new System.Drawing.Font("宋体", 12, FontStyle.Regular, GraphicsUnit.Pixel);
                 }
