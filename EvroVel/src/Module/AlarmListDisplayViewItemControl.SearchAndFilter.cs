@@ -980,11 +980,11 @@ namespace EvroVel.Module
                     // row makes it regular.
                     if (alarms[i].State == 4 || alarms[i].State == 100)
                     {
-                        this.m_DataGridAlarm.Rows[index].DefaultCellStyle.Font = new System.Drawing.Font("宋体", 12, FontStyle.Regular | FontStyle.Regular, GraphicsUnit.Pixel);
+                        this.m_DataGridAlarm.Rows[index].DefaultCellStyle.Font = new System.Drawing.Font("宋体", 12, FontStyle.Regular, GraphicsUnit.Pixel);
                     }
                     else
                     {
-                        this.m_DataGridAlarm.Rows[index].DefaultCellStyle.Font = new System.Drawing.Font("宋体", 12, FontStyle.Bold | FontStyle.Regular, GraphicsUnit.Pixel);
+                        this.m_DataGridAlarm.Rows[index].DefaultCellStyle.Font = new System.Drawing.Font("宋体", 12, FontStyle.Bold, GraphicsUnit.Pixel);
                     }
                 }
             }
