@@ -203,7 +203,6 @@ namespace EvroVel.Module
                                     {
                                         string alarmTime = (alarm.EventHeader.Timestamp).ToLocalTime().ToString();
                                         string alarmSource = alarm.EventHeader.Source.Name;
-                                        String strArarmDescription = alarm.Description.ToString().TrimEnd(';');
                                         Dictionary<string, object> descriptionInfo;
 
                                         try

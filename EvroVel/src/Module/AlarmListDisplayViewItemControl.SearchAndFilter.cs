@@ -1189,12 +1189,12 @@ namespace EvroVel.Module
             // keeps its current priority.
             if (m_szRemark.Text == "")
             {
-                alarmClient.UpdateAlarm(m_displayAlarm.EventHeader.ID, m_szRemark.Text, 4, (int)m_displayAlarm.EventHeader.Priority, DateTime.UtcNow, "");
+                alarmClient.UpdateAlarm(m_displayAlarm.EventHeader.ID, m_szRemark.Text, 4, m_displayAlarm.EventHeader.Priority, DateTime.UtcNow, "");
 
             }
             else
             {
-                alarmClient.UpdateAlarm(m_displayAlarm.EventHeader.ID, m_szRemark.Text, 100, (int)m_displayAlarm.EventHeader.Priority, DateTime.UtcNow, "");
+                alarmClient.UpdateAlarm(m_displayAlarm.EventHeader.ID, m_szRemark.Text, 100, m_displayAlarm.EventHeader.Priority, DateTime.UtcNow, "");
             }
         }
     }
