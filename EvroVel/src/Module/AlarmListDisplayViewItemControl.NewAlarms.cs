@@ -138,7 +138,7 @@ namespace EvroVel.Module
                                 // are not watch-list alarms.
                                 iNewAlarm++;
                             }
-                            DataGridViewRow Vehicleactivitymessage = new DataGridViewRow();
+                            DataGridViewRow newAlarmRow = new DataGridViewRow();
                             int iAlarmType = fnParseVehicleAlarmType(alarm.EventHeader.Message);
                             // Only messages that map to one of the ANPR_List1..10 types are
                             // processed. Every other alarm message is ignored.
@@ -398,7 +398,7 @@ namespace EvroVel.Module
                                                 }
 
                                                 //insert
-                                                Vehicleactivitymessage.Tag = alarmLine;
+                                                newAlarmRow.Tag = alarmLine;
                                                 if (alarm.SnapshotList.Count > 0)
                                                 {
                                                     MemoryStream ms = new MemoryStream();
@@ -407,14 +407,14 @@ namespace EvroVel.Module
                                                     // alarm has any snapshots.
                                                     m_pictureBoxImageIcon.Image.Save(ms, m_pictureBoxImageIcon.Image.RawFormat);
                                                     Byte[] bytestr = ms.ToArray();
-                                                    Vehicleactivitymessage.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
+                                                    newAlarmRow.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
                                                 }
                                                 else
                                                 {
                                                     MemoryStream ms = new MemoryStream();
                                                     m_pictureBoxNull.Image.Save(ms, m_pictureBoxNull.Image.RawFormat);
                                                     Byte[] bytestr = ms.ToArray();
-                                                    Vehicleactivitymessage.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
+                                                    newAlarmRow.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
                                                 }
 
                                                 // With newest-first or no sorting, the row goes on
@@ -429,7 +429,7 @@ namespace EvroVel.Module
                                                         m_DataGridAlarm.Rows.RemoveAt(100 - 1);
                                                     }
 
-                                                    m_DataGridAlarm.Rows.Insert(0, Vehicleactivitymessage);
+                                                    m_DataGridAlarm.Rows.Insert(0, newAlarmRow);
                                                     if ((alarm.State == 4) || (alarm.State == 100))
                                                     {
                                                         m_DataGridAlarm.Rows[0].DefaultCellStyle.Font = new Font("宋体", 12, FontStyle.Regular, GraphicsUnit.Pixel);
@@ -447,7 +447,7 @@ namespace EvroVel.Module
                                                         m_DataGridAlarm.Rows.RemoveAt(0);
                                                     }
                                                     int index = m_DataGridAlarm.RowCount;
-                                                    m_DataGridAlarm.Rows.Insert(index, Vehicleactivitymessage);
+                                                    m_DataGridAlarm.Rows.Insert(index, newAlarmRow);
                                                     if ((alarm.State == 4) || (alarm.State == 100))
                                                     {
                                                         m_DataGridAlarm.Rows[index].DefaultCellStyle.Font = new Font("宋体", 12, FontStyle.Regular, GraphicsUnit.Pixel);
@@ -538,20 +538,20 @@ namespace EvroVel.Module
 
 
                                                 //insert
-                                                Vehicleactivitymessage.Tag = alarmLine;
+                                                newAlarmRow.Tag = alarmLine;
                                                 if (alarm.SnapshotList.Count > 0)
                                                 {
                                                     MemoryStream ms = new MemoryStream();
                                                     m_pictureBoxImageIcon.Image.Save(ms, m_pictureBoxImageIcon.Image.RawFormat);
                                                     Byte[] bytestr = ms.ToArray();
-                                                    Vehicleactivitymessage.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
+                                                    newAlarmRow.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
                                                 }
                                                 else
                                                 {
                                                     MemoryStream ms = new MemoryStream();
                                                     m_pictureBoxNull.Image.Save(ms, m_pictureBoxNull.Image.RawFormat);
                                                     Byte[] bytestr = ms.ToArray();
-                                                    Vehicleactivitymessage.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
+                                                    newAlarmRow.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
                                                 }
 
                                                 if (m_DataGridAlarm.SortOrder == SortOrder.None || (m_DataGridAlarm.SortOrder == SortOrder.Descending))
@@ -561,7 +561,7 @@ namespace EvroVel.Module
                                                         m_DataGridAlarm.Rows.RemoveAt(100 - 1);
                                                     }
 
-                                                    m_DataGridAlarm.Rows.Insert(0, Vehicleactivitymessage);
+                                                    m_DataGridAlarm.Rows.Insert(0, newAlarmRow);
                                                     if ((alarm.State == 4) || (alarm.State == 100))
                                                     {
                                                         m_DataGridAlarm.Rows[0].DefaultCellStyle.Font = new Font("宋体", 12, FontStyle.Regular, GraphicsUnit.Pixel);
@@ -579,7 +579,7 @@ namespace EvroVel.Module
                                                         m_DataGridAlarm.Rows.RemoveAt(0);
                                                     }
                                                     int index = m_DataGridAlarm.RowCount;
-                                                    m_DataGridAlarm.Rows.Insert(index, Vehicleactivitymessage);
+                                                    m_DataGridAlarm.Rows.Insert(index, newAlarmRow);
                                                     if ((alarm.State == 4) || (alarm.State == 100))
                                                     {
                                                         m_DataGridAlarm.Rows[index].DefaultCellStyle.Font = new Font("宋体", 12, FontStyle.Regular, GraphicsUnit.Pixel);
