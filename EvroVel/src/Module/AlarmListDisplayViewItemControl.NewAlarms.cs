@@ -661,14 +661,14 @@ namespace EvroVel.Module
 
                 _playbackUserControl.SetCameras(new List<FQID>() { _SelectCameraFQID });
 
-                PlaybackCommandData data = new PlaybackCommandData();
-                data.Command = "PlayStop";
-                EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message(MessageId.SmartClient.PlaybackCommand, data), _playbackFQID);
+                PlaybackCommandData stopData = new PlaybackCommandData();
+                stopData.Command = "PlayStop";
+                EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message(MessageId.SmartClient.PlaybackCommand, stopData), _playbackFQID);
 
-                PlaybackCommandData data1 = new PlaybackCommandData();
-                data1.Command = "Goto";
-                data1.DateTime = dateTime;
-                EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message(MessageId.SmartClient.PlaybackCommand, data1), _playbackFQID);
+                PlaybackCommandData gotoData = new PlaybackCommandData();
+                gotoData.Command = "Goto";
+                gotoData.DateTime = dateTime;
+                EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message(MessageId.SmartClient.PlaybackCommand, gotoData), _playbackFQID);
             }
         }
 
