@@ -22,7 +22,7 @@ namespace EvroVel.Module
     {
         private IAlarmClient alarmClient;
         private MessageCommunication _messageCommunication;
-        private object _obj1;
+        private object _newAlarmFilter;
         private CtrlAutoSize autosize;
         private List<AlarmLine> listReaded = new List<AlarmLine>();
         private List<AlarmLine> alarmsListFilterAll = new List<AlarmLine>();
@@ -852,10 +852,10 @@ namespace EvroVel.Module
         // 订阅报警
         private void fnSubscribeAlarms()
         {
-            // The _obj1 check makes sure the filter is registered only once, so a second load does
+            // The _newAlarmFilter check makes sure the filter is registered only once, so a second load does
             // not deliver each new alarm twice.
-            if (_obj1 == null)
-                _obj1 = _messageCommunication.RegisterCommunicationFilter(
+            if (_newAlarmFilter == null)
+                _newAlarmFilter = _messageCommunication.RegisterCommunicationFilter(
                 NewAlarmMessageHandler,
                 new CommunicationIdFilter("Server.NewAlarmIndication"),
                 null,
@@ -865,10 +865,10 @@ namespace EvroVel.Module
         // 关闭插件
         public void ClosePlun()
         {
-            if (_obj1 != null)
+            if (_newAlarmFilter != null)
             {
-                _messageCommunication.UnRegisterCommunicationFilter(_obj1);
-                _obj1 = null;
+                _messageCommunication.UnRegisterCommunicationFilter(_newAlarmFilter);
+                _newAlarmFilter = null;
             }
             imageViewerControl.Disconnect();
         }
