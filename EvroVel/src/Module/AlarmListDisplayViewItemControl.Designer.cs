@@ -342,7 +342,7 @@ namespace EvroVel.Module
             this.m_szSourceFilter.Size = new System.Drawing.Size(81, 21);
             this.m_szSourceFilter.TabIndex = 37;
             this.m_szSourceFilter.UseVisualStyleBackColor = true;
-            this.m_szSourceFilter.Click += new System.EventHandler(this.button2_Click_1);
+            this.m_szSourceFilter.Click += new System.EventHandler(this.m_szSourceFilter_Click);
             // 
             // label5
             // 

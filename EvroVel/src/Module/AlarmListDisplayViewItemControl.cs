@@ -960,7 +960,7 @@ namespace EvroVel.Module
         }
 
         // 来源摄像头选择
-        private void button2_Click_1(object sender, EventArgs e)
+        private void m_szSourceFilter_Click(object sender, EventArgs e)
         {
             if (SourceSelectPanel.Visible)
             {
