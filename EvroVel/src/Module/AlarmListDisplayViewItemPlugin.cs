@@ -14,7 +14,7 @@ namespace EvroVel.Module
         /// Static, so all plugin instances share one icon; Icon returns null until something
         /// assigns this field.
         /// </summary>
-        protected internal static System.Drawing.Image _treeNodeImage0;
+        protected internal static System.Drawing.Image _treeNodeImage;
 
         public AlarmListDisplayViewItemPlugin()
         {
@@ -27,7 +27,7 @@ namespace EvroVel.Module
 
         public override System.Drawing.Image Icon
         {
-            get { return _treeNodeImage0; }
+            get { return _treeNodeImage; }
         }
 
         public override string Name => "DORDERIX ANPR AlarmList";
