@@ -10,8 +10,8 @@ namespace EvroVel.Module {
         /// Design-time width and height of the root control, read from its Tag; every scale factor
         /// divides by these.
         /// </summary>
-        private float x;
-        private float y;
+        private float designWidth;
+        private float designHeight;
         private float newx;
         private float newy;
         private string alarmListTag = "";//for alarmList exchange with panelDetail
@@ -26,8 +26,8 @@ namespace EvroVel.Module {
         /// </summary>
         public CtrlAutoSize(Control controls) {
             string[] texts = controls.Tag.ToString().Split(':');
-            x = Convert.ToSingle(texts[0]);
-            y = Convert.ToSingle(texts[1]);
+            designWidth = Convert.ToSingle(texts[0]);
+            designHeight = Convert.ToSingle(texts[1]);
 
         }
 
@@ -87,8 +87,8 @@ namespace EvroVel.Module {
 
         public void setControls(Control cons, int iType) {
             // Scale relative to design size, e.g. 800 wide resized to 1200 gives newx 1.5.
-            newx = (cons.Width) / x;
-            newy = (cons.Height) / y;
+            newx = (cons.Width) / designWidth;
+            newy = (cons.Height) / designHeight;
             bool bEnable = false;
             //Resume when all controls are displayed
             foreach (Control con in cons.Controls)
