@@ -229,15 +229,15 @@ namespace EvroVel.Module
                                 string strTempContent = line.Description;
                                 if (strTempContent.Contains("Remark"))
                                 {
-                                    string[] stringTemp = { "Remark" };
-                                    string[] strOne = strTempContent.Split(stringTemp, System.StringSplitOptions.None);
-                                    if (strOne.Length > 0) strTempContent = strOne[0];
+                                    string[] strSeparator = { "Remark" };
+                                    string[] strParts = strTempContent.Split(strSeparator, System.StringSplitOptions.None);
+                                    if (strParts.Length > 0) strTempContent = strParts[0];
                                 }
                                 // The remark is encoded with the system default code page, not the
                                 // UTF-8 used for Name, so decoding it needs Encoding.Default as
                                 // well.
-                                string strNewTemp = Convert.ToBase64String(Encoding.Default.GetBytes(strRemark));
-                                line.Description = strTempContent + "Remark:" + strNewTemp + ";";
+                                string strRemark64 = Convert.ToBase64String(Encoding.Default.GetBytes(strRemark));
+                                line.Description = strTempContent + "Remark:" + strRemark64 + ";";
                             }
                         }
                         catch
