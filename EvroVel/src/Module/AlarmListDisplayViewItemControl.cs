@@ -233,7 +233,7 @@ namespace EvroVel.Module
                 //先把要显示的先填充在DataGridView里面
                 {
                     string szTime, szAlarmSouceName, szMatchedList, szVehicleColor, szVehicleType, szPlateNumbe, szTmp, szSnapshotNum, szCountry, szPlateColor, szSpeed, szRemark = "";
-                    int store = 0;
+                    int iStart = 0;
                     int desplayNum = 0;
                     // At most 100 rows are built. desplayNum never exceeds the size of
                     // alarmsListForAnprType, because m_iAllAlarm is its Count.
@@ -242,7 +242,7 @@ namespace EvroVel.Module
                     else
                         desplayNum = m_iAllAlarm;
 
-                    for (int i = store; i < desplayNum; i++)
+                    for (int i = iStart; i < desplayNum; i++)
                     {
                         AlarmLine al = alarmsListForAnprType[i];
                         DataGridViewRow row = new DataGridViewRow();
