@@ -833,9 +833,9 @@ namespace EvroVel.Module
                 ms.Write(alarm.SnapshotList[0].Image, 0, (int)alarm.SnapshotList[0].SizeInBytes);
                 m_SmallPicture.Image = Image.FromStream(ms);
                 // 第二张
-                MemoryStream ms1 = new MemoryStream();
-                ms1.Write(alarm.SnapshotList[1].Image, 0, (int)alarm.SnapshotList[1].SizeInBytes);
-                m_BigPicture.Image = Image.FromStream(ms1);
+                MemoryStream msBig = new MemoryStream();
+                msBig.Write(alarm.SnapshotList[1].Image, 0, (int)alarm.SnapshotList[1].SizeInBytes);
+                m_BigPicture.Image = Image.FromStream(msBig);
             }
             else if (alarm.SnapshotList.Count == 1)
             {
