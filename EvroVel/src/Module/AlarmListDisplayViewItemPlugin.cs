@@ -1,7 +1,6 @@
 namespace EvroVel.Module
 {
     using System;
-    using System.Reflection;
     using VideoOS.Platform.Client;
 
     public class AlarmListDisplayViewItemPlugin : ViewItemPlugin
@@ -18,9 +17,6 @@ namespace EvroVel.Module
 
         public AlarmListDisplayViewItemPlugin()
         {
-            Assembly asm = Assembly.GetExecutingAssembly();
-            string name = asm.GetName().Name;
-           
         }
 
         public override Guid Id => new Guid("0ff28b30-abcd-4ef1-a2ab-f5f33b2838b0");
