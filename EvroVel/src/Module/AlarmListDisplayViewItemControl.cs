@@ -22,7 +22,7 @@ namespace EvroVel.Module
     {
         private IAlarmClient alarmClient;
         private MessageCommunication _messageCommunication;
-        private object _obj1;
+        private object _newAlarmFilter;
         private CtrlAutoSize autosize;
         private List<AlarmLine> listReaded = new List<AlarmLine>();
         private List<AlarmLine> alarmsListFilterAll = new List<AlarmLine>();
@@ -233,7 +233,7 @@ namespace EvroVel.Module
                 //先把要显示的先填充在DataGridView里面
                 {
                     string szTime, szAlarmSouceName, szMatchedList, szVehicleColor, szVehicleType, szPlateNumbe, szTmp, szSnapshotNum, szCountry, szPlateColor, szSpeed, szRemark = "";
-                    int store = 0;
+                    int iStart = 0;
                     int desplayNum = 0;
                     // At most 100 rows are built. desplayNum never exceeds the size of
                     // alarmsListForAnprType, because m_iAllAlarm is its Count.
@@ -242,7 +242,7 @@ namespace EvroVel.Module
                     else
                         desplayNum = m_iAllAlarm;
 
-                    for (int i = store; i < desplayNum; i++)
+                    for (int i = iStart; i < desplayNum; i++)
                     {
                         AlarmLine al = alarmsListForAnprType[i];
                         DataGridViewRow row = new DataGridViewRow();
@@ -833,9 +833,9 @@ namespace EvroVel.Module
                 ms.Write(alarm.SnapshotList[0].Image, 0, (int)alarm.SnapshotList[0].SizeInBytes);
                 m_SmallPicture.Image = Image.FromStream(ms);
                 // 第二张
-                MemoryStream ms1 = new MemoryStream();
-                ms1.Write(alarm.SnapshotList[1].Image, 0, (int)alarm.SnapshotList[1].SizeInBytes);
-                m_BigPicture.Image = Image.FromStream(ms1);
+                MemoryStream msBig = new MemoryStream();
+                msBig.Write(alarm.SnapshotList[1].Image, 0, (int)alarm.SnapshotList[1].SizeInBytes);
+                m_BigPicture.Image = Image.FromStream(msBig);
             }
             else if (alarm.SnapshotList.Count == 1)
             {
@@ -852,10 +852,10 @@ namespace EvroVel.Module
         // 订阅报警
         private void fnSubscribeAlarms()
         {
-            // The _obj1 check makes sure the filter is registered only once, so a second load does
+            // The _newAlarmFilter check makes sure the filter is registered only once, so a second load does
             // not deliver each new alarm twice.
-            if (_obj1 == null)
-                _obj1 = _messageCommunication.RegisterCommunicationFilter(
+            if (_newAlarmFilter == null)
+                _newAlarmFilter = _messageCommunication.RegisterCommunicationFilter(
                 NewAlarmMessageHandler,
                 new CommunicationIdFilter("Server.NewAlarmIndication"),
                 null,
@@ -865,10 +865,10 @@ namespace EvroVel.Module
         // 关闭插件
         public void ClosePlun()
         {
-            if (_obj1 != null)
+            if (_newAlarmFilter != null)
             {
-                _messageCommunication.UnRegisterCommunicationFilter(_obj1);
-                _obj1 = null;
+                _messageCommunication.UnRegisterCommunicationFilter(_newAlarmFilter);
+                _newAlarmFilter = null;
             }
             imageViewerControl.Disconnect();
         }
@@ -960,7 +960,7 @@ namespace EvroVel.Module
         }
 
         // 来源摄像头选择
-        private void button2_Click_1(object sender, EventArgs e)
+        private void m_szSourceFilter_Click(object sender, EventArgs e)
         {
             if (SourceSelectPanel.Visible)
             {

@@ -1,7 +1,6 @@
 namespace EvroVel.Module
 {
     using System;
-    using System.Reflection;
     using VideoOS.Platform.Client;
 
     public class AlarmListDisplayViewItemPlugin : ViewItemPlugin
@@ -14,20 +13,17 @@ namespace EvroVel.Module
         /// Static, so all plugin instances share one icon; Icon returns null until something
         /// assigns this field.
         /// </summary>
-        protected internal static System.Drawing.Image _treeNodeImage0;
+        protected internal static System.Drawing.Image _treeNodeImage;
 
         public AlarmListDisplayViewItemPlugin()
         {
-            Assembly asm = Assembly.GetExecutingAssembly();
-            string name = asm.GetName().Name;
-           
         }
 
         public override Guid Id => new Guid("0ff28b30-abcd-4ef1-a2ab-f5f33b2838b0");
 
         public override System.Drawing.Image Icon
         {
-            get { return _treeNodeImage0; }
+            get { return _treeNodeImage; }
         }
 
         public override string Name => "DORDERIX ANPR AlarmList";

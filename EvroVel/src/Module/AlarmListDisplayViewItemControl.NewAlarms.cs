@@ -138,7 +138,7 @@ namespace EvroVel.Module
                                 // are not watch-list alarms.
                                 iNewAlarm++;
                             }
-                            DataGridViewRow Vehicleactivitymessage = new DataGridViewRow();
+                            DataGridViewRow newAlarmRow = new DataGridViewRow();
                             int iAlarmType = fnParseVehicleAlarmType(alarm.EventHeader.Message);
                             // Only messages that map to one of the ANPR_List1..10 types are
                             // processed. Every other alarm message is ignored.
@@ -203,7 +203,6 @@ namespace EvroVel.Module
                                     {
                                         string alarmTime = (alarm.EventHeader.Timestamp).ToLocalTime().ToString();
                                         string alarmSource = alarm.EventHeader.Source.Name;
-                                        String strArarmDescription = alarm.Description.ToString().TrimEnd(';');
                                         Dictionary<string, object> descriptionInfo;
 
                                         try
@@ -399,7 +398,7 @@ namespace EvroVel.Module
                                                 }
 
                                                 //insert
-                                                Vehicleactivitymessage.Tag = alarmLine;
+                                                newAlarmRow.Tag = alarmLine;
                                                 if (alarm.SnapshotList.Count > 0)
                                                 {
                                                     MemoryStream ms = new MemoryStream();
@@ -408,14 +407,14 @@ namespace EvroVel.Module
                                                     // alarm has any snapshots.
                                                     m_pictureBoxImageIcon.Image.Save(ms, m_pictureBoxImageIcon.Image.RawFormat);
                                                     Byte[] bytestr = ms.ToArray();
-                                                    Vehicleactivitymessage.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
+                                                    newAlarmRow.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
                                                 }
                                                 else
                                                 {
                                                     MemoryStream ms = new MemoryStream();
                                                     m_pictureBoxNull.Image.Save(ms, m_pictureBoxNull.Image.RawFormat);
                                                     Byte[] bytestr = ms.ToArray();
-                                                    Vehicleactivitymessage.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
+                                                    newAlarmRow.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
                                                 }
 
                                                 // With newest-first or no sorting, the row goes on
@@ -430,7 +429,7 @@ namespace EvroVel.Module
                                                         m_DataGridAlarm.Rows.RemoveAt(100 - 1);
                                                     }
 
-                                                    m_DataGridAlarm.Rows.Insert(0, Vehicleactivitymessage);
+                                                    m_DataGridAlarm.Rows.Insert(0, newAlarmRow);
                                                     if ((alarm.State == 4) || (alarm.State == 100))
                                                     {
                                                         m_DataGridAlarm.Rows[0].DefaultCellStyle.Font = new Font("宋体", 12, FontStyle.Regular, GraphicsUnit.Pixel);
@@ -448,7 +447,7 @@ namespace EvroVel.Module
                                                         m_DataGridAlarm.Rows.RemoveAt(0);
                                                     }
                                                     int index = m_DataGridAlarm.RowCount;
-                                                    m_DataGridAlarm.Rows.Insert(index, Vehicleactivitymessage);
+                                                    m_DataGridAlarm.Rows.Insert(index, newAlarmRow);
                                                     if ((alarm.State == 4) || (alarm.State == 100))
                                                     {
                                                         m_DataGridAlarm.Rows[index].DefaultCellStyle.Font = new Font("宋体", 12, FontStyle.Regular, GraphicsUnit.Pixel);
@@ -539,20 +538,20 @@ namespace EvroVel.Module
 
 
                                                 //insert
-                                                Vehicleactivitymessage.Tag = alarmLine;
+                                                newAlarmRow.Tag = alarmLine;
                                                 if (alarm.SnapshotList.Count > 0)
                                                 {
                                                     MemoryStream ms = new MemoryStream();
                                                     m_pictureBoxImageIcon.Image.Save(ms, m_pictureBoxImageIcon.Image.RawFormat);
                                                     Byte[] bytestr = ms.ToArray();
-                                                    Vehicleactivitymessage.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
+                                                    newAlarmRow.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
                                                 }
                                                 else
                                                 {
                                                     MemoryStream ms = new MemoryStream();
                                                     m_pictureBoxNull.Image.Save(ms, m_pictureBoxNull.Image.RawFormat);
                                                     Byte[] bytestr = ms.ToArray();
-                                                    Vehicleactivitymessage.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
+                                                    newAlarmRow.CreateCells(m_DataGridAlarm, new object[] { bytestr, alarmTime, alarmVehicleBlackList, alarmVehiclePlate, alarmSource, alarmVehicleColor, alarmVehicleType, alarmVehicleCountry, alarmPlateColor, alarmVehicleSpeed, "" });
                                                 }
 
                                                 if (m_DataGridAlarm.SortOrder == SortOrder.None || (m_DataGridAlarm.SortOrder == SortOrder.Descending))
@@ -562,7 +561,7 @@ namespace EvroVel.Module
                                                         m_DataGridAlarm.Rows.RemoveAt(100 - 1);
                                                     }
 
-                                                    m_DataGridAlarm.Rows.Insert(0, Vehicleactivitymessage);
+                                                    m_DataGridAlarm.Rows.Insert(0, newAlarmRow);
                                                     if ((alarm.State == 4) || (alarm.State == 100))
                                                     {
                                                         m_DataGridAlarm.Rows[0].DefaultCellStyle.Font = new Font("宋体", 12, FontStyle.Regular, GraphicsUnit.Pixel);
@@ -580,7 +579,7 @@ namespace EvroVel.Module
                                                         m_DataGridAlarm.Rows.RemoveAt(0);
                                                     }
                                                     int index = m_DataGridAlarm.RowCount;
-                                                    m_DataGridAlarm.Rows.Insert(index, Vehicleactivitymessage);
+                                                    m_DataGridAlarm.Rows.Insert(index, newAlarmRow);
                                                     if ((alarm.State == 4) || (alarm.State == 100))
                                                     {
                                                         m_DataGridAlarm.Rows[index].DefaultCellStyle.Font = new Font("宋体", 12, FontStyle.Regular, GraphicsUnit.Pixel);
@@ -662,14 +661,14 @@ namespace EvroVel.Module
 
                 _playbackUserControl.SetCameras(new List<FQID>() { _SelectCameraFQID });
 
-                PlaybackCommandData data = new PlaybackCommandData();
-                data.Command = "PlayStop";
-                EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message(MessageId.SmartClient.PlaybackCommand, data), _playbackFQID);
+                PlaybackCommandData stopData = new PlaybackCommandData();
+                stopData.Command = "PlayStop";
+                EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message(MessageId.SmartClient.PlaybackCommand, stopData), _playbackFQID);
 
-                PlaybackCommandData data1 = new PlaybackCommandData();
-                data1.Command = "Goto";
-                data1.DateTime = dateTime;
-                EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message(MessageId.SmartClient.PlaybackCommand, data1), _playbackFQID);
+                PlaybackCommandData gotoData = new PlaybackCommandData();
+                gotoData.Command = "Goto";
+                gotoData.DateTime = dateTime;
+                EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message(MessageId.SmartClient.PlaybackCommand, gotoData), _playbackFQID);
             }
         }
 
