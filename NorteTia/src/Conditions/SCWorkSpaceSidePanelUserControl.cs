@@ -899,9 +899,9 @@ namespace NorteTia.Conditions
                     node.Text = item.Name;
                     node.Name = item.Name;
                     node.Tag = NodeType.Camera;
-                    foreach (Item item2 in checkedItem)
+                    foreach (Item checkedCamera in checkedItem)
                     {
-                        if (item2.Name == item.Name)
+                        if (checkedCamera.Name == item.Name)
                         {
                             node.Checked = true;
                         }
