@@ -373,8 +373,7 @@ namespace NorteTia.Display
         /// </summary>
         private void ChangeChartX(SCWorkSpaceSidePanelUserControl.ReportType reportType)
         {
-            SCWorkSpaceSidePanelUserControl.ReportType type = reportType;
-            switch (type)
+            switch (reportType)
             {
                 case SCWorkSpaceSidePanelUserControl.ReportType.Day:
                     HistoryChart.ChartAreas[0].AxisX.Minimum = 0;
@@ -533,7 +532,6 @@ namespace NorteTia.Display
                         ListViewItem item = new ListViewItem(GetItemName(i_span+1));
                         DataRow dr = m_objDataTable.NewRow();
                         dr[0] = GetItemName(i_span + 1);
-                        int j = 0;
                         for (int i_ins = 0; i_ins < m_struCurConditions.lstSelectedCamera.Count; i_ins ++)
                         {
                             // A cell stays empty when its camera hasn't answered or its reply is
@@ -555,8 +553,7 @@ namespace NorteTia.Display
                                 }
                             }
                             item.SubItems.Add(szData);
-                            j = i_ins + 1;
-                            dr[j] = szData;
+                            dr[i_ins + 1] = szData;
                         }
 
                         ReportlistView.Items.Add(item);
