@@ -447,7 +447,7 @@ namespace NorteTia.Display
             // People in region is entered minus exited, so it goes negative when exits outnumber
             // entries.
             StayLabel.Text = (m_struCurPeopleCountingDate.iEnter - m_struCurPeopleCountingDate.iExit).ToString();
-            while ((double)m_struCurPeopleCountingDate.iEnter >= RealtimeChart.ChartAreas[0].AxisY.Maximum)
+            while (m_struCurPeopleCountingDate.iEnter >= RealtimeChart.ChartAreas[0].AxisY.Maximum)
             {
                 RealtimeChart.ChartAreas[0].AxisY.Maximum *= 2;
                 RealtimeChart.ChartAreas[0].AxisY.Interval *= 2;
@@ -473,7 +473,7 @@ namespace NorteTia.Display
             RealtimeChart.ChartAreas[0].AxisX.Maximum = DateTime.Parse("23:59").ToOADate();
             RealtimeChart.ChartAreas[0].AxisY.Maximum = 50;
             RealtimeChart.ChartAreas[0].AxisY.Interval = 5;
-            while ((double)m_struCurPeopleCountingDate.iEnter >= RealtimeChart.ChartAreas[0].AxisY.Maximum)
+            while (m_struCurPeopleCountingDate.iEnter >= RealtimeChart.ChartAreas[0].AxisY.Maximum)
             {
                 RealtimeChart.ChartAreas[0].AxisY.Maximum *= 2;
                 RealtimeChart.ChartAreas[0].AxisY.Interval *= 2;
@@ -819,7 +819,7 @@ namespace NorteTia.Display
                     }
                 }
 
-                while ((double)iSumData >= HistoryChart.ChartAreas[0].AxisY.Maximum)
+                while (iSumData >= HistoryChart.ChartAreas[0].AxisY.Maximum)
                 {
                     HistoryChart.ChartAreas[0].AxisY.Maximum *= 2;
                     HistoryChart.ChartAreas[0].AxisY.Interval *= 2;
