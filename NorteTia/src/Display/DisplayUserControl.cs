@@ -1138,7 +1138,7 @@ namespace NorteTia.Display
         {
             string fileName = string.Empty;
             string szType = string.Empty;
-            string szType_filePath = string.Empty;
+            string szMessage = string.Empty;
 
             if (m_struCurConditions.enumActionType == SCWorkSpaceSidePanelUserControl.ActionType.Enter)
             {
@@ -1175,7 +1175,7 @@ namespace NorteTia.Display
             fileName += String.Format("{0:yyyyMMdd}", m_struCurConditions.struTime);
 
             ExcelHelper objExcelHelper = new ExcelHelper();
-            objExcelHelper.DataTableToExcel(fileName, szType, ref szType_filePath, m_objDataTable);
+            objExcelHelper.DataTableToExcel(fileName, szType, ref szMessage, m_objDataTable);
         }
         #endregion
         #region ToolTipText
