@@ -1232,7 +1232,7 @@ namespace NorteTia.Display
             try
             {
                 string reDrawText_PeopleEnterd = PeopleEnteredLabel.Text.Trim();
-                string reDrawText_PeopleInThe = PeopleInRegionLabel.Text.Trim();
+                string reDrawText_PeopleInRegion = PeopleInRegionLabel.Text.Trim();
                 System.Drawing.FontFamily family = new System.Drawing.FontFamily(PeopleEnteredLabel.Font.Name);
                 PeopleEnteredLabel.Font = new System.Drawing.Font(family, PeopleEnteredLabel.Font.Size, PeopleEnteredLabel.Font.Style, System.Drawing.GraphicsUnit.World);
                 float fontSize = PeopleEnteredLabel.Font.Size;
@@ -1265,7 +1265,7 @@ namespace NorteTia.Display
                
                 // PeopleInRegionLabel is given the same size so both captions match.
                 PeopleInRegionLabel.Font = new System.Drawing.Font(family, fontSize, PeopleInRegionLabel.Font.Style, System.Drawing.GraphicsUnit.World);
-                PeopleInRegionLabel.Text = reDrawText_PeopleInThe;
+                PeopleInRegionLabel.Text = reDrawText_PeopleInRegion;
                 
             }
             catch (Exception)
