@@ -188,7 +188,7 @@ namespace NorteTia.Excel
                 if (worksheet == null) worksheet = (Microsoft.Office.Interop.Excel.Worksheet)workBook.Worksheets.Add(Type.Missing, Type.Missing, 1, Type.Missing);
                 Microsoft.Office.Interop.Excel.Range range = null;
                 worksheet.Name = SheetName;
-                int columnsCount = dt.Rows.Count;
+                int rowsCount = dt.Rows.Count;
                 #endregion
                 #region 写入表头（仅针对表头进行修改，如果没有表头可以略过）
 
@@ -196,9 +196,9 @@ namespace NorteTia.Excel
                 int j = 0;
                 // An empty table returns here, after the application has been started but before
                 // the kill step, so no file is written. message stays empty, and no box is shown.
-                if (columnsCount == 0) return;
+                if (rowsCount == 0) return;
                 //第一行写入表头
-                object[,] objtArry = new object[columnsCount + 1, totalcount];//Value
+                object[,] objtArry = new object[rowsCount + 1, totalcount];//Value
                 foreach (DataColumn dc in dt.Columns)//填充第一行数组
                 {
                     objtArry[0, j] = dc.ColumnName;
@@ -209,7 +209,7 @@ namespace NorteTia.Excel
                 #region 写入数据（行循环）
 
                 //从指定行开始循环写数据
-                for (int i = 0; i < columnsCount; i++)
+                for (int i = 0; i < rowsCount; i++)
                 {
                     for (int k = 0; k < totalcount; k++)
                     {
@@ -220,9 +220,9 @@ namespace NorteTia.Excel
                 int x = (totalcount - 1) / 26;
                 string Columns = x == 0 ? "" : ((char)((int)('A') + (x - 1))).ToString();
                 Columns += ((char)((int)('A') + totalcount - x * 26 - 1));
-                // The last row is columnsCount + 1. With 5 data rows and 3 columns the range is
+                // The last row is rowsCount + 1. With 5 data rows and 3 columns the range is
                 // A1:C6, which matches the size of the array.
-                range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + (columnsCount + 1).ToString()];
+                range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + (rowsCount + 1).ToString()];
                 // Every cell, including the data cells, is stored as text, so number and date
                 // values lose their type in the file.
                 range.NumberFormatLocal = "@";
