@@ -67,10 +67,10 @@ namespace NorteTia.Excel
             // end of this method.
             Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
             if (excelApp == null) { message = "Unable to create the Excel object, the computer maybe not install Excel!"; return; };
-            Microsoft.Office.Interop.Excel.Workbooks workActory = excelApp.Workbooks;
+            Microsoft.Office.Interop.Excel.Workbooks workBooks = excelApp.Workbooks;
             // xlWBATWorksheet starts the workbook with a single sheet. The Add below puts a second
             // sheet in front of it, and only that new sheet gets the name and the header.
-            Microsoft.Office.Interop.Excel.Workbook workBook = workActory.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
+            Microsoft.Office.Interop.Excel.Workbook workBook = workBooks.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
             Microsoft.Office.Interop.Excel.Worksheet worksheet = null;
             if (worksheet == null) worksheet = (Microsoft.Office.Interop.Excel.Worksheet)workBook.Worksheets.Add(Type.Missing, Type.Missing, 1, Type.Missing); ;
             Microsoft.Office.Interop.Excel.Range range = null;
@@ -182,8 +182,8 @@ namespace NorteTia.Excel
                 #region 创建表单（仅针对表名进行修改）
                 Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
                 if (excelApp == null) { message = "Unable to create the Excel object, the computer maybe not install Excel!"; return; };
-                Microsoft.Office.Interop.Excel.Workbooks workActory = excelApp.Workbooks;
-                Microsoft.Office.Interop.Excel.Workbook workBook = workActory.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
+                Microsoft.Office.Interop.Excel.Workbooks workBooks = excelApp.Workbooks;
+                Microsoft.Office.Interop.Excel.Workbook workBook = workBooks.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
                 Microsoft.Office.Interop.Excel.Worksheet worksheet = null;
                 if (worksheet == null) worksheet = (Microsoft.Office.Interop.Excel.Worksheet)workBook.Worksheets.Add(Type.Missing, Type.Missing, 1, Type.Missing);
                 Microsoft.Office.Interop.Excel.Range range = null;
@@ -279,8 +279,8 @@ namespace NorteTia.Excel
             #region 创建表单（仅针对表名进行修改）
             Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
             if (excelApp == null) { message = "Unable to create the Excel object, the computer maybe not install Excel!"; return; };
-            Microsoft.Office.Interop.Excel.Workbooks workActory = excelApp.Workbooks;
-            Microsoft.Office.Interop.Excel.Workbook workBook = workActory.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
+            Microsoft.Office.Interop.Excel.Workbooks workBooks = excelApp.Workbooks;
+            Microsoft.Office.Interop.Excel.Workbook workBook = workBooks.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
             Microsoft.Office.Interop.Excel.Worksheet worksheet = null;
             if (worksheet == null) worksheet = (Microsoft.Office.Interop.Excel.Worksheet)workBook.Worksheets.Add(Type.Missing, Type.Missing, 1, Type.Missing);
             Microsoft.Office.Interop.Excel.Range range = null;
