@@ -400,8 +400,8 @@ namespace NorteTia.Excel
             string strLine = "";
             string[] aryLine;
             bool IsFilter;
-            int oneA;
-            int twoA;
+            int iQuoteEnd;
+            int iQuoteStart;
             string strTemp = "";                //临时变量，存储处理后的当前行
             string FindChar = "\"";             //千分号
             string ReplaceChar = "";           //千分号被替别内容
@@ -422,8 +422,8 @@ namespace NorteTia.Excel
             int columnIndex = 0;
             while ((strLine = reader.ReadLine()) != null)
             {
-                oneA = 0;
-                twoA = 0;
+                iQuoteEnd = 0;
+                iQuoteStart = 0;
                 if (strLine.IndexOf('\"') >= 0)
                 {
                     IsFilter = true;
@@ -439,18 +439,18 @@ namespace NorteTia.Excel
                     // Each pass takes the first pair of quotes, turns the commas inside it into
                     // '|', and drops the quotes. The loop ends once no quote is left in the line,
                     // or when the quote left has no partner, which then stays in the data.
-                    twoA = strLine.IndexOf('\"');
+                    iQuoteStart = strLine.IndexOf('\"');
                     //一个数据对儿的结束千分号位置和两个千分号之间的逗号
-                    oneA = strLine.Length - 1;
-                    if (strLine.Length - 1 > twoA)
+                    iQuoteEnd = strLine.Length - 1;
+                    if (strLine.Length - 1 > iQuoteStart)
                     {
-                        oneA = strLine.IndexOf('\"', twoA + 1);
+                        iQuoteEnd = strLine.IndexOf('\"', iQuoteStart + 1);
                     }
                     //如果第2个千分号的位置 大于第一个千分号位置 就是处理数据对
-                    if (oneA - twoA > 0)
+                    if (iQuoteEnd - iQuoteStart > 0)
                     {
                         //截取数据对
-                        strTemp = strLine.Substring(twoA, oneA - twoA + 1);
+                        strTemp = strLine.Substring(iQuoteStart, iQuoteEnd - iQuoteStart + 1);
                         ReplaceChar = strTemp;
                         //替换数据对里面的逗号，这里用'|'，可以根据实际情况而定，前提是：该符在数据中不存在！
                         strTemp = strTemp.Replace(',', '|').Replace("\"", string.Empty);
