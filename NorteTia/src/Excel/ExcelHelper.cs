@@ -88,23 +88,23 @@ namespace NorteTia.Excel
             {
                 objtArry[0, i] = columns[i];
             }
-            string strName = "A";
+            string strFirstColumn = "A";
             // The last column letter is built from the column count. Three columns give x = 0 and
             // "C", twenty-six give x = 0 and "Z". Twenty-eight columns give x = 1, so the letters
             // are "A" plus 'A' + 28 - 26 - 1 = 'B', which makes "AB".
             int x = (totalcount - 1) / 26;
-            string Columns = x == 0 ? "" : ((char)((int)('A') + (x - 1))).ToString();
-            Columns += ((char)((int)('A') + totalcount - x * 26 - 1));
+            string strLastColumn = x == 0 ? "" : ((char)((int)('A') + (x - 1))).ToString();
+            strLastColumn += ((char)((int)('A') + totalcount - x * 26 - 1));
             // count is still 0 here, so the row part is "1". Three columns give the range A1:C1,
             // which is exactly the size of the 1 x totalcount array.
-            range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + (count + 1).ToString()];
+            range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strFirstColumn + "1", strLastColumn + (count + 1).ToString()];
             // The cells are set to text before the values go in, so that headers which look like
             // numbers or dates are kept as typed.
             range.NumberFormatLocal = "@";  //把单元格设置成文本类型
             range.Value = objtArry;   //给EXCEL单元格赋值
             range.EntireColumn.AutoFit();
             //让标题加粗
-            ((Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + "1"]).Font.Bold = 1;
+            ((Microsoft.Office.Interop.Excel.Range)worksheet.Range[strFirstColumn + "1", strLastColumn + "1"]).Font.Bold = 1;
             #endregion
 
             #region 保存
@@ -216,13 +216,13 @@ namespace NorteTia.Excel
                         objtArry[i + 1, k] = dt.Rows[i][k];
                     }
                 }
-                string strName = "A";
+                string strFirstColumn = "A";
                 int x = (totalcount - 1) / 26;
-                string Columns = x == 0 ? "" : ((char)((int)('A') + (x - 1))).ToString();
-                Columns += ((char)((int)('A') + totalcount - x * 26 - 1));
+                string strLastColumn = x == 0 ? "" : ((char)((int)('A') + (x - 1))).ToString();
+                strLastColumn += ((char)((int)('A') + totalcount - x * 26 - 1));
                 // The last row is rowsCount + 1. With 5 data rows and 3 columns the range is
                 // A1:C6, which matches the size of the array.
-                range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + (rowsCount + 1).ToString()];
+                range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strFirstColumn + "1", strLastColumn + (rowsCount + 1).ToString()];
                 // Every cell, including the data cells, is stored as text, so number and date
                 // values lose their type in the file.
                 range.NumberFormatLocal = "@";
@@ -231,7 +231,7 @@ namespace NorteTia.Excel
                 //填充数组
                 range.EntireColumn.AutoFit();
                 //让标题加粗
-                ((Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + "1"]).Font.Bold = 1;
+                ((Microsoft.Office.Interop.Excel.Range)worksheet.Range[strFirstColumn + "1", strLastColumn + "1"]).Font.Bold = 1;
                 #endregion
                 #region 保存
 
