@@ -93,8 +93,8 @@ namespace NorteTia.Excel
             // "C", twenty-six give x = 0 and "Z". Twenty-eight columns give x = 1, so the letters
             // are "A" plus 'A' + 28 - 26 - 1 = 'B', which makes "AB".
             int x = (totalcount - 1) / 26;
-            string strLastColumn = x == 0 ? "" : ((char)((int)('A') + (x - 1))).ToString();
-            strLastColumn += ((char)((int)('A') + totalcount - x * 26 - 1));
+            string strLastColumn = x == 0 ? "" : ((char)('A' + (x - 1))).ToString();
+            strLastColumn += ((char)('A' + totalcount - x * 26 - 1));
             // count is still 0 here, so the row part is "1". Three columns give the range A1:C1,
             // which is exactly the size of the 1 x totalcount array.
             range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strFirstColumn + "1", strLastColumn + (count + 1).ToString()];
@@ -218,8 +218,8 @@ namespace NorteTia.Excel
                 }
                 string strFirstColumn = "A";
                 int x = (totalcount - 1) / 26;
-                string strLastColumn = x == 0 ? "" : ((char)((int)('A') + (x - 1))).ToString();
-                strLastColumn += ((char)((int)('A') + totalcount - x * 26 - 1));
+                string strLastColumn = x == 0 ? "" : ((char)('A' + (x - 1))).ToString();
+                strLastColumn += ((char)('A' + totalcount - x * 26 - 1));
                 // The last row is rowsCount + 1. With 5 data rows and 3 columns the range is
                 // A1:C6, which matches the size of the array.
                 range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strFirstColumn + "1", strLastColumn + (rowsCount + 1).ToString()];
