@@ -58,7 +58,7 @@ namespace NorteTia.Excel
             saveFileDialog.InitialDirectory = Directory.GetCurrentDirectory();
             if (saveFileDialog.ShowDialog() != DialogResult.OK)
                 return;
-            string FileNameNew = saveFileDialog.FileName.ToString();
+            string FileNameNew = saveFileDialog.FileName;
             #endregion
 
             #region 创建表单（仅针对表名进行修改）
@@ -178,7 +178,7 @@ namespace NorteTia.Excel
             #endregion
             try
             {
-                string FileNameNew = saveFileDialog.FileName.ToString();
+                string FileNameNew = saveFileDialog.FileName;
                 #region 创建表单（仅针对表名进行修改）
                 Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
                 if (excelApp == null) { message = "Unable to create the Excel object, the computer maybe not install Excel!"; return; };
