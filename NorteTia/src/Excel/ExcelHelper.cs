@@ -403,7 +403,6 @@ namespace NorteTia.Excel
             int iQuoteEnd;
             int iQuoteStart;
             string strTemp = "";                //临时变量，存储处理后的当前行
-            string FindChar = "\"";             //千分号
             string ReplaceChar = "";           //千分号被替别内容
             DataTable tb = new DataTable(typeName);
             DataRow dr = null;
