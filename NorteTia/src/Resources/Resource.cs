@@ -3,7 +3,7 @@ using System.Drawing;
 namespace NorteTia.Resources
 {
     /// <summary>
-    /// Images of the plug-in, embedded under NorteTia.Resources (blank placeholders where the art is missing).
+    /// Images of the plug-in, embedded under NorteTia.Resources.
     /// </summary>
     internal class Resource
     {
