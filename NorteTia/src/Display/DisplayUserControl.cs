@@ -373,8 +373,7 @@ namespace NorteTia.Display
         /// </summary>
         private void ChangeChartX(SCWorkSpaceSidePanelUserControl.ReportType reportType)
         {
-            SCWorkSpaceSidePanelUserControl.ReportType type = reportType;
-            switch (type)
+            switch (reportType)
             {
                 case SCWorkSpaceSidePanelUserControl.ReportType.Day:
                     HistoryChart.ChartAreas[0].AxisX.Minimum = 0;
@@ -448,7 +447,7 @@ namespace NorteTia.Display
             // People in region is entered minus exited, so it goes negative when exits outnumber
             // entries.
             StayLabel.Text = (m_struCurPeopleCountingDate.iEnter - m_struCurPeopleCountingDate.iExit).ToString();
-            while ((double)m_struCurPeopleCountingDate.iEnter >= RealtimeChart.ChartAreas[0].AxisY.Maximum)
+            while (m_struCurPeopleCountingDate.iEnter >= RealtimeChart.ChartAreas[0].AxisY.Maximum)
             {
                 RealtimeChart.ChartAreas[0].AxisY.Maximum *= 2;
                 RealtimeChart.ChartAreas[0].AxisY.Interval *= 2;
@@ -474,7 +473,7 @@ namespace NorteTia.Display
             RealtimeChart.ChartAreas[0].AxisX.Maximum = DateTime.Parse("23:59").ToOADate();
             RealtimeChart.ChartAreas[0].AxisY.Maximum = 50;
             RealtimeChart.ChartAreas[0].AxisY.Interval = 5;
-            while ((double)m_struCurPeopleCountingDate.iEnter >= RealtimeChart.ChartAreas[0].AxisY.Maximum)
+            while (m_struCurPeopleCountingDate.iEnter >= RealtimeChart.ChartAreas[0].AxisY.Maximum)
             {
                 RealtimeChart.ChartAreas[0].AxisY.Maximum *= 2;
                 RealtimeChart.ChartAreas[0].AxisY.Interval *= 2;
@@ -533,7 +532,6 @@ namespace NorteTia.Display
                         ListViewItem item = new ListViewItem(GetItemName(i_span+1));
                         DataRow dr = m_objDataTable.NewRow();
                         dr[0] = GetItemName(i_span + 1);
-                        int j = 0;
                         for (int i_ins = 0; i_ins < m_struCurConditions.lstSelectedCamera.Count; i_ins ++)
                         {
                             // A cell stays empty when its camera hasn't answered or its reply is
@@ -555,8 +553,7 @@ namespace NorteTia.Display
                                 }
                             }
                             item.SubItems.Add(szData);
-                            j = i_ins + 1;
-                            dr[j] = szData;
+                            dr[i_ins + 1] = szData;
                         }
 
                         ReportlistView.Items.Add(item);
@@ -822,7 +819,7 @@ namespace NorteTia.Display
                     }
                 }
 
-                while ((double)iSumData >= HistoryChart.ChartAreas[0].AxisY.Maximum)
+                while (iSumData >= HistoryChart.ChartAreas[0].AxisY.Maximum)
                 {
                     HistoryChart.ChartAreas[0].AxisY.Maximum *= 2;
                     HistoryChart.ChartAreas[0].AxisY.Interval *= 2;
@@ -1141,7 +1138,7 @@ namespace NorteTia.Display
         {
             string fileName = string.Empty;
             string szType = string.Empty;
-            string szType_filePath = string.Empty;
+            string szMessage = string.Empty;
 
             if (m_struCurConditions.enumActionType == SCWorkSpaceSidePanelUserControl.ActionType.Enter)
             {
@@ -1178,7 +1175,7 @@ namespace NorteTia.Display
             fileName += String.Format("{0:yyyyMMdd}", m_struCurConditions.struTime);
 
             ExcelHelper objExcelHelper = new ExcelHelper();
-            objExcelHelper.DataTableToExcel(fileName, szType, ref szType_filePath, m_objDataTable);
+            objExcelHelper.DataTableToExcel(fileName, szType, ref szMessage, m_objDataTable);
         }
         #endregion
         #region ToolTipText
@@ -1235,7 +1232,7 @@ namespace NorteTia.Display
             try
             {
                 string reDrawText_PeopleEnterd = PeopleEnteredLabel.Text.Trim();
-                string reDrawText_PeopleInThe = PeopleInRegionLabel.Text.Trim();
+                string reDrawText_PeopleInRegion = PeopleInRegionLabel.Text.Trim();
                 System.Drawing.FontFamily family = new System.Drawing.FontFamily(PeopleEnteredLabel.Font.Name);
                 PeopleEnteredLabel.Font = new System.Drawing.Font(family, PeopleEnteredLabel.Font.Size, PeopleEnteredLabel.Font.Style, System.Drawing.GraphicsUnit.World);
                 float fontSize = PeopleEnteredLabel.Font.Size;
@@ -1268,7 +1265,7 @@ namespace NorteTia.Display
                
                 // PeopleInRegionLabel is given the same size so both captions match.
                 PeopleInRegionLabel.Font = new System.Drawing.Font(family, fontSize, PeopleInRegionLabel.Font.Style, System.Drawing.GraphicsUnit.World);
-                PeopleInRegionLabel.Text = reDrawText_PeopleInThe;
+                PeopleInRegionLabel.Text = reDrawText_PeopleInRegion;
                 
             }
             catch (Exception)

@@ -58,7 +58,7 @@ namespace NorteTia.Excel
             saveFileDialog.InitialDirectory = Directory.GetCurrentDirectory();
             if (saveFileDialog.ShowDialog() != DialogResult.OK)
                 return;
-            string FileNameNew = saveFileDialog.FileName.ToString();
+            string FileNameNew = saveFileDialog.FileName;
             #endregion
 
             #region 创建表单（仅针对表名进行修改）
@@ -67,10 +67,10 @@ namespace NorteTia.Excel
             // end of this method.
             Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
             if (excelApp == null) { message = "Unable to create the Excel object, the computer maybe not install Excel!"; return; };
-            Microsoft.Office.Interop.Excel.Workbooks workActory = excelApp.Workbooks;
+            Microsoft.Office.Interop.Excel.Workbooks workBooks = excelApp.Workbooks;
             // xlWBATWorksheet starts the workbook with a single sheet. The Add below puts a second
             // sheet in front of it, and only that new sheet gets the name and the header.
-            Microsoft.Office.Interop.Excel.Workbook workBook = workActory.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
+            Microsoft.Office.Interop.Excel.Workbook workBook = workBooks.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
             Microsoft.Office.Interop.Excel.Worksheet worksheet = null;
             if (worksheet == null) worksheet = (Microsoft.Office.Interop.Excel.Worksheet)workBook.Worksheets.Add(Type.Missing, Type.Missing, 1, Type.Missing); ;
             Microsoft.Office.Interop.Excel.Range range = null;
@@ -88,23 +88,23 @@ namespace NorteTia.Excel
             {
                 objtArry[0, i] = columns[i];
             }
-            string strName = "A";
+            string strFirstColumn = "A";
             // The last column letter is built from the column count. Three columns give x = 0 and
             // "C", twenty-six give x = 0 and "Z". Twenty-eight columns give x = 1, so the letters
             // are "A" plus 'A' + 28 - 26 - 1 = 'B', which makes "AB".
             int x = (totalcount - 1) / 26;
-            string Columns = x == 0 ? "" : ((char)((int)('A') + (x - 1))).ToString();
-            Columns += ((char)((int)('A') + totalcount - x * 26 - 1));
+            string strLastColumn = x == 0 ? "" : ((char)('A' + (x - 1))).ToString();
+            strLastColumn += ((char)('A' + totalcount - x * 26 - 1));
             // count is still 0 here, so the row part is "1". Three columns give the range A1:C1,
             // which is exactly the size of the 1 x totalcount array.
-            range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + (count + 1).ToString()];
+            range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strFirstColumn + "1", strLastColumn + (count + 1).ToString()];
             // The cells are set to text before the values go in, so that headers which look like
             // numbers or dates are kept as typed.
             range.NumberFormatLocal = "@";  //把单元格设置成文本类型
             range.Value = objtArry;   //给EXCEL单元格赋值
             range.EntireColumn.AutoFit();
             //让标题加粗
-            ((Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + "1"]).Font.Bold = 1;
+            ((Microsoft.Office.Interop.Excel.Range)worksheet.Range[strFirstColumn + "1", strLastColumn + "1"]).Font.Bold = 1;
             #endregion
 
             #region 保存
@@ -178,17 +178,17 @@ namespace NorteTia.Excel
             #endregion
             try
             {
-                string FileNameNew = saveFileDialog.FileName.ToString();
+                string FileNameNew = saveFileDialog.FileName;
                 #region 创建表单（仅针对表名进行修改）
                 Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
                 if (excelApp == null) { message = "Unable to create the Excel object, the computer maybe not install Excel!"; return; };
-                Microsoft.Office.Interop.Excel.Workbooks workActory = excelApp.Workbooks;
-                Microsoft.Office.Interop.Excel.Workbook workBook = workActory.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
+                Microsoft.Office.Interop.Excel.Workbooks workBooks = excelApp.Workbooks;
+                Microsoft.Office.Interop.Excel.Workbook workBook = workBooks.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
                 Microsoft.Office.Interop.Excel.Worksheet worksheet = null;
                 if (worksheet == null) worksheet = (Microsoft.Office.Interop.Excel.Worksheet)workBook.Worksheets.Add(Type.Missing, Type.Missing, 1, Type.Missing);
                 Microsoft.Office.Interop.Excel.Range range = null;
                 worksheet.Name = SheetName;
-                int columnsCount = dt.Rows.Count;
+                int rowsCount = dt.Rows.Count;
                 #endregion
                 #region 写入表头（仅针对表头进行修改，如果没有表头可以略过）
 
@@ -196,9 +196,9 @@ namespace NorteTia.Excel
                 int j = 0;
                 // An empty table returns here, after the application has been started but before
                 // the kill step, so no file is written. message stays empty, and no box is shown.
-                if (columnsCount == 0) return;
+                if (rowsCount == 0) return;
                 //第一行写入表头
-                object[,] objtArry = new object[columnsCount + 1, totalcount];//Value
+                object[,] objtArry = new object[rowsCount + 1, totalcount];//Value
                 foreach (DataColumn dc in dt.Columns)//填充第一行数组
                 {
                     objtArry[0, j] = dc.ColumnName;
@@ -209,20 +209,20 @@ namespace NorteTia.Excel
                 #region 写入数据（行循环）
 
                 //从指定行开始循环写数据
-                for (int i = 0; i < columnsCount; i++)
+                for (int i = 0; i < rowsCount; i++)
                 {
                     for (int k = 0; k < totalcount; k++)
                     {
                         objtArry[i + 1, k] = dt.Rows[i][k];
                     }
                 }
-                string strName = "A";
+                string strFirstColumn = "A";
                 int x = (totalcount - 1) / 26;
-                string Columns = x == 0 ? "" : ((char)((int)('A') + (x - 1))).ToString();
-                Columns += ((char)((int)('A') + totalcount - x * 26 - 1));
-                // The last row is columnsCount + 1. With 5 data rows and 3 columns the range is
+                string strLastColumn = x == 0 ? "" : ((char)('A' + (x - 1))).ToString();
+                strLastColumn += ((char)('A' + totalcount - x * 26 - 1));
+                // The last row is rowsCount + 1. With 5 data rows and 3 columns the range is
                 // A1:C6, which matches the size of the array.
-                range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + (columnsCount + 1).ToString()];
+                range = (Microsoft.Office.Interop.Excel.Range)worksheet.Range[strFirstColumn + "1", strLastColumn + (rowsCount + 1).ToString()];
                 // Every cell, including the data cells, is stored as text, so number and date
                 // values lose their type in the file.
                 range.NumberFormatLocal = "@";
@@ -231,7 +231,7 @@ namespace NorteTia.Excel
                 //填充数组
                 range.EntireColumn.AutoFit();
                 //让标题加粗
-                ((Microsoft.Office.Interop.Excel.Range)worksheet.Range[strName + "1", Columns + "1"]).Font.Bold = 1;
+                ((Microsoft.Office.Interop.Excel.Range)worksheet.Range[strFirstColumn + "1", strLastColumn + "1"]).Font.Bold = 1;
                 #endregion
                 #region 保存
 
@@ -279,8 +279,8 @@ namespace NorteTia.Excel
             #region 创建表单（仅针对表名进行修改）
             Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
             if (excelApp == null) { message = "Unable to create the Excel object, the computer maybe not install Excel!"; return; };
-            Microsoft.Office.Interop.Excel.Workbooks workActory = excelApp.Workbooks;
-            Microsoft.Office.Interop.Excel.Workbook workBook = workActory.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
+            Microsoft.Office.Interop.Excel.Workbooks workBooks = excelApp.Workbooks;
+            Microsoft.Office.Interop.Excel.Workbook workBook = workBooks.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
             Microsoft.Office.Interop.Excel.Worksheet worksheet = null;
             if (worksheet == null) worksheet = (Microsoft.Office.Interop.Excel.Worksheet)workBook.Worksheets.Add(Type.Missing, Type.Missing, 1, Type.Missing);
             Microsoft.Office.Interop.Excel.Range range = null;
@@ -400,10 +400,9 @@ namespace NorteTia.Excel
             string strLine = "";
             string[] aryLine;
             bool IsFilter;
-            int oneA;
-            int twoA;
+            int iQuoteEnd;
+            int iQuoteStart;
             string strTemp = "";                //临时变量，存储处理后的当前行
-            string FindChar = "\"";             //千分号
             string ReplaceChar = "";           //千分号被替别内容
             DataTable tb = new DataTable(typeName);
             DataRow dr = null;
@@ -422,8 +421,8 @@ namespace NorteTia.Excel
             int columnIndex = 0;
             while ((strLine = reader.ReadLine()) != null)
             {
-                oneA = 0;
-                twoA = 0;
+                iQuoteEnd = 0;
+                iQuoteStart = 0;
                 if (strLine.IndexOf('\"') >= 0)
                 {
                     IsFilter = true;
@@ -439,18 +438,18 @@ namespace NorteTia.Excel
                     // Each pass takes the first pair of quotes, turns the commas inside it into
                     // '|', and drops the quotes. The loop ends once no quote is left in the line,
                     // or when the quote left has no partner, which then stays in the data.
-                    twoA = strLine.IndexOf('\"');
+                    iQuoteStart = strLine.IndexOf('\"');
                     //一个数据对儿的结束千分号位置和两个千分号之间的逗号
-                    oneA = strLine.Length - 1;
-                    if (strLine.Length - 1 > twoA)
+                    iQuoteEnd = strLine.Length - 1;
+                    if (strLine.Length - 1 > iQuoteStart)
                     {
-                        oneA = strLine.IndexOf('\"', twoA + 1);
+                        iQuoteEnd = strLine.IndexOf('\"', iQuoteStart + 1);
                     }
                     //如果第2个千分号的位置 大于第一个千分号位置 就是处理数据对
-                    if (oneA - twoA > 0)
+                    if (iQuoteEnd - iQuoteStart > 0)
                     {
                         //截取数据对
-                        strTemp = strLine.Substring(twoA, oneA - twoA + 1);
+                        strTemp = strLine.Substring(iQuoteStart, iQuoteEnd - iQuoteStart + 1);
                         ReplaceChar = strTemp;
                         //替换数据对里面的逗号，这里用'|'，可以根据实际情况而定，前提是：该符在数据中不存在！
                         strTemp = strTemp.Replace(',', '|').Replace("\"", string.Empty);
