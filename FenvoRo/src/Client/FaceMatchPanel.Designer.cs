@@ -143,8 +143,8 @@ namespace FenvoRo.Client
             this.libSim.Text = "Similarity";
             this.libSim.TextAlign = System.Drawing.ContentAlignment.BottomCenter;
             this.toolTip1.SetToolTip(this.libSim, "Similarity");
-            this.libSim.SizeChanged += new System.EventHandler(this.libSim3_SizeChanged);
-            this.libSim.TextChanged += new System.EventHandler(this.libSim3_TextChanged);
+            this.libSim.SizeChanged += new System.EventHandler(this.libSim_SizeChanged);
+            this.libSim.TextChanged += new System.EventHandler(this.libSim_TextChanged);
             // 
             // labelLibName
             // 
@@ -158,8 +158,8 @@ namespace FenvoRo.Client
             this.labelLibName.Text = "FaceLib";
             this.labelLibName.TextAlign = System.Drawing.ContentAlignment.TopRight;
             this.toolTip1.SetToolTip(this.labelLibName, "Name of Face Library");
-            this.labelLibName.SizeChanged += new System.EventHandler(this.labelLibName3_SizeChanged);
-            this.labelLibName.TextChanged += new System.EventHandler(this.labelLibName3_TextChanged);
+            this.labelLibName.SizeChanged += new System.EventHandler(this.labelLibName_SizeChanged);
+            this.labelLibName.TextChanged += new System.EventHandler(this.labelLibName_TextChanged);
             // 
             // tableLayoutPanel14
             // 
@@ -188,8 +188,8 @@ namespace FenvoRo.Client
             this.libName.Text = "Name";
             this.libName.TextAlign = System.Drawing.ContentAlignment.BottomCenter;
             this.toolTip1.SetToolTip(this.libName, "Name");
-            this.libName.SizeChanged += new System.EventHandler(this.libName3_SizeChanged);
-            this.libName.TextChanged += new System.EventHandler(this.libName3_TextChanged);
+            this.libName.SizeChanged += new System.EventHandler(this.libName_SizeChanged);
+            this.libName.TextChanged += new System.EventHandler(this.libName_TextChanged);
             // 
             // tableLayoutPanel15
             // 
@@ -219,8 +219,8 @@ namespace FenvoRo.Client
             this.libGender.Text = "Gender";
             this.libGender.TextAlign = System.Drawing.ContentAlignment.BottomLeft;
             this.toolTip1.SetToolTip(this.libGender, "Gender");
-            this.libGender.SizeChanged += new System.EventHandler(this.libGender3_SizeChanged);
-            this.libGender.TextChanged += new System.EventHandler(this.libGender3_TextChanged);
+            this.libGender.SizeChanged += new System.EventHandler(this.libGender_SizeChanged);
+            this.libGender.TextChanged += new System.EventHandler(this.libGender_TextChanged);
             // 
             // libAge
             // 
@@ -234,8 +234,8 @@ namespace FenvoRo.Client
             this.libAge.Text = "BirthDate";
             this.libAge.TextAlign = System.Drawing.ContentAlignment.BottomLeft;
             this.toolTip1.SetToolTip(this.libAge, "Date of Birth");
-            this.libAge.SizeChanged += new System.EventHandler(this.libAge3_SizeChanged);
-            this.libAge.TextChanged += new System.EventHandler(this.libAge3_TextChanged);
+            this.libAge.SizeChanged += new System.EventHandler(this.libAge_SizeChanged);
+            this.libAge.TextChanged += new System.EventHandler(this.libAge_TextChanged);
             // 
             // panel12
             // 

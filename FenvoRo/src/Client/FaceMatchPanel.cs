@@ -106,13 +106,13 @@ namespace FenvoRo.Client
         /// Every label routes both its size and text changes to one fitting routine, so a new value
         /// or a resize refits the font.
         /// </summary>
-        private void libSim3_SizeChanged(object sender, EventArgs e)
+        private void libSim_SizeChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void libSim3_TextChanged(object sender, EventArgs e)
+        private void libSim_TextChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
@@ -178,49 +178,49 @@ namespace FenvoRo.Client
             }
         }
 
-        private void labelLibName3_SizeChanged(object sender, EventArgs e)
+        private void labelLibName_SizeChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void labelLibName3_TextChanged(object sender, EventArgs e)
+        private void labelLibName_TextChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void libName3_SizeChanged(object sender, EventArgs e)
+        private void libName_SizeChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void libName3_TextChanged(object sender, EventArgs e)
+        private void libName_TextChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void libGender3_SizeChanged(object sender, EventArgs e)
+        private void libGender_SizeChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void libGender3_TextChanged(object sender, EventArgs e)
+        private void libGender_TextChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void libAge3_SizeChanged(object sender, EventArgs e)
+        private void libAge_SizeChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void libAge3_TextChanged(object sender, EventArgs e)
+        private void libAge_TextChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
