@@ -319,7 +319,7 @@ namespace Tests
             Definition.m_objFaceAlarmToolbar.GenerateWorkSpaceToolbarPluginInstance().Activate();
             lock (Sent) Sent.Clear();
 
-            Call(Field<FlowLayoutPanel>(Display, "AlarmFlowPanel").Controls[0], "pictureFcaceSearch_Click", null, EventArgs.Empty);
+            Call(Field<FlowLayoutPanel>(Display, "AlarmFlowPanel").Controls[0], "pictureFaceSearch_Click", null, EventArgs.Empty);
 
             Assert.True(Field<Panel>(Display, "SearchPanel").Visible);
             Assert.True(Field<Panel>(Side, "ConditionPanel").Visible);

@@ -43,7 +43,7 @@ namespace FenvoRo.Client
             this.libGender = new System.Windows.Forms.Label();
             this.libAge = new System.Windows.Forms.Label();
             this.panel12 = new System.Windows.Forms.Panel();
-            this.pictureFcaceSearch = new System.Windows.Forms.PictureBox();
+            this.pictureFaceSearch = new System.Windows.Forms.PictureBox();
             this.snapPic = new System.Windows.Forms.PictureBox();
             this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
             this.faceLibPanel.SuspendLayout();
@@ -54,7 +54,7 @@ namespace FenvoRo.Client
             this.tableLayoutPanel14.SuspendLayout();
             this.tableLayoutPanel15.SuspendLayout();
             this.panel12.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureFcaceSearch)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pictureFaceSearch)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.snapPic)).BeginInit();
             this.SuspendLayout();
             // 
@@ -239,7 +239,7 @@ namespace FenvoRo.Client
             // 
             // panel12
             // 
-            this.panel12.Controls.Add(this.pictureFcaceSearch);
+            this.panel12.Controls.Add(this.pictureFaceSearch);
             this.panel12.Controls.Add(this.snapPic);
             this.panel12.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panel12.Location = new System.Drawing.Point(4, 4);
@@ -247,17 +247,17 @@ namespace FenvoRo.Client
             this.panel12.Size = new System.Drawing.Size(73, 112);
             this.panel12.TabIndex = 5;
             // 
-            // pictureFcaceSearch
+            // pictureFaceSearch
             // 
-            this.pictureFcaceSearch.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.pictureFcaceSearch.Image = ((System.Drawing.Image)(resources.GetObject("pictureFcaceSearch.Image")));
-            this.pictureFcaceSearch.Location = new System.Drawing.Point(56, 97);
-            this.pictureFcaceSearch.Name = "pictureFcaceSearch";
-            this.pictureFcaceSearch.Size = new System.Drawing.Size(17, 16);
-            this.pictureFcaceSearch.SizeMode = System.Windows.Forms.PictureBoxSizeMode.AutoSize;
-            this.pictureFcaceSearch.TabIndex = 5;
-            this.pictureFcaceSearch.TabStop = false;
-            this.pictureFcaceSearch.Click += new System.EventHandler(this.pictureFcaceSearch_Click);
+            this.pictureFaceSearch.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.pictureFaceSearch.Image = ((System.Drawing.Image)(resources.GetObject("pictureFaceSearch.Image")));
+            this.pictureFaceSearch.Location = new System.Drawing.Point(56, 97);
+            this.pictureFaceSearch.Name = "pictureFaceSearch";
+            this.pictureFaceSearch.Size = new System.Drawing.Size(17, 16);
+            this.pictureFaceSearch.SizeMode = System.Windows.Forms.PictureBoxSizeMode.AutoSize;
+            this.pictureFaceSearch.TabIndex = 5;
+            this.pictureFaceSearch.TabStop = false;
+            this.pictureFaceSearch.Click += new System.EventHandler(this.pictureFaceSearch_Click);
             // 
             // snapPic
             // 
@@ -288,7 +288,7 @@ namespace FenvoRo.Client
             this.tableLayoutPanel15.PerformLayout();
             this.panel12.ResumeLayout(false);
             this.panel12.PerformLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureFcaceSearch)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pictureFaceSearch)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.snapPic)).EndInit();
             this.ResumeLayout(false);
 
@@ -309,7 +309,7 @@ namespace FenvoRo.Client
         private System.Windows.Forms.Label libGender;
         private System.Windows.Forms.Label libAge;
         private System.Windows.Forms.Panel panel12;
-        private System.Windows.Forms.PictureBox pictureFcaceSearch;
+        private System.Windows.Forms.PictureBox pictureFaceSearch;
         private System.Windows.Forms.PictureBox snapPic;
         private System.Windows.Forms.ToolTip toolTip1;
     }

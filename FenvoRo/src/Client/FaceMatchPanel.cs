@@ -254,7 +254,7 @@ namespace FenvoRo.Client
         /// <summary>
         /// Send events to show the search panel and search by snapshot
         /// </summary>
-        private void pictureFcaceSearch_Click(object sender, EventArgs e)
+        private void pictureFaceSearch_Click(object sender, EventArgs e)
         {
             // Shows the search panel first, then starts the image search with the snapshot image
             // and its bytes.
