@@ -526,7 +526,7 @@ namespace FenvoRo.Conditions
         e.Handled = true;
     }
 
-    private void button1_Click(object sender, EventArgs e)
+    private void selectPic_btn_Click(object sender, EventArgs e)
     {
       try
       {
@@ -1031,7 +1031,7 @@ namespace FenvoRo.Conditions
       selectPic_btn.TabIndex = 1;
       selectPic_btn.Text = "Select Picture";
       selectPic_btn.UseVisualStyleBackColor = true;
-      selectPic_btn.Click += new EventHandler(button1_Click);
+      selectPic_btn.Click += new EventHandler(selectPic_btn_Click);
 
       m_pictureDisplay.Location = new Point(4, 20);
       m_pictureDisplay.Name = "m_pictureDisplay";
