@@ -306,7 +306,7 @@ namespace Tests
             Reply("FaceCaptureSearchByPic_Response", "{\"errorCode\":0,\"targets\":[{\"captureTime\":\"2024-05-01T00:30:00Z\",\"cameraName\":\"Entrance camera\",\"similarity\":\"97\",\"faceImage\":\"" + Convert.ToBase64String(picture) + "\"}]}");
             Until(() => Field<FlowLayoutPanel>(Display, "ResultFlowPanel").Controls.Count == 1);
             Assert.Equal("97%", TileTexts(ResultTile(0))[0]);
-            Call(Side, "pictureBox1_Click", null, EventArgs.Empty);
+            Call(Side, "m_pictureDelete_Click", null, EventArgs.Empty);
         }
 
         [Fact]
@@ -326,7 +326,7 @@ namespace Tests
             Assert.NotNull(Field<PictureBox>(Side, "m_pictureDisplay").Image);
             Assert.Equal("80", Field<TextBox>(Side, "m_textBoxSimilarity").Text);
             Assert.Equal(Convert.ToBase64String(snapshot), WaitSent("PicTargetModelData_Request").szData);
-            Call(Side, "pictureBox1_Click", null, EventArgs.Empty);
+            Call(Side, "m_pictureDelete_Click", null, EventArgs.Empty);
         }
 
         [Fact]

@@ -53,7 +53,7 @@ namespace FenvoRo.Conditions
     private ComboBox m_comboxGender;
     private Panel panel1;
     private GroupBox groupBox1;
-    private PictureBox pictureBox1;
+    private PictureBox m_pictureDelete;
     private Button selectPic_btn;
     private PictureBox m_pictureDisplay;
     private Panel panel2;
@@ -542,7 +542,7 @@ namespace FenvoRo.Conditions
           // threshold is forced on with a default of 80, and only the value can be edited.
           sendGetPicTargetModelDataRequest(m_pictureDisplay.Image);//send to Plugin
           selectPic_btn.Visible = false;
-          pictureBox1.Visible = true;
+          m_pictureDelete.Visible = true;
           m_checkSimilarity.Checked = true;
           m_checkSimilarity.Enabled = false;
           bSimilarity = true;
@@ -582,12 +582,12 @@ namespace FenvoRo.Conditions
     /// Removes the face picture and returns the similarity controls to their unchecked, disabled
     /// state, the same state as at startup.
     /// </summary>
-    private void pictureBox1_Click(object sender, EventArgs e)
+    private void m_pictureDelete_Click(object sender, EventArgs e)
     {
         //hide 
         m_pictureDisplay.Image = null ;
         selectPic_btn.Visible = true;
-        pictureBox1.Visible = false;
+        m_pictureDelete.Visible = false;
         m_checkSimilarity.Enabled = true;
         m_checkSimilarity.Checked = false;
         bSimilarity = false;
@@ -617,7 +617,7 @@ namespace FenvoRo.Conditions
              ShowConditionPanel();
             m_pictureDisplay.Image = image;
             selectPic_btn.Visible = false;
-            pictureBox1.Visible = true;
+            m_pictureDelete.Visible = true;
             m_checkSimilarity.Checked = true;
             m_checkSimilarity.Enabled = false;
             bSimilarity = true;
@@ -708,7 +708,7 @@ namespace FenvoRo.Conditions
       label6 = new Label();
       panel1 = new Panel();
       groupBox1 = new GroupBox();
-      pictureBox1 = new PictureBox();
+      m_pictureDelete = new PictureBox();
       selectPic_btn = new Button();
       m_pictureDisplay = new PictureBox();
       CameraImageList = new ImageList(components);
@@ -724,7 +724,7 @@ namespace FenvoRo.Conditions
       groupBox2.SuspendLayout();
       panel1.SuspendLayout();
       groupBox1.SuspendLayout();
-      ((ISupportInitialize) pictureBox1).BeginInit();
+      ((ISupportInitialize) m_pictureDelete).BeginInit();
       ((ISupportInitialize) m_pictureDisplay).BeginInit();
       ContextMenuStrip.SuspendLayout();
       SuspendLayout();
@@ -1006,7 +1006,7 @@ namespace FenvoRo.Conditions
       panel1.TabIndex = 2;
 
       groupBox1.BackColor = SystemColors.Control;
-      groupBox1.Controls.Add(pictureBox1);
+      groupBox1.Controls.Add(m_pictureDelete);
       groupBox1.Controls.Add(selectPic_btn);
       groupBox1.Controls.Add(m_pictureDisplay);
       groupBox1.Location = new Point(4, 10);
@@ -1016,14 +1016,14 @@ namespace FenvoRo.Conditions
       groupBox1.TabStop = false;
       groupBox1.Text = "Search by Face Picture";
 
-      pictureBox1.Image = (Image) Resources.icondelete;
-      pictureBox1.Location = new Point(202, 20);
-      pictureBox1.Name = "pictureBox1";
-      pictureBox1.Size = new Size(21, 20);
-      pictureBox1.TabIndex = 2;
-      pictureBox1.TabStop = false;
-      pictureBox1.Visible = false;
-      pictureBox1.Click += new EventHandler(pictureBox1_Click);
+      m_pictureDelete.Image = (Image) Resources.icondelete;
+      m_pictureDelete.Location = new Point(202, 20);
+      m_pictureDelete.Name = "m_pictureDelete";
+      m_pictureDelete.Size = new Size(21, 20);
+      m_pictureDelete.TabIndex = 2;
+      m_pictureDelete.TabStop = false;
+      m_pictureDelete.Visible = false;
+      m_pictureDelete.Click += new EventHandler(m_pictureDelete_Click);
 
       selectPic_btn.Location = new Point(61, 67);
       selectPic_btn.Name = "selectPic_btn";
@@ -1075,7 +1075,7 @@ namespace FenvoRo.Conditions
       groupBox2.PerformLayout();
       panel1.ResumeLayout(false);
       groupBox1.ResumeLayout(false);
-      ((ISupportInitialize) pictureBox1).EndInit();
+      ((ISupportInitialize) m_pictureDelete).EndInit();
       ((ISupportInitialize) m_pictureDisplay).EndInit();
       ContextMenuStrip.ResumeLayout(false);
       ResumeLayout(false);
