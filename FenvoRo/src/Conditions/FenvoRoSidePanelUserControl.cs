@@ -173,9 +173,8 @@ namespace FenvoRo.Conditions
       // First drops every selected camera that is no longer in the latest server list. Then the
       // checked cameras are appended. ToArray makes a copy so items can be removed while
       // iterating.
-      foreach (Item lstSelectedCamera in m_lstSelectedCamera.ToArray())
+      foreach (Item tSelectedCameraItem in m_lstSelectedCamera.ToArray())
       {
-        Item tSelectedCameraItem = lstSelectedCamera;
         if (!m_lstServerCamera.Exists((s) => s.Name == tSelectedCameraItem.Name))
           m_lstSelectedCamera.Remove(tSelectedCameraItem);
       }
@@ -230,9 +229,8 @@ namespace FenvoRo.Conditions
       if (m_lstServerCamera.Count == 0)
         return;
       List<Item> objList = new List<Item>();
-      foreach (Item tServerCamera in m_lstServerCamera)
+      foreach (Item tItem in m_lstServerCamera)
       {
-        Item tItem = tServerCamera;
         if (!m_lstSelectedCamera.Exists((s) => s.Name == tItem.Name))
           objList.Add(tItem);
       }
@@ -322,9 +320,8 @@ namespace FenvoRo.Conditions
     {
       List<Item> objList1 = new List<Item>();
       List<TreeNode> selectedCameraTreeNodeList = GetSelectedCameraTreeNodeList();
-      foreach (TreeNode tSelectedCameraTreeNode in selectedCameraTreeNodeList)
+      foreach (TreeNode tNode in selectedCameraTreeNodeList)
       {
-        TreeNode tNode = tSelectedCameraTreeNode;
         Item obj = m_lstServerCamera.Find((s) => s.Name == tNode.Name);
         if (obj != null)
           objList1.Add(obj);
@@ -478,9 +475,8 @@ namespace FenvoRo.Conditions
         // The placeholder set when the picker opens filters nothing.
         string strCameraName = SearchTextBox.Text == "Search cameras..." ? "" : SearchTextBox.Text;
         List<Item> objList1 = new List<Item>();
-        foreach (Item tServerCamera in m_lstServerCamera)
+        foreach (Item tItem in m_lstServerCamera)
         {
-          Item tItem = tServerCamera;
           if (!m_lstSelectedCamera.Exists((s) => s.Name == tItem.Name))
             objList1.Add(tItem);
         }
@@ -625,9 +621,8 @@ namespace FenvoRo.Conditions
             m_textBoxSimilarity.Enabled = true;
              MilestoneDataInteraction.GetInstance().SendChat("PicTargetModelData_Request", System.Convert.ToBase64String(byteImage));
         }
-        catch(Exception  e)
+        catch(Exception)
         {
-         String str = e.ToString();
         }
         
       
