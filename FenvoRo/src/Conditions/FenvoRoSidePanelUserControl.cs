@@ -206,7 +206,7 @@ namespace FenvoRo.Conditions
       CameraTreeView.BeginUpdate();
       foreach (Item item in m_lstSelectedCamera)
       {
-        CameraImageList.Images.Add((Image) Resources.icontree_camera);
+        CameraImageList.Images.Add(Resources.icontree_camera);
         TreeNode treeNode = new TreeNode();
         // Drops the text from the first space up to, but not including, the second space. For
         // example, "A B C" gives num1 = 1 and num2 = 3, and Remove(1, 2) leaves "A C". A name
@@ -240,7 +240,7 @@ namespace FenvoRo.Conditions
         TreeNode treeNode = new TreeNode();
         treeNode.Text = tItem.Name;
         treeNode.Name = tItem.Name;
-        treeNode.Tag = (object) FenvoRoSidePanelUserControl.NodeType.Camera;
+        treeNode.Tag = FenvoRoSidePanelUserControl.NodeType.Camera;
         SelectCameraTreeView.Nodes.Add(treeNode);
       }
       SelectCameraTreeView.EndUpdate();
@@ -496,7 +496,7 @@ namespace FenvoRo.Conditions
           TreeNode treeNode = new TreeNode();
           treeNode.Text = tItem.Name;
           treeNode.Name = tItem.Name;
-          treeNode.Tag = (object) FenvoRoSidePanelUserControl.NodeType.Camera;
+          treeNode.Tag = FenvoRoSidePanelUserControl.NodeType.Camera;
           SelectCameraTreeView.Nodes.Add(treeNode);
         }
         SelectCameraTreeView.EndUpdate();
@@ -1011,7 +1011,7 @@ namespace FenvoRo.Conditions
       groupBox1.TabStop = false;
       groupBox1.Text = "Search by Face Picture";
 
-      m_pictureDelete.Image = (Image) Resources.icondelete;
+      m_pictureDelete.Image = Resources.icondelete;
       m_pictureDelete.Location = new Point(202, 20);
       m_pictureDelete.Name = "m_pictureDelete";
       m_pictureDelete.Size = new Size(21, 20);
