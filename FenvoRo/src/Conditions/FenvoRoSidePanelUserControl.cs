@@ -21,7 +21,7 @@ namespace FenvoRo.Conditions
     private bool m_bCameraListAreaState;
     private List<Item> m_lstServerCamera = new List<Item>();
     private List<Item> m_lstSelectedCamera = new List<Item>();
-    private FenvoRoSidePanelUserControl.SearchParam m_struConditionsParam = new FenvoRoSidePanelUserControl.SearchParam() ;
+    private SearchParam m_struConditionsParam = new SearchParam() ;
     private bool bSimilarity;
     private object m_csSearchLock = new object();
     private IContainer components;
@@ -65,7 +65,7 @@ namespace FenvoRo.Conditions
     private DateTimePicker m_dataTimeFrom;
     private ComboBox comboBoxAgeGroup;
 
-    public event FenvoRoSidePanelUserControl.ConditionsChangedAlarmEvent ConditionsChangedNotify;
+    public event ConditionsChangedAlarmEvent ConditionsChangedNotify;
 
     /// <summary>
     /// Listeners get a copy of the struct. The image and camera list inside it are shared
@@ -240,7 +240,7 @@ namespace FenvoRo.Conditions
         TreeNode treeNode = new TreeNode();
         treeNode.Text = tItem.Name;
         treeNode.Name = tItem.Name;
-        treeNode.Tag = FenvoRoSidePanelUserControl.NodeType.Camera;
+        treeNode.Tag = NodeType.Camera;
         SelectCameraTreeView.Nodes.Add(treeNode);
       }
       SelectCameraTreeView.EndUpdate();
@@ -346,13 +346,13 @@ namespace FenvoRo.Conditions
       List<TreeNode> objList1 = new List<TreeNode>();
       // The node itself is collected when it is a checked camera, and its subtree is searched as
       // well.
-      if (treeNode.Tag != null && (FenvoRoSidePanelUserControl.NodeType) treeNode.Tag == FenvoRoSidePanelUserControl.NodeType.Camera && treeNode.Checked)
+      if (treeNode.Tag != null && (NodeType) treeNode.Tag == NodeType.Camera && treeNode.Checked)
         objList1.Add(treeNode);
       if (treeNode.Nodes.Count > 0)
       {
         foreach (TreeNode node in treeNode.Nodes)
         {
-          if (node.Tag != null && (FenvoRoSidePanelUserControl.NodeType) node.Tag == FenvoRoSidePanelUserControl.NodeType.Camera && node.Checked)
+          if (node.Tag != null && (NodeType) node.Tag == NodeType.Camera && node.Checked)
             objList1.Add(node);
           if (node.Nodes.Count > 0)
           {
@@ -496,7 +496,7 @@ namespace FenvoRo.Conditions
           TreeNode treeNode = new TreeNode();
           treeNode.Text = tItem.Name;
           treeNode.Name = tItem.Name;
-          treeNode.Tag = FenvoRoSidePanelUserControl.NodeType.Camera;
+          treeNode.Tag = NodeType.Camera;
           SelectCameraTreeView.Nodes.Add(treeNode);
         }
         SelectCameraTreeView.EndUpdate();
@@ -1076,7 +1076,7 @@ namespace FenvoRo.Conditions
       ResumeLayout(false);
     }
 
-    public delegate void ConditionsChangedAlarmEvent(FenvoRoSidePanelUserControl.SearchParam struParam);
+    public delegate void ConditionsChangedAlarmEvent(SearchParam struParam);
 
     /// <summary>
     /// Only nodes tagged Camera are collected as selections when OK is pressed.
