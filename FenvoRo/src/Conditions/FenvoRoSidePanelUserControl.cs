@@ -209,16 +209,16 @@ namespace FenvoRo.Conditions
         CameraImageList.Images.Add(Resources.icontree_camera);
         TreeNode treeNode = new TreeNode();
         // Drops the text from the first space up to, but not including, the second space. For
-        // example, "A B C" gives num1 = 1 and num2 = 3, and Remove(1, 2) leaves "A C". A name
+        // example, "A B C" gives iFirstSpace = 1 and iSecondSpace = 3, and Remove(1, 2) leaves "A C". A name
         // with fewer than two spaces stays whole.
-        int num1 = item.Name.IndexOf(" ");
-        int num2 = num1 < 0 ? -1 : item.Name.IndexOf(" ", num1 + 1);
-        string str = num2 < 0 ? item.Name : item.Name.Remove(num1, num2 - num1);
+        int iFirstSpace = item.Name.IndexOf(" ");
+        int iSecondSpace = iFirstSpace < 0 ? -1 : item.Name.IndexOf(" ", iFirstSpace + 1);
+        string strShortName = iSecondSpace < 0 ? item.Name : item.Name.Remove(iFirstSpace, iSecondSpace - iFirstSpace);
         // The full camera name stays in the tooltip because the Delete handler finds the camera by
         // ToolTipText. Text and Name hold only the shortened form.
         treeNode.ToolTipText = item.Name;
-        treeNode.Text = str;
-        treeNode.Name = str;
+        treeNode.Text = strShortName;
+        treeNode.Name = strShortName;
         CameraTreeView.Nodes.Add(treeNode);
       }
       CameraTreeView.EndUpdate();
@@ -282,17 +282,17 @@ namespace FenvoRo.Conditions
       if (e.Action != TreeViewAction.Unknown)
       {
         CheckAllChildNodes(e.Node, e.Node.Checked);
-        bool flag = true;
+        bool bAllChecked = true;
         if (e.Node.Parent != null)
         {
           for (int index = 0; index < e.Node.Parent.Nodes.Count; ++index)
           {
             if (!e.Node.Parent.Nodes[index].Checked)
-              flag = false;
+              bAllChecked = false;
           }
           // The parent is checked only when all of its children are checked. Unchecking any child
           // unchecks the parent.
-          e.Node.Parent.Checked = flag;
+          e.Node.Parent.Checked = bAllChecked;
         }
       }
       SelectCameraTreeView.Enabled = true;
@@ -318,51 +318,51 @@ namespace FenvoRo.Conditions
 
     private List<Item> GetSelectedCameraItemList()
     {
-      List<Item> objList1 = new List<Item>();
+      List<Item> lstSelectedCameraItem = new List<Item>();
       List<TreeNode> selectedCameraTreeNodeList = GetSelectedCameraTreeNodeList();
       foreach (TreeNode tNode in selectedCameraTreeNodeList)
       {
         Item obj = m_lstServerCamera.Find((s) => s.Name == tNode.Name);
         if (obj != null)
-          objList1.Add(obj);
+          lstSelectedCameraItem.Add(obj);
       }
-      return objList1;
+      return lstSelectedCameraItem;
     }
 
     private List<TreeNode> GetSelectedCameraTreeNodeList()
     {
-      List<TreeNode> objList1 = new List<TreeNode>();
+      List<TreeNode> lstSelectedNode = new List<TreeNode>();
       foreach (TreeNode node in SelectCameraTreeView.Nodes)
       {
-        List<TreeNode> objList2 = FindAllCameraTreeNodes(node);
-        if (objList2 != null && objList2.Count > 0)
-          objList1.AddRange(objList2);
+        List<TreeNode> lstCameraNode = FindAllCameraTreeNodes(node);
+        if (lstCameraNode != null && lstCameraNode.Count > 0)
+          lstSelectedNode.AddRange(lstCameraNode);
       }
-      return objList1;
+      return lstSelectedNode;
     }
 
     private List<TreeNode> FindAllCameraTreeNodes(TreeNode treeNode)
     {
-      List<TreeNode> objList1 = new List<TreeNode>();
+      List<TreeNode> lstCameraNode = new List<TreeNode>();
       // The node itself is collected when it is a checked camera, and its subtree is searched as
       // well.
       if (treeNode.Tag != null && (NodeType) treeNode.Tag == NodeType.Camera && treeNode.Checked)
-        objList1.Add(treeNode);
+        lstCameraNode.Add(treeNode);
       if (treeNode.Nodes.Count > 0)
       {
         foreach (TreeNode node in treeNode.Nodes)
         {
           if (node.Tag != null && (NodeType) node.Tag == NodeType.Camera && node.Checked)
-            objList1.Add(node);
+            lstCameraNode.Add(node);
           if (node.Nodes.Count > 0)
           {
-            List<TreeNode> objList2 = FindAllCameraTreeNodes(node);
-            if (objList2 != null && objList2.Count > 0)
-              objList1.AddRange(objList2);
+            List<TreeNode> lstChildCameraNode = FindAllCameraTreeNodes(node);
+            if (lstChildCameraNode != null && lstChildCameraNode.Count > 0)
+              lstCameraNode.AddRange(lstChildCameraNode);
           }
         }
       }
-      return objList1;
+      return lstCameraNode;
     }
 
     private void ConditionsParamChanged()
@@ -474,24 +474,24 @@ namespace FenvoRo.Conditions
           return;
         // The placeholder set when the picker opens filters nothing.
         string strCameraName = SearchTextBox.Text == "Search cameras..." ? "" : SearchTextBox.Text;
-        List<Item> objList1 = new List<Item>();
+        List<Item> lstUnselectedCamera = new List<Item>();
         foreach (Item tItem in m_lstServerCamera)
         {
           if (!m_lstSelectedCamera.Exists((s) => s.Name == tItem.Name))
-            objList1.Add(tItem);
+            lstUnselectedCamera.Add(tItem);
         }
-        List<Item> objList2 = new List<Item>();
-        foreach (Item tItem in objList1)
+        List<Item> lstMatchedCamera = new List<Item>();
+        foreach (Item tItem in lstUnselectedCamera)
         {
           // IndexOf here is case-sensitive and culture-sensitive. An empty search string matches
           // every camera.
           int num = tItem.Name.IndexOf(strCameraName);
           if (0 <= num)
-            objList2.Add(tItem);
+            lstMatchedCamera.Add(tItem);
         }
         SelectCameraTreeView.Nodes.Clear();
         SelectCameraTreeView.BeginUpdate();
-        foreach (Item tItem in objList2)
+        foreach (Item tItem in lstMatchedCamera)
         {
           TreeNode treeNode = new TreeNode();
           treeNode.Text = tItem.Name;
@@ -526,11 +526,11 @@ namespace FenvoRo.Conditions
     {
       try
       {
-        OpenFileDialog openFileDialog1 = new OpenFileDialog();
-        openFileDialog1.Filter = "All Image Formats(*.bmp;*.jpg;*.jpeg;*.gif;*.png;*.tif)|*.bmp;*.jpg;*.jpeg;*.gif;*.png;*.tif|Bitmaps (*.bmp)|*.bmp|GIFs (*.gif)|*.gif|JPEGs (*.jpg)|*.jpg;*.jpeg|PNGs (*.png)|*.png|TIFs (*.tif)|*.tif|All Files (*.*)|*.*";
-        if (openFileDialog1.ShowDialog() == DialogResult.OK)
+        OpenFileDialog objOpenFileDialog = new OpenFileDialog();
+        objOpenFileDialog.Filter = "All Image Formats(*.bmp;*.jpg;*.jpeg;*.gif;*.png;*.tif)|*.bmp;*.jpg;*.jpeg;*.gif;*.png;*.tif|Bitmaps (*.bmp)|*.bmp|GIFs (*.gif)|*.gif|JPEGs (*.jpg)|*.jpg;*.jpeg|PNGs (*.png)|*.png|TIFs (*.tif)|*.tif|All Files (*.*)|*.*";
+        if (objOpenFileDialog.ShowDialog() == DialogResult.OK)
         {
-          string fileName = openFileDialog1.FileName;
+          string fileName = objOpenFileDialog.FileName;
           // A copy is shown, so the file is released at once.
           using (Image objFileImage = Image.FromFile(fileName))
             m_pictureDisplay.Image = new Bitmap(objFileImage);
