@@ -485,8 +485,7 @@ namespace FenvoRo.Conditions
         {
           // IndexOf here is case-sensitive and culture-sensitive. An empty search string matches
           // every camera.
-          int num = tItem.Name.IndexOf(strCameraName);
-          if (0 <= num)
+          if (0 <= tItem.Name.IndexOf(strCameraName))
             lstMatchedCamera.Add(tItem);
         }
         SelectCameraTreeView.Nodes.Clear();
