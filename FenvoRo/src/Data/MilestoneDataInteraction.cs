@@ -147,13 +147,13 @@ namespace FenvoRo.Data
                             {
                                 try
                                 {
-                                    Chat.Client.ChatData objChatOnlineStatus = new Chat.Client.ChatData();
+                                    Chat.Client.ChatData objChatRequest = new Chat.Client.ChatData();
                                     // Requests carry empty address and data; the type string alone
                                     // selects the server action.
-                                    objChatOnlineStatus.szIp = "";
-                                    objChatOnlineStatus.szData = "";
-                                    objChatOnlineStatus.szType = "FaceRecognitionLibName_Request";
-                                    Chat.Client.ChatClient.GetInstance().OnClickSend(objChatOnlineStatus);
+                                    objChatRequest.szIp = "";
+                                    objChatRequest.szData = "";
+                                    objChatRequest.szType = "FaceRecognitionLibName_Request";
+                                    Chat.Client.ChatClient.GetInstance().OnClickSend(objChatRequest);
                                 }
                                 catch (System.Exception ex)
                                 {
@@ -164,11 +164,11 @@ namespace FenvoRo.Data
                             {
                                 try
                                 {
-                                    Chat.Client.ChatData objChatOnlineStatus = new Chat.Client.ChatData();
-                                    objChatOnlineStatus.szIp = "";
-                                    objChatOnlineStatus.szData = "";
-                                    objChatOnlineStatus.szType = "FaceDeviceLibName_Request";
-                                    Chat.Client.ChatClient.GetInstance().OnClickSend(objChatOnlineStatus);
+                                    Chat.Client.ChatData objChatRequest = new Chat.Client.ChatData();
+                                    objChatRequest.szIp = "";
+                                    objChatRequest.szData = "";
+                                    objChatRequest.szType = "FaceDeviceLibName_Request";
+                                    Chat.Client.ChatClient.GetInstance().OnClickSend(objChatRequest);
                                 }
                                 catch (System.Exception ex)
                                 {
@@ -330,11 +330,11 @@ namespace FenvoRo.Data
         {
             try
             {
-                Chat.Client.ChatData objChatOnlineStatus = new Chat.Client.ChatData();
-                objChatOnlineStatus.szIp = "";
-                objChatOnlineStatus.szData = szData;
-                objChatOnlineStatus.szType = szType;
-                Chat.Client.ChatClient.GetInstance().OnClickSend(objChatOnlineStatus);
+                Chat.Client.ChatData objChatRequest = new Chat.Client.ChatData();
+                objChatRequest.szIp = "";
+                objChatRequest.szData = szData;
+                objChatRequest.szType = szType;
+                Chat.Client.ChatClient.GetInstance().OnClickSend(objChatRequest);
             }
             catch (System.Exception ex)
             {
