@@ -46,7 +46,7 @@ namespace FenvoRo
         internal static Guid FenvoRoWorkSpacePluginId = new Guid("927e97d4-b09f-4a8c-9172-8cb54e6f9628");
         internal static Guid FenvoRoWorkSpaceViewItemPluginId = new Guid("0b11f2f9-3434-497b-b788-fa6f7af67430");
         internal static Guid FaceSnapViewItemPluginId = new Guid("0b11f2f9-3434-497b-b788-fa6f7af67541");
-        internal static Guid HistroyPanelViewItemPluginId = new Guid("0b11f2f9-3434-497b-b799-0b818af9764a");
+        internal static Guid HistoryPanelViewItemPluginId = new Guid("0b11f2f9-3434-497b-b799-0b818af9764a");
         #endregion
 
         #region Static constructor
