@@ -56,10 +56,10 @@ namespace FenvoRo
             // Load resource images for the tree nodes: the server icon and the plugin icon
 
             Assembly assembly = Assembly.GetExecutingAssembly();
-            string s = assembly.GetName().Name;
+            string assemblyName = assembly.GetName().Name;
             // The resource name is the assembly name plus the folder and file name, so renaming
             // the assembly or moving the file leaves the stream null and the image unset.
-            Stream stream = assembly.GetManifestResourceStream(s + ".Resources.FenvoRo.bmp");
+            Stream stream = assembly.GetManifestResourceStream(assemblyName + ".Resources.FenvoRo.bmp");
             // A missing resource leaves the image null rather than throwing.
             if (stream != null)
             {
@@ -69,7 +69,7 @@ namespace FenvoRo
             }
 
             // This stream feeds Icon, while the one above feeds TreeNodeImage.
-            stream = assembly.GetManifestResourceStream(s + ".Resources.Server.png");
+            stream = assembly.GetManifestResourceStream(assemblyName + ".Resources.Server.png");
             if (stream != null)
             {
                 _topTreeNodeImage = System.Drawing.Image.FromStream(stream);
