@@ -567,9 +567,9 @@ namespace FenvoRo.Conditions
                     image.Save(ms, ImageFormat.Jpeg);//put image into stream
                     Byte[] bytes = ms.ToArray();     //convert stream to byte[] 
                     ms.Close();
-     string strSourceResponse = System.Convert.ToBase64String(bytes);
+     string strBase64Image = System.Convert.ToBase64String(bytes);
     //发送请求
-     MilestoneDataInteraction.GetInstance().SendChat("PicTargetModelData_Request", strSourceResponse);
+     MilestoneDataInteraction.GetInstance().SendChat("PicTargetModelData_Request", strBase64Image);
         }
     }
 
