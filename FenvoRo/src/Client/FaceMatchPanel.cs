@@ -30,7 +30,7 @@ namespace FenvoRo.Client
             ShowSearchPanelNotify += new ShowSearchPanelEvent(FenvoRoDefinition.m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance().fnHandleShowSearchPanelEvent);
 
             // resize the control
-            float fChange = ((float)iWidth) / ((float)this.Width);
+            float fChange = (float)iWidth / this.Width;
             // Scales the tile to the requested width and keeps the designer's aspect ratio. For
             // example, the 320x120 layout with iWidth 480 gives a factor of 1.5 and a height of
             // 180.
