@@ -306,7 +306,7 @@ namespace Tests
             Reply("FaceCaptureSearchByPic_Response", "{\"errorCode\":0,\"targets\":[{\"captureTime\":\"2024-05-01T00:30:00Z\",\"cameraName\":\"Entrance camera\",\"similarity\":\"97\",\"faceImage\":\"" + Convert.ToBase64String(picture) + "\"}]}");
             Until(() => Field<FlowLayoutPanel>(Display, "ResultFlowPanel").Controls.Count == 1);
             Assert.Equal("97%", TileTexts(ResultTile(0))[0]);
-            Call(Side, "pictureBox1_Click", null, EventArgs.Empty);
+            Call(Side, "m_pictureDelete_Click", null, EventArgs.Empty);
         }
 
         [Fact]
@@ -319,14 +319,14 @@ namespace Tests
             Definition.m_objFaceAlarmToolbar.GenerateWorkSpaceToolbarPluginInstance().Activate();
             lock (Sent) Sent.Clear();
 
-            Call(Field<FlowLayoutPanel>(Display, "AlarmFlowPanel").Controls[0], "pictureFcaceSearch_Click", null, EventArgs.Empty);
+            Call(Field<FlowLayoutPanel>(Display, "AlarmFlowPanel").Controls[0], "pictureFaceSearch_Click", null, EventArgs.Empty);
 
             Assert.True(Field<Panel>(Display, "SearchPanel").Visible);
             Assert.True(Field<Panel>(Side, "ConditionPanel").Visible);
             Assert.NotNull(Field<PictureBox>(Side, "m_pictureDisplay").Image);
             Assert.Equal("80", Field<TextBox>(Side, "m_textBoxSimilarity").Text);
             Assert.Equal(Convert.ToBase64String(snapshot), WaitSent("PicTargetModelData_Request").szData);
-            Call(Side, "pictureBox1_Click", null, EventArgs.Empty);
+            Call(Side, "m_pictureDelete_Click", null, EventArgs.Empty);
         }
 
         [Fact]

@@ -46,7 +46,7 @@ namespace FenvoRo
         internal static Guid FenvoRoWorkSpacePluginId = new Guid("927e97d4-b09f-4a8c-9172-8cb54e6f9628");
         internal static Guid FenvoRoWorkSpaceViewItemPluginId = new Guid("0b11f2f9-3434-497b-b788-fa6f7af67430");
         internal static Guid FaceSnapViewItemPluginId = new Guid("0b11f2f9-3434-497b-b788-fa6f7af67541");
-        internal static Guid HistroyPanelViewItemPluginId = new Guid("0b11f2f9-3434-497b-b799-0b818af9764a");
+        internal static Guid HistoryPanelViewItemPluginId = new Guid("0b11f2f9-3434-497b-b799-0b818af9764a");
         #endregion
 
         #region Static constructor
@@ -56,10 +56,10 @@ namespace FenvoRo
             // Load resource images for the tree nodes: the server icon and the plugin icon
 
             Assembly assembly = Assembly.GetExecutingAssembly();
-            string s = assembly.GetName().Name;
+            string assemblyName = assembly.GetName().Name;
             // The resource name is the assembly name plus the folder and file name, so renaming
             // the assembly or moving the file leaves the stream null and the image unset.
-            Stream stream = assembly.GetManifestResourceStream(s + ".Resources.FenvoRo.bmp");
+            Stream stream = assembly.GetManifestResourceStream(assemblyName + ".Resources.FenvoRo.bmp");
             // A missing resource leaves the image null rather than throwing.
             if (stream != null)
             {
@@ -69,7 +69,7 @@ namespace FenvoRo
             }
 
             // This stream feeds Icon, while the one above feeds TreeNodeImage.
-            stream = assembly.GetManifestResourceStream(s + ".Resources.Server.png");
+            stream = assembly.GetManifestResourceStream(assemblyName + ".Resources.Server.png");
             if (stream != null)
             {
                 _topTreeNodeImage = System.Drawing.Image.FromStream(stream);

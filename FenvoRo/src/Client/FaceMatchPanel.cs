@@ -30,7 +30,7 @@ namespace FenvoRo.Client
             ShowSearchPanelNotify += new ShowSearchPanelEvent(FenvoRoDefinition.m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance().fnHandleShowSearchPanelEvent);
 
             // resize the control
-            float fChange = ((float)iWidth) / ((float)this.Width);
+            float fChange = (float)iWidth / this.Width;
             // Scales the tile to the requested width and keeps the designer's aspect ratio. For
             // example, the 320x120 layout with iWidth 480 gives a factor of 1.5 and a height of
             // 180.
@@ -106,13 +106,13 @@ namespace FenvoRo.Client
         /// Every label routes both its size and text changes to one fitting routine, so a new value
         /// or a resize refits the font.
         /// </summary>
-        private void libSim3_SizeChanged(object sender, EventArgs e)
+        private void libSim_SizeChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void libSim3_TextChanged(object sender, EventArgs e)
+        private void libSim_TextChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
@@ -178,49 +178,49 @@ namespace FenvoRo.Client
             }
         }
 
-        private void labelLibName3_SizeChanged(object sender, EventArgs e)
+        private void labelLibName_SizeChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void labelLibName3_TextChanged(object sender, EventArgs e)
+        private void labelLibName_TextChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void libName3_SizeChanged(object sender, EventArgs e)
+        private void libName_SizeChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void libName3_TextChanged(object sender, EventArgs e)
+        private void libName_TextChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void libGender3_SizeChanged(object sender, EventArgs e)
+        private void libGender_SizeChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void libGender3_TextChanged(object sender, EventArgs e)
+        private void libGender_TextChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void libAge3_SizeChanged(object sender, EventArgs e)
+        private void libAge_SizeChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
         }
 
-        private void libAge3_TextChanged(object sender, EventArgs e)
+        private void libAge_TextChanged(object sender, EventArgs e)
         {
             Control control = sender as Control;
             ChangeLabelFontSize(control);
@@ -254,7 +254,7 @@ namespace FenvoRo.Client
         /// <summary>
         /// Send events to show the search panel and search by snapshot
         /// </summary>
-        private void pictureFcaceSearch_Click(object sender, EventArgs e)
+        private void pictureFaceSearch_Click(object sender, EventArgs e)
         {
             // Shows the search panel first, then starts the image search with the snapshot image
             // and its bytes.

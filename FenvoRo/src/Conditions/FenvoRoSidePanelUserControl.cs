@@ -21,7 +21,7 @@ namespace FenvoRo.Conditions
     private bool m_bCameraListAreaState;
     private List<Item> m_lstServerCamera = new List<Item>();
     private List<Item> m_lstSelectedCamera = new List<Item>();
-    private FenvoRoSidePanelUserControl.SearchParam m_struConditionsParam = new FenvoRoSidePanelUserControl.SearchParam() ;
+    private SearchParam m_struConditionsParam = new SearchParam() ;
     private bool bSimilarity;
     private object m_csSearchLock = new object();
     private IContainer components;
@@ -53,7 +53,7 @@ namespace FenvoRo.Conditions
     private ComboBox m_comboxGender;
     private Panel panel1;
     private GroupBox groupBox1;
-    private PictureBox pictureBox1;
+    private PictureBox m_pictureDelete;
     private Button selectPic_btn;
     private PictureBox m_pictureDisplay;
     private Panel panel2;
@@ -65,7 +65,7 @@ namespace FenvoRo.Conditions
     private DateTimePicker m_dataTimeFrom;
     private ComboBox comboBoxAgeGroup;
 
-    public event FenvoRoSidePanelUserControl.ConditionsChangedAlarmEvent ConditionsChangedNotify;
+    public event ConditionsChangedAlarmEvent ConditionsChangedNotify;
 
     /// <summary>
     /// Listeners get a copy of the struct. The image and camera list inside it are shared
@@ -173,9 +173,8 @@ namespace FenvoRo.Conditions
       // First drops every selected camera that is no longer in the latest server list. Then the
       // checked cameras are appended. ToArray makes a copy so items can be removed while
       // iterating.
-      foreach (Item lstSelectedCamera in m_lstSelectedCamera.ToArray())
+      foreach (Item tSelectedCameraItem in m_lstSelectedCamera.ToArray())
       {
-        Item tSelectedCameraItem = lstSelectedCamera;
         if (!m_lstServerCamera.Exists((s) => s.Name == tSelectedCameraItem.Name))
           m_lstSelectedCamera.Remove(tSelectedCameraItem);
       }
@@ -207,19 +206,19 @@ namespace FenvoRo.Conditions
       CameraTreeView.BeginUpdate();
       foreach (Item item in m_lstSelectedCamera)
       {
-        CameraImageList.Images.Add((Image) Resources.icontree_camera);
+        CameraImageList.Images.Add(Resources.icontree_camera);
         TreeNode treeNode = new TreeNode();
         // Drops the text from the first space up to, but not including, the second space. For
-        // example, "A B C" gives num1 = 1 and num2 = 3, and Remove(1, 2) leaves "A C". A name
+        // example, "A B C" gives iFirstSpace = 1 and iSecondSpace = 3, and Remove(1, 2) leaves "A C". A name
         // with fewer than two spaces stays whole.
-        int num1 = item.Name.IndexOf(" ");
-        int num2 = num1 < 0 ? -1 : item.Name.IndexOf(" ", num1 + 1);
-        string str = num2 < 0 ? item.Name : item.Name.Remove(num1, num2 - num1);
+        int iFirstSpace = item.Name.IndexOf(" ");
+        int iSecondSpace = iFirstSpace < 0 ? -1 : item.Name.IndexOf(" ", iFirstSpace + 1);
+        string strShortName = iSecondSpace < 0 ? item.Name : item.Name.Remove(iFirstSpace, iSecondSpace - iFirstSpace);
         // The full camera name stays in the tooltip because the Delete handler finds the camera by
         // ToolTipText. Text and Name hold only the shortened form.
         treeNode.ToolTipText = item.Name;
-        treeNode.Text = str;
-        treeNode.Name = str;
+        treeNode.Text = strShortName;
+        treeNode.Name = strShortName;
         CameraTreeView.Nodes.Add(treeNode);
       }
       CameraTreeView.EndUpdate();
@@ -230,9 +229,8 @@ namespace FenvoRo.Conditions
       if (m_lstServerCamera.Count == 0)
         return;
       List<Item> objList = new List<Item>();
-      foreach (Item tServerCamera in m_lstServerCamera)
+      foreach (Item tItem in m_lstServerCamera)
       {
-        Item tItem = tServerCamera;
         if (!m_lstSelectedCamera.Exists((s) => s.Name == tItem.Name))
           objList.Add(tItem);
       }
@@ -242,7 +240,7 @@ namespace FenvoRo.Conditions
         TreeNode treeNode = new TreeNode();
         treeNode.Text = tItem.Name;
         treeNode.Name = tItem.Name;
-        treeNode.Tag = (object) FenvoRoSidePanelUserControl.NodeType.Camera;
+        treeNode.Tag = NodeType.Camera;
         SelectCameraTreeView.Nodes.Add(treeNode);
       }
       SelectCameraTreeView.EndUpdate();
@@ -284,17 +282,17 @@ namespace FenvoRo.Conditions
       if (e.Action != TreeViewAction.Unknown)
       {
         CheckAllChildNodes(e.Node, e.Node.Checked);
-        bool flag = true;
+        bool bAllChecked = true;
         if (e.Node.Parent != null)
         {
           for (int index = 0; index < e.Node.Parent.Nodes.Count; ++index)
           {
             if (!e.Node.Parent.Nodes[index].Checked)
-              flag = false;
+              bAllChecked = false;
           }
           // The parent is checked only when all of its children are checked. Unchecking any child
           // unchecks the parent.
-          e.Node.Parent.Checked = flag;
+          e.Node.Parent.Checked = bAllChecked;
         }
       }
       SelectCameraTreeView.Enabled = true;
@@ -320,52 +318,51 @@ namespace FenvoRo.Conditions
 
     private List<Item> GetSelectedCameraItemList()
     {
-      List<Item> objList1 = new List<Item>();
+      List<Item> lstSelectedCameraItem = new List<Item>();
       List<TreeNode> selectedCameraTreeNodeList = GetSelectedCameraTreeNodeList();
-      foreach (TreeNode tSelectedCameraTreeNode in selectedCameraTreeNodeList)
+      foreach (TreeNode tNode in selectedCameraTreeNodeList)
       {
-        TreeNode tNode = tSelectedCameraTreeNode;
         Item obj = m_lstServerCamera.Find((s) => s.Name == tNode.Name);
         if (obj != null)
-          objList1.Add(obj);
+          lstSelectedCameraItem.Add(obj);
       }
-      return objList1;
+      return lstSelectedCameraItem;
     }
 
     private List<TreeNode> GetSelectedCameraTreeNodeList()
     {
-      List<TreeNode> objList1 = new List<TreeNode>();
+      List<TreeNode> lstSelectedNode = new List<TreeNode>();
       foreach (TreeNode node in SelectCameraTreeView.Nodes)
       {
-        List<TreeNode> objList2 = FindAllCameraTreeNodes(node);
-        if (objList2 != null && objList2.Count > 0)
-          objList1.AddRange(objList2);
+        List<TreeNode> lstCameraNode = FindAllCameraTreeNodes(node);
+        if (lstCameraNode != null && lstCameraNode.Count > 0)
+          lstSelectedNode.AddRange(lstCameraNode);
       }
-      return objList1;
+      return lstSelectedNode;
     }
 
     private List<TreeNode> FindAllCameraTreeNodes(TreeNode treeNode)
     {
-      List<TreeNode> objList1 = new List<TreeNode>();
+      List<TreeNode> lstCameraNode = new List<TreeNode>();
       // The node itself is collected when it is a checked camera, and its subtree is searched as
       // well.
-      if (treeNode.Tag != null && (FenvoRoSidePanelUserControl.NodeType) treeNode.Tag == FenvoRoSidePanelUserControl.NodeType.Camera && treeNode.Checked)
-        objList1.Add(treeNode);
+      if (treeNode.Tag != null && (NodeType) treeNode.Tag == NodeType.Camera && treeNode.Checked)
+        lstCameraNode.Add(treeNode);
       if (treeNode.Nodes.Count > 0)
       {
         foreach (TreeNode node in treeNode.Nodes)
         {
-          if (node.Tag != null && (FenvoRoSidePanelUserControl.NodeType) node.Tag == FenvoRoSidePanelUserControl.NodeType.Camera && node.Checked)
-            objList1.Add(node);
+          if (node.Tag != null && (NodeType) node.Tag == NodeType.Camera && node.Checked)
+            lstCameraNode.Add(node);
           if (node.Nodes.Count > 0)
           {
-            List<TreeNode> objList2 = FindAllCameraTreeNodes(node);
-            if (objList2 != null && objList2.Count > 0)
-              objList1.AddRange(objList2);
+            List<TreeNode> lstChildCameraNode = FindAllCameraTreeNodes(node);
+            if (lstChildCameraNode != null && lstChildCameraNode.Count > 0)
+              lstCameraNode.AddRange(lstChildCameraNode);
           }
         }
       }
-      return objList1;
+      return lstCameraNode;
     }
 
     private void ConditionsParamChanged()
@@ -477,30 +474,28 @@ namespace FenvoRo.Conditions
           return;
         // The placeholder set when the picker opens filters nothing.
         string strCameraName = SearchTextBox.Text == "Search cameras..." ? "" : SearchTextBox.Text;
-        List<Item> objList1 = new List<Item>();
-        foreach (Item tServerCamera in m_lstServerCamera)
+        List<Item> lstUnselectedCamera = new List<Item>();
+        foreach (Item tItem in m_lstServerCamera)
         {
-          Item tItem = tServerCamera;
           if (!m_lstSelectedCamera.Exists((s) => s.Name == tItem.Name))
-            objList1.Add(tItem);
+            lstUnselectedCamera.Add(tItem);
         }
-        List<Item> objList2 = new List<Item>();
-        foreach (Item tItem in objList1)
+        List<Item> lstMatchedCamera = new List<Item>();
+        foreach (Item tItem in lstUnselectedCamera)
         {
           // IndexOf here is case-sensitive and culture-sensitive. An empty search string matches
           // every camera.
-          int num = tItem.Name.IndexOf(strCameraName);
-          if (0 <= num)
-            objList2.Add(tItem);
+          if (0 <= tItem.Name.IndexOf(strCameraName))
+            lstMatchedCamera.Add(tItem);
         }
         SelectCameraTreeView.Nodes.Clear();
         SelectCameraTreeView.BeginUpdate();
-        foreach (Item tItem in objList2)
+        foreach (Item tItem in lstMatchedCamera)
         {
           TreeNode treeNode = new TreeNode();
           treeNode.Text = tItem.Name;
           treeNode.Name = tItem.Name;
-          treeNode.Tag = (object) FenvoRoSidePanelUserControl.NodeType.Camera;
+          treeNode.Tag = NodeType.Camera;
           SelectCameraTreeView.Nodes.Add(treeNode);
         }
         SelectCameraTreeView.EndUpdate();
@@ -526,15 +521,15 @@ namespace FenvoRo.Conditions
         e.Handled = true;
     }
 
-    private void button1_Click(object sender, EventArgs e)
+    private void selectPic_btn_Click(object sender, EventArgs e)
     {
       try
       {
-        OpenFileDialog openFileDialog1 = new OpenFileDialog();
-        openFileDialog1.Filter = "All Image Formats(*.bmp;*.jpg;*.jpeg;*.gif;*.png;*.tif)|*.bmp;*.jpg;*.jpeg;*.gif;*.png;*.tif|Bitmaps (*.bmp)|*.bmp|GIFs (*.gif)|*.gif|JPEGs (*.jpg)|*.jpg;*.jpeg|PNGs (*.png)|*.png|TIFs (*.tif)|*.tif|All Files (*.*)|*.*";
-        if (openFileDialog1.ShowDialog() == DialogResult.OK)
+        OpenFileDialog objOpenFileDialog = new OpenFileDialog();
+        objOpenFileDialog.Filter = "All Image Formats(*.bmp;*.jpg;*.jpeg;*.gif;*.png;*.tif)|*.bmp;*.jpg;*.jpeg;*.gif;*.png;*.tif|Bitmaps (*.bmp)|*.bmp|GIFs (*.gif)|*.gif|JPEGs (*.jpg)|*.jpg;*.jpeg|PNGs (*.png)|*.png|TIFs (*.tif)|*.tif|All Files (*.*)|*.*";
+        if (objOpenFileDialog.ShowDialog() == DialogResult.OK)
         {
-          string fileName = openFileDialog1.FileName;
+          string fileName = objOpenFileDialog.FileName;
           // A copy is shown, so the file is released at once.
           using (Image objFileImage = Image.FromFile(fileName))
             m_pictureDisplay.Image = new Bitmap(objFileImage);
@@ -542,7 +537,7 @@ namespace FenvoRo.Conditions
           // threshold is forced on with a default of 80, and only the value can be edited.
           sendGetPicTargetModelDataRequest(m_pictureDisplay.Image);//send to Plugin
           selectPic_btn.Visible = false;
-          pictureBox1.Visible = true;
+          m_pictureDelete.Visible = true;
           m_checkSimilarity.Checked = true;
           m_checkSimilarity.Enabled = false;
           bSimilarity = true;
@@ -572,9 +567,9 @@ namespace FenvoRo.Conditions
                     image.Save(ms, ImageFormat.Jpeg);//put image into stream
                     Byte[] bytes = ms.ToArray();     //convert stream to byte[] 
                     ms.Close();
-     string strSourceResponse = System.Convert.ToBase64String(bytes);
+     string strBase64Image = System.Convert.ToBase64String(bytes);
     //发送请求
-     MilestoneDataInteraction.GetInstance().SendChat("PicTargetModelData_Request", strSourceResponse);
+     MilestoneDataInteraction.GetInstance().SendChat("PicTargetModelData_Request", strBase64Image);
         }
     }
 
@@ -582,12 +577,12 @@ namespace FenvoRo.Conditions
     /// Removes the face picture and returns the similarity controls to their unchecked, disabled
     /// state, the same state as at startup.
     /// </summary>
-    private void pictureBox1_Click(object sender, EventArgs e)
+    private void m_pictureDelete_Click(object sender, EventArgs e)
     {
         //hide 
         m_pictureDisplay.Image = null ;
         selectPic_btn.Visible = true;
-        pictureBox1.Visible = false;
+        m_pictureDelete.Visible = false;
         m_checkSimilarity.Enabled = true;
         m_checkSimilarity.Checked = false;
         bSimilarity = false;
@@ -617,7 +612,7 @@ namespace FenvoRo.Conditions
              ShowConditionPanel();
             m_pictureDisplay.Image = image;
             selectPic_btn.Visible = false;
-            pictureBox1.Visible = true;
+            m_pictureDelete.Visible = true;
             m_checkSimilarity.Checked = true;
             m_checkSimilarity.Enabled = false;
             bSimilarity = true;
@@ -625,9 +620,8 @@ namespace FenvoRo.Conditions
             m_textBoxSimilarity.Enabled = true;
              MilestoneDataInteraction.GetInstance().SendChat("PicTargetModelData_Request", System.Convert.ToBase64String(byteImage));
         }
-        catch(Exception  e)
+        catch(Exception)
         {
-         String str = e.ToString();
         }
         
       
@@ -708,7 +702,7 @@ namespace FenvoRo.Conditions
       label6 = new Label();
       panel1 = new Panel();
       groupBox1 = new GroupBox();
-      pictureBox1 = new PictureBox();
+      m_pictureDelete = new PictureBox();
       selectPic_btn = new Button();
       m_pictureDisplay = new PictureBox();
       CameraImageList = new ImageList(components);
@@ -724,7 +718,7 @@ namespace FenvoRo.Conditions
       groupBox2.SuspendLayout();
       panel1.SuspendLayout();
       groupBox1.SuspendLayout();
-      ((ISupportInitialize) pictureBox1).BeginInit();
+      ((ISupportInitialize) m_pictureDelete).BeginInit();
       ((ISupportInitialize) m_pictureDisplay).BeginInit();
       ContextMenuStrip.SuspendLayout();
       SuspendLayout();
@@ -1006,7 +1000,7 @@ namespace FenvoRo.Conditions
       panel1.TabIndex = 2;
 
       groupBox1.BackColor = SystemColors.Control;
-      groupBox1.Controls.Add(pictureBox1);
+      groupBox1.Controls.Add(m_pictureDelete);
       groupBox1.Controls.Add(selectPic_btn);
       groupBox1.Controls.Add(m_pictureDisplay);
       groupBox1.Location = new Point(4, 10);
@@ -1016,14 +1010,14 @@ namespace FenvoRo.Conditions
       groupBox1.TabStop = false;
       groupBox1.Text = "Search by Face Picture";
 
-      pictureBox1.Image = (Image) Resources.icondelete;
-      pictureBox1.Location = new Point(202, 20);
-      pictureBox1.Name = "pictureBox1";
-      pictureBox1.Size = new Size(21, 20);
-      pictureBox1.TabIndex = 2;
-      pictureBox1.TabStop = false;
-      pictureBox1.Visible = false;
-      pictureBox1.Click += new EventHandler(pictureBox1_Click);
+      m_pictureDelete.Image = Resources.icondelete;
+      m_pictureDelete.Location = new Point(202, 20);
+      m_pictureDelete.Name = "m_pictureDelete";
+      m_pictureDelete.Size = new Size(21, 20);
+      m_pictureDelete.TabIndex = 2;
+      m_pictureDelete.TabStop = false;
+      m_pictureDelete.Visible = false;
+      m_pictureDelete.Click += new EventHandler(m_pictureDelete_Click);
 
       selectPic_btn.Location = new Point(61, 67);
       selectPic_btn.Name = "selectPic_btn";
@@ -1031,7 +1025,7 @@ namespace FenvoRo.Conditions
       selectPic_btn.TabIndex = 1;
       selectPic_btn.Text = "Select Picture";
       selectPic_btn.UseVisualStyleBackColor = true;
-      selectPic_btn.Click += new EventHandler(button1_Click);
+      selectPic_btn.Click += new EventHandler(selectPic_btn_Click);
 
       m_pictureDisplay.Location = new Point(4, 20);
       m_pictureDisplay.Name = "m_pictureDisplay";
@@ -1075,13 +1069,13 @@ namespace FenvoRo.Conditions
       groupBox2.PerformLayout();
       panel1.ResumeLayout(false);
       groupBox1.ResumeLayout(false);
-      ((ISupportInitialize) pictureBox1).EndInit();
+      ((ISupportInitialize) m_pictureDelete).EndInit();
       ((ISupportInitialize) m_pictureDisplay).EndInit();
       ContextMenuStrip.ResumeLayout(false);
       ResumeLayout(false);
     }
 
-    public delegate void ConditionsChangedAlarmEvent(FenvoRoSidePanelUserControl.SearchParam struParam);
+    public delegate void ConditionsChangedAlarmEvent(SearchParam struParam);
 
     /// <summary>
     /// Only nodes tagged Camera are collected as selections when OK is pressed.
