@@ -40,7 +40,7 @@ namespace Tests
             Definition.Init();
             EnvironmentManager.Instance.EnvironmentType = previous;
             Display = FenvoRoDefinition.m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance();
-            Side = FenvoRoDefinition.m_objConditionSidePanel.GetSCWorkSpaceSidePanelUserControlInstance();
+            Side = FenvoRoDefinition.m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance();
             ChatClient.GetInstance().ChatEvent += (m, d, s) => { lock (Sent) Sent.Add((ChatData)m.Data); return null; };
         }
 

@@ -121,15 +121,15 @@ namespace FenvoRo
                 // Every handler is subscribed on the single display user control reached through
                 // m_objFenvoRo, so the display plugin must hand back the same instance on each
                 // call or events reach a control that is never shown.
-                m_objConditionSidePanel.GetSCWorkSpaceSidePanelUserControlInstance().ConditionsChangedNotify += m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance().fnHandleConditionsParamChangedAlarm;
+                m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().ConditionsChangedNotify += m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance().fnHandleConditionsParamChangedAlarm;
 
                 // Both toolbars feed one handler on the display and one on the side panel, so a
                 // single tab click updates both views; adding a third tab needs both subscriptions
                 // too.
                 m_objSearchToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance().fnHandleTabChangedEvent;
                 m_objFaceAlarmToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance().fnHandleTabChangedEvent;
-                m_objSearchToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += m_objConditionSidePanel.GetSCWorkSpaceSidePanelUserControlInstance().fnHandleTabChangedEvent;
-                m_objFaceAlarmToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += m_objConditionSidePanel.GetSCWorkSpaceSidePanelUserControlInstance().fnHandleTabChangedEvent;
+                m_objSearchToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().fnHandleTabChangedEvent;
+                m_objFaceAlarmToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().fnHandleTabChangedEvent;
 
 
                 // The alarm source outlives this definition, so Close unsubscribes these handlers
@@ -154,11 +154,11 @@ namespace FenvoRo
             if (m_objFaceAlarmToolbar != null)
             {
                 FenvoRoWorkSpaceViewItemUserControl objDisplay = m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance();
-                m_objConditionSidePanel.GetSCWorkSpaceSidePanelUserControlInstance().ConditionsChangedNotify -= objDisplay.fnHandleConditionsParamChangedAlarm;
+                m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().ConditionsChangedNotify -= objDisplay.fnHandleConditionsParamChangedAlarm;
                 m_objSearchToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= objDisplay.fnHandleTabChangedEvent;
                 m_objFaceAlarmToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= objDisplay.fnHandleTabChangedEvent;
-                m_objSearchToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= m_objConditionSidePanel.GetSCWorkSpaceSidePanelUserControlInstance().fnHandleTabChangedEvent;
-                m_objFaceAlarmToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= m_objConditionSidePanel.GetSCWorkSpaceSidePanelUserControlInstance().fnHandleTabChangedEvent;
+                m_objSearchToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().fnHandleTabChangedEvent;
+                m_objFaceAlarmToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().fnHandleTabChangedEvent;
                 MilestoneDataInteraction.GetInstance().MilestoneAlarmNotify -= objDisplay.fnHandleMilestoneAlarmCallBack;
                 MilestoneDataInteraction.GetInstance().ChatNotify -= objDisplay.fnHandleMilestoneChatCallBack;
             }

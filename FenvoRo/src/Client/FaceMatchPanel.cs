@@ -26,7 +26,7 @@ namespace FenvoRo.Client
 
             // The handlers come from the plugin definition's static instances, so those must
             // already exist when a tile is constructed.
-            ImageSearchNotify += new ImageSearchEvent(FenvoRoDefinition.m_objConditionSidePanel.GetSCWorkSpaceSidePanelUserControlInstance().fnHandleImageSearchEvent);
+            ImageSearchNotify += new ImageSearchEvent(FenvoRoDefinition.m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().fnHandleImageSearchEvent);
             ShowSearchPanelNotify += new ShowSearchPanelEvent(FenvoRoDefinition.m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance().fnHandleShowSearchPanelEvent);
 
             // resize the control

@@ -57,7 +57,7 @@ namespace FenvoRo.Client
         /// <summary>
         /// Hands out the same control instance that the side panel displays.
         /// </summary>
-        public FenvoRoSidePanelUserControl GetSCWorkSpaceSidePanelUserControlInstance()
+        public FenvoRoSidePanelUserControl GetFenvoRoSidePanelUserControlInstance()
         {
             return m_objSidePanelUserControl;
         }
