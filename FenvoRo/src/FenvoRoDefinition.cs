@@ -22,8 +22,8 @@ namespace FenvoRo
         /// </summary>
         public static string g_szFaceAlarmTabName = "Face Alarm";
         public static string g_szSearchTabName = "Search";
-        public SetViewItemBackgroundColorWorkSpaceToolbarPlugin m_objFaceAlarmToolbar = null;
-        public SetViewItemBackgroundColorWorkSpaceToolbarPlugin m_objSearchToolbar = null;
+        public FenvoRoWorkSpaceToolbarPlugin m_objFaceAlarmToolbar = null;
+        public FenvoRoWorkSpaceToolbarPlugin m_objSearchToolbar = null;
         /// <summary>
         /// Static so a second definition instance reuses the same side panel and workspace instead
         /// of creating new ones, while the toolbars above stay per instance.
@@ -92,11 +92,11 @@ namespace FenvoRo
             {
                 if (m_objFaceAlarmToolbar == null)
                 {
-                    m_objFaceAlarmToolbar = new SetViewItemBackgroundColorWorkSpaceToolbarPlugin(g_szFaceAlarmTabName);
+                    m_objFaceAlarmToolbar = new FenvoRoWorkSpaceToolbarPlugin(g_szFaceAlarmTabName);
                 }
                 if (m_objSearchToolbar == null)
                 {
-                    m_objSearchToolbar = new SetViewItemBackgroundColorWorkSpaceToolbarPlugin(g_szSearchTabName);
+                    m_objSearchToolbar = new FenvoRoWorkSpaceToolbarPlugin(g_szSearchTabName);
                 }
 
                 if (m_objConditionSidePanel == null)
@@ -126,10 +126,10 @@ namespace FenvoRo
                 // Both toolbars feed one handler on the display and one on the side panel, so a
                 // single tab click updates both views; adding a third tab needs both subscriptions
                 // too.
-                m_objSearchToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance().fnHandleTabChangedEvent;
-                m_objFaceAlarmToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance().fnHandleTabChangedEvent;
-                m_objSearchToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().fnHandleTabChangedEvent;
-                m_objFaceAlarmToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().fnHandleTabChangedEvent;
+                m_objSearchToolbar.GetFenvoRoWorkSpaceToolbarPluginInstance().TabClickNotify += m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance().fnHandleTabChangedEvent;
+                m_objFaceAlarmToolbar.GetFenvoRoWorkSpaceToolbarPluginInstance().TabClickNotify += m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance().fnHandleTabChangedEvent;
+                m_objSearchToolbar.GetFenvoRoWorkSpaceToolbarPluginInstance().TabClickNotify += m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().fnHandleTabChangedEvent;
+                m_objFaceAlarmToolbar.GetFenvoRoWorkSpaceToolbarPluginInstance().TabClickNotify += m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().fnHandleTabChangedEvent;
 
 
                 // The alarm source outlives this definition, so Close unsubscribes these handlers
@@ -155,10 +155,10 @@ namespace FenvoRo
             {
                 FenvoRoWorkSpaceViewItemUserControl objDisplay = m_objFenvoRo.GetDisplayPluginInstance().GetDisplayManagerInstance().GetDisplayUserControlInstance();
                 m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().ConditionsChangedNotify -= objDisplay.fnHandleConditionsParamChangedAlarm;
-                m_objSearchToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= objDisplay.fnHandleTabChangedEvent;
-                m_objFaceAlarmToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= objDisplay.fnHandleTabChangedEvent;
-                m_objSearchToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().fnHandleTabChangedEvent;
-                m_objFaceAlarmToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().fnHandleTabChangedEvent;
+                m_objSearchToolbar.GetFenvoRoWorkSpaceToolbarPluginInstance().TabClickNotify -= objDisplay.fnHandleTabChangedEvent;
+                m_objFaceAlarmToolbar.GetFenvoRoWorkSpaceToolbarPluginInstance().TabClickNotify -= objDisplay.fnHandleTabChangedEvent;
+                m_objSearchToolbar.GetFenvoRoWorkSpaceToolbarPluginInstance().TabClickNotify -= m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().fnHandleTabChangedEvent;
+                m_objFaceAlarmToolbar.GetFenvoRoWorkSpaceToolbarPluginInstance().TabClickNotify -= m_objConditionSidePanel.GetFenvoRoSidePanelUserControlInstance().fnHandleTabChangedEvent;
                 MilestoneDataInteraction.GetInstance().MilestoneAlarmNotify -= objDisplay.fnHandleMilestoneAlarmCallBack;
                 MilestoneDataInteraction.GetInstance().ChatNotify -= objDisplay.fnHandleMilestoneChatCallBack;
             }

@@ -14,7 +14,7 @@ namespace FenvoRo.Client
     /// </summary>
     public class FenvoRoWorkSpacePlugin : WorkSpacePlugin
     {
-        private SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab m_enumCurTab;
+        private FenvoRoWorkSpaceToolbarPluginInstance.CurrentTab m_enumCurTab;
 
         /// <summary>
         /// Each token returned by RegisterReceiver is kept here so that Close can unregister every

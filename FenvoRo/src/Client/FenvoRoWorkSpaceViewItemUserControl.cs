@@ -74,9 +74,9 @@ namespace FenvoRo.Client
         {
         }
 
-        public void fnHandleTabChangedEvent(SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
+        public void fnHandleTabChangedEvent(FenvoRoWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
         {
-            if (enumCurTab == SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Realtime)
+            if (enumCurTab == FenvoRoWorkSpaceToolbarPluginInstance.CurrentTab.Realtime)
             {
                 DisplayFaceAlarm();
             }

@@ -110,9 +110,9 @@ namespace FenvoRo.Conditions
     /// The Face Alarm tab hides the condition panel. Any other tab shows it. Both paths close the camera
     /// picker, and the state flag avoids repeating a show or hide.
     /// </summary>
-    public void fnHandleTabChangedEvent(SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
+    public void fnHandleTabChangedEvent(FenvoRoWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
     {
-      if (enumCurTab == SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Realtime)
+      if (enumCurTab == FenvoRoWorkSpaceToolbarPluginInstance.CurrentTab.Realtime)
       {
         if (m_bConditionPanelState)
         {

@@ -4,7 +4,7 @@ using VideoOS.Platform.Client;
 
 namespace FenvoRo.Tab
 {
-    public class SetViewItemBackgroundColorWorkSpaceToolbarPlugin : WorkSpaceToolbarPlugin
+    public class FenvoRoWorkSpaceToolbarPlugin : WorkSpaceToolbarPlugin
     {
         /// <summary>
         /// Fixed id shared by every instance of this plugin, whatever the title.
@@ -17,9 +17,9 @@ namespace FenvoRo.Tab
         /// One instance per plugin is created up front and reused, so repeated generation returns
         /// the same object and events stay wired.
         /// </summary>
-        SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance _toolbarPluginInstance = new SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance();
+        FenvoRoWorkSpaceToolbarPluginInstance _toolbarPluginInstance = new FenvoRoWorkSpaceToolbarPluginInstance();
 
-        public SetViewItemBackgroundColorWorkSpaceToolbarPlugin(String title)
+        public FenvoRoWorkSpaceToolbarPlugin(String title)
         {
             _title = title;
         }
@@ -77,7 +77,7 @@ namespace FenvoRo.Tab
         /// Gives access to the same instance the client gets, so callers can subscribe to
         /// TabClickNotify.
         /// </summary>
-        public SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance()
+        public FenvoRoWorkSpaceToolbarPluginInstance GetFenvoRoWorkSpaceToolbarPluginInstance()
         {
             return _toolbarPluginInstance;
         }

@@ -7,7 +7,7 @@ namespace FenvoRo.Tab
     /// <summary>
     /// Sample class to show background toolbar control in Smart Client.
     /// </summary>
-    public class SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance : WorkSpaceToolbarPluginInstance
+    public class FenvoRoWorkSpaceToolbarPluginInstance : WorkSpaceToolbarPluginInstance
     {
         #region Declaration
         /// <summary>
@@ -31,9 +31,9 @@ namespace FenvoRo.Tab
         }
         #endregion
         /// <summary>
-        /// Initializes a new instance of the SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance class.
+        /// Initializes a new instance of the FenvoRoWorkSpaceToolbarPluginInstance class.
         /// </summary>
-        public SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance()
+        public FenvoRoWorkSpaceToolbarPluginInstance()
         {
         }
 
