@@ -19,8 +19,8 @@ namespace NorteTia
         /// </summary>
         public static string g_szRealtimeTabName = "Realtime";
         public static string g_szHistoryTabName = "History";
-        public SetViewItemBackgroundColorWorkSpaceToolbarPlugin m_objRealtimeToolbar = null;
-        public SetViewItemBackgroundColorWorkSpaceToolbarPlugin m_objHistoryToolbar = null;
+        public NorteTiaWorkSpaceToolbarPlugin m_objRealtimeToolbar = null;
+        public NorteTiaWorkSpaceToolbarPlugin m_objHistoryToolbar = null;
         public static NorteTiaSidePanelPlugin m_objConditionSidePanel = null;
         public static NorteTiaWorkSpacePlugin m_objNorteTia = null;
 
@@ -40,11 +40,11 @@ namespace NorteTia
             {
                 if (m_objRealtimeToolbar == null)
                 {
-                    m_objRealtimeToolbar = new SetViewItemBackgroundColorWorkSpaceToolbarPlugin(g_szRealtimeTabName);
+                    m_objRealtimeToolbar = new NorteTiaWorkSpaceToolbarPlugin(g_szRealtimeTabName);
                 }
                 if (m_objHistoryToolbar == null)
                 {
-                    m_objHistoryToolbar = new SetViewItemBackgroundColorWorkSpaceToolbarPlugin(g_szHistoryTabName);
+                    m_objHistoryToolbar = new NorteTiaWorkSpaceToolbarPlugin(g_szHistoryTabName);
                 }
                 if (m_objConditionSidePanel == null)
                 {
@@ -66,8 +66,8 @@ namespace NorteTia
                 sidePanel.ConditionsChangedNotify += display.fnHandleConditionsParamChangedAlarm;
                 foreach (var toolbar in new[] { m_objRealtimeToolbar, m_objHistoryToolbar })
                 {
-                    toolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += display.fnHandleTabChangedEvent;
-                    toolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += sidePanel.fnHandleTabChangedEvent;
+                    toolbar.GetNorteTiaWorkSpaceToolbarPluginInstance().TabClickNotify += display.fnHandleTabChangedEvent;
+                    toolbar.GetNorteTiaWorkSpaceToolbarPluginInstance().TabClickNotify += sidePanel.fnHandleTabChangedEvent;
                 }
                 MilestoneDataInteraction.GetInstance().MilestoneAlarmNotify += display.fnHandleMilestoneAlarmCallBack;
                 MilestoneDataInteraction.GetInstance().ChatNotify += display.fnHandleMilestoneChatCallBack;

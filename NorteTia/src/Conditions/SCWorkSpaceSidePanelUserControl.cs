@@ -142,12 +142,12 @@ namespace NorteTia.Conditions
         /// 处理切换选项卡事件
         /// </summary>
         /// <param name="enumCurTab">当前选项卡</param>
-        public void fnHandleTabChangedEvent(SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
+        public void fnHandleTabChangedEvent(NorteTiaWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
         {
             // On the realtime tab the type panel is hidden and the camera panel moves to the top. On
             // the history tab the panel is shown. The state flag keeps repeated tab events from
             // re-toggling it.
-            if (SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Realtime == enumCurTab)
+            if (NorteTiaWorkSpaceToolbarPluginInstance.CurrentTab.Realtime == enumCurTab)
             {
                 if (this.m_bReportTypePanelState)
                 {

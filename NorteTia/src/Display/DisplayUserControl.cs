@@ -74,7 +74,7 @@ namespace NorteTia.Display
 
         private const string m_szEnterName = "People Entered";
         private const string m_szExitName = "People Exited";
-        private SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab m_enumCurTab; //decide if this view item is displaying report data or realtime data
+        private NorteTiaWorkSpaceToolbarPluginInstance.CurrentTab m_enumCurTab; //decide if this view item is displaying report data or realtime data
 
         /// <summary>
         /// Number of rows and chart points for the current report type (24, 7, 31 or 12). Set only
@@ -305,13 +305,13 @@ namespace NorteTia.Display
         /// <summary>
         /// A repeat of the current tab does nothing.
         /// </summary>
-        public void fnHandleTabChangedEvent(SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
+        public void fnHandleTabChangedEvent(NorteTiaWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
         {
             if (enumCurTab == m_enumCurTab)
             {
                 return;
             }
-            if (enumCurTab == SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Realtime)
+            if (enumCurTab == NorteTiaWorkSpaceToolbarPluginInstance.CurrentTab.Realtime)
             {
                 DisplayRealtime();
             }

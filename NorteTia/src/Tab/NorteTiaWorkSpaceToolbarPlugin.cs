@@ -8,7 +8,7 @@ namespace NorteTia.Tab
     /// <summary>
     /// One tab of the people counting workspace; its title tells the instance which tab it is.
     /// </summary>
-    public class SetViewItemBackgroundColorWorkSpaceToolbarPlugin : WorkSpaceToolbarPlugin
+    public class NorteTiaWorkSpaceToolbarPlugin : WorkSpaceToolbarPlugin
     {
         private static readonly Guid PluginId = new Guid("3E9A2C17-5D40-4B8F-9C61-A0F7B2D4E853");
 
@@ -16,9 +16,9 @@ namespace NorteTia.Tab
         /// <summary>
         /// One instance per plugin, reused so that TabClickNotify stays wired.
         /// </summary>
-        SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance _toolbarPluginInstance = new SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance();
+        NorteTiaWorkSpaceToolbarPluginInstance _toolbarPluginInstance = new NorteTiaWorkSpaceToolbarPluginInstance();
 
-        public SetViewItemBackgroundColorWorkSpaceToolbarPlugin(String title)
+        public NorteTiaWorkSpaceToolbarPlugin(String title)
         {
             _title = title;
         }
@@ -51,7 +51,7 @@ namespace NorteTia.Tab
             return _toolbarPluginInstance;
         }
 
-        public SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance()
+        public NorteTiaWorkSpaceToolbarPluginInstance GetNorteTiaWorkSpaceToolbarPluginInstance()
         {
             return _toolbarPluginInstance;
         }

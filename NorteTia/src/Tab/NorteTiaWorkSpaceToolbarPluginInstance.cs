@@ -12,7 +12,7 @@ namespace NorteTia.Tab
     /// <summary>
     /// 人数统计工作区
     /// </summary>
-    public class SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance : VideoOS.Platform.Client.WorkSpaceToolbarPluginInstance
+    public class NorteTiaWorkSpaceToolbarPluginInstance : VideoOS.Platform.Client.WorkSpaceToolbarPluginInstance
     {
         #region 事件
         //定义委托
