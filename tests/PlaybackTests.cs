@@ -23,12 +23,12 @@ namespace Tests
     /// </summary>
     public class PlaybackTests : ValdeNixHostTests, IClassFixture<ValdeNixTests.Host>, IDisposable
     {
-        private readonly PlaybackForm1 form;
+        private readonly PlaybackForm form;
         private readonly TimeLineUserControl timeline;
 
         public PlaybackTests(ValdeNixTests.Host host) : base(host)
         {
-            form = Field<PlaybackForm1>(host.Control, "m_playbackForm");
+            form = Field<PlaybackForm>(host.Control, "m_playbackForm");
             timeline = Field<TimeLineUserControl>(form, "m_objTimeLineUserControl");
             ChatClient.GetInstance().OnClickSend(new ChatData { szType = "PoliceGroup_Response", szData = "<PoliceGroupList><GroupName>Patrol</GroupName></PoliceGroupList>" });
             ChatClient.GetInstance().OnClickSend(new ChatData { szType = "PoliceInfoList_Response", szData = "<PoliceInfoList>" + Officer("1001") + Officer("1002") + "</PoliceInfoList>" });
@@ -215,7 +215,7 @@ namespace Tests
         public void ClosingThePluginEndsTheFrameThread()
         {
             var other = new ValdeNixTests.Host();
-            PlaybackForm1 playback = Field<PlaybackForm1>(other.Control, "m_playbackForm");
+            PlaybackForm playback = Field<PlaybackForm>(other.Control, "m_playbackForm");
             Thread thread = Field<Thread>(playback, "m_objRecvThread");
             Assert.True(thread.IsAlive);
             // Closed while its controller plays: the controller's time indications keep coming.
@@ -233,7 +233,7 @@ namespace Tests
         public void ClosingThePluginReleasesThePlaybackFormAndItsController()
         {
             var other = new ValdeNixTests.Host();
-            PlaybackForm1 playback = Field<PlaybackForm1>(other.Control, "m_playbackForm");
+            PlaybackForm playback = Field<PlaybackForm>(other.Control, "m_playbackForm");
             TimeLineUserControl otherTimeline = Field<TimeLineUserControl>(playback, "m_objTimeLineUserControl");
             other.Dispose();
             Assert.True(playback.IsDisposed);

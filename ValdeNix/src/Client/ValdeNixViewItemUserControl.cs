@@ -35,7 +35,7 @@ namespace ValdeNix.Client
         private ValdeNixViewItemUserControl.DisplayPoliceType m_enumCurDisplayPoliceType = ValdeNixViewItemUserControl.DisplayPoliceType.Online;
         private PreviewForm m_previewForm = new PreviewForm();
 
-        private PlaybackForm1 m_playbackForm = new PlaybackForm1();
+        private PlaybackForm m_playbackForm = new PlaybackForm();
 
         /// <summary>
         /// Newest first, because entries are inserted at index 0.

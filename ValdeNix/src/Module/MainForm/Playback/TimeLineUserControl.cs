@@ -22,7 +22,7 @@ namespace ValdeNix.Module.MainForm.Playback
         /// </summary>
         public event EventHandler MouseSetTimeEvent;
 
-        private PlaybackForm1 m_playbackForm = null;
+        private PlaybackForm m_playbackForm = null;
 
         private DateTime m_showTime = DateTime.Now;
 
@@ -68,7 +68,7 @@ namespace ValdeNix.Module.MainForm.Playback
             SetShowTime(m_showTime);
         }
 
-        public void SetPlaybackForm(PlaybackForm1 playbackForm)
+        public void SetPlaybackForm(PlaybackForm playbackForm)
         {
             m_playbackForm = playbackForm;
         }

@@ -20,7 +20,7 @@ using Message = VideoOS.Platform.Messaging.Message;
 
 namespace ValdeNix.Module.MainForm.Playback
 {
-    public partial class PlaybackForm1 : System.Windows.Forms.Form
+    public partial class PlaybackForm : System.Windows.Forms.Form
     {
         FQID m_objPlaybackController;
         object m_objPlaybackTimeReceiver = null;
@@ -52,7 +52,7 @@ namespace ValdeNix.Module.MainForm.Playback
         bool m_bIsRequestInHandleing = false;
 
         public ValdeNixViewItemUserControl.PoliceInfo m_struCurSelectedPoliceInfo = new ValdeNixViewItemUserControl.PoliceInfo();
-        public PlaybackForm1()
+        public PlaybackForm()
         {
             InitializeComponent();
 

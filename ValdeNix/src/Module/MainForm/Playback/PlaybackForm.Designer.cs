@@ -1,6 +1,6 @@
 namespace ValdeNix.Module.MainForm.Playback
 {
-    partial class PlaybackForm1
+    partial class PlaybackForm
     {
         private System.ComponentModel.IContainer components = null;
 
@@ -337,12 +337,12 @@ namespace ValdeNix.Module.MainForm.Playback
             this.toolTip.ReshowDelay = 500;
             this.toolTip.ShowAlways = true;
             // 
-            // PlaybackForm1
+            // PlaybackForm
             // 
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Inherit;
             this.ClientSize = new System.Drawing.Size(674, 582);
             this.Controls.Add(this.splitContainer1);
-            this.Name = "PlaybackForm1";
+            this.Name = "PlaybackForm";
             this.Text = "PlaybackForm";
             this.splitContainer1.Panel1.ResumeLayout(false);
             this.splitContainer1.Panel2.ResumeLayout(false);
