@@ -104,7 +104,7 @@ namespace ValdeNix.Module.MainForm.Playback
             // if it is in the error back-off sleep.
             m_bExitRecvThread = true;
         }
-        void timeLineUserControl1_MouseSetTimeEvent(object sender, System.EventArgs e)
+        void TimeLineUserControl_MouseSetTimeEvent(object sender, System.EventArgs e)
         {
             DateTime clickTime = ((TimeEventArgs)e).Time;
             
@@ -512,7 +512,7 @@ namespace ValdeNix.Module.MainForm.Playback
             m_objTimeLineUserControl.SetListItem(MilestoneDataInteraction.GetInstance().GetCameras());
             m_objTimeLineUserControl.SetShowTime(DateTime.Now);
             // Each call adds one more subscription to the timeline's click event.
-            m_objTimeLineUserControl.MouseSetTimeEvent += new EventHandler(timeLineUserControl1_MouseSetTimeEvent);
+            m_objTimeLineUserControl.MouseSetTimeEvent += new EventHandler(TimeLineUserControl_MouseSetTimeEvent);
         }
         public bool isSelectedPolice()
         {
