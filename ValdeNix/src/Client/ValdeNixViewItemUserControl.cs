@@ -185,13 +185,13 @@ namespace ValdeNix.Client
         {
             // The receiver handle is kept so Close can unregister it. Init and Close must stay
             // paired.
-            this._themeChangedReceiver = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(new VideoOS.Platform.MessageReceiver(this.ThemeChangedIndicationHandler), (VideoOS.Platform.Messaging.MessageFilter)new VideoOS.Platform.Messaging.MessageIdFilter(VideoOS.Platform.Messaging.MessageId.SmartClient.ThemeChangedIndication));
+            this._themeChangedReceiver = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(new VideoOS.Platform.MessageReceiver(this.ThemeChangedIndicationHandler), new VideoOS.Platform.Messaging.MessageIdFilter(VideoOS.Platform.Messaging.MessageId.SmartClient.ThemeChangedIndication));
         }
 
         private void RemoveApplicationEventListeners()
         {
             VideoOS.Platform.EnvironmentManager.Instance.UnRegisterReceiver(this._themeChangedReceiver);
-            this._themeChangedReceiver = (object)null;
+            this._themeChangedReceiver = null;
         }
 
         public override void Init()
@@ -246,7 +246,7 @@ namespace ValdeNix.Client
             // Assigns the base class's current selection state again, so its setter runs after a
             // theme change.
             this.Selected = this._selected;
-            return (object)null;
+            return null;
         }
 
         public override bool Maximizable
@@ -473,8 +473,8 @@ namespace ValdeNix.Client
                     // body. If no officer has that ID, szPoliceName stays null and the event row
                     // shows only the ID.
                     struAlarmInfo.szPoliceID = struChatData.szIp;
-                    struAlarmInfo.szTime = ((object) jObject["EventNotificationAlert"]["dateTime"]).ToString();
-                    struAlarmInfo.szDescription = ((object) jObject["EventNotificationAlert"]["eventDescription"]).ToString();
+                    struAlarmInfo.szTime = jObject["EventNotificationAlert"]["dateTime"].ToString();
+                    struAlarmInfo.szDescription = jObject["EventNotificationAlert"]["eventDescription"].ToString();
                     struAlarmInfo.enumAlarmType = ValdeNixViewItemUserControl.AlarmType.SOS;
                     struAlarmInfo.szAlarmTypeDescription = "SOS";
                     for (int i = 0; i < this.m_lstPoliceInfo.Count; i++)
@@ -536,15 +536,15 @@ namespace ValdeNix.Client
                     JObject body = (JObject) JsonConvert.DeserializeObject(struChatData.szData);
                     ValdeNixViewItemUserControl.AlarmInfo struAlarmInfo = default(ValdeNixViewItemUserControl.AlarmInfo);
                     struAlarmInfo.szPoliceID = struChatData.szIp;
-                    struAlarmInfo.szTime = ((object) body["EventNotificationAlert"]["dateTime"]).ToString();
-                    struAlarmInfo.szDescription = ((object) body["EventNotificationAlert"]["eventDescription"]).ToString();
-                    struAlarmInfo.struGPSInfo.szLongitudeType = ((object) body["EventNotificationAlert"]["GPS"]["divisionEW"]).ToString();
+                    struAlarmInfo.szTime = body["EventNotificationAlert"]["dateTime"].ToString();
+                    struAlarmInfo.szDescription = body["EventNotificationAlert"]["eventDescription"].ToString();
+                    struAlarmInfo.struGPSInfo.szLongitudeType = body["EventNotificationAlert"]["GPS"]["divisionEW"].ToString();
                     // Coordinates must be whole numbers in the text. A fractional or out-of-range
                     // value makes Convert.ToInt32 throw, and the catch then drops the whole event
                     // after logging it.
-                    struAlarmInfo.struGPSInfo.dwLongitude = System.Convert.ToInt32(((object) body["EventNotificationAlert"]["GPS"]["longitude"]).ToString());
-                    struAlarmInfo.struGPSInfo.szLatitudeType = ((object) body["EventNotificationAlert"]["GPS"]["divisionNS"]).ToString();
-                    struAlarmInfo.struGPSInfo.dwLatitude = System.Convert.ToInt32(((object) body["EventNotificationAlert"]["GPS"]["latitude"]).ToString());
+                    struAlarmInfo.struGPSInfo.dwLongitude = System.Convert.ToInt32(body["EventNotificationAlert"]["GPS"]["longitude"].ToString());
+                    struAlarmInfo.struGPSInfo.szLatitudeType = body["EventNotificationAlert"]["GPS"]["divisionNS"].ToString();
+                    struAlarmInfo.struGPSInfo.dwLatitude = System.Convert.ToInt32(body["EventNotificationAlert"]["GPS"]["latitude"].ToString());
                     struAlarmInfo.enumAlarmType = ValdeNixViewItemUserControl.AlarmType.GPS;
                     struAlarmInfo.szAlarmTypeDescription = "GPS";
                     ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo = default(ValdeNixViewItemUserControl.PoliceInfo);
@@ -591,11 +591,11 @@ namespace ValdeNix.Client
                     JObject jObject = (JObject) JsonConvert.DeserializeObject(struChatData.szData);
                     // The nested object is serialised back to text and parsed again, so the fields
                     // below are read directly from EventNotificationAlert.
-                    jObject = (JObject) JsonConvert.DeserializeObject(((object) jObject["EventNotificationAlert"]).ToString());
+                    jObject = (JObject) JsonConvert.DeserializeObject(jObject["EventNotificationAlert"].ToString());
                     ValdeNixViewItemUserControl.AlarmInfo struAlarmInfo = default(ValdeNixViewItemUserControl.AlarmInfo);
                     struAlarmInfo.szPoliceID = struChatData.szIp;
-                    struAlarmInfo.szTime = ((object) jObject["dateTime"]).ToString();
-                    struAlarmInfo.szDescription = ((object) jObject["eventDescription"]).ToString();
+                    struAlarmInfo.szTime = jObject["dateTime"].ToString();
+                    struAlarmInfo.szDescription = jObject["eventDescription"].ToString();
                     struAlarmInfo.enumAlarmType = ValdeNixViewItemUserControl.AlarmType.Online;
                     struAlarmInfo.szAlarmTypeDescription = "Online";
                     for (int i = 0; i < m_lstPoliceInfo.Count; i++)
