@@ -1230,7 +1230,7 @@ namespace ValdeNix.Client
                     // Name doubles as the key matched against PoliceInfo.szGroupName, so the text
                     // and the key are always the group name.
                     treeNode2.Name = current;
-                    treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = 1);
+                    treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.Close);
                     this.PoliceTreeView.Nodes.Add(treeNode2);
                 }
             }
@@ -1334,17 +1334,17 @@ namespace ValdeNix.Client
                                     treeNode3.Name = struPoliceInfo2.szPoliceID;
                                     if (struPoliceInfo2.bOnline)
                                     {
-                                        treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = 4);
+                                        treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = IconIndexes.Online);
                                     }
                                     else
                                     {
-                                        treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = 3);
+                                        treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = IconIndexes.Offline);
                                     }
                                     // The SOS icon wins over the online or offline icon. The
                                     // indexes follow AlarmImageList: 0 alarm, 3 offline, 4 online.
                                     if (struPoliceInfo2.bSOSStatus)
                                     {
-                                        treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = 0);
+                                        treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = IconIndexes.SOS);
                                     }
                                     this.PoliceTreeView.Nodes[i].Nodes.Add(treeNode3);
                                 }
@@ -1421,17 +1421,17 @@ namespace ValdeNix.Client
                                     if (current.bOnline)
                                     {
                                         treeNode2.ForeColor = System.Drawing.Color.White;
-                                        treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = 4);
+                                        treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.Online);
                                     }
                                     else
                                     {
                                         treeNode2.ForeColor = System.Drawing.Color.DimGray;
-                                        treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = 3);
+                                        treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.Offline);
                                     }
                                     if (current.bSOSStatus)
                                     {
                                         treeNode2.ForeColor = System.Drawing.Color.Red;
-                                        treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = 0);
+                                        treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.SOS);
                                     }
                                 }
                             }
@@ -1461,7 +1461,7 @@ namespace ValdeNix.Client
                                 if (current.szPoliceID.Equals(treeNode2.Name))
                                 {
                                     treeNode2.ForeColor = System.Drawing.Color.DimGray;
-                                    treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = 3);
+                                    treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.Offline);
                                 }
                             }
                         }
@@ -1485,12 +1485,12 @@ namespace ValdeNix.Client
                     if (treeNode.IsExpanded && treeNode.Nodes.Count != 0)
                     {
                         treeNode.Expand();
-                        treeNode.ImageIndex = (treeNode.SelectedImageIndex = 2);
+                        treeNode.ImageIndex = (treeNode.SelectedImageIndex = IconIndexes.Open);
                     }
                     else
                     {
                         treeNode.Collapse();
-                        treeNode.ImageIndex = (treeNode.SelectedImageIndex = 1);
+                        treeNode.ImageIndex = (treeNode.SelectedImageIndex = IconIndexes.Close);
                     }
                 }
             }
@@ -1997,7 +1997,7 @@ namespace ValdeNix.Client
             {
                 if (e.Node.Nodes.Count == 0)
                 {
-                    e.Node.ImageIndex = (e.Node.SelectedImageIndex = 1);
+                    e.Node.ImageIndex = (e.Node.SelectedImageIndex = IconIndexes.Close);
                     return;
                 }
                 if (e.Node.IsExpanded)
@@ -2052,11 +2052,11 @@ namespace ValdeNix.Client
                 if (nodeAt.Nodes.Count == 0 || nodeAt.IsExpanded)
                 {
                     nodeAt.Collapse();
-                    nodeAt.ImageIndex = (nodeAt.SelectedImageIndex = 1);
+                    nodeAt.ImageIndex = (nodeAt.SelectedImageIndex = IconIndexes.Close);
                     return;
                 }
                 nodeAt.Expand();
-                nodeAt.ImageIndex = (nodeAt.SelectedImageIndex = 2);
+                nodeAt.ImageIndex = (nodeAt.SelectedImageIndex = IconIndexes.Open);
             }
         }
 
@@ -2487,8 +2487,8 @@ namespace ValdeNix.Client
         }
 
         /// <summary>
-        /// These values match the order of AlarmImageList. The tree code uses the literals
-        /// directly, so reordering the image list changes every icon.
+        /// These values match the order of AlarmImageList. The tree code sets every icon through
+        /// them, so reordering the image list changes every icon.
         /// </summary>
         private class IconIndexes
         {
