@@ -166,7 +166,7 @@ namespace ValdeNix.Client
                 // This only sends the requests. Groups and officers arrive later as chat replies,
                 // so the tree built on the next line reflects whatever the lists hold right now.
                 this.UpdatePoliceListFromService();
-                this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+                this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
                 this.SearchTextBox.ForeColor = System.Drawing.Color.DarkGray;
                 // Assigning Text raises TextChanged, which rebuilds the tree once more under
                 // m_csPoliceLock.
@@ -345,14 +345,14 @@ namespace ValdeNix.Client
             if (enumCurTab == ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview)
             {
                 ShowPreviewWindow();
-                UpdatePoliceTreeView2(m_lstPoliceInfo, m_enumCurDisplayPoliceType, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview);
+                UpdatePoliceTreeView(m_lstPoliceInfo, m_enumCurDisplayPoliceType, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview);
             }
             else
             {
                 // ShowPlaybackWindow switches the filter to All and hides the filter button.
                 // Returning to Preview keeps All rather than the earlier filter.
                 ShowPlaybackWindow();
-                UpdatePoliceTreeView2(m_lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType.All, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Playback);
+                UpdatePoliceTreeView(m_lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType.All, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Playback);
                 m_playbackForm.isSelectedPolice();
             }
         }
@@ -504,7 +504,7 @@ namespace ValdeNix.Client
                             }
                         }
                     }
-                    UpdatePoliceTreeView2(m_lstPoliceInfo, m_enumCurDisplayPoliceType, m_enumCurTab);
+                    UpdatePoliceTreeView(m_lstPoliceInfo, m_enumCurDisplayPoliceType, m_enumCurTab);
                     AddAlarmListView(struAlarmInfo);
                     UpdateGoogleMapMarker();
                     UpdateSOSImageAndLabel();
@@ -623,7 +623,7 @@ namespace ValdeNix.Client
                             }
                         }
                     }
-                    UpdatePoliceTreeView2(m_lstPoliceInfo, m_enumCurDisplayPoliceType, m_enumCurTab);
+                    UpdatePoliceTreeView(m_lstPoliceInfo, m_enumCurDisplayPoliceType, m_enumCurTab);
                     AddAlarmListView(struAlarmInfo);
                     m_lstAlarmInfo.Insert(0, struAlarmInfo);
                 }
@@ -654,7 +654,7 @@ namespace ValdeNix.Client
                     this.SearchTextBox.Text = "";
                     this.SearchTextBox_Leave(new object(), new System.EventArgs());
                     this.ShowPreviewWindow();
-                    this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview);
+                    this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview);
                     foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
                         foreach (TreeNode treeNode2 in treeNode.Nodes)
@@ -777,7 +777,7 @@ namespace ValdeNix.Client
                 // rebuild then removes every group node together with its officers.
                 this.m_lstGroupName.Clear();
                 this.ParsePoliceGroup(struChatData.szData);
-                this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+                this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
             }
             finally
             {
@@ -798,7 +798,7 @@ namespace ValdeNix.Client
                 // entries, and an empty reply leaves no officers.
                 this.m_lstPoliceInfo.Clear();
                 this.ParsePoliceInfoList(struChatData.szData, ref this.m_lstPoliceInfo);
-                this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+                this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
             }
             finally
             {
@@ -868,7 +868,7 @@ namespace ValdeNix.Client
                         }
                     }
                 }
-                this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+                this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
             }
             catch (System.Exception ex)
             {
@@ -958,7 +958,7 @@ namespace ValdeNix.Client
                         }
                     }
                 }
-                this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+                this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
                 this.UpdateGoogleMapMarker();
             }
             finally
@@ -1320,7 +1320,7 @@ namespace ValdeNix.Client
                     {
                         ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo2 = enumerator2.Current;
                         // Filters again on the type passed in, on top of the filtering
-                        // UpdatePoliceTreeView2 did on the field. An officer is placed only under
+                        // UpdatePoliceTreeView did on the field. An officer is placed only under
                         // a group node whose Name equals its szGroupName. If no such group node
                         // exists, the officer is not shown at all.
                         if (type == ValdeNixViewItemUserControl.DisplayPoliceType.All || (struPoliceInfo2.bOnline && type == ValdeNixViewItemUserControl.DisplayPoliceType.Online) || (!struPoliceInfo2.bOnline && type == ValdeNixViewItemUserControl.DisplayPoliceType.Offline) || (struPoliceInfo2.bSOSStatus && type == ValdeNixViewItemUserControl.DisplayPoliceType.SOS))
@@ -1538,7 +1538,7 @@ namespace ValdeNix.Client
             }
         }
 
-        private void UpdatePoliceTreeView2(List<ValdeNixViewItemUserControl.PoliceInfo> lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType type, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
+        private void UpdatePoliceTreeView(List<ValdeNixViewItemUserControl.PoliceInfo> lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType type, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
         {
             try
             {
@@ -1635,7 +1635,7 @@ namespace ValdeNix.Client
             }
             catch (System.Exception ex)
             {
-                EnvironmentManager.Instance.Log("ValdeNix", true, "UpdatePoliceTreeView2", ex.Message, null);
+                EnvironmentManager.Instance.Log("ValdeNix", true, "UpdatePoliceTreeView", ex.Message, null);
             }
         }
 
@@ -1902,11 +1902,11 @@ namespace ValdeNix.Client
             switch (enumCurSelectedType)
             {
                 case ValdeNixViewItemUserControl.DisplayPoliceType.All:
-                    // The field is set before the rebuild, because UpdatePoliceTreeView2 filters
+                    // The field is set before the rebuild, because UpdatePoliceTreeView filters
                     // on the field.
                     this.m_enumCurDisplayPoliceType = ValdeNixViewItemUserControl.DisplayPoliceType.All;
                     this.PoliceTypeLabel.Text = "All Police Officers";
-                    this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType.All, this.m_enumCurTab);
+                    this.UpdatePoliceTreeView(this.m_lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType.All, this.m_enumCurTab);
                     return;
                 case ValdeNixViewItemUserControl.DisplayPoliceType.Online:
                     {
@@ -1920,7 +1920,7 @@ namespace ValdeNix.Client
                         }
                         this.m_enumCurDisplayPoliceType = ValdeNixViewItemUserControl.DisplayPoliceType.Online;
                         this.PoliceTypeLabel.Text = "Police Officer On Duty";
-                        this.UpdatePoliceTreeView2(list, ValdeNixViewItemUserControl.DisplayPoliceType.Online, this.m_enumCurTab);
+                        this.UpdatePoliceTreeView(list, ValdeNixViewItemUserControl.DisplayPoliceType.Online, this.m_enumCurTab);
                         return;
                     }
                 case ValdeNixViewItemUserControl.DisplayPoliceType.Offline:
@@ -1935,7 +1935,7 @@ namespace ValdeNix.Client
                         }
                         this.m_enumCurDisplayPoliceType = ValdeNixViewItemUserControl.DisplayPoliceType.Offline;
                         this.PoliceTypeLabel.Text = "Police Officer Off Duty";
-                        this.UpdatePoliceTreeView2(list2, ValdeNixViewItemUserControl.DisplayPoliceType.Offline, this.m_enumCurTab);
+                        this.UpdatePoliceTreeView(list2, ValdeNixViewItemUserControl.DisplayPoliceType.Offline, this.m_enumCurTab);
                         return;
                     }
                 case ValdeNixViewItemUserControl.DisplayPoliceType.SOS:
@@ -1950,7 +1950,7 @@ namespace ValdeNix.Client
                         }
                         this.m_enumCurDisplayPoliceType = ValdeNixViewItemUserControl.DisplayPoliceType.SOS;
                         this.PoliceTypeLabel.Text = "Police SOS";
-                        this.UpdatePoliceTreeView2(list3, ValdeNixViewItemUserControl.DisplayPoliceType.SOS, this.m_enumCurTab);
+                        this.UpdatePoliceTreeView(list3, ValdeNixViewItemUserControl.DisplayPoliceType.SOS, this.m_enumCurTab);
                         return;
                     }
                 default:
@@ -1987,7 +1987,7 @@ namespace ValdeNix.Client
                 }
             }
             this.UpdateSOSImageAndLabel();
-            this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+            this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
             this.UpdateGoogleMapMarker();
         }
 
@@ -2082,7 +2082,7 @@ namespace ValdeNix.Client
                 // The lock guards m_lstPoliceInfo while the tree is rebuilt from it. TextChanged
                 // also fires when code sets the text, such as during the placeholder swap.
                 Monitor.Enter(this.m_csPoliceLock, ref lockTaken);
-                this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+                this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
             }
             finally
             {
@@ -2099,7 +2099,7 @@ namespace ValdeNix.Client
             try
             {
                 Monitor.Enter(this.m_csPoliceLock, ref lockTaken);
-                this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+                this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
             }
             finally
             {
@@ -2112,7 +2112,7 @@ namespace ValdeNix.Client
 
         private void SearchTextBox_Enter(object sender, EventArgs e)
         {
-            // The placeholder is shown in grey and typed text in white. UpdatePoliceTreeView2
+            // The placeholder is shown in grey and typed text in white. UpdatePoliceTreeView
             // treats this same string as an empty search.
             if (this.SearchTextBox.Text == "Police Officer Name/ID")
             {
