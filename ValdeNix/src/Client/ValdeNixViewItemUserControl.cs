@@ -918,43 +918,35 @@ namespace ValdeNix.Client
                 }
                 // Pass 2 appends officers that are new in the reply, with every field that was
                 // parsed.
-                using (List<ValdeNixViewItemUserControl.PoliceInfo>.Enumerator enumerator2 = lstPoliceInfo.GetEnumerator())
+                foreach (ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo2 in lstPoliceInfo)
                 {
-                    while (enumerator2.MoveNext())
+                    bool flag2 = false;
+                    foreach (ValdeNixViewItemUserControl.PoliceInfo current2 in this.m_lstPoliceInfo)
                     {
-                        ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo2 = enumerator2.Current;
-                        bool flag2 = false;
-                        foreach (ValdeNixViewItemUserControl.PoliceInfo current2 in this.m_lstPoliceInfo)
+                        if (current2.szPoliceID.Equals(struPoliceInfo2.szPoliceID))
                         {
-                            if (current2.szPoliceID.Equals(struPoliceInfo2.szPoliceID))
-                            {
-                                flag2 = true;
-                            }
+                            flag2 = true;
                         }
-                        if (!flag2)
-                        {
-                            EnvironmentManager.Instance.Log("ValdeNix", false, "Add", struPoliceInfo2.szPoliceID, null);
-                            this.m_lstPoliceInfo.Add(struPoliceInfo2);
-                        }
+                    }
+                    if (!flag2)
+                    {
+                        EnvironmentManager.Instance.Log("ValdeNix", false, "Add", struPoliceInfo2.szPoliceID, null);
+                        this.m_lstPoliceInfo.Add(struPoliceInfo2);
                     }
                 }
                 // Pass 3 gives every officer in the reply the reply's online state. The break
                 // matters because the updated entry is moved to the end of the list.
-                using(List<ValdeNixViewItemUserControl.PoliceInfo>.Enumerator enumerator3 = lstPoliceInfo.GetEnumerator())
+                foreach (ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo3 in lstPoliceInfo)
                 {
-                    while (enumerator3.MoveNext())
+                    for (int j = 0; j < this.m_lstPoliceInfo.Count; j++)
                     {
-                        ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo3 = enumerator3.Current;
-                        for (int j = 0; j < this.m_lstPoliceInfo.Count; j++)
+                        if (this.m_lstPoliceInfo[j].szPoliceID.Equals(struPoliceInfo3.szPoliceID))
                         {
-                            if (this.m_lstPoliceInfo[j].szPoliceID.Equals(struPoliceInfo3.szPoliceID))
-                            {
-                                ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo4 = this.m_lstPoliceInfo[j];
-                                this.m_lstPoliceInfo.Remove(struPoliceInfo4);
-                                struPoliceInfo4.bOnline = struPoliceInfo3.bOnline;
-                                this.m_lstPoliceInfo.Add(struPoliceInfo4);
-                                break;
-                            }
+                            ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo4 = this.m_lstPoliceInfo[j];
+                            this.m_lstPoliceInfo.Remove(struPoliceInfo4);
+                            struPoliceInfo4.bOnline = struPoliceInfo3.bOnline;
+                            this.m_lstPoliceInfo.Add(struPoliceInfo4);
+                            break;
                         }
                     }
                 }
@@ -1251,16 +1243,12 @@ namespace ValdeNix.Client
                 {
                     bool flag = true;
                     TreeNode treeNode = this.PoliceTreeView.Nodes[i];
-                    using (List<string>.Enumerator enumerator = this.m_lstGroupName.GetEnumerator())
+                    foreach (string current in this.m_lstGroupName)
                     {
-                        while (enumerator.MoveNext())
+                        if (treeNode.Name.Equals(current))
                         {
-                            string current = enumerator.Current;
-                            if (treeNode.Name.Equals(current))
-                            {
-                                flag = false;
-                                break;
-                            }
+                            flag = false;
+                            break;
                         }
                     }
                     if (flag)
@@ -1287,67 +1275,59 @@ namespace ValdeNix.Client
                 // are never moved or renamed here, so a group change must first remove the old
                 // node, as HandleUpdateGroupOfPolice does.
                 List<ValdeNixViewItemUserControl.PoliceInfo> list = new List<ValdeNixViewItemUserControl.PoliceInfo>();
-                using (List<ValdeNixViewItemUserControl.PoliceInfo>.Enumerator enumerator = lstPoliceInfo.GetEnumerator())
+                foreach (ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo in lstPoliceInfo)
                 {
-                    while (enumerator.MoveNext())
+                    bool flag = true;
+                    foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
-                        ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo = enumerator.Current;
-                        bool flag = true;
-                        foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
+                        foreach (TreeNode treeNode2 in treeNode.Nodes)
                         {
-                            foreach (TreeNode treeNode2 in treeNode.Nodes)
+                            if (treeNode2.Name.Equals(struPoliceInfo.szPoliceID))
                             {
-                                if (treeNode2.Name.Equals(struPoliceInfo.szPoliceID))
-                                {
-                                    flag = false;
-                                    break;
-                                }
-                            }
-                            if (!flag)
-                            {
+                                flag = false;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (!flag)
                         {
-                            list.Add(struPoliceInfo);
+                            break;
                         }
                     }
-                }
-                using (List<ValdeNixViewItemUserControl.PoliceInfo>.Enumerator enumerator2 = list.GetEnumerator())
-                {
-                    while (enumerator2.MoveNext())
+                    if (flag)
                     {
-                        ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo2 = enumerator2.Current;
-                        // Filters again on the type passed in, on top of the filtering
-                        // UpdatePoliceTreeView did on the field. An officer is placed only under
-                        // a group node whose Name equals its szGroupName. If no such group node
-                        // exists, the officer is not shown at all.
-                        if (type == ValdeNixViewItemUserControl.DisplayPoliceType.All || (struPoliceInfo2.bOnline && type == ValdeNixViewItemUserControl.DisplayPoliceType.Online) || (!struPoliceInfo2.bOnline && type == ValdeNixViewItemUserControl.DisplayPoliceType.Offline) || (struPoliceInfo2.bSOSStatus && type == ValdeNixViewItemUserControl.DisplayPoliceType.SOS))
+                        list.Add(struPoliceInfo);
+                    }
+                }
+                foreach (ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo2 in list)
+                {
+                    // Filters again on the type passed in, on top of the filtering
+                    // UpdatePoliceTreeView did on the field. An officer is placed only under
+                    // a group node whose Name equals its szGroupName. If no such group node
+                    // exists, the officer is not shown at all.
+                    if (type == ValdeNixViewItemUserControl.DisplayPoliceType.All || (struPoliceInfo2.bOnline && type == ValdeNixViewItemUserControl.DisplayPoliceType.Online) || (!struPoliceInfo2.bOnline && type == ValdeNixViewItemUserControl.DisplayPoliceType.Offline) || (struPoliceInfo2.bSOSStatus && type == ValdeNixViewItemUserControl.DisplayPoliceType.SOS))
+                    {
+                        for (int i = 0; i < this.PoliceTreeView.Nodes.Count; i++)
                         {
-                            for (int i = 0; i < this.PoliceTreeView.Nodes.Count; i++)
+                            if (this.PoliceTreeView.Nodes[i].Name == struPoliceInfo2.szGroupName)
                             {
-                                if (this.PoliceTreeView.Nodes[i].Name == struPoliceInfo2.szGroupName)
+                                TreeNode treeNode3 = new TreeNode();
+                                treeNode3.Text = struPoliceInfo2.szPoliceID + " " + struPoliceInfo2.szPoliceName;
+                                treeNode3.Name = struPoliceInfo2.szPoliceID;
+                                if (struPoliceInfo2.bOnline)
                                 {
-                                    TreeNode treeNode3 = new TreeNode();
-                                    treeNode3.Text = struPoliceInfo2.szPoliceID + " " + struPoliceInfo2.szPoliceName;
-                                    treeNode3.Name = struPoliceInfo2.szPoliceID;
-                                    if (struPoliceInfo2.bOnline)
-                                    {
-                                        treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = IconIndexes.Online);
-                                    }
-                                    else
-                                    {
-                                        treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = IconIndexes.Offline);
-                                    }
-                                    // The SOS icon wins over the online or offline icon. The
-                                    // indexes follow AlarmImageList: 0 alarm, 3 offline, 4 online.
-                                    if (struPoliceInfo2.bSOSStatus)
-                                    {
-                                        treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = IconIndexes.SOS);
-                                    }
-                                    this.PoliceTreeView.Nodes[i].Nodes.Add(treeNode3);
+                                    treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = IconIndexes.Online);
                                 }
+                                else
+                                {
+                                    treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = IconIndexes.Offline);
+                                }
+                                // The SOS icon wins over the online or offline icon. The
+                                // indexes follow AlarmImageList: 0 alarm, 3 offline, 4 online.
+                                if (struPoliceInfo2.bSOSStatus)
+                                {
+                                    treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = IconIndexes.SOS);
+                                }
+                                this.PoliceTreeView.Nodes[i].Nodes.Add(treeNode3);
                             }
                         }
                     }
@@ -1407,32 +1387,28 @@ namespace ValdeNix.Client
         {
             try
             {
-                using (List<ValdeNixViewItemUserControl.PoliceInfo>.Enumerator enumerator = lstPoliceInfo.GetEnumerator())
+                foreach (ValdeNixViewItemUserControl.PoliceInfo current in lstPoliceInfo)
                 {
-                    while (enumerator.MoveNext())
+                    foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
-                        ValdeNixViewItemUserControl.PoliceInfo current = enumerator.Current;
-                        foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
+                        foreach (TreeNode treeNode2 in treeNode.Nodes)
                         {
-                            foreach (TreeNode treeNode2 in treeNode.Nodes)
+                            if (current.szPoliceID.Equals(treeNode2.Name))
                             {
-                                if (current.szPoliceID.Equals(treeNode2.Name))
+                                if (current.bOnline)
                                 {
-                                    if (current.bOnline)
-                                    {
-                                        treeNode2.ForeColor = System.Drawing.Color.White;
-                                        treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.Online);
-                                    }
-                                    else
-                                    {
-                                        treeNode2.ForeColor = System.Drawing.Color.DimGray;
-                                        treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.Offline);
-                                    }
-                                    if (current.bSOSStatus)
-                                    {
-                                        treeNode2.ForeColor = System.Drawing.Color.Red;
-                                        treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.SOS);
-                                    }
+                                    treeNode2.ForeColor = System.Drawing.Color.White;
+                                    treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.Online);
+                                }
+                                else
+                                {
+                                    treeNode2.ForeColor = System.Drawing.Color.DimGray;
+                                    treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.Offline);
+                                }
+                                if (current.bSOSStatus)
+                                {
+                                    treeNode2.ForeColor = System.Drawing.Color.Red;
+                                    treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.SOS);
                                 }
                             }
                         }
@@ -1449,20 +1425,16 @@ namespace ValdeNix.Client
         {
             try
             {
-                using (List<ValdeNixViewItemUserControl.PoliceInfo>.Enumerator enumerator = lstPoliceInfo.GetEnumerator())
+                foreach (ValdeNixViewItemUserControl.PoliceInfo current in lstPoliceInfo)
                 {
-                    while (enumerator.MoveNext())
+                    foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
-                        ValdeNixViewItemUserControl.PoliceInfo current = enumerator.Current;
-                        foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
+                        foreach (TreeNode treeNode2 in treeNode.Nodes)
                         {
-                            foreach (TreeNode treeNode2 in treeNode.Nodes)
+                            if (current.szPoliceID.Equals(treeNode2.Name))
                             {
-                                if (current.szPoliceID.Equals(treeNode2.Name))
-                                {
-                                    treeNode2.ForeColor = System.Drawing.Color.DimGray;
-                                    treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.Offline);
-                                }
+                                treeNode2.ForeColor = System.Drawing.Color.DimGray;
+                                treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.Offline);
                             }
                         }
                     }
