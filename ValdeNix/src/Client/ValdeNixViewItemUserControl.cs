@@ -638,13 +638,13 @@ namespace ValdeNix.Client
 
         private void HandlePreviewRequest(Chat.Client.ChatData struChatData)
         {
-            bool flag = false;
+            bool bFound = false;
             foreach (ValdeNixViewItemUserControl.PoliceInfo current in this.m_lstPoliceInfo)
             {
                 // For SOS_Preview, szData holds the officer ID itself.
                 if (struChatData.szData.Equals(current.szPoliceID))
                 {
-                    flag = true;
+                    bFound = true;
                     // The tab is set directly rather than through fnHandleTabChangedEvent, so
                     // isSelectedPolice is not called on the playback form.
                     this.m_enumCurTab = ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview;
@@ -657,18 +657,18 @@ namespace ValdeNix.Client
                     this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview);
                     foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
-                        foreach (TreeNode treeNode2 in treeNode.Nodes)
+                        foreach (TreeNode policeNode in treeNode.Nodes)
                         {
-                            if (current.szPoliceID.Equals(treeNode2.Name))
+                            if (current.szPoliceID.Equals(policeNode.Name))
                             {
-                                this.PoliceTreeView.SelectedNode = treeNode2;
+                                this.PoliceTreeView.SelectedNode = policeNode;
                             }
                         }
                     }
                     this.m_previewForm.SOSPreviewRequest(current);
                 }
             }
-            if (!flag)
+            if (!bFound)
             {
                 // For an unknown ID, a modal message blocks the UI thread until the user dismisses
                 // it.
@@ -838,7 +838,7 @@ namespace ValdeNix.Client
                         }
                     }
                 }
-                ValdeNixViewItemUserControl.PoliceInfo empty = default(ValdeNixViewItemUserControl.PoliceInfo);
+                ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo = default(ValdeNixViewItemUserControl.PoliceInfo);
                 int index = -1;
                 // There is no break, so with duplicate IDs the last match is used. If the ID is
                 // absent, index stays -1 and RemoveAt throws. The catch then logs the payload and
@@ -848,22 +848,22 @@ namespace ValdeNix.Client
                     if (this.m_lstPoliceInfo[i].szPoliceID.Equals(id))
                     {
                         index = i;
-                        empty = this.m_lstPoliceInfo[i];
+                        struPoliceInfo = this.m_lstPoliceInfo[i];
                     }
                 }
                 this.m_lstPoliceInfo.RemoveAt(index);
-                empty.szGroupName = groupName;
-                this.m_lstPoliceInfo.Add(empty);
+                struPoliceInfo.szGroupName = groupName;
+                this.m_lstPoliceInfo.Add(struPoliceInfo);
                 // The old node has to go, because UpdateAddPoliceToTreeView only adds officers
                 // with no node yet. Without this removal the officer would stay under the previous
                 // group.
                 foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                 {
-                    foreach (TreeNode treeNode2 in treeNode.Nodes)
+                    foreach (TreeNode policeNode in treeNode.Nodes)
                     {
-                        if (treeNode2.Name.Equals(empty.szPoliceID))
+                        if (policeNode.Name.Equals(struPoliceInfo.szPoliceID))
                         {
-                            treeNode2.Remove();
+                            policeNode.Remove();
                             break;
                         }
                     }
@@ -893,16 +893,16 @@ namespace ValdeNix.Client
                 for (int i = 0; i < this.m_lstPoliceInfo.Count; i++)
                 {
                     ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo = this.m_lstPoliceInfo[i];
-                    bool flag = false;
+                    bool bIsInReply = false;
                     foreach (ValdeNixViewItemUserControl.PoliceInfo current in lstPoliceInfo)
                     {
                         if (current.szPoliceID.Equals(struPoliceInfo.szPoliceID))
                         {
                             struPoliceInfo.szChannelInfo = current.szChannelInfo;
-                            flag = true;
+                            bIsInReply = true;
                         }
                     }
-                    if (!flag)
+                    if (!bIsInReply)
                     {
                         EnvironmentManager.Instance.Log("ValdeNix", false, "Remove", struPoliceInfo.szPoliceID, null);
                         this.m_lstPoliceInfo.Remove(struPoliceInfo);
@@ -918,34 +918,34 @@ namespace ValdeNix.Client
                 }
                 // Pass 2 appends officers that are new in the reply, with every field that was
                 // parsed.
-                foreach (ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo2 in lstPoliceInfo)
+                foreach (ValdeNixViewItemUserControl.PoliceInfo struReplyPoliceInfo in lstPoliceInfo)
                 {
-                    bool flag2 = false;
-                    foreach (ValdeNixViewItemUserControl.PoliceInfo current2 in this.m_lstPoliceInfo)
+                    bool bIsKnown = false;
+                    foreach (ValdeNixViewItemUserControl.PoliceInfo current in this.m_lstPoliceInfo)
                     {
-                        if (current2.szPoliceID.Equals(struPoliceInfo2.szPoliceID))
+                        if (current.szPoliceID.Equals(struReplyPoliceInfo.szPoliceID))
                         {
-                            flag2 = true;
+                            bIsKnown = true;
                         }
                     }
-                    if (!flag2)
+                    if (!bIsKnown)
                     {
-                        EnvironmentManager.Instance.Log("ValdeNix", false, "Add", struPoliceInfo2.szPoliceID, null);
-                        this.m_lstPoliceInfo.Add(struPoliceInfo2);
+                        EnvironmentManager.Instance.Log("ValdeNix", false, "Add", struReplyPoliceInfo.szPoliceID, null);
+                        this.m_lstPoliceInfo.Add(struReplyPoliceInfo);
                     }
                 }
                 // Pass 3 gives every officer in the reply the reply's online state. The break
                 // matters because the updated entry is moved to the end of the list.
-                foreach (ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo3 in lstPoliceInfo)
+                foreach (ValdeNixViewItemUserControl.PoliceInfo struReplyPoliceInfo in lstPoliceInfo)
                 {
                     for (int j = 0; j < this.m_lstPoliceInfo.Count; j++)
                     {
-                        if (this.m_lstPoliceInfo[j].szPoliceID.Equals(struPoliceInfo3.szPoliceID))
+                        if (this.m_lstPoliceInfo[j].szPoliceID.Equals(struReplyPoliceInfo.szPoliceID))
                         {
-                            ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo4 = this.m_lstPoliceInfo[j];
-                            this.m_lstPoliceInfo.Remove(struPoliceInfo4);
-                            struPoliceInfo4.bOnline = struPoliceInfo3.bOnline;
-                            this.m_lstPoliceInfo.Add(struPoliceInfo4);
+                            ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo = this.m_lstPoliceInfo[j];
+                            this.m_lstPoliceInfo.Remove(struPoliceInfo);
+                            struPoliceInfo.bOnline = struReplyPoliceInfo.bOnline;
+                            this.m_lstPoliceInfo.Add(struPoliceInfo);
                             break;
                         }
                     }
@@ -1199,31 +1199,31 @@ namespace ValdeNix.Client
                 List<string> list = new List<string>();
                 for (int i = 0; i < this.m_lstGroupName.Count; i++)
                 {
-                    bool flag = true;
+                    bool bIsNew = true;
                     TreeNodeCollection nodes = this.PoliceTreeView.Nodes;
                     for (int j = 0; j < nodes.Count; j++)
                     {
                         TreeNode treeNode = nodes[j];
                         if (treeNode.Name.Equals(this.m_lstGroupName[i]))
                         {
-                            flag = false;
+                            bIsNew = false;
                             break;
                         }
                     }
-                    if (flag)
+                    if (bIsNew)
                     {
                         list.Add(this.m_lstGroupName[i]);
                     }
                 }
                 foreach (string current in list)
                 {
-                    TreeNode treeNode2 = new TreeNode();
-                    treeNode2.Text = current;
+                    TreeNode groupNode = new TreeNode();
+                    groupNode.Text = current;
                     // Name doubles as the key matched against PoliceInfo.szGroupName, so the text
                     // and the key are always the group name.
-                    treeNode2.Name = current;
-                    treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.Close);
-                    this.PoliceTreeView.Nodes.Add(treeNode2);
+                    groupNode.Name = current;
+                    groupNode.ImageIndex = (groupNode.SelectedImageIndex = IconIndexes.Close);
+                    this.PoliceTreeView.Nodes.Add(groupNode);
                 }
             }
             catch (System.Exception ex)
@@ -1241,24 +1241,24 @@ namespace ValdeNix.Client
                 // shift.
                 for (int i = 0; i < this.PoliceTreeView.Nodes.Count; i++)
                 {
-                    bool flag = true;
+                    bool bIsStale = true;
                     TreeNode treeNode = this.PoliceTreeView.Nodes[i];
                     foreach (string current in this.m_lstGroupName)
                     {
                         if (treeNode.Name.Equals(current))
                         {
-                            flag = false;
+                            bIsStale = false;
                             break;
                         }
                     }
-                    if (flag)
+                    if (bIsStale)
                     {
                         list.Add(treeNode);
                     }
                 }
-                foreach (TreeNode current2 in list)
+                foreach (TreeNode staleNode in list)
                 {
-                    this.PoliceTreeView.Nodes.Remove(current2);
+                    this.PoliceTreeView.Nodes.Remove(staleNode);
                 }
             }
             catch (System.Exception ex)
@@ -1277,57 +1277,57 @@ namespace ValdeNix.Client
                 List<ValdeNixViewItemUserControl.PoliceInfo> list = new List<ValdeNixViewItemUserControl.PoliceInfo>();
                 foreach (ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo in lstPoliceInfo)
                 {
-                    bool flag = true;
+                    bool bIsNew = true;
                     foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
-                        foreach (TreeNode treeNode2 in treeNode.Nodes)
+                        foreach (TreeNode policeNode in treeNode.Nodes)
                         {
-                            if (treeNode2.Name.Equals(struPoliceInfo.szPoliceID))
+                            if (policeNode.Name.Equals(struPoliceInfo.szPoliceID))
                             {
-                                flag = false;
+                                bIsNew = false;
                                 break;
                             }
                         }
-                        if (!flag)
+                        if (!bIsNew)
                         {
                             break;
                         }
                     }
-                    if (flag)
+                    if (bIsNew)
                     {
                         list.Add(struPoliceInfo);
                     }
                 }
-                foreach (ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo2 in list)
+                foreach (ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo in list)
                 {
                     // Filters again on the type passed in, on top of the filtering
                     // UpdatePoliceTreeView did on the field. An officer is placed only under
                     // a group node whose Name equals its szGroupName. If no such group node
                     // exists, the officer is not shown at all.
-                    if (type == ValdeNixViewItemUserControl.DisplayPoliceType.All || (struPoliceInfo2.bOnline && type == ValdeNixViewItemUserControl.DisplayPoliceType.Online) || (!struPoliceInfo2.bOnline && type == ValdeNixViewItemUserControl.DisplayPoliceType.Offline) || (struPoliceInfo2.bSOSStatus && type == ValdeNixViewItemUserControl.DisplayPoliceType.SOS))
+                    if (type == ValdeNixViewItemUserControl.DisplayPoliceType.All || (struPoliceInfo.bOnline && type == ValdeNixViewItemUserControl.DisplayPoliceType.Online) || (!struPoliceInfo.bOnline && type == ValdeNixViewItemUserControl.DisplayPoliceType.Offline) || (struPoliceInfo.bSOSStatus && type == ValdeNixViewItemUserControl.DisplayPoliceType.SOS))
                     {
                         for (int i = 0; i < this.PoliceTreeView.Nodes.Count; i++)
                         {
-                            if (this.PoliceTreeView.Nodes[i].Name == struPoliceInfo2.szGroupName)
+                            if (this.PoliceTreeView.Nodes[i].Name == struPoliceInfo.szGroupName)
                             {
-                                TreeNode treeNode3 = new TreeNode();
-                                treeNode3.Text = struPoliceInfo2.szPoliceID + " " + struPoliceInfo2.szPoliceName;
-                                treeNode3.Name = struPoliceInfo2.szPoliceID;
-                                if (struPoliceInfo2.bOnline)
+                                TreeNode policeNode = new TreeNode();
+                                policeNode.Text = struPoliceInfo.szPoliceID + " " + struPoliceInfo.szPoliceName;
+                                policeNode.Name = struPoliceInfo.szPoliceID;
+                                if (struPoliceInfo.bOnline)
                                 {
-                                    treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = IconIndexes.Online);
+                                    policeNode.ImageIndex = (policeNode.SelectedImageIndex = IconIndexes.Online);
                                 }
                                 else
                                 {
-                                    treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = IconIndexes.Offline);
+                                    policeNode.ImageIndex = (policeNode.SelectedImageIndex = IconIndexes.Offline);
                                 }
                                 // The SOS icon wins over the online or offline icon. The
                                 // indexes follow AlarmImageList: 0 alarm, 3 offline, 4 online.
-                                if (struPoliceInfo2.bSOSStatus)
+                                if (struPoliceInfo.bSOSStatus)
                                 {
-                                    treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = IconIndexes.SOS);
+                                    policeNode.ImageIndex = (policeNode.SelectedImageIndex = IconIndexes.SOS);
                                 }
-                                this.PoliceTreeView.Nodes[i].Nodes.Add(treeNode3);
+                                this.PoliceTreeView.Nodes[i].Nodes.Add(policeNode);
                             }
                         }
                     }
@@ -1346,30 +1346,30 @@ namespace ValdeNix.Client
                 List<TreeNode> list = new List<TreeNode>();
                 foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                 {
-                    foreach (TreeNode treeNode2 in treeNode.Nodes)
+                    foreach (TreeNode policeNode in treeNode.Nodes)
                     {
-                        bool flag = true;
+                        bool bIsStale = true;
                         foreach (ValdeNixViewItemUserControl.PoliceInfo current in lstPoliceInfo)
                         {
-                            if (current.szPoliceID.Equals(treeNode2.Name))
+                            if (current.szPoliceID.Equals(policeNode.Name))
                             {
-                                flag = false;
+                                bIsStale = false;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (bIsStale)
                         {
-                            list.Add(treeNode2);
+                            list.Add(policeNode);
                         }
                     }
                 }
                 // Removal waits until the scan is done, because changing Nodes during the foreach
                 // above would throw.
-                foreach (TreeNode current2 in list)
+                foreach (TreeNode staleNode in list)
                 {
-                    foreach (TreeNode treeNode3 in this.PoliceTreeView.Nodes)
+                    foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
-                        treeNode3.Nodes.Remove(current2);
+                        treeNode.Nodes.Remove(staleNode);
                     }
                 }
             }
