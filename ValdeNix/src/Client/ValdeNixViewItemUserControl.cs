@@ -1391,24 +1391,24 @@ namespace ValdeNix.Client
                 {
                     foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
-                        foreach (TreeNode treeNode2 in treeNode.Nodes)
+                        foreach (TreeNode policeNode in treeNode.Nodes)
                         {
-                            if (current.szPoliceID.Equals(treeNode2.Name))
+                            if (current.szPoliceID.Equals(policeNode.Name))
                             {
                                 if (current.bOnline)
                                 {
-                                    treeNode2.ForeColor = System.Drawing.Color.White;
-                                    treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.Online);
+                                    policeNode.ForeColor = System.Drawing.Color.White;
+                                    policeNode.ImageIndex = (policeNode.SelectedImageIndex = IconIndexes.Online);
                                 }
                                 else
                                 {
-                                    treeNode2.ForeColor = System.Drawing.Color.DimGray;
-                                    treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.Offline);
+                                    policeNode.ForeColor = System.Drawing.Color.DimGray;
+                                    policeNode.ImageIndex = (policeNode.SelectedImageIndex = IconIndexes.Offline);
                                 }
                                 if (current.bSOSStatus)
                                 {
-                                    treeNode2.ForeColor = System.Drawing.Color.Red;
-                                    treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.SOS);
+                                    policeNode.ForeColor = System.Drawing.Color.Red;
+                                    policeNode.ImageIndex = (policeNode.SelectedImageIndex = IconIndexes.SOS);
                                 }
                             }
                         }
@@ -1429,12 +1429,12 @@ namespace ValdeNix.Client
                 {
                     foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
-                        foreach (TreeNode treeNode2 in treeNode.Nodes)
+                        foreach (TreeNode policeNode in treeNode.Nodes)
                         {
-                            if (current.szPoliceID.Equals(treeNode2.Name))
+                            if (current.szPoliceID.Equals(policeNode.Name))
                             {
-                                treeNode2.ForeColor = System.Drawing.Color.DimGray;
-                                treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = IconIndexes.Offline);
+                                policeNode.ForeColor = System.Drawing.Color.DimGray;
+                                policeNode.ImageIndex = (policeNode.SelectedImageIndex = IconIndexes.Offline);
                             }
                         }
                     }
@@ -1474,18 +1474,18 @@ namespace ValdeNix.Client
 
         private void UpdateSelectedPoliceNode()
         {
-            bool flag = false;
+            bool bFound = false;
             // A null ID in m_struCurPoliceInfo means no officer is selected.
             if (m_struCurPoliceInfo.szPoliceID != null)
             {
                 foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                 {
-                    foreach (TreeNode treeNode2 in treeNode.Nodes)
+                    foreach (TreeNode policeNode in treeNode.Nodes)
                     {
-                        if (m_struCurPoliceInfo.szPoliceID.Equals(treeNode2.Name))
+                        if (m_struCurPoliceInfo.szPoliceID.Equals(policeNode.Name))
                         {
-                            this.PoliceTreeView.SelectedNode = treeNode2;
-                            flag = true;
+                            this.PoliceTreeView.SelectedNode = policeNode;
+                            bFound = true;
                         }
                     }
                 }
@@ -1493,7 +1493,7 @@ namespace ValdeNix.Client
             // The remembered officer has no node now, but an officer node is still selected. That
             // officer becomes the current one and is pushed to both forms and the map, and the
             // tree selection is then cleared.
-            if (!flag && this.PoliceTreeView.SelectedNode != null && this.PoliceTreeView.SelectedNode.Parent != null)
+            if (!bFound && this.PoliceTreeView.SelectedNode != null && this.PoliceTreeView.SelectedNode.Parent != null)
             {
                 string name = this.PoliceTreeView.SelectedNode.Name;
                 foreach (ValdeNixViewItemUserControl.PoliceInfo current in this.m_lstPoliceInfo)
@@ -1514,14 +1514,14 @@ namespace ValdeNix.Client
         {
             try
             {
-                string text = this.SearchTextBox.Text;
-                text = text.Trim();
-                List<ValdeNixViewItemUserControl.PoliceInfo> list = new List<ValdeNixViewItemUserControl.PoliceInfo>();
+                string szSearchText = this.SearchTextBox.Text;
+                szSearchText = szSearchText.Trim();
+                List<ValdeNixViewItemUserControl.PoliceInfo> lstSearched = new List<ValdeNixViewItemUserControl.PoliceInfo>();
                 // The placeholder counts as an empty search. It must stay identical to the text
                 // used by SearchTextBox_Enter and SearchTextBox_Leave.
-                if (text == "Police Officer Name/ID" || text == "")
+                if (szSearchText == "Police Officer Name/ID" || szSearchText == "")
                 {
-                    list = lstPoliceInfo;
+                    lstSearched = lstPoliceInfo;
                 }
                 else
                 {
@@ -1529,49 +1529,49 @@ namespace ValdeNix.Client
                     {
                         // A case-sensitive, culture-aware substring match on name or ID. For
                         // example, "Li" matches "Lina" but not "lina".
-                        if (0 <= current.szPoliceName.IndexOf(text) || 0 <= current.szPoliceID.IndexOf(text))
+                        if (0 <= current.szPoliceName.IndexOf(szSearchText) || 0 <= current.szPoliceID.IndexOf(szSearchText))
                         {
-                            list.Add(current);
+                            lstSearched.Add(current);
                         }
                     }
                 }
-                List<ValdeNixViewItemUserControl.PoliceInfo> list2 = new List<ValdeNixViewItemUserControl.PoliceInfo>();
+                List<ValdeNixViewItemUserControl.PoliceInfo> lstShown = new List<ValdeNixViewItemUserControl.PoliceInfo>();
                 // Filters on the field, not on the type argument. Callers must set
                 // m_enumCurDisplayPoliceType before calling, otherwise the old filter is applied.
                 switch (m_enumCurDisplayPoliceType)
                 {
                     case ValdeNixViewItemUserControl.DisplayPoliceType.All:
-                        list2 = list;
+                        lstShown = lstSearched;
                         break;
                     case ValdeNixViewItemUserControl.DisplayPoliceType.Online:
                         {
-                            foreach (ValdeNixViewItemUserControl.PoliceInfo current2 in list)
+                            foreach (ValdeNixViewItemUserControl.PoliceInfo current in lstSearched)
                             {
-                                if (current2.bOnline)
+                                if (current.bOnline)
                                 {
-                                    list2.Add(current2);
+                                    lstShown.Add(current);
                                 }
                             }
                             break;
                         }
                     case ValdeNixViewItemUserControl.DisplayPoliceType.Offline:
                         {
-                            foreach (ValdeNixViewItemUserControl.PoliceInfo current3 in list)
+                            foreach (ValdeNixViewItemUserControl.PoliceInfo current in lstSearched)
                             {
-                                if (!current3.bOnline)
+                                if (!current.bOnline)
                                 {
-                                    list2.Add(current3);
+                                    lstShown.Add(current);
                                 }
                             }
                             break;
                         }
                     case ValdeNixViewItemUserControl.DisplayPoliceType.SOS:
                         {
-                            foreach (ValdeNixViewItemUserControl.PoliceInfo current4 in list)
+                            foreach (ValdeNixViewItemUserControl.PoliceInfo current in lstSearched)
                             {
-                                if (current4.bSOSStatus)
+                                if (current.bSOSStatus)
                                 {
-                                    list2.Add(current4);
+                                    lstShown.Add(current);
                                 }
                             }
                             break;
@@ -1581,23 +1581,23 @@ namespace ValdeNix.Client
                 // the status filter computed above.
                 if (enumCurTab == ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Playback)
                 {
-                    list2 = lstPoliceInfo;
+                    lstShown = lstPoliceInfo;
                 }
                 // Groups are synced before officers, because officers attach only to group nodes
                 // that already exist. Dropping a stale group also drops its officer nodes.
                 this.UpdateAddGroupToTreeView();
                 this.UpdateDelGroupToTreeView();
-                this.UpdateAddPoliceToTreeView(list2, type);
-                this.UpdateDelPoliceToTreeView(list2);
+                this.UpdateAddPoliceToTreeView(lstShown, type);
+                this.UpdateDelPoliceToTreeView(lstShown);
                 if (enumCurTab == ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Playback)
                 {
                     // Playback draws every officer grey with the offline icon, whatever the
                     // officer's real state.
-                    this.UpdatePlaybackStatusToTreeView(list2);
+                    this.UpdatePlaybackStatusToTreeView(lstShown);
                 }
                 else
                 {
-                    this.UpdateStatusToTreeView(list2);
+                    this.UpdateStatusToTreeView(lstShown);
                 }
                 // Restores the group folder icons after nodes were added or removed.
                 this.UpdateGroupStatus();
@@ -1679,13 +1679,13 @@ namespace ValdeNix.Client
         {
             if (struPoliceInfo.bOnline)
             {
-                double num = 0.0;
-                double num2 = 0.0;
-                if (!this.ConvertGPS(struPoliceInfo.struGPSInfo, ref num, ref num2))
+                double dLongitude = 0.0;
+                double dLatitude = 0.0;
+                if (!this.ConvertGPS(struPoliceInfo.struGPSInfo, ref dLongitude, ref dLatitude))
                 {
                     return;
                 }
-                this.m_previewForm.updateMarker(num2, num, struPoliceInfo.szPoliceID);
+                this.m_previewForm.updateMarker(dLatitude, dLongitude, struPoliceInfo.szPoliceID);
             }
         }
 
@@ -1701,21 +1701,21 @@ namespace ValdeNix.Client
                 {
                     if (current.bOnline)
                     {
-                        double num = 0.0;
-                        double num2 = 0.0;
-                        if (this.ConvertGPS(current.struGPSInfo, ref num, ref num2))
+                        double dLongitude = 0.0;
+                        double dLatitude = 0.0;
+                        if (this.ConvertGPS(current.struGPSInfo, ref dLongitude, ref dLatitude))
                         {
                             if (this.m_struCurPoliceInfo.szPoliceID != null && this.m_struCurPoliceInfo.szPoliceID.Equals(current.szPoliceID))
                             {
-                                this.m_previewForm.AddSelectedMarker(num2, num, current.szPoliceID);
+                                this.m_previewForm.AddSelectedMarker(dLatitude, dLongitude, current.szPoliceID);
                             }
                             else if (current.bSOSStatus)
                             {
-                                this.m_previewForm.AddSOSMarker(num2, num, current.szPoliceID);
+                                this.m_previewForm.AddSOSMarker(dLatitude, dLongitude, current.szPoliceID);
                             }
                             else
                             {
-                                this.m_previewForm.AddMarker(num2, num, current.szPoliceID);
+                                this.m_previewForm.AddMarker(dLatitude, dLongitude, current.szPoliceID);
                             }
                         }
                     }
@@ -1757,32 +1757,32 @@ namespace ValdeNix.Client
                 }
                 else
                 {
-                    double d = 0.0;
-                    double d2 = 0.0;
-                    double d3 = 0.0;
-                    this.ParseGPS(struGPSInfo.dwLongitude, ref d, ref d2, ref d3);
-                    double d4 = 0.0;
-                    double d5 = 0.0;
-                    double d6 = 0.0;
-                    this.ParseGPS(struGPSInfo.dwLatitude, ref d4, ref d5, ref d6);
+                    double dLongitudeDegree = 0.0;
+                    double dLongitudeMinute = 0.0;
+                    double dLongitudeSecond = 0.0;
+                    this.ParseGPS(struGPSInfo.dwLongitude, ref dLongitudeDegree, ref dLongitudeMinute, ref dLongitudeSecond);
+                    double dLatitudeDegree = 0.0;
+                    double dLatitudeMinute = 0.0;
+                    double dLatitudeSecond = 0.0;
+                    this.ParseGPS(struGPSInfo.dwLatitude, ref dLatitudeDegree, ref dLatitudeMinute, ref dLatitudeSecond);
                     // Any longitude type other than "E" is taken as west and made negative. In the
-                    // same way, any latitude type other than "N" is taken as south. With d = 40.5
+                    // same way, any latitude type other than "N" is taken as south. With 40.5 degrees
                     // and zero minutes and seconds, "E" yields 40.5 and "W" yields -40.5.
                     if (struGPSInfo.szLongitudeType.Equals("E"))
                     {
-                        dwLongitude = d + (d2 / 60.0) + (d3 / 60.0 / 60.0);
+                        dwLongitude = dLongitudeDegree + (dLongitudeMinute / 60.0) + (dLongitudeSecond / 60.0 / 60.0);
                     }
                     else
                     {
-                        dwLongitude = -(d + (d2 / 60.0) + (d3 / 60.0 / 60.0));
+                        dwLongitude = -(dLongitudeDegree + (dLongitudeMinute / 60.0) + (dLongitudeSecond / 60.0 / 60.0));
                     }
                     if (struGPSInfo.szLatitudeType.Equals("N"))
                     {
-                        dwLatitude = d4 + (d5 / 60.0) + (d6 / 60.0 / 60.0);
+                        dwLatitude = dLatitudeDegree + (dLatitudeMinute / 60.0) + (dLatitudeSecond / 60.0 / 60.0);
                     }
                     else
                     {
-                        dwLatitude = -(d4 + (d5 / 60.0) + (d6 / 60.0 / 60.0));
+                        dwLatitude = -(dLatitudeDegree + (dLatitudeMinute / 60.0) + (dLatitudeSecond / 60.0 / 60.0));
                     }
                     result = true;
                 }
@@ -1809,34 +1809,34 @@ namespace ValdeNix.Client
         {
             // The column at index 3 takes whatever width is left after the first three, but never
             // less than 100. For example, a width of 800 with 500 used by the others gives 300.
-            int num = base.Width - this.dataGridView1.Columns[0].Width - this.dataGridView1.Columns[1].Width - this.dataGridView1.Columns[2].Width;
-            if (num < 100)
+            int iLastColumnWidth = base.Width - this.dataGridView1.Columns[0].Width - this.dataGridView1.Columns[1].Width - this.dataGridView1.Columns[2].Width;
+            if (iLastColumnWidth < 100)
             {
                 this.dataGridView1.Columns[3].Width = 100;
                 return;
             }
-            this.dataGridView1.Columns[3].Width = num;
+            this.dataGridView1.Columns[3].Width = iLastColumnWidth;
         }
 
         private void UpdateSOSImageAndLabel()
         {
             // Counts officers currently flagged SOS, not the number of SOS events received.
-            int num = 0;
+            int iSOSCount = 0;
             foreach (ValdeNixViewItemUserControl.PoliceInfo current in this.m_lstPoliceInfo)
             {
                 if (current.bSOSStatus)
                 {
-                    num++;
+                    iSOSCount++;
                 }
             }
-            if (num == 0)
+            if (iSOSCount == 0)
             {
                 this.SOSPictureBox.Image = null;
                 this.SOSCountLabel.Text = null;
                 return;
             }
             this.SOSPictureBox.Image = Resource.icon_alarm_24;
-            this.SOSCountLabel.Text = num.ToString();
+            this.SOSCountLabel.Text = iSOSCount.ToString();
         }
 
         private void FilterBtn_Click(object sender, EventArgs e)
@@ -1897,32 +1897,32 @@ namespace ValdeNix.Client
                     }
                 case ValdeNixViewItemUserControl.DisplayPoliceType.Offline:
                     {
-                        List<ValdeNixViewItemUserControl.PoliceInfo> list2 = new List<ValdeNixViewItemUserControl.PoliceInfo>();
-                        foreach (ValdeNixViewItemUserControl.PoliceInfo current2 in this.m_lstPoliceInfo)
+                        List<ValdeNixViewItemUserControl.PoliceInfo> list = new List<ValdeNixViewItemUserControl.PoliceInfo>();
+                        foreach (ValdeNixViewItemUserControl.PoliceInfo current in this.m_lstPoliceInfo)
                         {
-                            if (!current2.bOnline)
+                            if (!current.bOnline)
                             {
-                                list2.Add(current2);
+                                list.Add(current);
                             }
                         }
                         this.m_enumCurDisplayPoliceType = ValdeNixViewItemUserControl.DisplayPoliceType.Offline;
                         this.PoliceTypeLabel.Text = "Police Officer Off Duty";
-                        this.UpdatePoliceTreeView(list2, ValdeNixViewItemUserControl.DisplayPoliceType.Offline, this.m_enumCurTab);
+                        this.UpdatePoliceTreeView(list, ValdeNixViewItemUserControl.DisplayPoliceType.Offline, this.m_enumCurTab);
                         return;
                     }
                 case ValdeNixViewItemUserControl.DisplayPoliceType.SOS:
                     {
-                        List<ValdeNixViewItemUserControl.PoliceInfo> list3 = new List<ValdeNixViewItemUserControl.PoliceInfo>();
-                        foreach (ValdeNixViewItemUserControl.PoliceInfo current3 in this.m_lstPoliceInfo)
+                        List<ValdeNixViewItemUserControl.PoliceInfo> list = new List<ValdeNixViewItemUserControl.PoliceInfo>();
+                        foreach (ValdeNixViewItemUserControl.PoliceInfo current in this.m_lstPoliceInfo)
                         {
-                            if (current3.bSOSStatus)
+                            if (current.bSOSStatus)
                             {
-                                list3.Add(current3);
+                                list.Add(current);
                             }
                         }
                         this.m_enumCurDisplayPoliceType = ValdeNixViewItemUserControl.DisplayPoliceType.SOS;
                         this.PoliceTypeLabel.Text = "Police SOS";
-                        this.UpdatePoliceTreeView(list3, ValdeNixViewItemUserControl.DisplayPoliceType.SOS, this.m_enumCurTab);
+                        this.UpdatePoliceTreeView(list, ValdeNixViewItemUserControl.DisplayPoliceType.SOS, this.m_enumCurTab);
                         return;
                     }
                 default:
@@ -2006,10 +2006,10 @@ namespace ValdeNix.Client
             if (e.Button == MouseButtons.Left && nodeAt.Parent != null && e.X < nodeAt.Bounds.X && e.X > nodeAt.Parent.Bounds.X)
             {
                 this.PoliceTreeView.SelectedNode = nodeAt;
-                ValdeNixViewItemUserControl.PoliceInfo empty = default(ValdeNixViewItemUserControl.PoliceInfo);
-                if (this.GetPoliceInfoByID(nodeAt.Name, ref empty) && empty.bSOSStatus)
+                ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo = default(ValdeNixViewItemUserControl.PoliceInfo);
+                if (this.GetPoliceInfoByID(nodeAt.Name, ref struPoliceInfo) && struPoliceInfo.bSOSStatus)
                 {
-                    this.SOSRelease(empty.szPoliceID);
+                    this.SOSRelease(struPoliceInfo.szPoliceID);
                 }
             }
             // A click on a group clears the current officer in both forms and on the map, then
