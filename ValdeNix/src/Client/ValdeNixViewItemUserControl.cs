@@ -1176,19 +1176,17 @@ namespace ValdeNix.Client
 
         private void ShowAlarmWindow()
         {
-            int num = base.Size.Height;
             // The division happens first, in integers. A height of 600 gives 600 / 3 * 2 = 400,
             // and a height of 100 gives 66.
-            this.splitContainer1.SplitterDistance = num / 3 * 2;
+            this.splitContainer1.SplitterDistance = base.Size.Height / 3 * 2;
             this.m_enumAlarmWindowsStatus = ValdeNixViewItemUserControl.CurrentAlarmWindowsStatus.Open;
         }
 
         private void HideAlarmWindow()
         {
-            int num = base.Size.Height;
             // Leaves 35 pixels for the lower panel with the event button. A height of 600 puts the
             // splitter at 565.
-            this.splitContainer1.SplitterDistance = num - 35;
+            this.splitContainer1.SplitterDistance = base.Size.Height - 35;
             this.m_enumAlarmWindowsStatus = ValdeNixViewItemUserControl.CurrentAlarmWindowsStatus.Close;
         }
 
