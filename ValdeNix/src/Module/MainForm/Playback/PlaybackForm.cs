@@ -148,7 +148,7 @@ namespace ValdeNix.Module.MainForm.Playback
         bool m_bIsCloseCurVideoSource = false;
         void JPEGRecvThread()
         {
-            object m_cs = null;
+            object lockObject = null;
             bool bIsErrorHappened = false;
             while (!m_bExitRecvThread)
             {
@@ -184,12 +184,12 @@ namespace ValdeNix.Module.MainForm.Playback
                         // the sequence. In that case playback starts at the timeline position.
                         if (m_enumPlayMode == "Forward")
                         {
-                            bool m_bgetKeyFlag = false;
+                            bool lockTaken = false;
                             try
                             {
                                 // m_csObj guards m_bIsTimeLineInVideo, which UpdateCurVideoInfo
                                 // writes on the UI thread while this worker reads it.
-                                Monitor.Enter(m_cs = m_csObj, ref m_bgetKeyFlag);
+                                Monitor.Enter(lockObject = m_csObj, ref lockTaken);
                                 if (m_newVideoStartTime != DateTime.MinValue)
                                 {
                                     if (m_bIsTimeLineInVideo == true)
@@ -208,17 +208,17 @@ namespace ValdeNix.Module.MainForm.Playback
                             }
                             finally
                             {
-                                if (m_bgetKeyFlag)
-                                    Monitor.Exit(m_cs);
+                                if (lockTaken)
+                                    Monitor.Exit(lockObject);
                             }
                             
                         }
                         else if (m_enumPlayMode == "Reverse")
                         {
-                            bool m_bgetKeyFlag = false;
+                            bool lockTaken = false;
                             try
                             {
-                                Monitor.Enter(m_cs = m_csObj, ref m_bgetKeyFlag);
+                                Monitor.Enter(lockObject = m_csObj, ref lockTaken);
                                 if (m_newVideoEndTime != DateTime.MinValue)
                                 {
                                     if (m_bIsTimeLineInVideo == true)
@@ -235,8 +235,8 @@ namespace ValdeNix.Module.MainForm.Playback
                             }
                             finally
                             {
-                                if (m_bgetKeyFlag)
-                                    Monitor.Exit(m_cs);
+                                if (lockTaken)
+                                    Monitor.Exit(lockObject);
                             }
                         }
                         if (jpegData != null)
@@ -575,11 +575,11 @@ namespace ValdeNix.Module.MainForm.Playback
                 // Default start is the chosen sequence's start. It is replaced by the timeline
                 // time when the timeline lies inside that sequence.
                 DateTime needToGotoTime = m_newVideoStartTime.ToUniversalTime();
-                bool m_bgetKeyFlag = false;
-                object m_cs = null;
+                bool lockTaken = false;
+                object lockObject = null;
                 try
                 {
-                    Monitor.Enter(m_cs = m_csObj, ref m_bgetKeyFlag);
+                    Monitor.Enter(lockObject = m_csObj, ref lockTaken);
                     if (m_bIsTimeLineInVideo == true)
                     {
                         needToGotoTime = m_objTimeLineUserControl.GetTimeLineTime().ToUniversalTime();
@@ -587,8 +587,8 @@ namespace ValdeNix.Module.MainForm.Playback
                 }
                 finally
                 {
-                    if (m_bgetKeyFlag)
-                        Monitor.Exit(m_cs);
+                    if (lockTaken)
+                        Monitor.Exit(lockObject);
                 }
                 // Goto is sent before the play command, so playback begins at the chosen time
                 // rather than wherever the controller was.
@@ -620,11 +620,11 @@ namespace ValdeNix.Module.MainForm.Playback
                 // Reverse defaults to the sequence end, so playback runs back through the whole
                 // sequence.
                 DateTime needToGotoTime = m_newVideoEndTime.ToUniversalTime();
-                bool m_bgetKeyFlag = false;
-                object m_cs = null;
+                bool lockTaken = false;
+                object lockObject = null;
                 try
                 {
-                    Monitor.Enter(m_cs = m_csObj, ref m_bgetKeyFlag);
+                    Monitor.Enter(lockObject = m_csObj, ref lockTaken);
                     if (m_bIsTimeLineInVideo == true)
                     {
                         needToGotoTime = m_objTimeLineUserControl.GetTimeLineTime().ToUniversalTime();
@@ -632,8 +632,8 @@ namespace ValdeNix.Module.MainForm.Playback
                 }
                 finally
                 {
-                    if (m_bgetKeyFlag)
-                        Monitor.Exit(m_cs);
+                    if (lockTaken)
+                        Monitor.Exit(lockObject);
                 }
                 PlaybackCommandData pcd = new PlaybackCommandData();
                 pcd.Command = "Goto";
@@ -743,17 +743,17 @@ namespace ValdeNix.Module.MainForm.Playback
                         if (val1.Ticks >= serverTime.Ticks)
                         {
 
-                            bool m_bgetKeyFlag = false;
-                            object m_cs = null;
+                            bool lockTaken = false;
+                            object lockObject = null;
                             try
                             {
-                                Monitor.Enter(m_cs = m_csObj, ref m_bgetKeyFlag);
+                                Monitor.Enter(lockObject = m_csObj, ref lockTaken);
                                 m_bIsTimeLineInVideo = true;
                             }
                             finally
                             {
-                                if (m_bgetKeyFlag)
-                                    Monitor.Exit(m_cs);
+                                if (lockTaken)
+                                    Monitor.Exit(lockObject);
                             }
                             nCurVideoIndex = j;
                         }
@@ -807,17 +807,17 @@ namespace ValdeNix.Module.MainForm.Playback
                         if (val1.Ticks >= serverTime.Ticks)
                         {
 
-                            bool m_bgetKeyFlag = false;
-                            object m_cs = null;
+                            bool lockTaken = false;
+                            object lockObject = null;
                             try
                             {
-                                Monitor.Enter(m_cs = m_csObj, ref m_bgetKeyFlag);
+                                Monitor.Enter(lockObject = m_csObj, ref lockTaken);
                                 m_bIsTimeLineInVideo = true;
                             }
                             finally
                             {
-                                if (m_bgetKeyFlag)
-                                    Monitor.Exit(m_cs);
+                                if (lockTaken)
+                                    Monitor.Exit(lockObject);
                             }
                             nCurVideoIndex = j;
                         }
