@@ -721,8 +721,8 @@ namespace ValdeNix.Module.MainForm.Playback
                 // First pass takes the nearest sequence starting strictly after the timeline time.
                 for (int j = 0; j < sequenceDatas.Count; ++j)
                 {
-                    DateTime val = sequenceDatas[j].EventSequence.StartDateTime;
-                    if (val.Ticks > serverTime.Ticks)
+                    DateTime startTime = sequenceDatas[j].EventSequence.StartDateTime;
+                    if (startTime.Ticks > serverTime.Ticks)
                     {
                         TimeSpan startTimeSpan = sequenceDatas[j].EventSequence.StartDateTime - serverTime;
                         if (startTimeSpan < minTimeSpan)
@@ -736,11 +736,11 @@ namespace ValdeNix.Module.MainForm.Playback
                 // both ends inclusive. If several contain it, the last one in the list wins.
                 for (int j = 0; j < sequenceDatas.Count; ++j)
                 {
-                    DateTime val = sequenceDatas[j].EventSequence.StartDateTime;
-                    if (val.Ticks <= serverTime.Ticks)
+                    DateTime startTime = sequenceDatas[j].EventSequence.StartDateTime;
+                    if (startTime.Ticks <= serverTime.Ticks)
                     {
-                        DateTime val1 = sequenceDatas[j].EventSequence.EndDateTime;
-                        if (val1.Ticks >= serverTime.Ticks)
+                        DateTime endTime = sequenceDatas[j].EventSequence.EndDateTime;
+                        if (endTime.Ticks >= serverTime.Ticks)
                         {
 
                             bool lockTaken = false;
@@ -785,8 +785,8 @@ namespace ValdeNix.Module.MainForm.Playback
                 // First pass takes the nearest sequence ending strictly before the timeline time.
                 for (int j = 0; j < sequenceDatas.Count; ++j)
                 {
-                    DateTime val = sequenceDatas[j].EventSequence.EndDateTime;
-                    if (val.Ticks < serverTime.Ticks)
+                    DateTime endTime = sequenceDatas[j].EventSequence.EndDateTime;
+                    if (endTime.Ticks < serverTime.Ticks)
                     {
                         TimeSpan startTimeSpan = serverTime - sequenceDatas[j].EventSequence.EndDateTime;
                         if (startTimeSpan < minTimeSpan)
@@ -800,11 +800,11 @@ namespace ValdeNix.Module.MainForm.Playback
                 // earlier one, and playback then starts from the timeline.
                 for (int j = 0; j < sequenceDatas.Count; ++j)
                 {
-                    DateTime val = sequenceDatas[j].EventSequence.StartDateTime;
-                    if (val.Ticks <= serverTime.Ticks)
+                    DateTime startTime = sequenceDatas[j].EventSequence.StartDateTime;
+                    if (startTime.Ticks <= serverTime.Ticks)
                     {
-                        DateTime val1 = sequenceDatas[j].EventSequence.EndDateTime;
-                        if (val1.Ticks >= serverTime.Ticks)
+                        DateTime endTime = sequenceDatas[j].EventSequence.EndDateTime;
+                        if (endTime.Ticks >= serverTime.Ticks)
                         {
 
                             bool lockTaken = false;
