@@ -506,7 +506,7 @@ namespace ValdeNix.Client
                     }
                     UpdatePoliceTreeView(m_lstPoliceInfo, m_enumCurDisplayPoliceType, m_enumCurTab);
                     AddAlarmListView(struAlarmInfo);
-                    UpdateGoogleMapMarker();
+                    UpdateMapMarker();
                     UpdateSOSImageAndLabel();
                     // iIndex is this alarm's position in m_lstSOSInfo, taken before the Add.
                     struAlarmInfo.iIndex = m_lstSOSInfo.Count;
@@ -569,7 +569,7 @@ namespace ValdeNix.Client
                         m_previewForm.setZoom();
                         this.m_bIsFirstGPSUpload = false;
                     }
-                    UpdateGoogleMapMarker();
+                    UpdateMapMarker();
                     AddAlarmListView(struAlarmInfo);
                     m_lstAlarmInfo.Insert(0, struAlarmInfo);
                 }
@@ -951,7 +951,7 @@ namespace ValdeNix.Client
                     }
                 }
                 this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
-                this.UpdateGoogleMapMarker();
+                this.UpdateMapMarker();
             }
             finally
             {
@@ -1502,7 +1502,7 @@ namespace ValdeNix.Client
                         this.PoliceTreeView.SelectedNode = null ;
                         this.m_previewForm.SetCurSelectedPoliceInfo(this.m_struCurPoliceInfo);
                         this.m_playbackForm.SetCurSelectedPoliceInfo(this.m_struCurPoliceInfo);
-                        this.UpdateGoogleMapMarker();
+                        this.UpdateMapMarker();
                     }
                 }
             }
@@ -1687,7 +1687,7 @@ namespace ValdeNix.Client
             }
         }
 
-        private void UpdateGoogleMapMarker()
+        private void UpdateMapMarker()
         {
             try
             {
@@ -1722,7 +1722,7 @@ namespace ValdeNix.Client
             }
             catch (System.Exception ex)
             {
-                EnvironmentManager.Instance.Log("ValdeNix", true, "UpdateGoogleMapMarker", ex.Message, null);
+                EnvironmentManager.Instance.Log("ValdeNix", true, "UpdateMapMarker", ex.Message, null);
             }
         }
 
@@ -1739,7 +1739,7 @@ namespace ValdeNix.Client
 
         /// <summary>
         /// Outputs decimal degrees, longitude in the first ref and latitude in the second. The
-        /// marker calls in UpdateGoogleMapMarker pass the second output, latitude, as their first
+        /// marker calls in UpdateMapMarker pass the second output, latitude, as their first
         /// argument.
         /// </summary>
         private bool ConvertGPS(ValdeNixViewItemUserControl.GPSInfo struGPSInfo, ref double dwLongitude, ref double dwLatitude)
@@ -1958,7 +1958,7 @@ namespace ValdeNix.Client
             }
             this.UpdateSOSImageAndLabel();
             this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
-            this.UpdateGoogleMapMarker();
+            this.UpdateMapMarker();
         }
 
         private void PoliceTreeView_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
@@ -1995,7 +1995,7 @@ namespace ValdeNix.Client
                     this.m_struCurPoliceInfo = struPoliceInfo;
                     this.m_previewForm.SetCurSelectedPoliceInfo(struPoliceInfo);
                     this.m_playbackForm.SetCurSelectedPoliceInfo(struPoliceInfo);
-                    this.UpdateGoogleMapMarker();
+                    this.UpdateMapMarker();
                 }
             }
             // A left click between the parent's left edge and the start of the node's text
@@ -2017,7 +2017,7 @@ namespace ValdeNix.Client
                 this.m_struCurPoliceInfo = default(ValdeNixViewItemUserControl.PoliceInfo);
                 this.m_previewForm.SetCurSelectedPoliceInfo(default(ValdeNixViewItemUserControl.PoliceInfo));
                 this.m_playbackForm.SetCurSelectedPoliceInfo(default(ValdeNixViewItemUserControl.PoliceInfo));
-                this.UpdateGoogleMapMarker();
+                this.UpdateMapMarker();
                 this.m_playbackForm.isSelectedPolice();
                 if (nodeAt.Nodes.Count == 0 || nodeAt.IsExpanded)
                 {
