@@ -35,7 +35,7 @@ namespace ValdeNix.Client
         private ValdeNixViewItemUserControl.DisplayPoliceType m_enumCurDisplayPoliceType = ValdeNixViewItemUserControl.DisplayPoliceType.Online;
         private PreviewForm m_previewForm = new PreviewForm();
 
-        private PlaybackForm1 m_playbackForm = new PlaybackForm1();
+        private PlaybackForm m_playbackForm = new PlaybackForm();
 
         /// <summary>
         /// Newest first, because entries are inserted at index 0.
@@ -166,7 +166,7 @@ namespace ValdeNix.Client
                 // This only sends the requests. Groups and officers arrive later as chat replies,
                 // so the tree built on the next line reflects whatever the lists hold right now.
                 this.UpdatePoliceListFromService();
-                this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+                this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
                 this.SearchTextBox.ForeColor = System.Drawing.Color.DarkGray;
                 // Assigning Text raises TextChanged, which rebuilds the tree once more under
                 // m_csPoliceLock.
@@ -185,13 +185,13 @@ namespace ValdeNix.Client
         {
             // The receiver handle is kept so Close can unregister it. Init and Close must stay
             // paired.
-            this._themeChangedReceiver = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(new VideoOS.Platform.MessageReceiver(this.ThemeChangedIndicationHandler), (VideoOS.Platform.Messaging.MessageFilter)new VideoOS.Platform.Messaging.MessageIdFilter(VideoOS.Platform.Messaging.MessageId.SmartClient.ThemeChangedIndication));
+            this._themeChangedReceiver = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(new VideoOS.Platform.MessageReceiver(this.ThemeChangedIndicationHandler), new VideoOS.Platform.Messaging.MessageIdFilter(VideoOS.Platform.Messaging.MessageId.SmartClient.ThemeChangedIndication));
         }
 
         private void RemoveApplicationEventListeners()
         {
             VideoOS.Platform.EnvironmentManager.Instance.UnRegisterReceiver(this._themeChangedReceiver);
-            this._themeChangedReceiver = (object)null;
+            this._themeChangedReceiver = null;
         }
 
         public override void Init()
@@ -246,7 +246,7 @@ namespace ValdeNix.Client
             // Assigns the base class's current selection state again, so its setter runs after a
             // theme change.
             this.Selected = this._selected;
-            return (object)null;
+            return null;
         }
 
         public override bool Maximizable
@@ -345,14 +345,14 @@ namespace ValdeNix.Client
             if (enumCurTab == ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview)
             {
                 ShowPreviewWindow();
-                UpdatePoliceTreeView2(m_lstPoliceInfo, m_enumCurDisplayPoliceType, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview);
+                UpdatePoliceTreeView(m_lstPoliceInfo, m_enumCurDisplayPoliceType, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview);
             }
             else
             {
                 // ShowPlaybackWindow switches the filter to All and hides the filter button.
                 // Returning to Preview keeps All rather than the earlier filter.
                 ShowPlaybackWindow();
-                UpdatePoliceTreeView2(m_lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType.All, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Playback);
+                UpdatePoliceTreeView(m_lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType.All, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Playback);
                 m_playbackForm.isSelectedPolice();
             }
         }
@@ -473,8 +473,8 @@ namespace ValdeNix.Client
                     // body. If no officer has that ID, szPoliceName stays null and the event row
                     // shows only the ID.
                     struAlarmInfo.szPoliceID = struChatData.szIp;
-                    struAlarmInfo.szTime = ((object) jObject["EventNotificationAlert"]["dateTime"]).ToString();
-                    struAlarmInfo.szDescription = ((object) jObject["EventNotificationAlert"]["eventDescription"]).ToString();
+                    struAlarmInfo.szTime = jObject["EventNotificationAlert"]["dateTime"].ToString();
+                    struAlarmInfo.szDescription = jObject["EventNotificationAlert"]["eventDescription"].ToString();
                     struAlarmInfo.enumAlarmType = ValdeNixViewItemUserControl.AlarmType.SOS;
                     struAlarmInfo.szAlarmTypeDescription = "SOS";
                     for (int i = 0; i < this.m_lstPoliceInfo.Count; i++)
@@ -504,9 +504,9 @@ namespace ValdeNix.Client
                             }
                         }
                     }
-                    UpdatePoliceTreeView2(m_lstPoliceInfo, m_enumCurDisplayPoliceType, m_enumCurTab);
+                    UpdatePoliceTreeView(m_lstPoliceInfo, m_enumCurDisplayPoliceType, m_enumCurTab);
                     AddAlarmListView(struAlarmInfo);
-                    UpdateGoogleMapMarker();
+                    UpdateMapMarker();
                     UpdateSOSImageAndLabel();
                     // iIndex is this alarm's position in m_lstSOSInfo, taken before the Add.
                     struAlarmInfo.iIndex = m_lstSOSInfo.Count;
@@ -536,15 +536,15 @@ namespace ValdeNix.Client
                     JObject body = (JObject) JsonConvert.DeserializeObject(struChatData.szData);
                     ValdeNixViewItemUserControl.AlarmInfo struAlarmInfo = default(ValdeNixViewItemUserControl.AlarmInfo);
                     struAlarmInfo.szPoliceID = struChatData.szIp;
-                    struAlarmInfo.szTime = ((object) body["EventNotificationAlert"]["dateTime"]).ToString();
-                    struAlarmInfo.szDescription = ((object) body["EventNotificationAlert"]["eventDescription"]).ToString();
-                    struAlarmInfo.struGPSInfo.szLongitudeType = ((object) body["EventNotificationAlert"]["GPS"]["divisionEW"]).ToString();
+                    struAlarmInfo.szTime = body["EventNotificationAlert"]["dateTime"].ToString();
+                    struAlarmInfo.szDescription = body["EventNotificationAlert"]["eventDescription"].ToString();
+                    struAlarmInfo.struGPSInfo.szLongitudeType = body["EventNotificationAlert"]["GPS"]["divisionEW"].ToString();
                     // Coordinates must be whole numbers in the text. A fractional or out-of-range
                     // value makes Convert.ToInt32 throw, and the catch then drops the whole event
                     // after logging it.
-                    struAlarmInfo.struGPSInfo.dwLongitude = System.Convert.ToInt32(((object) body["EventNotificationAlert"]["GPS"]["longitude"]).ToString());
-                    struAlarmInfo.struGPSInfo.szLatitudeType = ((object) body["EventNotificationAlert"]["GPS"]["divisionNS"]).ToString();
-                    struAlarmInfo.struGPSInfo.dwLatitude = System.Convert.ToInt32(((object) body["EventNotificationAlert"]["GPS"]["latitude"]).ToString());
+                    struAlarmInfo.struGPSInfo.dwLongitude = System.Convert.ToInt32(body["EventNotificationAlert"]["GPS"]["longitude"].ToString());
+                    struAlarmInfo.struGPSInfo.szLatitudeType = body["EventNotificationAlert"]["GPS"]["divisionNS"].ToString();
+                    struAlarmInfo.struGPSInfo.dwLatitude = System.Convert.ToInt32(body["EventNotificationAlert"]["GPS"]["latitude"].ToString());
                     struAlarmInfo.enumAlarmType = ValdeNixViewItemUserControl.AlarmType.GPS;
                     struAlarmInfo.szAlarmTypeDescription = "GPS";
                     ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo = default(ValdeNixViewItemUserControl.PoliceInfo);
@@ -569,7 +569,7 @@ namespace ValdeNix.Client
                         m_previewForm.setZoom();
                         this.m_bIsFirstGPSUpload = false;
                     }
-                    UpdateGoogleMapMarker();
+                    UpdateMapMarker();
                     AddAlarmListView(struAlarmInfo);
                     m_lstAlarmInfo.Insert(0, struAlarmInfo);
                 }
@@ -591,11 +591,11 @@ namespace ValdeNix.Client
                     JObject jObject = (JObject) JsonConvert.DeserializeObject(struChatData.szData);
                     // The nested object is serialised back to text and parsed again, so the fields
                     // below are read directly from EventNotificationAlert.
-                    jObject = (JObject) JsonConvert.DeserializeObject(((object) jObject["EventNotificationAlert"]).ToString());
+                    jObject = (JObject) JsonConvert.DeserializeObject(jObject["EventNotificationAlert"].ToString());
                     ValdeNixViewItemUserControl.AlarmInfo struAlarmInfo = default(ValdeNixViewItemUserControl.AlarmInfo);
                     struAlarmInfo.szPoliceID = struChatData.szIp;
-                    struAlarmInfo.szTime = ((object) jObject["dateTime"]).ToString();
-                    struAlarmInfo.szDescription = ((object) jObject["eventDescription"]).ToString();
+                    struAlarmInfo.szTime = jObject["dateTime"].ToString();
+                    struAlarmInfo.szDescription = jObject["eventDescription"].ToString();
                     struAlarmInfo.enumAlarmType = ValdeNixViewItemUserControl.AlarmType.Online;
                     struAlarmInfo.szAlarmTypeDescription = "Online";
                     for (int i = 0; i < m_lstPoliceInfo.Count; i++)
@@ -623,7 +623,7 @@ namespace ValdeNix.Client
                             }
                         }
                     }
-                    UpdatePoliceTreeView2(m_lstPoliceInfo, m_enumCurDisplayPoliceType, m_enumCurTab);
+                    UpdatePoliceTreeView(m_lstPoliceInfo, m_enumCurDisplayPoliceType, m_enumCurTab);
                     AddAlarmListView(struAlarmInfo);
                     m_lstAlarmInfo.Insert(0, struAlarmInfo);
                 }
@@ -638,13 +638,13 @@ namespace ValdeNix.Client
 
         private void HandlePreviewRequest(Chat.Client.ChatData struChatData)
         {
-            bool flag = false;
+            bool bFound = false;
             foreach (ValdeNixViewItemUserControl.PoliceInfo current in this.m_lstPoliceInfo)
             {
                 // For SOS_Preview, szData holds the officer ID itself.
                 if (struChatData.szData.Equals(current.szPoliceID))
                 {
-                    flag = true;
+                    bFound = true;
                     // The tab is set directly rather than through fnHandleTabChangedEvent, so
                     // isSelectedPolice is not called on the playback form.
                     this.m_enumCurTab = ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview;
@@ -654,21 +654,21 @@ namespace ValdeNix.Client
                     this.SearchTextBox.Text = "";
                     this.SearchTextBox_Leave(new object(), new System.EventArgs());
                     this.ShowPreviewWindow();
-                    this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview);
+                    this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview);
                     foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
-                        foreach (TreeNode treeNode2 in treeNode.Nodes)
+                        foreach (TreeNode policeNode in treeNode.Nodes)
                         {
-                            if (current.szPoliceID.Equals(treeNode2.Name))
+                            if (current.szPoliceID.Equals(policeNode.Name))
                             {
-                                this.PoliceTreeView.SelectedNode = treeNode2;
+                                this.PoliceTreeView.SelectedNode = policeNode;
                             }
                         }
                     }
                     this.m_previewForm.SOSPreviewRequest(current);
                 }
             }
-            if (!flag)
+            if (!bFound)
             {
                 // For an unknown ID, a modal message blocks the UI thread until the user dismisses
                 // it.
@@ -777,7 +777,7 @@ namespace ValdeNix.Client
                 // rebuild then removes every group node together with its officers.
                 this.m_lstGroupName.Clear();
                 this.ParsePoliceGroup(struChatData.szData);
-                this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+                this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
             }
             finally
             {
@@ -798,7 +798,7 @@ namespace ValdeNix.Client
                 // entries, and an empty reply leaves no officers.
                 this.m_lstPoliceInfo.Clear();
                 this.ParsePoliceInfoList(struChatData.szData, ref this.m_lstPoliceInfo);
-                this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+                this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
             }
             finally
             {
@@ -838,7 +838,7 @@ namespace ValdeNix.Client
                         }
                     }
                 }
-                ValdeNixViewItemUserControl.PoliceInfo empty = default(ValdeNixViewItemUserControl.PoliceInfo);
+                ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo = default(ValdeNixViewItemUserControl.PoliceInfo);
                 int index = -1;
                 // There is no break, so with duplicate IDs the last match is used. If the ID is
                 // absent, index stays -1 and RemoveAt throws. The catch then logs the payload and
@@ -848,27 +848,27 @@ namespace ValdeNix.Client
                     if (this.m_lstPoliceInfo[i].szPoliceID.Equals(id))
                     {
                         index = i;
-                        empty = this.m_lstPoliceInfo[i];
+                        struPoliceInfo = this.m_lstPoliceInfo[i];
                     }
                 }
                 this.m_lstPoliceInfo.RemoveAt(index);
-                empty.szGroupName = groupName;
-                this.m_lstPoliceInfo.Add(empty);
+                struPoliceInfo.szGroupName = groupName;
+                this.m_lstPoliceInfo.Add(struPoliceInfo);
                 // The old node has to go, because UpdateAddPoliceToTreeView only adds officers
                 // with no node yet. Without this removal the officer would stay under the previous
                 // group.
                 foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                 {
-                    foreach (TreeNode treeNode2 in treeNode.Nodes)
+                    foreach (TreeNode policeNode in treeNode.Nodes)
                     {
-                        if (treeNode2.Name.Equals(empty.szPoliceID))
+                        if (policeNode.Name.Equals(struPoliceInfo.szPoliceID))
                         {
-                            treeNode2.Remove();
+                            policeNode.Remove();
                             break;
                         }
                     }
                 }
-                this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+                this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
             }
             catch (System.Exception ex)
             {
@@ -893,16 +893,16 @@ namespace ValdeNix.Client
                 for (int i = 0; i < this.m_lstPoliceInfo.Count; i++)
                 {
                     ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo = this.m_lstPoliceInfo[i];
-                    bool flag = false;
+                    bool bIsInReply = false;
                     foreach (ValdeNixViewItemUserControl.PoliceInfo current in lstPoliceInfo)
                     {
                         if (current.szPoliceID.Equals(struPoliceInfo.szPoliceID))
                         {
                             struPoliceInfo.szChannelInfo = current.szChannelInfo;
-                            flag = true;
+                            bIsInReply = true;
                         }
                     }
-                    if (!flag)
+                    if (!bIsInReply)
                     {
                         EnvironmentManager.Instance.Log("ValdeNix", false, "Remove", struPoliceInfo.szPoliceID, null);
                         this.m_lstPoliceInfo.Remove(struPoliceInfo);
@@ -918,48 +918,40 @@ namespace ValdeNix.Client
                 }
                 // Pass 2 appends officers that are new in the reply, with every field that was
                 // parsed.
-                using (List<ValdeNixViewItemUserControl.PoliceInfo>.Enumerator enumerator2 = lstPoliceInfo.GetEnumerator())
+                foreach (ValdeNixViewItemUserControl.PoliceInfo struReplyPoliceInfo in lstPoliceInfo)
                 {
-                    while (enumerator2.MoveNext())
+                    bool bIsKnown = false;
+                    foreach (ValdeNixViewItemUserControl.PoliceInfo current in this.m_lstPoliceInfo)
                     {
-                        ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo2 = enumerator2.Current;
-                        bool flag2 = false;
-                        foreach (ValdeNixViewItemUserControl.PoliceInfo current2 in this.m_lstPoliceInfo)
+                        if (current.szPoliceID.Equals(struReplyPoliceInfo.szPoliceID))
                         {
-                            if (current2.szPoliceID.Equals(struPoliceInfo2.szPoliceID))
-                            {
-                                flag2 = true;
-                            }
+                            bIsKnown = true;
                         }
-                        if (!flag2)
-                        {
-                            EnvironmentManager.Instance.Log("ValdeNix", false, "Add", struPoliceInfo2.szPoliceID, null);
-                            this.m_lstPoliceInfo.Add(struPoliceInfo2);
-                        }
+                    }
+                    if (!bIsKnown)
+                    {
+                        EnvironmentManager.Instance.Log("ValdeNix", false, "Add", struReplyPoliceInfo.szPoliceID, null);
+                        this.m_lstPoliceInfo.Add(struReplyPoliceInfo);
                     }
                 }
                 // Pass 3 gives every officer in the reply the reply's online state. The break
                 // matters because the updated entry is moved to the end of the list.
-                using(List<ValdeNixViewItemUserControl.PoliceInfo>.Enumerator enumerator3 = lstPoliceInfo.GetEnumerator())
+                foreach (ValdeNixViewItemUserControl.PoliceInfo struReplyPoliceInfo in lstPoliceInfo)
                 {
-                    while (enumerator3.MoveNext())
+                    for (int j = 0; j < this.m_lstPoliceInfo.Count; j++)
                     {
-                        ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo3 = enumerator3.Current;
-                        for (int j = 0; j < this.m_lstPoliceInfo.Count; j++)
+                        if (this.m_lstPoliceInfo[j].szPoliceID.Equals(struReplyPoliceInfo.szPoliceID))
                         {
-                            if (this.m_lstPoliceInfo[j].szPoliceID.Equals(struPoliceInfo3.szPoliceID))
-                            {
-                                ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo4 = this.m_lstPoliceInfo[j];
-                                this.m_lstPoliceInfo.Remove(struPoliceInfo4);
-                                struPoliceInfo4.bOnline = struPoliceInfo3.bOnline;
-                                this.m_lstPoliceInfo.Add(struPoliceInfo4);
-                                break;
-                            }
+                            ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo = this.m_lstPoliceInfo[j];
+                            this.m_lstPoliceInfo.Remove(struPoliceInfo);
+                            struPoliceInfo.bOnline = struReplyPoliceInfo.bOnline;
+                            this.m_lstPoliceInfo.Add(struPoliceInfo);
+                            break;
                         }
                     }
                 }
-                this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
-                this.UpdateGoogleMapMarker();
+                this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+                this.UpdateMapMarker();
             }
             finally
             {
@@ -1184,19 +1176,17 @@ namespace ValdeNix.Client
 
         private void ShowAlarmWindow()
         {
-            int num = base.Size.Height;
             // The division happens first, in integers. A height of 600 gives 600 / 3 * 2 = 400,
             // and a height of 100 gives 66.
-            this.splitContainer1.SplitterDistance = num / 3 * 2;
+            this.splitContainer1.SplitterDistance = base.Size.Height / 3 * 2;
             this.m_enumAlarmWindowsStatus = ValdeNixViewItemUserControl.CurrentAlarmWindowsStatus.Open;
         }
 
         private void HideAlarmWindow()
         {
-            int num = base.Size.Height;
             // Leaves 35 pixels for the lower panel with the event button. A height of 600 puts the
             // splitter at 565.
-            this.splitContainer1.SplitterDistance = num - 35;
+            this.splitContainer1.SplitterDistance = base.Size.Height - 35;
             this.m_enumAlarmWindowsStatus = ValdeNixViewItemUserControl.CurrentAlarmWindowsStatus.Close;
         }
 
@@ -1207,31 +1197,31 @@ namespace ValdeNix.Client
                 List<string> list = new List<string>();
                 for (int i = 0; i < this.m_lstGroupName.Count; i++)
                 {
-                    bool flag = true;
+                    bool bIsNew = true;
                     TreeNodeCollection nodes = this.PoliceTreeView.Nodes;
                     for (int j = 0; j < nodes.Count; j++)
                     {
                         TreeNode treeNode = nodes[j];
                         if (treeNode.Name.Equals(this.m_lstGroupName[i]))
                         {
-                            flag = false;
+                            bIsNew = false;
                             break;
                         }
                     }
-                    if (flag)
+                    if (bIsNew)
                     {
                         list.Add(this.m_lstGroupName[i]);
                     }
                 }
                 foreach (string current in list)
                 {
-                    TreeNode treeNode2 = new TreeNode();
-                    treeNode2.Text = current;
+                    TreeNode groupNode = new TreeNode();
+                    groupNode.Text = current;
                     // Name doubles as the key matched against PoliceInfo.szGroupName, so the text
                     // and the key are always the group name.
-                    treeNode2.Name = current;
-                    treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = 1);
-                    this.PoliceTreeView.Nodes.Add(treeNode2);
+                    groupNode.Name = current;
+                    groupNode.ImageIndex = (groupNode.SelectedImageIndex = IconIndexes.Close);
+                    this.PoliceTreeView.Nodes.Add(groupNode);
                 }
             }
             catch (System.Exception ex)
@@ -1249,28 +1239,24 @@ namespace ValdeNix.Client
                 // shift.
                 for (int i = 0; i < this.PoliceTreeView.Nodes.Count; i++)
                 {
-                    bool flag = true;
+                    bool bIsStale = true;
                     TreeNode treeNode = this.PoliceTreeView.Nodes[i];
-                    using (List<string>.Enumerator enumerator = this.m_lstGroupName.GetEnumerator())
+                    foreach (string current in this.m_lstGroupName)
                     {
-                        while (enumerator.MoveNext())
+                        if (treeNode.Name.Equals(current))
                         {
-                            string current = enumerator.Current;
-                            if (treeNode.Name.Equals(current))
-                            {
-                                flag = false;
-                                break;
-                            }
+                            bIsStale = false;
+                            break;
                         }
                     }
-                    if (flag)
+                    if (bIsStale)
                     {
                         list.Add(treeNode);
                     }
                 }
-                foreach (TreeNode current2 in list)
+                foreach (TreeNode staleNode in list)
                 {
-                    this.PoliceTreeView.Nodes.Remove(current2);
+                    this.PoliceTreeView.Nodes.Remove(staleNode);
                 }
             }
             catch (System.Exception ex)
@@ -1287,67 +1273,59 @@ namespace ValdeNix.Client
                 // are never moved or renamed here, so a group change must first remove the old
                 // node, as HandleUpdateGroupOfPolice does.
                 List<ValdeNixViewItemUserControl.PoliceInfo> list = new List<ValdeNixViewItemUserControl.PoliceInfo>();
-                using (List<ValdeNixViewItemUserControl.PoliceInfo>.Enumerator enumerator = lstPoliceInfo.GetEnumerator())
+                foreach (ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo in lstPoliceInfo)
                 {
-                    while (enumerator.MoveNext())
+                    bool bIsNew = true;
+                    foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
-                        ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo = enumerator.Current;
-                        bool flag = true;
-                        foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
+                        foreach (TreeNode policeNode in treeNode.Nodes)
                         {
-                            foreach (TreeNode treeNode2 in treeNode.Nodes)
+                            if (policeNode.Name.Equals(struPoliceInfo.szPoliceID))
                             {
-                                if (treeNode2.Name.Equals(struPoliceInfo.szPoliceID))
-                                {
-                                    flag = false;
-                                    break;
-                                }
-                            }
-                            if (!flag)
-                            {
+                                bIsNew = false;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (!bIsNew)
                         {
-                            list.Add(struPoliceInfo);
+                            break;
                         }
                     }
-                }
-                using (List<ValdeNixViewItemUserControl.PoliceInfo>.Enumerator enumerator2 = list.GetEnumerator())
-                {
-                    while (enumerator2.MoveNext())
+                    if (bIsNew)
                     {
-                        ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo2 = enumerator2.Current;
-                        // Filters again on the type passed in, on top of the filtering
-                        // UpdatePoliceTreeView2 did on the field. An officer is placed only under
-                        // a group node whose Name equals its szGroupName. If no such group node
-                        // exists, the officer is not shown at all.
-                        if (type == ValdeNixViewItemUserControl.DisplayPoliceType.All || (struPoliceInfo2.bOnline && type == ValdeNixViewItemUserControl.DisplayPoliceType.Online) || (!struPoliceInfo2.bOnline && type == ValdeNixViewItemUserControl.DisplayPoliceType.Offline) || (struPoliceInfo2.bSOSStatus && type == ValdeNixViewItemUserControl.DisplayPoliceType.SOS))
+                        list.Add(struPoliceInfo);
+                    }
+                }
+                foreach (ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo in list)
+                {
+                    // Filters again on the type passed in, on top of the filtering
+                    // UpdatePoliceTreeView did on the field. An officer is placed only under
+                    // a group node whose Name equals its szGroupName. If no such group node
+                    // exists, the officer is not shown at all.
+                    if (type == ValdeNixViewItemUserControl.DisplayPoliceType.All || (struPoliceInfo.bOnline && type == ValdeNixViewItemUserControl.DisplayPoliceType.Online) || (!struPoliceInfo.bOnline && type == ValdeNixViewItemUserControl.DisplayPoliceType.Offline) || (struPoliceInfo.bSOSStatus && type == ValdeNixViewItemUserControl.DisplayPoliceType.SOS))
+                    {
+                        for (int i = 0; i < this.PoliceTreeView.Nodes.Count; i++)
                         {
-                            for (int i = 0; i < this.PoliceTreeView.Nodes.Count; i++)
+                            if (this.PoliceTreeView.Nodes[i].Name == struPoliceInfo.szGroupName)
                             {
-                                if (this.PoliceTreeView.Nodes[i].Name == struPoliceInfo2.szGroupName)
+                                TreeNode policeNode = new TreeNode();
+                                policeNode.Text = struPoliceInfo.szPoliceID + " " + struPoliceInfo.szPoliceName;
+                                policeNode.Name = struPoliceInfo.szPoliceID;
+                                if (struPoliceInfo.bOnline)
                                 {
-                                    TreeNode treeNode3 = new TreeNode();
-                                    treeNode3.Text = struPoliceInfo2.szPoliceID + " " + struPoliceInfo2.szPoliceName;
-                                    treeNode3.Name = struPoliceInfo2.szPoliceID;
-                                    if (struPoliceInfo2.bOnline)
-                                    {
-                                        treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = 4);
-                                    }
-                                    else
-                                    {
-                                        treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = 3);
-                                    }
-                                    // The SOS icon wins over the online or offline icon. The
-                                    // indexes follow AlarmImageList: 0 alarm, 3 offline, 4 online.
-                                    if (struPoliceInfo2.bSOSStatus)
-                                    {
-                                        treeNode3.ImageIndex = (treeNode3.SelectedImageIndex = 0);
-                                    }
-                                    this.PoliceTreeView.Nodes[i].Nodes.Add(treeNode3);
+                                    policeNode.ImageIndex = (policeNode.SelectedImageIndex = IconIndexes.Online);
                                 }
+                                else
+                                {
+                                    policeNode.ImageIndex = (policeNode.SelectedImageIndex = IconIndexes.Offline);
+                                }
+                                // The SOS icon wins over the online or offline icon. The
+                                // indexes follow AlarmImageList: 0 alarm, 3 offline, 4 online.
+                                if (struPoliceInfo.bSOSStatus)
+                                {
+                                    policeNode.ImageIndex = (policeNode.SelectedImageIndex = IconIndexes.SOS);
+                                }
+                                this.PoliceTreeView.Nodes[i].Nodes.Add(policeNode);
                             }
                         }
                     }
@@ -1366,30 +1344,30 @@ namespace ValdeNix.Client
                 List<TreeNode> list = new List<TreeNode>();
                 foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                 {
-                    foreach (TreeNode treeNode2 in treeNode.Nodes)
+                    foreach (TreeNode policeNode in treeNode.Nodes)
                     {
-                        bool flag = true;
+                        bool bIsStale = true;
                         foreach (ValdeNixViewItemUserControl.PoliceInfo current in lstPoliceInfo)
                         {
-                            if (current.szPoliceID.Equals(treeNode2.Name))
+                            if (current.szPoliceID.Equals(policeNode.Name))
                             {
-                                flag = false;
+                                bIsStale = false;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (bIsStale)
                         {
-                            list.Add(treeNode2);
+                            list.Add(policeNode);
                         }
                     }
                 }
                 // Removal waits until the scan is done, because changing Nodes during the foreach
                 // above would throw.
-                foreach (TreeNode current2 in list)
+                foreach (TreeNode staleNode in list)
                 {
-                    foreach (TreeNode treeNode3 in this.PoliceTreeView.Nodes)
+                    foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
-                        treeNode3.Nodes.Remove(current2);
+                        treeNode.Nodes.Remove(staleNode);
                     }
                 }
             }
@@ -1407,32 +1385,28 @@ namespace ValdeNix.Client
         {
             try
             {
-                using (List<ValdeNixViewItemUserControl.PoliceInfo>.Enumerator enumerator = lstPoliceInfo.GetEnumerator())
+                foreach (ValdeNixViewItemUserControl.PoliceInfo current in lstPoliceInfo)
                 {
-                    while (enumerator.MoveNext())
+                    foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
-                        ValdeNixViewItemUserControl.PoliceInfo current = enumerator.Current;
-                        foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
+                        foreach (TreeNode policeNode in treeNode.Nodes)
                         {
-                            foreach (TreeNode treeNode2 in treeNode.Nodes)
+                            if (current.szPoliceID.Equals(policeNode.Name))
                             {
-                                if (current.szPoliceID.Equals(treeNode2.Name))
+                                if (current.bOnline)
                                 {
-                                    if (current.bOnline)
-                                    {
-                                        treeNode2.ForeColor = System.Drawing.Color.White;
-                                        treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = 4);
-                                    }
-                                    else
-                                    {
-                                        treeNode2.ForeColor = System.Drawing.Color.DimGray;
-                                        treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = 3);
-                                    }
-                                    if (current.bSOSStatus)
-                                    {
-                                        treeNode2.ForeColor = System.Drawing.Color.Red;
-                                        treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = 0);
-                                    }
+                                    policeNode.ForeColor = System.Drawing.Color.White;
+                                    policeNode.ImageIndex = (policeNode.SelectedImageIndex = IconIndexes.Online);
+                                }
+                                else
+                                {
+                                    policeNode.ForeColor = System.Drawing.Color.DimGray;
+                                    policeNode.ImageIndex = (policeNode.SelectedImageIndex = IconIndexes.Offline);
+                                }
+                                if (current.bSOSStatus)
+                                {
+                                    policeNode.ForeColor = System.Drawing.Color.Red;
+                                    policeNode.ImageIndex = (policeNode.SelectedImageIndex = IconIndexes.SOS);
                                 }
                             }
                         }
@@ -1449,20 +1423,16 @@ namespace ValdeNix.Client
         {
             try
             {
-                using (List<ValdeNixViewItemUserControl.PoliceInfo>.Enumerator enumerator = lstPoliceInfo.GetEnumerator())
+                foreach (ValdeNixViewItemUserControl.PoliceInfo current in lstPoliceInfo)
                 {
-                    while (enumerator.MoveNext())
+                    foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
-                        ValdeNixViewItemUserControl.PoliceInfo current = enumerator.Current;
-                        foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
+                        foreach (TreeNode policeNode in treeNode.Nodes)
                         {
-                            foreach (TreeNode treeNode2 in treeNode.Nodes)
+                            if (current.szPoliceID.Equals(policeNode.Name))
                             {
-                                if (current.szPoliceID.Equals(treeNode2.Name))
-                                {
-                                    treeNode2.ForeColor = System.Drawing.Color.DimGray;
-                                    treeNode2.ImageIndex = (treeNode2.SelectedImageIndex = 3);
-                                }
+                                policeNode.ForeColor = System.Drawing.Color.DimGray;
+                                policeNode.ImageIndex = (policeNode.SelectedImageIndex = IconIndexes.Offline);
                             }
                         }
                     }
@@ -1485,12 +1455,12 @@ namespace ValdeNix.Client
                     if (treeNode.IsExpanded && treeNode.Nodes.Count != 0)
                     {
                         treeNode.Expand();
-                        treeNode.ImageIndex = (treeNode.SelectedImageIndex = 2);
+                        treeNode.ImageIndex = (treeNode.SelectedImageIndex = IconIndexes.Open);
                     }
                     else
                     {
                         treeNode.Collapse();
-                        treeNode.ImageIndex = (treeNode.SelectedImageIndex = 1);
+                        treeNode.ImageIndex = (treeNode.SelectedImageIndex = IconIndexes.Close);
                     }
                 }
             }
@@ -1502,18 +1472,18 @@ namespace ValdeNix.Client
 
         private void UpdateSelectedPoliceNode()
         {
-            bool flag = false;
+            bool bFound = false;
             // A null ID in m_struCurPoliceInfo means no officer is selected.
             if (m_struCurPoliceInfo.szPoliceID != null)
             {
                 foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                 {
-                    foreach (TreeNode treeNode2 in treeNode.Nodes)
+                    foreach (TreeNode policeNode in treeNode.Nodes)
                     {
-                        if (m_struCurPoliceInfo.szPoliceID.Equals(treeNode2.Name))
+                        if (m_struCurPoliceInfo.szPoliceID.Equals(policeNode.Name))
                         {
-                            this.PoliceTreeView.SelectedNode = treeNode2;
-                            flag = true;
+                            this.PoliceTreeView.SelectedNode = policeNode;
+                            bFound = true;
                         }
                     }
                 }
@@ -1521,7 +1491,7 @@ namespace ValdeNix.Client
             // The remembered officer has no node now, but an officer node is still selected. That
             // officer becomes the current one and is pushed to both forms and the map, and the
             // tree selection is then cleared.
-            if (!flag && this.PoliceTreeView.SelectedNode != null && this.PoliceTreeView.SelectedNode.Parent != null)
+            if (!bFound && this.PoliceTreeView.SelectedNode != null && this.PoliceTreeView.SelectedNode.Parent != null)
             {
                 string name = this.PoliceTreeView.SelectedNode.Name;
                 foreach (ValdeNixViewItemUserControl.PoliceInfo current in this.m_lstPoliceInfo)
@@ -1532,24 +1502,24 @@ namespace ValdeNix.Client
                         this.PoliceTreeView.SelectedNode = null ;
                         this.m_previewForm.SetCurSelectedPoliceInfo(this.m_struCurPoliceInfo);
                         this.m_playbackForm.SetCurSelectedPoliceInfo(this.m_struCurPoliceInfo);
-                        this.UpdateGoogleMapMarker();
+                        this.UpdateMapMarker();
                     }
                 }
             }
         }
 
-        private void UpdatePoliceTreeView2(List<ValdeNixViewItemUserControl.PoliceInfo> lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType type, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
+        private void UpdatePoliceTreeView(List<ValdeNixViewItemUserControl.PoliceInfo> lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType type, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
         {
             try
             {
-                string text = this.SearchTextBox.Text;
-                text = text.Trim();
-                List<ValdeNixViewItemUserControl.PoliceInfo> list = new List<ValdeNixViewItemUserControl.PoliceInfo>();
+                string szSearchText = this.SearchTextBox.Text;
+                szSearchText = szSearchText.Trim();
+                List<ValdeNixViewItemUserControl.PoliceInfo> lstSearched = new List<ValdeNixViewItemUserControl.PoliceInfo>();
                 // The placeholder counts as an empty search. It must stay identical to the text
                 // used by SearchTextBox_Enter and SearchTextBox_Leave.
-                if (text == "Police Officer Name/ID" || text == "")
+                if (szSearchText == "Police Officer Name/ID" || szSearchText == "")
                 {
-                    list = lstPoliceInfo;
+                    lstSearched = lstPoliceInfo;
                 }
                 else
                 {
@@ -1557,49 +1527,49 @@ namespace ValdeNix.Client
                     {
                         // A case-sensitive, culture-aware substring match on name or ID. For
                         // example, "Li" matches "Lina" but not "lina".
-                        if (0 <= current.szPoliceName.IndexOf(text) || 0 <= current.szPoliceID.IndexOf(text))
+                        if (0 <= current.szPoliceName.IndexOf(szSearchText) || 0 <= current.szPoliceID.IndexOf(szSearchText))
                         {
-                            list.Add(current);
+                            lstSearched.Add(current);
                         }
                     }
                 }
-                List<ValdeNixViewItemUserControl.PoliceInfo> list2 = new List<ValdeNixViewItemUserControl.PoliceInfo>();
+                List<ValdeNixViewItemUserControl.PoliceInfo> lstShown = new List<ValdeNixViewItemUserControl.PoliceInfo>();
                 // Filters on the field, not on the type argument. Callers must set
                 // m_enumCurDisplayPoliceType before calling, otherwise the old filter is applied.
                 switch (m_enumCurDisplayPoliceType)
                 {
                     case ValdeNixViewItemUserControl.DisplayPoliceType.All:
-                        list2 = list;
+                        lstShown = lstSearched;
                         break;
                     case ValdeNixViewItemUserControl.DisplayPoliceType.Online:
                         {
-                            foreach (ValdeNixViewItemUserControl.PoliceInfo current2 in list)
+                            foreach (ValdeNixViewItemUserControl.PoliceInfo current in lstSearched)
                             {
-                                if (current2.bOnline)
+                                if (current.bOnline)
                                 {
-                                    list2.Add(current2);
+                                    lstShown.Add(current);
                                 }
                             }
                             break;
                         }
                     case ValdeNixViewItemUserControl.DisplayPoliceType.Offline:
                         {
-                            foreach (ValdeNixViewItemUserControl.PoliceInfo current3 in list)
+                            foreach (ValdeNixViewItemUserControl.PoliceInfo current in lstSearched)
                             {
-                                if (!current3.bOnline)
+                                if (!current.bOnline)
                                 {
-                                    list2.Add(current3);
+                                    lstShown.Add(current);
                                 }
                             }
                             break;
                         }
                     case ValdeNixViewItemUserControl.DisplayPoliceType.SOS:
                         {
-                            foreach (ValdeNixViewItemUserControl.PoliceInfo current4 in list)
+                            foreach (ValdeNixViewItemUserControl.PoliceInfo current in lstSearched)
                             {
-                                if (current4.bSOSStatus)
+                                if (current.bSOSStatus)
                                 {
-                                    list2.Add(current4);
+                                    lstShown.Add(current);
                                 }
                             }
                             break;
@@ -1609,23 +1579,23 @@ namespace ValdeNix.Client
                 // the status filter computed above.
                 if (enumCurTab == ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Playback)
                 {
-                    list2 = lstPoliceInfo;
+                    lstShown = lstPoliceInfo;
                 }
                 // Groups are synced before officers, because officers attach only to group nodes
                 // that already exist. Dropping a stale group also drops its officer nodes.
                 this.UpdateAddGroupToTreeView();
                 this.UpdateDelGroupToTreeView();
-                this.UpdateAddPoliceToTreeView(list2, type);
-                this.UpdateDelPoliceToTreeView(list2);
+                this.UpdateAddPoliceToTreeView(lstShown, type);
+                this.UpdateDelPoliceToTreeView(lstShown);
                 if (enumCurTab == ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Playback)
                 {
                     // Playback draws every officer grey with the offline icon, whatever the
                     // officer's real state.
-                    this.UpdatePlaybackStatusToTreeView(list2);
+                    this.UpdatePlaybackStatusToTreeView(lstShown);
                 }
                 else
                 {
-                    this.UpdateStatusToTreeView(list2);
+                    this.UpdateStatusToTreeView(lstShown);
                 }
                 // Restores the group folder icons after nodes were added or removed.
                 this.UpdateGroupStatus();
@@ -1635,7 +1605,7 @@ namespace ValdeNix.Client
             }
             catch (System.Exception ex)
             {
-                EnvironmentManager.Instance.Log("ValdeNix", true, "UpdatePoliceTreeView2", ex.Message, null);
+                EnvironmentManager.Instance.Log("ValdeNix", true, "UpdatePoliceTreeView", ex.Message, null);
             }
         }
 
@@ -1707,17 +1677,17 @@ namespace ValdeNix.Client
         {
             if (struPoliceInfo.bOnline)
             {
-                double num = 0.0;
-                double num2 = 0.0;
-                if (!this.ConvertGPS(struPoliceInfo.struGPSInfo, ref num, ref num2))
+                double dLongitude = 0.0;
+                double dLatitude = 0.0;
+                if (!this.ConvertGPS(struPoliceInfo.struGPSInfo, ref dLongitude, ref dLatitude))
                 {
                     return;
                 }
-                this.m_previewForm.updateMarker(num2, num, struPoliceInfo.szPoliceID);
+                this.m_previewForm.updateMarker(dLatitude, dLongitude, struPoliceInfo.szPoliceID);
             }
         }
 
-        private void UpdateGoogleMapMarker()
+        private void UpdateMapMarker()
         {
             try
             {
@@ -1729,21 +1699,21 @@ namespace ValdeNix.Client
                 {
                     if (current.bOnline)
                     {
-                        double num = 0.0;
-                        double num2 = 0.0;
-                        if (this.ConvertGPS(current.struGPSInfo, ref num, ref num2))
+                        double dLongitude = 0.0;
+                        double dLatitude = 0.0;
+                        if (this.ConvertGPS(current.struGPSInfo, ref dLongitude, ref dLatitude))
                         {
                             if (this.m_struCurPoliceInfo.szPoliceID != null && this.m_struCurPoliceInfo.szPoliceID.Equals(current.szPoliceID))
                             {
-                                this.m_previewForm.AddSelectedMarker(num2, num, current.szPoliceID);
+                                this.m_previewForm.AddSelectedMarker(dLatitude, dLongitude, current.szPoliceID);
                             }
                             else if (current.bSOSStatus)
                             {
-                                this.m_previewForm.AddSOSMarker(num2, num, current.szPoliceID);
+                                this.m_previewForm.AddSOSMarker(dLatitude, dLongitude, current.szPoliceID);
                             }
                             else
                             {
-                                this.m_previewForm.AddMarker(num2, num, current.szPoliceID);
+                                this.m_previewForm.AddMarker(dLatitude, dLongitude, current.szPoliceID);
                             }
                         }
                     }
@@ -1752,7 +1722,7 @@ namespace ValdeNix.Client
             }
             catch (System.Exception ex)
             {
-                EnvironmentManager.Instance.Log("ValdeNix", true, "UpdateGoogleMapMarker", ex.Message, null);
+                EnvironmentManager.Instance.Log("ValdeNix", true, "UpdateMapMarker", ex.Message, null);
             }
         }
 
@@ -1769,7 +1739,7 @@ namespace ValdeNix.Client
 
         /// <summary>
         /// Outputs decimal degrees, longitude in the first ref and latitude in the second. The
-        /// marker calls in UpdateGoogleMapMarker pass the second output, latitude, as their first
+        /// marker calls in UpdateMapMarker pass the second output, latitude, as their first
         /// argument.
         /// </summary>
         private bool ConvertGPS(ValdeNixViewItemUserControl.GPSInfo struGPSInfo, ref double dwLongitude, ref double dwLatitude)
@@ -1785,32 +1755,32 @@ namespace ValdeNix.Client
                 }
                 else
                 {
-                    double d = 0.0;
-                    double d2 = 0.0;
-                    double d3 = 0.0;
-                    this.ParseGPS(struGPSInfo.dwLongitude, ref d, ref d2, ref d3);
-                    double d4 = 0.0;
-                    double d5 = 0.0;
-                    double d6 = 0.0;
-                    this.ParseGPS(struGPSInfo.dwLatitude, ref d4, ref d5, ref d6);
+                    double dLongitudeDegree = 0.0;
+                    double dLongitudeMinute = 0.0;
+                    double dLongitudeSecond = 0.0;
+                    this.ParseGPS(struGPSInfo.dwLongitude, ref dLongitudeDegree, ref dLongitudeMinute, ref dLongitudeSecond);
+                    double dLatitudeDegree = 0.0;
+                    double dLatitudeMinute = 0.0;
+                    double dLatitudeSecond = 0.0;
+                    this.ParseGPS(struGPSInfo.dwLatitude, ref dLatitudeDegree, ref dLatitudeMinute, ref dLatitudeSecond);
                     // Any longitude type other than "E" is taken as west and made negative. In the
-                    // same way, any latitude type other than "N" is taken as south. With d = 40.5
+                    // same way, any latitude type other than "N" is taken as south. With 40.5 degrees
                     // and zero minutes and seconds, "E" yields 40.5 and "W" yields -40.5.
                     if (struGPSInfo.szLongitudeType.Equals("E"))
                     {
-                        dwLongitude = d + (d2 / 60.0) + (d3 / 60.0 / 60.0);
+                        dwLongitude = dLongitudeDegree + (dLongitudeMinute / 60.0) + (dLongitudeSecond / 60.0 / 60.0);
                     }
                     else
                     {
-                        dwLongitude = -(d + (d2 / 60.0) + (d3 / 60.0 / 60.0));
+                        dwLongitude = -(dLongitudeDegree + (dLongitudeMinute / 60.0) + (dLongitudeSecond / 60.0 / 60.0));
                     }
                     if (struGPSInfo.szLatitudeType.Equals("N"))
                     {
-                        dwLatitude = d4 + (d5 / 60.0) + (d6 / 60.0 / 60.0);
+                        dwLatitude = dLatitudeDegree + (dLatitudeMinute / 60.0) + (dLatitudeSecond / 60.0 / 60.0);
                     }
                     else
                     {
-                        dwLatitude = -(d4 + (d5 / 60.0) + (d6 / 60.0 / 60.0));
+                        dwLatitude = -(dLatitudeDegree + (dLatitudeMinute / 60.0) + (dLatitudeSecond / 60.0 / 60.0));
                     }
                     result = true;
                 }
@@ -1837,34 +1807,34 @@ namespace ValdeNix.Client
         {
             // The column at index 3 takes whatever width is left after the first three, but never
             // less than 100. For example, a width of 800 with 500 used by the others gives 300.
-            int num = base.Width - this.dataGridView1.Columns[0].Width - this.dataGridView1.Columns[1].Width - this.dataGridView1.Columns[2].Width;
-            if (num < 100)
+            int iLastColumnWidth = base.Width - this.dataGridView1.Columns[0].Width - this.dataGridView1.Columns[1].Width - this.dataGridView1.Columns[2].Width;
+            if (iLastColumnWidth < 100)
             {
                 this.dataGridView1.Columns[3].Width = 100;
                 return;
             }
-            this.dataGridView1.Columns[3].Width = num;
+            this.dataGridView1.Columns[3].Width = iLastColumnWidth;
         }
 
         private void UpdateSOSImageAndLabel()
         {
             // Counts officers currently flagged SOS, not the number of SOS events received.
-            int num = 0;
+            int iSOSCount = 0;
             foreach (ValdeNixViewItemUserControl.PoliceInfo current in this.m_lstPoliceInfo)
             {
                 if (current.bSOSStatus)
                 {
-                    num++;
+                    iSOSCount++;
                 }
             }
-            if (num == 0)
+            if (iSOSCount == 0)
             {
                 this.SOSPictureBox.Image = null;
                 this.SOSCountLabel.Text = null;
                 return;
             }
             this.SOSPictureBox.Image = Resource.icon_alarm_24;
-            this.SOSCountLabel.Text = num.ToString();
+            this.SOSCountLabel.Text = iSOSCount.ToString();
         }
 
         private void FilterBtn_Click(object sender, EventArgs e)
@@ -1902,11 +1872,11 @@ namespace ValdeNix.Client
             switch (enumCurSelectedType)
             {
                 case ValdeNixViewItemUserControl.DisplayPoliceType.All:
-                    // The field is set before the rebuild, because UpdatePoliceTreeView2 filters
+                    // The field is set before the rebuild, because UpdatePoliceTreeView filters
                     // on the field.
                     this.m_enumCurDisplayPoliceType = ValdeNixViewItemUserControl.DisplayPoliceType.All;
                     this.PoliceTypeLabel.Text = "All Police Officers";
-                    this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType.All, this.m_enumCurTab);
+                    this.UpdatePoliceTreeView(this.m_lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType.All, this.m_enumCurTab);
                     return;
                 case ValdeNixViewItemUserControl.DisplayPoliceType.Online:
                     {
@@ -1920,37 +1890,37 @@ namespace ValdeNix.Client
                         }
                         this.m_enumCurDisplayPoliceType = ValdeNixViewItemUserControl.DisplayPoliceType.Online;
                         this.PoliceTypeLabel.Text = "Police Officer On Duty";
-                        this.UpdatePoliceTreeView2(list, ValdeNixViewItemUserControl.DisplayPoliceType.Online, this.m_enumCurTab);
+                        this.UpdatePoliceTreeView(list, ValdeNixViewItemUserControl.DisplayPoliceType.Online, this.m_enumCurTab);
                         return;
                     }
                 case ValdeNixViewItemUserControl.DisplayPoliceType.Offline:
                     {
-                        List<ValdeNixViewItemUserControl.PoliceInfo> list2 = new List<ValdeNixViewItemUserControl.PoliceInfo>();
-                        foreach (ValdeNixViewItemUserControl.PoliceInfo current2 in this.m_lstPoliceInfo)
+                        List<ValdeNixViewItemUserControl.PoliceInfo> list = new List<ValdeNixViewItemUserControl.PoliceInfo>();
+                        foreach (ValdeNixViewItemUserControl.PoliceInfo current in this.m_lstPoliceInfo)
                         {
-                            if (!current2.bOnline)
+                            if (!current.bOnline)
                             {
-                                list2.Add(current2);
+                                list.Add(current);
                             }
                         }
                         this.m_enumCurDisplayPoliceType = ValdeNixViewItemUserControl.DisplayPoliceType.Offline;
                         this.PoliceTypeLabel.Text = "Police Officer Off Duty";
-                        this.UpdatePoliceTreeView2(list2, ValdeNixViewItemUserControl.DisplayPoliceType.Offline, this.m_enumCurTab);
+                        this.UpdatePoliceTreeView(list, ValdeNixViewItemUserControl.DisplayPoliceType.Offline, this.m_enumCurTab);
                         return;
                     }
                 case ValdeNixViewItemUserControl.DisplayPoliceType.SOS:
                     {
-                        List<ValdeNixViewItemUserControl.PoliceInfo> list3 = new List<ValdeNixViewItemUserControl.PoliceInfo>();
-                        foreach (ValdeNixViewItemUserControl.PoliceInfo current3 in this.m_lstPoliceInfo)
+                        List<ValdeNixViewItemUserControl.PoliceInfo> list = new List<ValdeNixViewItemUserControl.PoliceInfo>();
+                        foreach (ValdeNixViewItemUserControl.PoliceInfo current in this.m_lstPoliceInfo)
                         {
-                            if (current3.bSOSStatus)
+                            if (current.bSOSStatus)
                             {
-                                list3.Add(current3);
+                                list.Add(current);
                             }
                         }
                         this.m_enumCurDisplayPoliceType = ValdeNixViewItemUserControl.DisplayPoliceType.SOS;
                         this.PoliceTypeLabel.Text = "Police SOS";
-                        this.UpdatePoliceTreeView2(list3, ValdeNixViewItemUserControl.DisplayPoliceType.SOS, this.m_enumCurTab);
+                        this.UpdatePoliceTreeView(list, ValdeNixViewItemUserControl.DisplayPoliceType.SOS, this.m_enumCurTab);
                         return;
                     }
                 default:
@@ -1987,8 +1957,8 @@ namespace ValdeNix.Client
                 }
             }
             this.UpdateSOSImageAndLabel();
-            this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
-            this.UpdateGoogleMapMarker();
+            this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+            this.UpdateMapMarker();
         }
 
         private void PoliceTreeView_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
@@ -1997,7 +1967,7 @@ namespace ValdeNix.Client
             {
                 if (e.Node.Nodes.Count == 0)
                 {
-                    e.Node.ImageIndex = (e.Node.SelectedImageIndex = 1);
+                    e.Node.ImageIndex = (e.Node.SelectedImageIndex = IconIndexes.Close);
                     return;
                 }
                 if (e.Node.IsExpanded)
@@ -2025,7 +1995,7 @@ namespace ValdeNix.Client
                     this.m_struCurPoliceInfo = struPoliceInfo;
                     this.m_previewForm.SetCurSelectedPoliceInfo(struPoliceInfo);
                     this.m_playbackForm.SetCurSelectedPoliceInfo(struPoliceInfo);
-                    this.UpdateGoogleMapMarker();
+                    this.UpdateMapMarker();
                 }
             }
             // A left click between the parent's left edge and the start of the node's text
@@ -2034,10 +2004,10 @@ namespace ValdeNix.Client
             if (e.Button == MouseButtons.Left && nodeAt.Parent != null && e.X < nodeAt.Bounds.X && e.X > nodeAt.Parent.Bounds.X)
             {
                 this.PoliceTreeView.SelectedNode = nodeAt;
-                ValdeNixViewItemUserControl.PoliceInfo empty = default(ValdeNixViewItemUserControl.PoliceInfo);
-                if (this.GetPoliceInfoByID(nodeAt.Name, ref empty) && empty.bSOSStatus)
+                ValdeNixViewItemUserControl.PoliceInfo struPoliceInfo = default(ValdeNixViewItemUserControl.PoliceInfo);
+                if (this.GetPoliceInfoByID(nodeAt.Name, ref struPoliceInfo) && struPoliceInfo.bSOSStatus)
                 {
-                    this.SOSRelease(empty.szPoliceID);
+                    this.SOSRelease(struPoliceInfo.szPoliceID);
                 }
             }
             // A click on a group clears the current officer in both forms and on the map, then
@@ -2047,16 +2017,16 @@ namespace ValdeNix.Client
                 this.m_struCurPoliceInfo = default(ValdeNixViewItemUserControl.PoliceInfo);
                 this.m_previewForm.SetCurSelectedPoliceInfo(default(ValdeNixViewItemUserControl.PoliceInfo));
                 this.m_playbackForm.SetCurSelectedPoliceInfo(default(ValdeNixViewItemUserControl.PoliceInfo));
-                this.UpdateGoogleMapMarker();
+                this.UpdateMapMarker();
                 this.m_playbackForm.isSelectedPolice();
                 if (nodeAt.Nodes.Count == 0 || nodeAt.IsExpanded)
                 {
                     nodeAt.Collapse();
-                    nodeAt.ImageIndex = (nodeAt.SelectedImageIndex = 1);
+                    nodeAt.ImageIndex = (nodeAt.SelectedImageIndex = IconIndexes.Close);
                     return;
                 }
                 nodeAt.Expand();
-                nodeAt.ImageIndex = (nodeAt.SelectedImageIndex = 2);
+                nodeAt.ImageIndex = (nodeAt.SelectedImageIndex = IconIndexes.Open);
             }
         }
 
@@ -2082,7 +2052,7 @@ namespace ValdeNix.Client
                 // The lock guards m_lstPoliceInfo while the tree is rebuilt from it. TextChanged
                 // also fires when code sets the text, such as during the placeholder swap.
                 Monitor.Enter(this.m_csPoliceLock, ref lockTaken);
-                this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+                this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
             }
             finally
             {
@@ -2099,7 +2069,7 @@ namespace ValdeNix.Client
             try
             {
                 Monitor.Enter(this.m_csPoliceLock, ref lockTaken);
-                this.UpdatePoliceTreeView2(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
+                this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, this.m_enumCurTab);
             }
             finally
             {
@@ -2112,7 +2082,7 @@ namespace ValdeNix.Client
 
         private void SearchTextBox_Enter(object sender, EventArgs e)
         {
-            // The placeholder is shown in grey and typed text in white. UpdatePoliceTreeView2
+            // The placeholder is shown in grey and typed text in white. UpdatePoliceTreeView
             // treats this same string as an empty search.
             if (this.SearchTextBox.Text == "Police Officer Name/ID")
             {
@@ -2487,8 +2457,8 @@ namespace ValdeNix.Client
         }
 
         /// <summary>
-        /// These values match the order of AlarmImageList. The tree code uses the literals
-        /// directly, so reordering the image list changes every icon.
+        /// These values match the order of AlarmImageList. The tree code sets every icon through
+        /// them, so reordering the image list changes every icon.
         /// </summary>
         private class IconIndexes
         {

@@ -20,7 +20,7 @@ using Message = VideoOS.Platform.Messaging.Message;
 
 namespace ValdeNix.Module.MainForm.Playback
 {
-    public partial class PlaybackForm1 : System.Windows.Forms.Form
+    public partial class PlaybackForm : System.Windows.Forms.Form
     {
         FQID m_objPlaybackController;
         object m_objPlaybackTimeReceiver = null;
@@ -52,7 +52,7 @@ namespace ValdeNix.Module.MainForm.Playback
         bool m_bIsRequestInHandleing = false;
 
         public ValdeNixViewItemUserControl.PoliceInfo m_struCurSelectedPoliceInfo = new ValdeNixViewItemUserControl.PoliceInfo();
-        public PlaybackForm1()
+        public PlaybackForm()
         {
             InitializeComponent();
 
@@ -104,7 +104,7 @@ namespace ValdeNix.Module.MainForm.Playback
             // if it is in the error back-off sleep.
             m_bExitRecvThread = true;
         }
-        void timeLineUserControl1_MouseSetTimeEvent(object sender, System.EventArgs e)
+        void TimeLineUserControl_MouseSetTimeEvent(object sender, System.EventArgs e)
         {
             DateTime clickTime = ((TimeEventArgs)e).Time;
             
@@ -148,7 +148,7 @@ namespace ValdeNix.Module.MainForm.Playback
         bool m_bIsCloseCurVideoSource = false;
         void JPEGRecvThread()
         {
-            object m_cs = null;
+            object lockObject = null;
             bool bIsErrorHappened = false;
             while (!m_bExitRecvThread)
             {
@@ -184,12 +184,12 @@ namespace ValdeNix.Module.MainForm.Playback
                         // the sequence. In that case playback starts at the timeline position.
                         if (m_enumPlayMode == "Forward")
                         {
-                            bool m_bgetKeyFlag = false;
+                            bool lockTaken = false;
                             try
                             {
                                 // m_csObj guards m_bIsTimeLineInVideo, which UpdateCurVideoInfo
                                 // writes on the UI thread while this worker reads it.
-                                Monitor.Enter(m_cs = m_csObj, ref m_bgetKeyFlag);
+                                Monitor.Enter(lockObject = m_csObj, ref lockTaken);
                                 if (m_newVideoStartTime != DateTime.MinValue)
                                 {
                                     if (m_bIsTimeLineInVideo == true)
@@ -208,17 +208,17 @@ namespace ValdeNix.Module.MainForm.Playback
                             }
                             finally
                             {
-                                if (m_bgetKeyFlag)
-                                    Monitor.Exit(m_cs);
+                                if (lockTaken)
+                                    Monitor.Exit(lockObject);
                             }
                             
                         }
                         else if (m_enumPlayMode == "Reverse")
                         {
-                            bool m_bgetKeyFlag = false;
+                            bool lockTaken = false;
                             try
                             {
-                                Monitor.Enter(m_cs = m_csObj, ref m_bgetKeyFlag);
+                                Monitor.Enter(lockObject = m_csObj, ref lockTaken);
                                 if (m_newVideoEndTime != DateTime.MinValue)
                                 {
                                     if (m_bIsTimeLineInVideo == true)
@@ -235,8 +235,8 @@ namespace ValdeNix.Module.MainForm.Playback
                             }
                             finally
                             {
-                                if (m_bgetKeyFlag)
-                                    Monitor.Exit(m_cs);
+                                if (lockTaken)
+                                    Monitor.Exit(lockObject);
                             }
                         }
                         if (jpegData != null)
@@ -512,7 +512,7 @@ namespace ValdeNix.Module.MainForm.Playback
             m_objTimeLineUserControl.SetListItem(MilestoneDataInteraction.GetInstance().GetCameras());
             m_objTimeLineUserControl.SetShowTime(DateTime.Now);
             // Each call adds one more subscription to the timeline's click event.
-            m_objTimeLineUserControl.MouseSetTimeEvent += new EventHandler(timeLineUserControl1_MouseSetTimeEvent);
+            m_objTimeLineUserControl.MouseSetTimeEvent += new EventHandler(TimeLineUserControl_MouseSetTimeEvent);
         }
         public bool isSelectedPolice()
         {
@@ -575,11 +575,11 @@ namespace ValdeNix.Module.MainForm.Playback
                 // Default start is the chosen sequence's start. It is replaced by the timeline
                 // time when the timeline lies inside that sequence.
                 DateTime needToGotoTime = m_newVideoStartTime.ToUniversalTime();
-                bool m_bgetKeyFlag = false;
-                object m_cs = null;
+                bool lockTaken = false;
+                object lockObject = null;
                 try
                 {
-                    Monitor.Enter(m_cs = m_csObj, ref m_bgetKeyFlag);
+                    Monitor.Enter(lockObject = m_csObj, ref lockTaken);
                     if (m_bIsTimeLineInVideo == true)
                     {
                         needToGotoTime = m_objTimeLineUserControl.GetTimeLineTime().ToUniversalTime();
@@ -587,8 +587,8 @@ namespace ValdeNix.Module.MainForm.Playback
                 }
                 finally
                 {
-                    if (m_bgetKeyFlag)
-                        Monitor.Exit(m_cs);
+                    if (lockTaken)
+                        Monitor.Exit(lockObject);
                 }
                 // Goto is sent before the play command, so playback begins at the chosen time
                 // rather than wherever the controller was.
@@ -620,11 +620,11 @@ namespace ValdeNix.Module.MainForm.Playback
                 // Reverse defaults to the sequence end, so playback runs back through the whole
                 // sequence.
                 DateTime needToGotoTime = m_newVideoEndTime.ToUniversalTime();
-                bool m_bgetKeyFlag = false;
-                object m_cs = null;
+                bool lockTaken = false;
+                object lockObject = null;
                 try
                 {
-                    Monitor.Enter(m_cs = m_csObj, ref m_bgetKeyFlag);
+                    Monitor.Enter(lockObject = m_csObj, ref lockTaken);
                     if (m_bIsTimeLineInVideo == true)
                     {
                         needToGotoTime = m_objTimeLineUserControl.GetTimeLineTime().ToUniversalTime();
@@ -632,8 +632,8 @@ namespace ValdeNix.Module.MainForm.Playback
                 }
                 finally
                 {
-                    if (m_bgetKeyFlag)
-                        Monitor.Exit(m_cs);
+                    if (lockTaken)
+                        Monitor.Exit(lockObject);
                 }
                 PlaybackCommandData pcd = new PlaybackCommandData();
                 pcd.Command = "Goto";
@@ -721,8 +721,8 @@ namespace ValdeNix.Module.MainForm.Playback
                 // First pass takes the nearest sequence starting strictly after the timeline time.
                 for (int j = 0; j < sequenceDatas.Count; ++j)
                 {
-                    DateTime val = sequenceDatas[j].EventSequence.StartDateTime;
-                    if (val.Ticks > serverTime.Ticks)
+                    DateTime startTime = sequenceDatas[j].EventSequence.StartDateTime;
+                    if (startTime.Ticks > serverTime.Ticks)
                     {
                         TimeSpan startTimeSpan = sequenceDatas[j].EventSequence.StartDateTime - serverTime;
                         if (startTimeSpan < minTimeSpan)
@@ -736,24 +736,24 @@ namespace ValdeNix.Module.MainForm.Playback
                 // both ends inclusive. If several contain it, the last one in the list wins.
                 for (int j = 0; j < sequenceDatas.Count; ++j)
                 {
-                    DateTime val = sequenceDatas[j].EventSequence.StartDateTime;
-                    if (val.Ticks <= serverTime.Ticks)
+                    DateTime startTime = sequenceDatas[j].EventSequence.StartDateTime;
+                    if (startTime.Ticks <= serverTime.Ticks)
                     {
-                        DateTime val1 = sequenceDatas[j].EventSequence.EndDateTime;
-                        if (val1.Ticks >= serverTime.Ticks)
+                        DateTime endTime = sequenceDatas[j].EventSequence.EndDateTime;
+                        if (endTime.Ticks >= serverTime.Ticks)
                         {
 
-                            bool m_bgetKeyFlag = false;
-                            object m_cs = null;
+                            bool lockTaken = false;
+                            object lockObject = null;
                             try
                             {
-                                Monitor.Enter(m_cs = m_csObj, ref m_bgetKeyFlag);
+                                Monitor.Enter(lockObject = m_csObj, ref lockTaken);
                                 m_bIsTimeLineInVideo = true;
                             }
                             finally
                             {
-                                if (m_bgetKeyFlag)
-                                    Monitor.Exit(m_cs);
+                                if (lockTaken)
+                                    Monitor.Exit(lockObject);
                             }
                             nCurVideoIndex = j;
                         }
@@ -785,8 +785,8 @@ namespace ValdeNix.Module.MainForm.Playback
                 // First pass takes the nearest sequence ending strictly before the timeline time.
                 for (int j = 0; j < sequenceDatas.Count; ++j)
                 {
-                    DateTime val = sequenceDatas[j].EventSequence.EndDateTime;
-                    if (val.Ticks < serverTime.Ticks)
+                    DateTime endTime = sequenceDatas[j].EventSequence.EndDateTime;
+                    if (endTime.Ticks < serverTime.Ticks)
                     {
                         TimeSpan startTimeSpan = serverTime - sequenceDatas[j].EventSequence.EndDateTime;
                         if (startTimeSpan < minTimeSpan)
@@ -800,24 +800,24 @@ namespace ValdeNix.Module.MainForm.Playback
                 // earlier one, and playback then starts from the timeline.
                 for (int j = 0; j < sequenceDatas.Count; ++j)
                 {
-                    DateTime val = sequenceDatas[j].EventSequence.StartDateTime;
-                    if (val.Ticks <= serverTime.Ticks)
+                    DateTime startTime = sequenceDatas[j].EventSequence.StartDateTime;
+                    if (startTime.Ticks <= serverTime.Ticks)
                     {
-                        DateTime val1 = sequenceDatas[j].EventSequence.EndDateTime;
-                        if (val1.Ticks >= serverTime.Ticks)
+                        DateTime endTime = sequenceDatas[j].EventSequence.EndDateTime;
+                        if (endTime.Ticks >= serverTime.Ticks)
                         {
 
-                            bool m_bgetKeyFlag = false;
-                            object m_cs = null;
+                            bool lockTaken = false;
+                            object lockObject = null;
                             try
                             {
-                                Monitor.Enter(m_cs = m_csObj, ref m_bgetKeyFlag);
+                                Monitor.Enter(lockObject = m_csObj, ref lockTaken);
                                 m_bIsTimeLineInVideo = true;
                             }
                             finally
                             {
-                                if (m_bgetKeyFlag)
-                                    Monitor.Exit(m_cs);
+                                if (lockTaken)
+                                    Monitor.Exit(lockObject);
                             }
                             nCurVideoIndex = j;
                         }
