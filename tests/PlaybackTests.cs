@@ -32,9 +32,9 @@ namespace Tests
             timeline = Field<TimeLineUserControl>(form, "m_objTimeLineUserControl");
             ChatClient.GetInstance().OnClickSend(new ChatData { szType = "PoliceGroup_Response", szData = "<PoliceGroupList><GroupName>Patrol</GroupName></PoliceGroupList>" });
             ChatClient.GetInstance().OnClickSend(new ChatData { szType = "PoliceInfoList_Response", szData = "<PoliceInfoList>" + Officer("1001") + Officer("1002") + "</PoliceInfoList>" });
-            Ui(() => ((SetViewItemBackgroundColorWorkSpaceToolbarPlugin)host.Definition.WorkSpaceToolbarPlugins
+            Ui(() => ((DorderixBodyCameraToolbarPlugin)host.Definition.WorkSpaceToolbarPlugins
                 .First(t => t.GenerateWorkSpaceToolbarPluginInstance().Title == ValdeNixDefinition.g_szPlaybackTabName))
-                .GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().Activate());
+                .GetDorderixBodyCameraToolbarPluginInstance().Activate());
             Until(() => Node("1002") != null);
         }
 

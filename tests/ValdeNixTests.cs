@@ -175,8 +175,8 @@ namespace Tests
 
         private void Activate(string title)
         {
-            ((SetViewItemBackgroundColorWorkSpaceToolbarPlugin)host.Definition.WorkSpaceToolbarPlugins.First(t => t.GenerateWorkSpaceToolbarPluginInstance().Title == title))
-                .GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().Activate();
+            ((DorderixBodyCameraToolbarPlugin)host.Definition.WorkSpaceToolbarPlugins.First(t => t.GenerateWorkSpaceToolbarPluginInstance().Title == title))
+                .GetDorderixBodyCameraToolbarPluginInstance().Activate();
         }
 
         private static void Send(string type, string data, string ip = "")

@@ -26,8 +26,8 @@ namespace ValdeNix
 
         private List<ViewItemPlugin> _viewItemPlugin = new List<ViewItemPlugin>();
 
-        public SetViewItemBackgroundColorWorkSpaceToolbarPlugin m_objPreviewToolbar = null;
-        public SetViewItemBackgroundColorWorkSpaceToolbarPlugin m_objPlaybackToolbar = null;
+        public DorderixBodyCameraToolbarPlugin m_objPreviewToolbar = null;
+        public DorderixBodyCameraToolbarPlugin m_objPlaybackToolbar = null;
         public ValdeNixWorkSpacePlugin m_objValdeNix = null;
         /// <summary>
         /// Activate compares a toolbar's title to these strings by exact equality, so the padding
@@ -87,12 +87,12 @@ namespace ValdeNix
             EnvironmentManager.Instance.Log("ValdeNix", true, "ValdeNixDefinition", "entry bodycamera plugin", null);
             if (null == m_objPreviewToolbar)
             {
-                m_objPreviewToolbar = new SetViewItemBackgroundColorWorkSpaceToolbarPlugin(g_szPreviewTabName);
+                m_objPreviewToolbar = new DorderixBodyCameraToolbarPlugin(g_szPreviewTabName);
             }
 
             if (null == m_objPlaybackToolbar)
             {
-                m_objPlaybackToolbar = new SetViewItemBackgroundColorWorkSpaceToolbarPlugin(g_szPlaybackTabName);
+                m_objPlaybackToolbar = new DorderixBodyCameraToolbarPlugin(g_szPlaybackTabName);
             }
 
             if (null == m_objValdeNix)
@@ -112,8 +112,8 @@ namespace ValdeNix
                 // Both toolbars feed one handler, and the CurrentTab argument tells them apart.
                 // The subscription holds because the toolbar plugin gives the platform the same
                 // instance that is returned here.
-                m_objPreviewToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += m_objValdeNix.GetValdeNixViewItemPluginInstance().GetValdeNixViewItemManagerInstance().GetValdeNixViewItemUserControlInstance().fnHandleTabChangedEvent;
-                m_objPlaybackToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify += m_objValdeNix.GetValdeNixViewItemPluginInstance().GetValdeNixViewItemManagerInstance().GetValdeNixViewItemUserControlInstance().fnHandleTabChangedEvent;
+                m_objPreviewToolbar.GetDorderixBodyCameraToolbarPluginInstance().TabClickNotify += m_objValdeNix.GetValdeNixViewItemPluginInstance().GetValdeNixViewItemManagerInstance().GetValdeNixViewItemUserControlInstance().fnHandleTabChangedEvent;
+                m_objPlaybackToolbar.GetDorderixBodyCameraToolbarPluginInstance().TabClickNotify += m_objValdeNix.GetValdeNixViewItemPluginInstance().GetValdeNixViewItemManagerInstance().GetValdeNixViewItemUserControlInstance().fnHandleTabChangedEvent;
                 
             }
             _backgroundPlugins.Add(new ValdeNixBackgroundPlugin());
@@ -127,8 +127,8 @@ namespace ValdeNix
         {
             m_objValdeNix.GetValdeNixViewItemPluginInstance().GetValdeNixViewItemManagerInstance().GetValdeNixViewItemUserControlInstance().MyClose();
             // Init subscribes the tab handler again.
-            m_objPreviewToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= m_objValdeNix.GetValdeNixViewItemPluginInstance().GetValdeNixViewItemManagerInstance().GetValdeNixViewItemUserControlInstance().fnHandleTabChangedEvent;
-            m_objPlaybackToolbar.GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance().TabClickNotify -= m_objValdeNix.GetValdeNixViewItemPluginInstance().GetValdeNixViewItemManagerInstance().GetValdeNixViewItemUserControlInstance().fnHandleTabChangedEvent;
+            m_objPreviewToolbar.GetDorderixBodyCameraToolbarPluginInstance().TabClickNotify -= m_objValdeNix.GetValdeNixViewItemPluginInstance().GetValdeNixViewItemManagerInstance().GetValdeNixViewItemUserControlInstance().fnHandleTabChangedEvent;
+            m_objPlaybackToolbar.GetDorderixBodyCameraToolbarPluginInstance().TabClickNotify -= m_objValdeNix.GetValdeNixViewItemPluginInstance().GetValdeNixViewItemManagerInstance().GetValdeNixViewItemUserControlInstance().fnHandleTabChangedEvent;
 
             _viewItemPlugin.Clear();
             _backgroundPlugins.Clear();

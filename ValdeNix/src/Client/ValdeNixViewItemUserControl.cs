@@ -30,7 +30,7 @@ namespace ValdeNix.Client
 
         private ValdeNixViewItemUserControl.CurrentAlarmWindowsStatus m_enumAlarmWindowsStatus = ValdeNixViewItemUserControl.CurrentAlarmWindowsStatus.Close;
 
-        private ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab m_enumCurTab;
+        private ValdeNix.Tab.DorderixBodyCameraToolbarPluginInstance.CurrentTab m_enumCurTab;
 
         private ValdeNixViewItemUserControl.DisplayPoliceType m_enumCurDisplayPoliceType = ValdeNixViewItemUserControl.DisplayPoliceType.Online;
         private PreviewForm m_previewForm = new PreviewForm();
@@ -329,7 +329,7 @@ namespace ValdeNix.Client
             });
         }
 
-        public void fnHandleTabChangedEvent(ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
+        public void fnHandleTabChangedEvent(ValdeNix.Tab.DorderixBodyCameraToolbarPluginInstance.CurrentTab enumCurTab)
         {
             if (enumCurTab == m_enumCurTab)
             {
@@ -342,17 +342,17 @@ namespace ValdeNix.Client
             // the tree.
             SearchTextBox.Text = "";
             SearchTextBox_Leave(new object(), new EventArgs());
-            if (enumCurTab == ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview)
+            if (enumCurTab == ValdeNix.Tab.DorderixBodyCameraToolbarPluginInstance.CurrentTab.Preview)
             {
                 ShowPreviewWindow();
-                UpdatePoliceTreeView(m_lstPoliceInfo, m_enumCurDisplayPoliceType, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview);
+                UpdatePoliceTreeView(m_lstPoliceInfo, m_enumCurDisplayPoliceType, ValdeNix.Tab.DorderixBodyCameraToolbarPluginInstance.CurrentTab.Preview);
             }
             else
             {
                 // ShowPlaybackWindow switches the filter to All and hides the filter button.
                 // Returning to Preview keeps All rather than the earlier filter.
                 ShowPlaybackWindow();
-                UpdatePoliceTreeView(m_lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType.All, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Playback);
+                UpdatePoliceTreeView(m_lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType.All, ValdeNix.Tab.DorderixBodyCameraToolbarPluginInstance.CurrentTab.Playback);
                 m_playbackForm.isSelectedPolice();
             }
         }
@@ -647,14 +647,14 @@ namespace ValdeNix.Client
                     bFound = true;
                     // The tab is set directly rather than through fnHandleTabChangedEvent, so
                     // isSelectedPolice is not called on the playback form.
-                    this.m_enumCurTab = ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview;
+                    this.m_enumCurTab = ValdeNix.Tab.DorderixBodyCameraToolbarPluginInstance.CurrentTab.Preview;
                     // The search is cleared so an old term cannot hide the officer. The status
                     // filter still applies: if it hides the officer, no node is selected below,
                     // but the preview request is still sent.
                     this.SearchTextBox.Text = "";
                     this.SearchTextBox_Leave(new object(), new System.EventArgs());
                     this.ShowPreviewWindow();
-                    this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Preview);
+                    this.UpdatePoliceTreeView(this.m_lstPoliceInfo, this.m_enumCurDisplayPoliceType, ValdeNix.Tab.DorderixBodyCameraToolbarPluginInstance.CurrentTab.Preview);
                     foreach (TreeNode treeNode in this.PoliceTreeView.Nodes)
                     {
                         foreach (TreeNode policeNode in treeNode.Nodes)
@@ -1508,7 +1508,7 @@ namespace ValdeNix.Client
             }
         }
 
-        private void UpdatePoliceTreeView(List<ValdeNixViewItemUserControl.PoliceInfo> lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType type, ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab enumCurTab)
+        private void UpdatePoliceTreeView(List<ValdeNixViewItemUserControl.PoliceInfo> lstPoliceInfo, ValdeNixViewItemUserControl.DisplayPoliceType type, ValdeNix.Tab.DorderixBodyCameraToolbarPluginInstance.CurrentTab enumCurTab)
         {
             try
             {
@@ -1577,7 +1577,7 @@ namespace ValdeNix.Client
                 }
                 // Playback lists every officer in lstPoliceInfo, ignoring both the search text and
                 // the status filter computed above.
-                if (enumCurTab == ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Playback)
+                if (enumCurTab == ValdeNix.Tab.DorderixBodyCameraToolbarPluginInstance.CurrentTab.Playback)
                 {
                     lstShown = lstPoliceInfo;
                 }
@@ -1587,7 +1587,7 @@ namespace ValdeNix.Client
                 this.UpdateDelGroupToTreeView();
                 this.UpdateAddPoliceToTreeView(lstShown, type);
                 this.UpdateDelPoliceToTreeView(lstShown);
-                if (enumCurTab == ValdeNix.Tab.SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance.CurrentTab.Playback)
+                if (enumCurTab == ValdeNix.Tab.DorderixBodyCameraToolbarPluginInstance.CurrentTab.Playback)
                 {
                     // Playback draws every officer grey with the offline icon, whatever the
                     // officer's real state.

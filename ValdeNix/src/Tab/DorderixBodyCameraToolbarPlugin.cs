@@ -11,7 +11,7 @@ namespace ValdeNix.Tab
     /// <summary>
     /// 状态栏插件实例
     /// </summary>
-    public class SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance : WorkSpaceToolbarPluginInstance
+    public class DorderixBodyCameraToolbarPluginInstance : WorkSpaceToolbarPluginInstance
     {
         /// <summary>
         /// 当前标签定义
@@ -116,7 +116,7 @@ namespace ValdeNix.Tab
     /// <summary>
     /// 状态栏插件
     /// </summary>
-    public class SetViewItemBackgroundColorWorkSpaceToolbarPlugin : WorkSpaceToolbarPlugin
+    public class DorderixBodyCameraToolbarPlugin : WorkSpaceToolbarPlugin
     {
         /// <summary>
         /// The _title
@@ -126,7 +126,7 @@ namespace ValdeNix.Tab
         /// <summary>
         /// The title is both the tab label and the key Activate uses to pick Preview or Playback.
         /// </summary>
-        public SetViewItemBackgroundColorWorkSpaceToolbarPlugin(string title)
+        public DorderixBodyCameraToolbarPlugin(string title)
         {
             _title = title;
         }
@@ -170,7 +170,7 @@ namespace ValdeNix.Tab
         /// One instance per toolbar plugin, created with the plugin. Every Generate call returns
         /// this same object, so handlers attached through the getter below stay attached.
         /// </summary>
-        private SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance _toolbarPluginInstance = new SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance();
+        private DorderixBodyCameraToolbarPluginInstance _toolbarPluginInstance = new DorderixBodyCameraToolbarPluginInstance();
 
         /// <summary>
         /// 实例状态栏
@@ -186,7 +186,7 @@ namespace ValdeNix.Tab
         ///<summary>
         /// 获取状态栏实例
         /// </summary>
-        public SetViewItemBackgroundColorWorkSpaceToolbarPluginInstance GetSetViewItemBackgroundColorWorkSpaceToolbarPluginInstance()
+        public DorderixBodyCameraToolbarPluginInstance GetDorderixBodyCameraToolbarPluginInstance()
         {
             return _toolbarPluginInstance;
         }
