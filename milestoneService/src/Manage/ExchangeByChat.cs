@@ -229,8 +229,7 @@ namespace milestoneService.Manage
                 return;
             }
 
-            Byte[] arrVoiceData = new Byte[1024];
-            arrVoiceData = Convert.FromBase64String(data.szData);
+            Byte[] arrVoiceData = Convert.FromBase64String(data.szData);
             DllInterface.SendRtspAudioDataVoiceTalk(m_pRtsp, arrVoiceData, arrVoiceData.Length, m_pRtsp);
         }
         private static void RtspVoiceDataCallBack(Int32 iCode, IntPtr pData, Int32 iLen)
